@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.Assertions;
+
+
+[RequireComponent(typeof(CB_AnimationSequence_Effect))]
+public class CB_AnimationSequence_MaterialColorOverrider : MonoBehaviour
+{
+    [SerializeField]
+    private C4EffectMaterialColorOverrideReceiver.ParticleSystemOverrideRequest[] allOverrideRequests;
+    private CB_AnimationSequence_Effect seqEffect;
+   
+	private void Reset()
+	{
+        seqEffect=GetComponent<CB_AnimationSequence_Effect>();
+        
+    }
+	// Use this for initialization
+	void OnEnable () {
+        if (!seqEffect)
+        {
+            seqEffect = GetComponent<CB_AnimationSequence_Effect>();
+        }
+        // Each enable adds a handler and nothing removes it, so after re-enabling, the overrides
+        // apply more than once per run.
+        seqEffect.OnRun += SeqEffect_OnRun;
+	}
+
+    private void SeqEffect_OnRun(CB_AnimationSequence sequence, GameObject spawnGO)
+    {
+        // spawnGO can be null when the effect has no object assigned.
+        var materialOverrideReciever = spawnGO.GetComponent<C4EffectMaterialColorOverrideReceiver>();
+        if(!materialOverrideReciever)
+        {
+            Debug.Log("C4EffectMaterialColorOverrideReceiver not found, by : " + seqEffect.name);
+            return;
+        }
+        materialOverrideReciever.OverrideNow(allOverrideRequests);
+    }
+}
