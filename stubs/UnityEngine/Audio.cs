@@ -1,0 +1,56 @@
+// Stands in for Unity audio (AudioSource, AudioClip, UnityEngine.Audio.AudioMixer): no sound; what is played and set is kept.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        [SerializeField] private float m_Length;
+
+        public float length { get { return m_Length; } }
+    }
+
+    // A clip "plays" for its length in real time, then isPlaying turns false.
+    public sealed class AudioSource : Behaviour
+    {
+        [SerializeField] private AudioClip m_Clip;
+        private bool m_Playing;
+        private float m_StartTime;
+
+        public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
+
+        public bool isPlaying
+        {
+            get { return m_Playing && m_Clip != null && Time.realtimeSinceStartup - m_StartTime < m_Clip.length; }
+        }
+
+        public void Play()
+        {
+            m_Playing = true;
+            m_StartTime = Time.realtimeSinceStartup;
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+
+        public void Stop() { m_Playing = false; }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            m_Values[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value)
+        {
+            return m_Values.TryGetValue(name, out value);
+        }
+    }
+}

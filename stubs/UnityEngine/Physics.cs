@@ -1,0 +1,123 @@
+// Stands in for Unity physics as src uses it (colliders, Rigidbody, Collision, Physics.OverlapSphere): colliders keep their shapes; no simulation runs.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+    public class Collider : Component
+    {
+        internal static readonly List<Collider> s_All = new List<Collider>();
+
+        [SerializeField] private bool m_Enabled = true;
+
+        public Collider()
+        {
+            s_All.Add(this);
+        }
+
+        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+
+        // Whether a world-space sphere touches this collider's shape.
+        internal virtual bool Overlaps(Vector3 point, float radius) { return false; }
+
+        internal Matrix4x4 LocalToWorld()
+        {
+            return Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
+        }
+
+        internal static float Largest(float a, float b) { return Mathf.Max(Mathf.Abs(a), Mathf.Abs(b)); }
+    }
+
+    public class BoxCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private Vector3 m_Size = Vector3.one;
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
+
+        internal override bool Overlaps(Vector3 point, float radius)
+        {
+            Matrix4x4 m = LocalToWorld();
+            Vector3 d = point - m.MultiplyPoint(m_Center);
+            Vector3 closest = Vector3.zero;
+            Vector3[] axes = { m.MultiplyVector(new Vector3(1, 0, 0)), m.MultiplyVector(new Vector3(0, 1, 0)), m.MultiplyVector(new Vector3(0, 0, 1)) };
+            float[] half = { m_Size.x * 0.5f, m_Size.y * 0.5f, m_Size.z * 0.5f };
+            for (int i = 0; i < 3; i++)
+            {
+                float length = axes[i].magnitude;
+                if (length == 0f) continue;
+                Vector3 axis = axes[i] / length;
+                float extent = Mathf.Abs(half[i]) * length;
+                closest += axis * Mathf.Clamp(Vector3.Dot(d, axis), -extent, extent);
+            }
+            return (d - closest).magnitude <= radius;
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private float m_Radius = 0.5f;
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public float radius { get { return m_Radius; } set { m_Radius = value; } }
+
+        internal override bool Overlaps(Vector3 point, float radius)
+        {
+            Vector3 s = transform.lossyScale;
+            float scaled = m_Radius * Largest(Largest(s.x, s.y), s.z);
+            return Vector3.Distance(point, LocalToWorld().MultiplyPoint(m_Center)) <= scaled + radius;
+        }
+    }
+
+    // Upright along its local y axis.
+    public class CapsuleCollider : Collider
+    {
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private float m_Radius = 0.5f;
+        [SerializeField] private float m_Height = 2f;
+
+        public float radius { get { return m_Radius; } set { m_Radius = value; } }
+        public float height { get { return m_Height; } set { m_Height = value; } }
+
+        internal override bool Overlaps(Vector3 point, float radius)
+        {
+            Vector3 s = transform.lossyScale;
+            Matrix4x4 m = LocalToWorld();
+            float scaledRadius = m_Radius * Largest(s.x, s.z);
+            float halfLine = Mathf.Max(0f, m_Height * 0.5f * Mathf.Abs(s.y) - scaledRadius);
+            Vector3 c = m.MultiplyPoint(m_Center);
+            Vector3 up = m.MultiplyVector(new Vector3(0, 1, 0)).normalized;
+            float along = Mathf.Clamp(Vector3.Dot(point - c, up), -halfLine, halfLine);
+            return Vector3.Distance(point, c + up * along) <= scaledRadius + radius;
+        }
+    }
+
+    public class Collider2D : Behaviour
+    {
+    }
+
+    public sealed class Rigidbody : Component
+    {
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode) { }
+    }
+
+    public class Collision
+    {
+    }
+
+    public static class Physics
+    {
+        // The enabled colliders of active objects in the loaded scenes that touch the sphere.
+        public static Collider[] OverlapSphere(Vector3 position, float radius)
+        {
+            Collider.s_All.RemoveAll(c => c == null);
+            var hits = new List<Collider>();
+            foreach (Collider c in Collider.s_All)
+                if (c.enabled && c.gameObject.activeInHierarchy && c.Overlaps(position, radius)) hits.Add(c);
+            return hits.ToArray();
+        }
+    }
+}
