@@ -1,0 +1,111 @@
+// The host's side of the engine stand-in (not a Unity type): the player program and tests set up
+// scenes, assets, input and time through it, and run frames.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        // Seconds each frame advances Time by (before timeScale).
+        public static float FrameDelta = 1f / 60f;
+
+        // Files under it load through Resources as TextAssets (Assets/Resources/).
+        public static string ResourcesFolder;
+
+        // Where Debug writes.
+        public static TextWriter Log = Console.Error;
+
+        // Exceptions thrown by messages and coroutines (Unity logs them and goes on).
+        public static readonly List<Exception> Exceptions = new List<Exception>();
+
+        // Drops every scene, object, registered scene and asset, coroutine, time and input.
+        public static void Reset(string persistentDataPath)
+        {
+            PlayerLoop.Reset();
+            Resources.Reset();
+            Time.Reset();
+            Input.Reset();
+            PlayerPrefs.Reset();
+            Exceptions.Clear();
+            Application.persistentDataPath = persistentDataPath;
+            Application.systemLanguage = SystemLanguage.English;
+            Application.targetFrameRate = -1;
+            Directory.CreateDirectory(persistentDataPath);
+        }
+
+        // SceneManager.LoadScene(name), or its index in registration order, runs build, which
+        // creates the scene's objects; they get Awake/OnEnable when build returns.
+        public static void RegisterScene(string name, Action build)
+        {
+            PlayerLoop.s_SceneBuilds.Add(new KeyValuePair<string, Action>(name, build));
+        }
+
+        public static void RegisterAsset(string id, Object asset)
+        {
+            Resources.s_Assets[id] = asset;
+        }
+
+        // A GameObject outside every scene (an asset): it and what is parented under it get no
+        // messages and are not found by Find; Instantiate copies it into the active scene.
+        // Parent children under it before adding their components.
+        public static GameObject NewPrefab(string name)
+        {
+            var go = new GameObject(name);
+            go.m_Scene = null;
+            return go;
+        }
+
+        public static TextAsset NewTextAsset(string name, byte[] bytes)
+        {
+            return new TextAsset(name, bytes);
+        }
+
+        // Runs frames: scene loads, Start, Update, coroutines, LateUpdate, end of frame, destroys.
+        public static void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+                PlayerLoop.Frame(FrameDelta);
+        }
+
+        // Input for the next frame: what is pressed or released now counts as down/up in it.
+        public static Vector3 MousePosition
+        {
+            set { Input.mousePosition = value; }
+        }
+
+        public static void MouseButton(int button, bool down)
+        {
+            Input.PressMouse(button, down);
+        }
+
+        public static void Key(KeyCode key, bool down)
+        {
+            Input.Press((int)key, down);
+        }
+
+        public static void Touches(params Vector2[] positions)
+        {
+            var touches = new Touch[positions.Length];
+            for (int i = 0; i < positions.Length; i++)
+                touches[i].position = positions[i];
+            Input.touches = touches;
+        }
+
+        public static Vector3 Acceleration
+        {
+            set { Input.acceleration = value; }
+        }
+
+        public static void RandomSeed(int seed)
+        {
+            Random.s_Random = new System.Random(seed);
+        }
+
+        public static SystemLanguage SystemLanguage
+        {
+            set { Application.systemLanguage = value; }
+        }
+    }
+}

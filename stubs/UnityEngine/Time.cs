@@ -1,0 +1,84 @@
+// Stands in for Unity's UnityEngine.Time; EngineHost.Step advances it by a fixed delta per frame.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        static float s_TimeScale = 1f;
+        static float s_LevelLoadTime;
+        static float s_FixedTime;
+
+        public static float deltaTime { get; private set; }
+
+        public static float unscaledDeltaTime { get; private set; }
+
+        public static float time { get; private set; }
+
+        public static float realtimeSinceStartup { get; private set; }
+
+        public static float timeSinceLevelLoad
+        {
+            get { return time - s_LevelLoadTime; }
+        }
+
+        public static int frameCount { get; private set; }
+
+        public static float timeScale
+        {
+            get { return s_TimeScale; }
+            set { s_TimeScale = value; }
+        }
+
+        public static float fixedDeltaTime { get; set; }
+
+        public static float fixedUnscaledTime { get; private set; }
+
+        public static float maximumDeltaTime { get; set; }
+
+        public static float maximumParticleDeltaTime { get; set; }
+
+        internal static void Reset()
+        {
+            s_TimeScale = 1f;
+            s_LevelLoadTime = 0f;
+            s_FixedTime = 0f;
+            deltaTime = 0f;
+            unscaledDeltaTime = 0f;
+            time = 0f;
+            realtimeSinceStartup = 0f;
+            frameCount = 0;
+            fixedDeltaTime = 0.02f;
+            fixedUnscaledTime = 0f;
+            maximumDeltaTime = 1f / 3f;
+            maximumParticleDeltaTime = 0.03f;
+        }
+
+        static Time()
+        {
+            Reset();
+        }
+
+        internal static void Advance(float delta)
+        {
+            frameCount++;
+            unscaledDeltaTime = delta;
+            realtimeSinceStartup += delta;
+            deltaTime = Mathf.Min(delta, maximumDeltaTime) * s_TimeScale;
+            time += deltaTime;
+        }
+
+        // One fixed step due by now (FixedUpdate time); false when the fixed clock has caught up.
+        internal static bool FixedStep()
+        {
+            if (fixedDeltaTime <= 0f || s_FixedTime + fixedDeltaTime > time)
+                return false;
+            s_FixedTime += fixedDeltaTime;
+            fixedUnscaledTime = realtimeSinceStartup;
+            return true;
+        }
+
+        internal static void LevelLoaded()
+        {
+            s_LevelLoadTime = time;
+        }
+    }
+}
