@@ -7,9 +7,8 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        [SerializeField] private float m_Length;
-
-        public float length { get { return m_Length; } }
+        // Unity reads it from the clip's data; the blank clips here last 0 s.
+        public float length { get; internal set; }
     }
 
     public sealed class AnimationEvent
@@ -74,7 +73,7 @@ namespace UnityEngine
     {
         [SerializeField] private RuntimeAnimatorController m_Controller;
         [SerializeField] private AnimatorUpdateMode m_UpdateMode;
-        private float m_Speed = 1f;
+        [SerializeField] private float m_Speed = 1f;
         private readonly Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
         private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
@@ -159,27 +158,31 @@ namespace UnityEngine
 
     public sealed class Animation : Behaviour
     {
-        private readonly Dictionary<string, AnimationClip> m_Clips = new Dictionary<string, AnimationClip>();
-        private string m_Playing;
+        [SerializeField] private List<string> m_ClipNames = new List<string>();
+        [SerializeField] private List<AnimationClip> m_Clips = new List<AnimationClip>();
+        [System.NonSerialized] private string m_Playing;
 
-        public void AddClip(AnimationClip clip, string newName) { m_Clips[newName] = clip; }
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            m_ClipNames.Add(newName);
+            m_Clips.Add(clip);
+        }
 
         public AnimationClip GetClip(string name)
         {
-            AnimationClip clip;
-            return m_Clips.TryGetValue(name, out clip) ? clip : null;
+            int i = m_ClipNames.IndexOf(name);
+            return i >= 0 ? m_Clips[i] : null;
         }
 
         // With no name, the first clip added.
         public bool Play()
         {
-            foreach (var name in m_Clips.Keys) return Play(name);
-            return false;
+            return m_ClipNames.Count > 0 && Play(m_ClipNames[0]);
         }
 
         public bool Play(string animation)
         {
-            if (!m_Clips.ContainsKey(animation)) return false;
+            if (!m_ClipNames.Contains(animation)) return false;
             m_Playing = animation;
             return true;
         }

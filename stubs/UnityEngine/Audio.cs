@@ -5,17 +5,16 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        [SerializeField] private float m_Length;
-
-        public float length { get { return m_Length; } }
+        // Unity reads it from the clip's data; the blank clips here last 0 s.
+        public float length { get; internal set; }
     }
 
     // A clip "plays" for its length in real time, then isPlaying turns false.
     public sealed class AudioSource : Behaviour
     {
         [SerializeField] private AudioClip m_Clip;
-        private bool m_Playing;
-        private float m_StartTime;
+        [System.NonSerialized] private bool m_Playing;
+        [System.NonSerialized] private float m_StartTime;
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 

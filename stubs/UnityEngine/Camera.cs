@@ -9,8 +9,6 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        private static readonly List<Camera> s_Cameras = new List<Camera>();
-
         [SerializeField] private CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
         [SerializeField] private Color m_BackGroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         [SerializeField] private Rect m_NormalizedViewPortRect = new Rect(0f, 0f, 1f, 1f);
@@ -25,24 +23,25 @@ namespace UnityEngine
         [SerializeField] private RenderTexture m_TargetTexture;
         [SerializeField] private bool m_OcclusionCulling = true;
         [SerializeField] private bool m_HDR;
-        private OpaqueSortMode m_OpaqueSortMode;
-        private bool m_ImplicitProjection = true;
-        private Matrix4x4 m_ProjectionMatrix;
-        private Shader m_ReplacementShader;
-        private string m_ReplacementTag;
+        [SerializeField] private OpaqueSortMode m_OpaqueSortMode;
+        [System.NonSerialized] private bool m_ImplicitProjection = true;
+        [System.NonSerialized] private Matrix4x4 m_ProjectionMatrix;
+        [System.NonSerialized] private Shader m_ReplacementShader;
+        [System.NonSerialized] private string m_ReplacementTag;
 
-        public Camera()
-        {
-            s_Cameras.Add(this);
-        }
-
-        // Enabled cameras in the loaded scenes, in the order they were made.
+        // Enabled cameras on active objects in the loaded scenes, in the order they were made.
         public static Camera[] allCameras
         {
             get
             {
-                s_Cameras.RemoveAll(c => c == null);
-                return s_Cameras.FindAll(c => c.isActiveAndEnabled).ToArray();
+                var cameras = new List<Camera>();
+                foreach (GameObject go in PlayerLoop.SceneObjects())
+                {
+                    if (!PlayerLoop.IsLive(go)) continue;
+                    foreach (Camera c in go.GetComponents<Camera>())
+                        if (c.enabled) cameras.Add(c);
+                }
+                return cameras.ToArray();
             }
         }
 
@@ -128,16 +127,7 @@ namespace UnityEngine
         private void SendCameraMessage(string message)
         {
             foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
-            {
-                if (behaviour == null || !behaviour.isActiveAndEnabled) continue;
-                for (System.Type type = behaviour.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-                {
-                    var method = type.GetMethod(message, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
-                    if (method == null) continue;
-                    method.Invoke(behaviour, null);
-                    break;
-                }
-            }
+                if (behaviour.isActiveAndEnabled) PlayerLoop.Send(behaviour, message);
         }
 
         // ---- matrices (column-major float[16], index = row + 4 * column, as Matrix4x4) ----
@@ -221,7 +211,7 @@ namespace UnityEngine
             float[] p = ToArray(projectionMatrix);
             float[] inv = Invert(p);
             float[] plane = { clipPlane.x, clipPlane.y, clipPlane.z, clipPlane.w };
-            float[] corner = { Mathf.Sign(plane[0]), Mathf.Sign(plane[1]), 1f, 1f };
+            float[] corner = { plane[0] >= 0f ? 1f : -1f, plane[1] >= 0f ? 1f : -1f, 1f, 1f };
             var q = new float[4];
             for (int r = 0; r < 4; r++)
                 for (int c = 0; c < 4; c++) q[r] += inv[r + 4 * c] * corner[c];

@@ -15,7 +15,7 @@ namespace UnityEngine
         [SerializeField] private ParticleSystemMeshShapeType m_MeshShapeType;
         [SerializeField] private MeshRenderer m_MeshRenderer;
         [SerializeField] private SkinnedMeshRenderer m_SkinnedMeshRenderer;
-        private bool m_Playing;
+        [System.NonSerialized] private bool m_Playing;
 
         public bool isPlaying { get { return m_Playing; } }
 

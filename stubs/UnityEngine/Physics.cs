@@ -7,14 +7,7 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        internal static readonly List<Collider> s_All = new List<Collider>();
-
         [SerializeField] private bool m_Enabled = true;
-
-        public Collider()
-        {
-            s_All.Add(this);
-        }
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
@@ -75,7 +68,6 @@ namespace UnityEngine
     // Upright along its local y axis.
     public class CapsuleCollider : Collider
     {
-        [SerializeField] private Vector3 m_Center;
         [SerializeField] private float m_Radius = 0.5f;
         [SerializeField] private float m_Height = 2f;
 
@@ -88,7 +80,7 @@ namespace UnityEngine
             Matrix4x4 m = LocalToWorld();
             float scaledRadius = m_Radius * Largest(s.x, s.z);
             float halfLine = Mathf.Max(0f, m_Height * 0.5f * Mathf.Abs(s.y) - scaledRadius);
-            Vector3 c = m.MultiplyPoint(m_Center);
+            Vector3 c = transform.position;
             Vector3 up = m.MultiplyVector(new Vector3(0, 1, 0)).normalized;
             float along = Mathf.Clamp(Vector3.Dot(point - c, up), -halfLine, halfLine);
             return Vector3.Distance(point, c + up * along) <= scaledRadius + radius;
@@ -113,10 +105,13 @@ namespace UnityEngine
         // The enabled colliders of active objects in the loaded scenes that touch the sphere.
         public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
-            Collider.s_All.RemoveAll(c => c == null);
             var hits = new List<Collider>();
-            foreach (Collider c in Collider.s_All)
-                if (c.enabled && c.gameObject.activeInHierarchy && c.Overlaps(position, radius)) hits.Add(c);
+            foreach (GameObject go in PlayerLoop.SceneObjects())
+            {
+                if (!PlayerLoop.IsLive(go)) continue;
+                foreach (Collider c in go.GetComponents<Collider>())
+                    if (c.enabled && c.Overlaps(position, radius)) hits.Add(c);
+            }
             return hits.ToArray();
         }
     }

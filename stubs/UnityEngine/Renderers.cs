@@ -13,7 +13,7 @@ namespace UnityEngine
         [SerializeField] private bool m_ReceiveShadows = true;
         [SerializeField] private ShadowCastingMode m_ShadowCastingMode = ShadowCastingMode.On;
         // Which slots already hold this renderer's own copy (runtime state, not copied by Instantiate).
-        private Material[] m_Owned = new Material[1];
+        [System.NonSerialized] private Material[] m_Owned = new Material[1];
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool receiveShadows { get { return m_ReceiveShadows; } set { m_ReceiveShadows = value; } }
@@ -153,7 +153,7 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         [SerializeField] private Mesh m_Mesh;
-        private Mesh m_Owned;
+        [System.NonSerialized] private Mesh m_Owned;
 
         public Mesh sharedMesh
         {

@@ -16,7 +16,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal Task m_Task;
     }
 
     public class UnityWebRequest
@@ -47,7 +46,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             m_Operation = new UnityWebRequestAsyncOperation();
-            m_Operation.m_Task = Send(MapHost(m_Url));
+            _ = Send(MapHost(m_Url));
             return m_Operation;
         }
 
@@ -67,6 +66,10 @@ namespace UnityEngine.Networking
             {
                 isNetworkError = true;
                 error = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host";
+            }
+            finally
+            {
+                m_Operation.m_Done = true;
             }
         }
 
