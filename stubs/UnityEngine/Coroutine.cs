@@ -17,7 +17,7 @@ namespace UnityEngine
         internal object m_Wait;
         internal int m_WaitFrame;
         internal int m_WaitPhase;
-        internal float m_WaitUntil;
+        internal double m_WaitUntil;
         internal bool m_Finished;
         internal bool m_Stopped;
         internal List<Coroutine> m_Waiters;

@@ -62,6 +62,36 @@ namespace UnityEngine
             return new TextAsset(name, bytes);
         }
 
+        // The root objects of the loaded scenes (DontDestroyOnLoad ones included), in creation order.
+        public static List<GameObject> SceneRoots()
+        {
+            var roots = new List<GameObject>();
+            foreach (var go in PlayerLoop.SceneObjects())
+            {
+                if (go.transform.parent == null)
+                    roots.Add(go);
+            }
+            return roots;
+        }
+
+        // Calls a message (such as OnMouseDown) on every MonoBehaviour of an active object; false
+        // when none has it.
+        public static bool SendMessage(GameObject go, string methodName)
+        {
+            bool received = false;
+            if (!PlayerLoop.IsLive(go))
+                return false;
+            foreach (var c in go.GetComponents<MonoBehaviour>())
+            {
+                if (PlayerLoop.FindMethod(c.GetType(), methodName) != null)
+                {
+                    received = true;
+                    PlayerLoop.Send(c, methodName);
+                }
+            }
+            return received;
+        }
+
         // Runs frames: scene loads, Start, Update, coroutines, LateUpdate, end of frame, destroys.
         public static void Step(int frames = 1)
         {

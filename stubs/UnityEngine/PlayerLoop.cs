@@ -23,9 +23,9 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
+        static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
         static readonly List<Action> s_PendingLoads = new List<Action>();
-        static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_Methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 
         // Registered by the host, in build order.
         internal static readonly List<KeyValuePair<string, Action>> s_SceneBuilds = new List<KeyValuePair<string, Action>>();
@@ -43,10 +43,17 @@ namespace UnityEngine
             get { return s_Building ?? activeScene; }
         }
 
+        // Everything made so far counts as destroyed (== null), without messages.
         internal static void Reset()
         {
             foreach (var c in s_Coroutines)
                 c.m_Stopped = true;
+            foreach (var go in s_Objects)
+            {
+                go.m_Destroyed = true;
+                foreach (var c in go.m_Components)
+                    c.m_Destroyed = true;
+            }
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_StartQueue.Clear();
@@ -97,7 +104,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            var key = new KeyValuePair<Type, string>(type, name);
+            var key = (type, name);
             MethodInfo m;
             if (s_Methods.TryGetValue(key, out m))
                 return m;
@@ -245,9 +252,9 @@ namespace UnityEngine
             co.m_WaitFrame = Time.frameCount;
             co.m_WaitPhase = s_Phase;
             if (y is WaitForSeconds)
-                co.m_WaitUntil = Time.time + ((WaitForSeconds)y).m_Seconds;
+                co.m_WaitUntil = Time.s_Time + ((WaitForSeconds)y).m_Seconds;
             else if (y is WaitForSecondsRealtime)
-                co.m_WaitUntil = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)y).m_Seconds;
+                co.m_WaitUntil = Time.s_Realtime + ((WaitForSecondsRealtime)y).m_Seconds;
             else if (y is WaitUntil)
                 return !((WaitUntil)y).m_Predicate();
             else if (y is WaitWhile)
@@ -276,9 +283,9 @@ namespace UnityEngine
             if (w is WaitForEndOfFrame || w is WaitForFixedUpdate || w is Coroutine || Time.frameCount <= co.m_WaitFrame)
                 return false;
             if (w is WaitForSeconds)
-                return Time.time >= co.m_WaitUntil;
+                return Time.s_Time >= co.m_WaitUntil - 1e-6;
             if (w is WaitForSecondsRealtime)
-                return Time.realtimeSinceStartup >= co.m_WaitUntil;
+                return Time.s_Realtime >= co.m_WaitUntil - 1e-6;
             if (w is WaitUntil)
                 return ((WaitUntil)w).m_Predicate();
             if (w is WaitWhile)
@@ -314,17 +321,17 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj, float t)
         {
-            s_DestroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+            s_DestroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + t));
         }
 
         static void ProcessDestroys()
         {
             while (true)
             {
-                var due = s_DestroyQueue.FindAll(e => e.Value <= Time.time);
+                var due = s_DestroyQueue.FindAll(e => e.Value <= Time.s_Time + 1e-6);
                 if (due.Count == 0)
                     return;
-                s_DestroyQueue.RemoveAll(e => e.Value <= Time.time);
+                s_DestroyQueue.RemoveAll(e => e.Value <= Time.s_Time + 1e-6);
                 foreach (var e in due)
                     DestroyNow(e.Key);
             }

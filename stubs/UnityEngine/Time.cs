@@ -4,20 +4,30 @@ namespace UnityEngine
     public static class Time
     {
         static float s_TimeScale = 1f;
-        static float s_LevelLoadTime;
-        static float s_FixedTime;
+        static double s_LevelLoadTime;
+        static double s_FixedTime;
+
+        // Kept in double so that many small deltas add up without drift.
+        internal static double s_Time;
+        internal static double s_Realtime;
 
         public static float deltaTime { get; private set; }
 
         public static float unscaledDeltaTime { get; private set; }
 
-        public static float time { get; private set; }
+        public static float time
+        {
+            get { return (float)s_Time; }
+        }
 
-        public static float realtimeSinceStartup { get; private set; }
+        public static float realtimeSinceStartup
+        {
+            get { return (float)s_Realtime; }
+        }
 
         public static float timeSinceLevelLoad
         {
-            get { return time - s_LevelLoadTime; }
+            get { return (float)(s_Time - s_LevelLoadTime); }
         }
 
         public static int frameCount { get; private set; }
@@ -39,12 +49,12 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_TimeScale = 1f;
-            s_LevelLoadTime = 0f;
-            s_FixedTime = 0f;
+            s_LevelLoadTime = 0d;
+            s_FixedTime = 0d;
             deltaTime = 0f;
             unscaledDeltaTime = 0f;
-            time = 0f;
-            realtimeSinceStartup = 0f;
+            s_Time = 0d;
+            s_Realtime = 0d;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
             fixedUnscaledTime = 0f;
@@ -61,15 +71,15 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = delta;
-            realtimeSinceStartup += delta;
+            s_Realtime += delta;
             deltaTime = Mathf.Min(delta, maximumDeltaTime) * s_TimeScale;
-            time += deltaTime;
+            s_Time += deltaTime;
         }
 
         // One fixed step due by now (FixedUpdate time); false when the fixed clock has caught up.
         internal static bool FixedStep()
         {
-            if (fixedDeltaTime <= 0f || s_FixedTime + fixedDeltaTime > time)
+            if (fixedDeltaTime <= 0f || s_FixedTime + fixedDeltaTime > s_Time + 1e-6)
                 return false;
             s_FixedTime += fixedDeltaTime;
             fixedUnscaledTime = realtimeSinceStartup;
@@ -78,7 +88,7 @@ namespace UnityEngine
 
         internal static void LevelLoaded()
         {
-            s_LevelLoadTime = time;
+            s_LevelLoadTime = s_Time;
         }
     }
 }
