@@ -167,10 +167,19 @@ namespace UnityEngine
 
         // A copy as Unity's serializer makes it: references into the copied tree go to the copies,
         // other engine objects stay, nested serializable values are copied (as their declared type).
+        // A null string, list or serializable class comes out empty, as Unity never keeps null there.
         static object CopyValue(object value, Type declared, Dictionary<Object, Object> map, int depth, bool engine)
         {
             if (value == null)
-                return null;
+            {
+                if (engine || typeof(Object).IsAssignableFrom(declared) || depth >= MaxDepth)
+                    return null;
+                if (declared == typeof(string))
+                    return string.Empty;
+                if (declared.IsArray)
+                    return Array.CreateInstance(declared.GetElementType(), 0);
+                value = NewInstance(declared);
+            }
             Object o = value as Object;
             if (!ReferenceEquals(o, null))
             {
