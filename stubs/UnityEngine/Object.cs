@@ -110,6 +110,14 @@ namespace UnityEngine
             return Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
         }
 
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+        {
+            if (!instantiateInWorldSpace || parent == null || !(original is GameObject || original is Component))
+                return Instantiate(original, parent);
+            Transform t = original is GameObject ? ((GameObject)original).transform : ((Component)original).transform;
+            return Cloner.Instantiate(original, parent, true, t.position, t.rotation);
+        }
+
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             return Cloner.Instantiate(original, null, true, position, rotation);
@@ -130,6 +138,11 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, parent);
         }
 
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        {
+            return (T)Instantiate((Object)original, parent, worldPositionStays);
+        }
+
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation);
@@ -138,6 +151,40 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation, parent);
+        }
+
+        // Components of the loaded scenes (not prefabs), on active objects unless includeInactive.
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return FindObjectOfType<T>(false);
+        }
+
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
+        {
+            T[] found = Find<T>(includeInactive, true);
+            return found.Length > 0 ? found[0] : null;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Find<T>(false, false);
+        }
+
+        static T[] Find<T>(bool includeInactive, bool first) where T : Object
+        {
+            var found = new System.Collections.Generic.List<T>();
+            foreach (var go in PlayerLoop.SceneObjects())
+            {
+                if (go.m_Dying || (!includeInactive && !go.activeInHierarchy))
+                    continue;
+                foreach (var c in go.GetComponents<T>())
+                {
+                    found.Add(c);
+                    if (first)
+                        return found.ToArray();
+                }
+            }
+            return found.ToArray();
         }
     }
 }
