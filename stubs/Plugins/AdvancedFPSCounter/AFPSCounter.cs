@@ -7,20 +7,20 @@ namespace CodeStage.AdvancedFPSCounter
     {
         /// <summary>Frames per second over the last half-second interval.</summary>
         public float LastValue;
+        static AFPSCounter instance;
         int frames;
         float elapsed;
 
         /// <summary>Adds the counter's object to the scene, or returns the one already there.</summary>
         public static AFPSCounter AddToScene()
         {
-            AFPSCounter counter = FindObjectOfType<AFPSCounter>();
-            if (counter == null)
+            if (instance == null)
             {
                 GameObject go = new GameObject("Advanced FPS Counter");
-                counter = go.AddComponent<AFPSCounter>();
+                instance = go.AddComponent<AFPSCounter>();
                 DontDestroyOnLoad(go);
             }
-            return counter;
+            return instance;
         }
 
         void Update()
