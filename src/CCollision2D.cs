@@ -14,6 +14,7 @@ public abstract class CCollision2D
 
     public abstract bool Overlap(CGridVector location, CRotation rotation, CGridVector point, CGridUnit radius);
     public abstract bool EdgeCross(CGridVector location, CRotation rotation, CGridVector point1, CGridVector point2);
+    public abstract bool Inscribe(CGridVector location, CRotation rotation, CGridVector point, CGridUnit radius);
 }
 
 public class CCollision2D_Circle : CCollision2D
@@ -69,7 +70,7 @@ public class CCollision2D_Circle : CCollision2D
     /// True when the smaller circle lies wholly inside the larger. The offset is added without
     /// applying rotation. Example: r1 3 and r2 1 with centres 2 apart gives 4 &lt;= 4, so true.
     /// </summary>
-    public bool Inscribe(CGridVector location, CRotation rotation, CGridVector point, CGridUnit radius)
+    public override bool Inscribe(CGridVector location, CRotation rotation, CGridVector point, CGridUnit radius)
     {
         FVector2 p1 = circleShape.Position + location.ToFVector2();
         float r1 = circleShape.Radius;
