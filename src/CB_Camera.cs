@@ -94,7 +94,7 @@ public class CB_Camera : CSingleton<CB_Camera> {
             // Clamping the timer so it ends exactly at _focus_time lets FocusCenterPointCoroutine
             // end with an exact comparison.
             _focus_timer = Mathf.Clamp(_focus_timer, 0.0f, _focus_time);
-            trs.position = Vector3.Lerp(_focus_pos0, _focus_pos1, CMath.smLerp(_focus_timer / _focus_time));
+            trs.position = Vector3.Lerp(_focus_pos0, _focus_pos1, CMath.CMathf.smLerp(_focus_timer / _focus_time));
         }
     }
 
