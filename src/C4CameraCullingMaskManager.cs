@@ -1,5 +1,4 @@
 using UnityEngine;
-using LorvaNo.AppDev.Core;
 /// <summary>
 /// Reapplies the mask every frame, so a change to the flag takes effect on the next frame.
 /// </summary>

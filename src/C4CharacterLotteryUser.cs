@@ -1,4 +1,3 @@
-using CalnoNixGameServer.Protocols.Definitions;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LorvaNo.AppDev.Core;
 public static class C4CameraWorldToScreenPointDynamicResolutionSolution {
     /// <summary>
     /// Projects with a full viewport and default projection, ignoring the dynamic resolution

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using System.Collections.Generic;
 using System;
-using UnityEngine.Profiling;
 
 //還是不要追求尋找一個不能用scene object的做法
 //原因是渲染的比較級是scene級，跟渲染順序是無法同步的

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LorvaNo.AppDev.Core;
 
 /// <summary>
 /// Also runs in edit mode, so scene settings show in the editor.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CALDAREX;
-using CALDAREX.PackagedCharacter;
 
 [RequireComponent(typeof(C4RelyPreDataRenderer))]
 public class C4_EffectEnableDisableNeedRTCopy : C4_MaterialFallback {

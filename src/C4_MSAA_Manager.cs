@@ -1,5 +1,4 @@
 using UnityEngine;
-using LorvaNo.AppDev.Core;
 /// <summary>
 /// Reference:
 /// https://community.playstarbound.com/threads/tutorial-anti-aliasing-a-full-comprehensive-guide.146528/

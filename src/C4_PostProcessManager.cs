@@ -1,14 +1,6 @@
-using UnityEngine.Serialization;
 using UnityEngine;
-using LorvaNo.AppDev.Core;
 
 using UnityEngine.UI;
-using LorvaNo.AppDev.SinglePlayerCommon.UiScript;
-using Dallaza.AppDev.GeneratedData;
-using Dallaza.AppDev;
-using Dallaza.AppDev.SinglePlayerCommon;
-using Dallaza.AppDev.SinglePlayerCommon.BoardGameEvents;
-using Dallaza.AppDev.SinglePlayerCommon.Character;
 
 /// <summary>
 /// Both required components are fetched in Awake, so they must sit on the same GameObject.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LorvaNo.AppDev.Core;
 /// <summary>
 /// Runs every frame so the clear colour follows any fog colour change, including per scene
 /// settings.

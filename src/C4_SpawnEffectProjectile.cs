@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using IxriTro.Action.C4;
 using IxriTro.Discription.Standard;
 
 [RequireComponent(typeof(CB_AnimationSequence))]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LorvaNo.AppDev.Core;
 
 public class C4_SpringManagerAutoOnOff : MonoBehaviour
 {

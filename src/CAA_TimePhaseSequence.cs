@@ -1,5 +1,4 @@
 using System;
-using MiniJSON;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

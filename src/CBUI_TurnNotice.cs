@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using UnityEngine;
 
 public class CBUI_TurnNotice : MonoBehaviour

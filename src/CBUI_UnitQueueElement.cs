@@ -1,5 +1,4 @@
 using System.Linq;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 
 /// <summary>

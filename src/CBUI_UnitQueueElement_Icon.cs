@@ -1,5 +1,4 @@
 using System;
-using DarkTonic.MasterAudio;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MiniJSON;
 using IxriTro;
 using IxriTro.Discription.Standard;
 using UnityEngine;

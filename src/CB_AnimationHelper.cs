@@ -1,4 +1,3 @@
-using LionFramework;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

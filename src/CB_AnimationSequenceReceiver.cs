@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Caches the latest forwarded sequence and notifies listeners immediately; listeners added later

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Sirenix.OdinInspector;
 
 [RequireComponent (typeof (CB_AnimationSequence))]

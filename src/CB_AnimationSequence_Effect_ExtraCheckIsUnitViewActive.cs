@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 
 public class CB_AnimationSequence_Effect_ExtraCheckIsUnitViewActive : CB_AnimationSequence_Effect

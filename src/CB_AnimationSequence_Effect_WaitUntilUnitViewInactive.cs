@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 public class CB_AnimationSequence_Effect_WaitUntilUnitViewInactive : CB_AnimationSequence_Effect_ExtraCheckIsUnitViewActive
 {

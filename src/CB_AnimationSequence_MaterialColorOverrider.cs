@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 
 [RequireComponent(typeof(CB_AnimationSequence_Effect))]

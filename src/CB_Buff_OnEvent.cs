@@ -2,9 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-
-using IxriTro.Mods.ExpeditionDetails;
 
 
 /// <summary>

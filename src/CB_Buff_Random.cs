@@ -1,9 +1,6 @@
 using System;
 
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-
-using IxriTro.Mods.ExpeditionDetails;
 
 
 /// <summary>

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-
-using IxriTro.Mods.ExpeditionDetails;
 
 
 /// <summary>

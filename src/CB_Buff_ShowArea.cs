@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-
-using IxriTro.Mods.ExpeditionDetails;
 
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Scripting;
 
 /// <summary>
 /// Runs queued coroutines in ascending Priority order; every job sharing one priority runs in

@@ -1,5 +1,4 @@
 using IxriTro.Discription.Standard;
-using GameResource;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using ProtoBuf;
 using UnityEngine;
-using GameResource;
 [System.Serializable]
 [ProtoContractAttribute(Name = @"UnitData")]
 public class CB_UnitData : IExtensible

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CLDatabase;
 using CALDAREX;
 
 public class CL_LotteryPage : CLobbyPageBase

@@ -1,11 +1,7 @@
-using CLoadingManager;
-using Coffee.UIExtensions;
-using Com.LuisPedroFonseca.ProCamera2D;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using FroggerUnity;
 
 /// <summary>
 /// 스테이지 선택 -> 스테이지 목록 -> [스테이지 상세 정보 표시]

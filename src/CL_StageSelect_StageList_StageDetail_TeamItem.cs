@@ -1,9 +1,5 @@
-using CLoadingManager;
-using Coffee.UIExtensions;
-using Com.LuisPedroFonseca.ProCamera2D;
 using UnityEngine;
 using UnityEngine.UI;
-using FroggerUnity;
 
 public class CL_StageSelect_StageList_StageDetail_TeamItem : MonoBehaviour 
 {

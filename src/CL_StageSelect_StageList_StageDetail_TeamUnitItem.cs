@@ -1,10 +1,6 @@
-using CLoadingManager;
-using Coffee.UIExtensions;
-using Com.LuisPedroFonseca.ProCamera2D;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using FroggerUnity;
 
 public class CL_StageSelect_StageList_StageDetail_TeamUnitItem : MonoBehaviour 
 {

@@ -1,5 +1,3 @@
-using CLoadingManager;
-using FroggerUnity;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using ProtoBuf;
 
-using ESportGamePlay;
 using CMath;
 
 /// <summary>

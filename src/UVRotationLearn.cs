@@ -1,5 +1,4 @@
 using UnityEngine;
-using DranoTor;
 /// <summary>
 /// Rotates a material's UVs about a chosen centre, then scales and offsets them, and uploads the
 /// result as the "uvMatrix" shader property every frame.

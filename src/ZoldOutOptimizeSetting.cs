@@ -1,4 +1,3 @@
-using DranoTor;
 using UnityEngine;
 
 /// <summary>
