@@ -8,6 +8,7 @@ using UnityEngine.Networking;
 using UnityEngine.Rendering;
 using TMPro;
 using System.Linq.Expressions;
+using CMath;
 public class CTitleManager : MonoBehaviour
 {
 	void Start ()

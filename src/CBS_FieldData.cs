@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
+using CMath;
 
 
 public class CBS_FieldData : CScriptableObject

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using IxriTro.Discription.Standard;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Previews a circular area action: range rings around the unit, a movement or action line, a ghost

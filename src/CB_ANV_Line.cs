@@ -1,5 +1,6 @@
 using UnityEngine;
 using IxriTro.Discription.Standard;
+using CMath;
 
 /// <summary>
 /// Previews a straight-line area action, optionally after moving the unit first.

@@ -2,6 +2,7 @@ using IxriTro.Discription.Standard;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Previews a single-target action: range rings, target tinting, snapping the aim to the nearest

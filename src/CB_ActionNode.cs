@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CMath;
 [System.Serializable]
 public class CB_ActionNode {
 

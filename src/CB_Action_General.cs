@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using IxriTro;
 using IxriTro.Discription.Standard;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Base for configured actions. SetUp must run before Valid or GetTarget, since both read the area

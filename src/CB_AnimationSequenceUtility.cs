@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using CMath;
 
 /// <summary>
 /// Static helpers that gather animation sequences from prefabs and spawn them on units or grid

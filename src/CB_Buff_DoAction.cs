@@ -1,4 +1,5 @@
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Builds and runs a follow-up action from the database, either copying the placement of the action

@@ -1,3 +1,5 @@
+using CMath;
+
 /// <summary>
 /// Sets move distance to zero; a second freeze of the same duration type adds its duration to the
 /// existing one and removes itself.

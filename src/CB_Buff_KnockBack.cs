@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using IxriTro.Discription.Standard;
 using UnityEngine;
+using CMath;
 
 
 /// <summary>

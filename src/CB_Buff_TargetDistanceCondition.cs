@@ -1,5 +1,6 @@
 using IxriTro.Discription.Standard;
 using UnityEngine;
+using CMath;
 
 public class CB_Buff_TargetDistanceCondition : CB_Buff_General
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using IxriTro.Discription.Standard;
 using UnityEngine;
+using CMath;
 
 public class CB_Buff_TeleportOnDamage : CB_Buff
 {

@@ -2,6 +2,7 @@ using System;
 using IxriTro.Discription.Standard;
 using ProtoBuf;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// 單位基礎資料.

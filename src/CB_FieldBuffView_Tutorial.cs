@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Sirenix.OdinInspector;
+using CMath;
 
 /// <summary>
 /// Battle tutorial that plays hint animations on in-battle events and hides or restores battle

@@ -2,6 +2,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Field buff that runs a wave battle. It places the player team from a formation, spawns each wave

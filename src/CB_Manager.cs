@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using CMath;
 
 public class CB_Manager : CSingleton<CB_Manager>
 {

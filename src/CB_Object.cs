@@ -1,6 +1,7 @@
 using Sirenix.OdinInspector;
 using System.Collections.Concurrent;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Facing is kept only as a yaw in degrees about the Y axis, so pitch and roll are always zero.

@@ -1,5 +1,6 @@
 using ProtoBuf;
 using UnityEngine;
+using CMath;
 [System.Serializable]
 [ProtoContractAttribute(Name = @"UnitData")]
 public class CB_UnitData : IExtensible

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Enemy-side unit view that, each turn, picks an opposing unit by the configured ETarget rule,

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Grid path search used by enemy unit views to approach a target, plus optional step-by-step debug

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using CMath;
 
 public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
 {

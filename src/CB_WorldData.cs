@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CMath;
 
 /// <summary>
 /// Battle state read by the system; the true world holds the live state and the view-only world a

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using YamlDotNet.RepresentationModel;
 using ProtoBuf;
+using CMath;
 
 [ProtoBuf.ProtoContractAttribute(Name=@"CSON")]
 

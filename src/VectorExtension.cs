@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Lets Farseer and Unity vectors convert to grid positions the same way.

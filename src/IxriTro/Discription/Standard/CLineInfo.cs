@@ -1,3 +1,5 @@
+using CMath;
+
 namespace IxriTro.Discription.Standard
 {
     //LineGridShape
