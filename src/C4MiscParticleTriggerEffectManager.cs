@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using CALDAREX;
 
 /// <summary>
 /// Runs at most one bloom, one time-scale and one tint coroutine at a time; a new request either

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CALDAREX;
 
 /// <summary>
 /// Also runs in edit mode, so scene settings show in the editor.

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 using Sirenix.OdinInspector;
+using CALDAREX;
 
 /// <summary>
 /// Runs in edit mode as well, so the shadow follows the character in the Scene view too.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
+using CALDAREX;
 
 /// <summary>
 /// Singleton that owns the player's graphics choice: it keeps a master preset plus an abstract

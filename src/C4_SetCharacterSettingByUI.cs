@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using CALDAREX;
 
 /// <summary>
 /// Copies the current character settings into the UI on start, then pushes each UI change back to

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using CALDAREX;
 
 /// <summary>
 /// Environment graphics settings panel. The fog, screenMaskTexture and directionalShadow widgets

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CALDAREX;
 /// <summary>
 /// Runs every frame so the clear colour follows any fog colour change, including per scene
 /// settings.

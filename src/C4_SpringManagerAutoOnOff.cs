@@ -1,4 +1,5 @@
 using UnityEngine;
+using CALDAREX;
 
 public class C4_SpringManagerAutoOnOff : MonoBehaviour
 {

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CMath;
+using CALDAREX;
 
 public class CBUI_Manager : CSingleton<CBUI_Manager>
 {

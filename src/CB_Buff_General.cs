@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using IxriTro.Discription.Standard;
+using CALDAREX;
 
 /// <summary>
 /// Base for configurable unit buffs. It maps each buff phase to a time-phase name, plays the
