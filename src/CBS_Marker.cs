@@ -10,7 +10,7 @@ public class CBS_SceneUnitData
 	public int m_unitIndex;
 	public string m_unitAssetID;
 	public CB_UnitView.BehaviourType m_behaviourType;
-	public CMath.CSON m_behaviourParam;
+	public CSON m_behaviourParam;
 }
 
 /// <summary>
@@ -24,7 +24,7 @@ public class CBS_Marker : MonoBehaviour
 	public EBS_MarkerType m_markerType;
 
 	public CMath.CGridVector m_position;
-	public CMath.CRotation m_rotation;
+	public CRotation m_rotation;
 
 	public CBS_SceneUnitData m_sceneUnitData;
 

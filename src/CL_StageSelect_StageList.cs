@@ -49,7 +49,7 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
 
     public List<CL_StageSelect_StageSelectButton> StageSelectButtons = new List<CL_StageSelect_StageSelectButton>();
 
-    private List<CLDatabase.CB_ChapterData> Chapters = new List<CLDatabase.CB_ChapterData>();
+    private List<CB_ChapterData> Chapters = new List<CB_ChapterData>();
 
     public const string URL = "StagePanel";
 
@@ -82,8 +82,8 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
         }
     }
 
-    private CLDatabase.EStageLevelName _StageLevelName = CLDatabase.EStageLevelName.NORMAL;
-    public CLDatabase.EStageLevelName StageLevelName
+    private EStageLevelName _StageLevelName = EStageLevelName.NORMAL;
+    public EStageLevelName StageLevelName
     {
         get
         {
@@ -98,24 +98,24 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
     void Awake()
     {
         //Tab
-        NormalLevelBtn.SetState(StageLevelName == CLDatabase.EStageLevelName.NORMAL);
-        HardLevelBtn.SetState(StageLevelName == CLDatabase.EStageLevelName.HARD);
+        NormalLevelBtn.SetState(StageLevelName == EStageLevelName.NORMAL);
+        HardLevelBtn.SetState(StageLevelName == EStageLevelName.HARD);
 
         //按鈕
         NormalLevelBtn.OnPressed += (btn, on) =>
         {
-            StageLevelName = CLDatabase.EStageLevelName.NORMAL;
+            StageLevelName = EStageLevelName.NORMAL;
             BuildList();
         };
 
         HardLevelBtn.OnPressed += (btn, on) =>
         {
-            StageLevelName = CLDatabase.EStageLevelName.HARD;
+            StageLevelName = EStageLevelName.HARD;
             BuildList();
         };
         LunaticLevelBtn.OnPressed += (btn, on) =>
         {
-            StageLevelName = CLDatabase.EStageLevelName.LUNATIC;
+            StageLevelName = EStageLevelName.LUNATIC;
             BuildList();
         };
 
@@ -182,7 +182,7 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
     public class URLParam
     {
         public string Chapter = "1";
-        public CLDatabase.EStageLevelName StageLevel = CLDatabase.EStageLevelName.NORMAL;
+        public EStageLevelName StageLevel = EStageLevelName.NORMAL;
         public bool Animated = false;
     }
     public override void Go(string parent, string url, CSON cson)
@@ -220,9 +220,9 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
         url.cson["Chapter"].String = ChapterId;
         url.cson["StageLevel"].String = StageLevelName.ToString();
 
-        List<CLDatabase.CB_ChapterStageData> stageDataList = new List<CLDatabase.CB_ChapterStageData>();
+        List<CB_ChapterStageData> stageDataList = new List<CB_ChapterStageData>();
 
-        CLDatabase.CB_ChapterData currentChapter = Chapters[ChapterIndex];
+        CB_ChapterData currentChapter = Chapters[ChapterIndex];
 
         LeftArrow.gameObject.SetActive(ChapterIndex != 0);
         RightArrow.gameObject.SetActive(ChapterIndex != Chapters.Count - 1);
@@ -230,17 +230,17 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
         ChapterNumber.text = "Chapter " +currentChapter.m_ChapterNumber;
         ChapterName.text = currentChapter.m_ChapterName;
 
-        List<CLDatabase.CB_ChapterStageData> lvList = new List<CLDatabase.CB_ChapterStageData>();
+        List<CB_ChapterStageData> lvList = new List<CB_ChapterStageData>();
         for (int i = 0; i < currentChapter.m_stage.Count; i++)
         {
-            CLDatabase.CB_ChapterStageData caData = currentChapter.m_stage[i];
+            CB_ChapterStageData caData = currentChapter.m_stage[i];
             if (caData.m_stageLevelName == StageLevelName)
                 lvList.Add(caData);
         }
 
         for (int i = lvList.Count - 1; i >= 0; i--)
         {
-            CLDatabase.CB_ChapterStageData caData = lvList[i];
+            CB_ChapterStageData caData = lvList[i];
             if (i == 0)
             {
                 stageDataList.Add(caData);
@@ -260,7 +260,7 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
                             }
                             else
                             {
-                                CLDatabase.CB_ChapterStageData prelevelData = CLDatabase.CDatabase.Chapter.getChapterStageData(unlockConditions[1]);
+                                CB_ChapterStageData prelevelData = CDatabase.Chapter.getChapterStageData(unlockConditions[1]);
 
                                 if (prelevelData == null)
                                     Debug.LogError("level Id not exist: " + unlockConditions[1]);
@@ -294,7 +294,7 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
 
         for (int i = 0; i < stageDataList.Count; i++)
         {
-            CLDatabase.CB_LevelData levelData = CLDatabase.CDatabase.getLevelData(stageDataList[i].m_id);
+            CB_LevelData levelData = CDatabase.getLevelData(stageDataList[i].m_id);
             StageSelectButtons[i].Set(stageDataList[i], levelData, (stagedata) =>
             {
                 CSON c = new CSON();
@@ -324,29 +324,29 @@ public class CL_StageSelect_StageList : CLobbyPageBase, IUI_URL
         NormalContent.gameObject.SetActive(false);
         HardContent.gameObject.SetActive(false);
         LunaticContent.gameObject.SetActive(false);
-        if (StageLevelName == CLDatabase.EStageLevelName.NORMAL)
+        if (StageLevelName == EStageLevelName.NORMAL)
         {
             NormalContent.gameObject.SetActive(true);
         }
-        else if (StageLevelName == CLDatabase.EStageLevelName.HARD)
+        else if (StageLevelName == EStageLevelName.HARD)
         {
             HardContent.gameObject.SetActive(true);
         }
-        else if (StageLevelName == CLDatabase.EStageLevelName.LUNATIC)
+        else if (StageLevelName == EStageLevelName.LUNATIC)
         {
             LunaticContent.gameObject.SetActive(true);
         }
 
-        NormalLevelBtn.SetState(StageLevelName == CLDatabase.EStageLevelName.NORMAL);
-        HardLevelBtn.SetState(StageLevelName == CLDatabase.EStageLevelName.HARD);
-        LunaticLevelBtn.SetState(StageLevelName == CLDatabase.EStageLevelName.LUNATIC);
+        NormalLevelBtn.SetState(StageLevelName == EStageLevelName.NORMAL);
+        HardLevelBtn.SetState(StageLevelName == EStageLevelName.HARD);
+        LunaticLevelBtn.SetState(StageLevelName == EStageLevelName.LUNATIC);
     }
 
 
 
     public override IEnumerator SetUp()
     {
-        Chapters = CLDatabase.CDatabase.Chapter.getAllChapterData();
+        Chapters = CDatabase.Chapter.getAllChapterData();
 
         yield return CLobbyManager.Instance.StartCoroutine(StageDetail.SetUp());
 
