@@ -248,7 +248,7 @@ public class C4CollectPlayDataFromUser : CSingleton<C4CollectPlayDataFromUser>
         int totalBowUnit = 0;
         foreach (var teamMember in teamAllUnitsInfoList)
         {
-            CB_Unit_Data dbUnitData = CDatabase.getUnitData(teamMember.m_unitId);
+            CB_Database_UnitData dbUnitData = CDatabase.getUnitData(teamMember.m_unitId);
             string[] unitClass = dbUnitData.m_class;
             switch (unitClass[0])
             {

@@ -565,7 +565,7 @@ public class CB_ANV_Circle : CB_ANV_General
 
 		switch (circleInfo.actionBlock)
 		{
-			case CAreaInfo.EActionBlock.NotBlocked:
+			case CAreaInfo.EActionBlock.NONE:
 				this.m_actionLineNormal.SetMode(false, false); 
 				this.m_actionLineError.SetMode(false, false);
 				break;
@@ -591,7 +591,7 @@ public class CB_ANV_Circle : CB_ANV_General
 		// Immediate actions draw the action line; delayed actions draw the cast line instead.
 		switch (circleInfo.actionTime)
 		{
-		case CAreaInfo.EActionTime.IMMEDIATE:
+		case CAreaInfo.EActionTime.INSTANT:
 			this.m_actionLineNormal.Set(actionNode.m_posUnitStart.ToVector3(), actionNode.m_actionPosition.ToVector3());
 			this.m_actionLineError.Set(actionNode.m_posUnitStart.ToVector3(), actionNode.m_actionPosition.ToVector3());
 			this.m_castLine.gameObject.SetActive(false);

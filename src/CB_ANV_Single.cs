@@ -62,7 +62,7 @@ public class CB_ANV_Single : CB_ANV_General
 
         // A blocked action draws a flat line; otherwise it draws an arc. The pointer is shown in
         // both cases.
-        if(circleInfo.actionBlock == CRangeActionNodeInfo.EBlockType._True)
+        if(circleInfo.actionBlock != CAreaInfo.EActionBlock.NONE)
         {
             m_actionLineNormal.SetMode(true,true);
 

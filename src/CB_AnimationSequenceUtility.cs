@@ -79,7 +79,7 @@ public class CB_AnimationSequenceUtility
             {
                 g.transform.parent = t;
                 g.transform.position = t.position;
-                CDirection_8 d = unit.m_rotation;
+                CRotation d = unit.m_rotation;
                 g.transform.rotation = Quaternion.Euler(d.ToEuler());
                 g.transform.localScale = Vector3.one;
             }
@@ -98,7 +98,7 @@ public class CB_AnimationSequenceUtility
             if (t != null)
             {
                 g.transform.position = t.position;
-                CDirection_8 d = unit.m_rotation;
+                CRotation d = unit.m_rotation;
                 g.transform.rotation = Quaternion.Euler(d.ToEuler());
                 g.transform.localScale = Vector3.one;
             }
@@ -107,7 +107,7 @@ public class CB_AnimationSequenceUtility
                 // Placed once at the unit's root, with no parent, so it does not follow the unit
                 // if it moves later.
                 g.transform.position = unit.unitView.transform.position;
-                CDirection_8 d = unit.m_rotation;
+                CRotation d = unit.m_rotation;
                 g.transform.rotation = Quaternion.Euler(d.ToEuler());
                 g.transform.localScale = Vector3.one;
             }

@@ -22,7 +22,7 @@ public class CB_Buff_DrawCardOfUsed : CB_Buff_General
 
         // Covers the case where the buff arrives with a skill action, whose card slot must be
         // recorded before the card leaves the hand.
-        if(ActionNode != null && ActionNode.actionContainer.m_actionData.m_category == EB_ActionCatagory.SKILL)
+        if(ActionNode != null && ActionNode.actionContainer.m_actionData.m_category == CB_ActionData.EActionCategory.SKILL)
         {
             handindex = CSingleton<CB_Manager>.Instance.TrueWorldData.m_teamStatus[unitObject.m_team].m_cardInHand.IndexOf(ActionNode.actionContainer.m_id);
         }
@@ -35,7 +35,7 @@ public class CB_Buff_DrawCardOfUsed : CB_Buff_General
             yield return baseAction.Current;
         }
         // The slot is read before the action runs, while the card is still in hand.
-        if (actionNode.actionContainer.m_actionData.m_category == EB_ActionCatagory.SKILL)
+        if (actionNode.actionContainer.m_actionData.m_category == CB_ActionData.EActionCategory.SKILL)
         {
             handindex = CSingleton<CB_Manager>.Instance.TrueWorldData.m_teamStatus[unitObject.m_team].m_cardInHand.IndexOf(actionNode.actionContainer.m_id);
         }
@@ -48,7 +48,7 @@ public class CB_Buff_DrawCardOfUsed : CB_Buff_General
         {
             yield return baseAction.Current;
         }
-        if (actionNode.actionContainer.m_actionData.m_category == EB_ActionCatagory.SKILL)
+        if (actionNode.actionContainer.m_actionData.m_category == CB_ActionData.EActionCategory.SKILL)
         {
             // A skill card not found in hand leaves the index at -1 and draws nothing.
             if(handindex >= 0)

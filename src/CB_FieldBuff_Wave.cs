@@ -258,7 +258,7 @@ public class CB_FieldBuff_Wave : CB_FieldBuff_General
 			// finds none is not spawned in this wave.
 			for (int j = 0; j <= 30; ++j)
 			{
-				if (area.AreaType == EBS_FieldAreaType.RECTANGLE)
+				if (area.AreaType == CBS_FieldAreaData.EAreaType.OBB)
 				{
 					CBS_FieldAreaData_OBB areaa = (CBS_FieldAreaData_OBB)area;
 					position.x.unit = area.Position.x.unit + UnityEngine.Random.Range(areaa.Size.x.unit / 2, -areaa.Size.x.unit / 2);
