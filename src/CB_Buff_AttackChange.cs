@@ -25,9 +25,9 @@ public class CB_Buff_AttackChange : CB_Buff_General
 		
 		// Boosts only action damage of the three listed types. Percent is an integer percentage:
 		// for example, 20 turns damage 50 into 60, and the cast truncates toward zero.
-		if (damageSource.source == CB_DamageInfo.ESource.Action)
+		if (damageSource.source == EB_EffectSource.CARD)
 		{
-			if (damageSource.damage.damageType == EB_DamageType.UNIQUE_DAMAGE || 
+			if (damageSource.damage.damageType == EB_DamageType.NONE || 
 				damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE ||
 				damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
 			{

@@ -28,7 +28,7 @@ public class CB_Buff_DamageReduction : CB_Buff_General
     {
         base.OnBeforeBeingDamage(target, damageInfo);
 
-        if (damageInfo.damage.damageType == EB_DamageType.HURT ||
+        if (damageInfo.damage.damageType == EB_DamageType.NONE ||
             damageInfo.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE ||
             damageInfo.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
         {
@@ -42,7 +42,7 @@ public class CB_Buff_DamageReduction : CB_Buff_General
     {
         base.OnAfterBeingDamage(target, damageInfo);
 
-        if (damageInfo.damage.damageType == EB_DamageType.HURT ||
+        if (damageInfo.damage.damageType == EB_DamageType.NONE ||
             damageInfo.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE ||
             damageInfo.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
         {

@@ -19,9 +19,9 @@ public class CB_Buff_OnAfterDamage : CB_Buff_General
         base.OnAfterDamage(target, damageInfo);
 
         // Damage coming from buffs is ignored, so damage over time never spreads these buffs.
-        if(damageInfo.source == EB_EffectSource.ACTION)
+        if(damageInfo.source == EB_EffectSource.CARD)
         {
-            if (damageInfo.damage.damageType == EB_DamageType.HURT ||
+            if (damageInfo.damage.damageType == EB_DamageType.NONE ||
             damageInfo.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE ||
             damageInfo.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
             {

@@ -79,8 +79,8 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		else if (buffInfo.Event == EventType.BEFORE_USE_CARD)
 		{
 			IxriTro.Discription.Standard.CActionReader.CActionNodeInfo actionNodeInfo = IxriTro.Discription.Standard.CActionReader.ReadActionNodeInfo(unitObject, actionNode);
-			// Only actions whose category reads as NONE count as card use here.
-			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.NONE)
+			// Only actions whose category is CARD count as card use here.
+			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.CARD)
 			{
 				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
 				Triggered();
@@ -108,7 +108,7 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		else if (buffInfo.Event == EventType.AFTER_USE_CARD)
 		{
 			IxriTro.Discription.Standard.CActionReader.CActionNodeInfo actionNodeInfo = IxriTro.Discription.Standard.CActionReader.ReadActionNodeInfo(unitObject, actionNode);
-			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.NONE)
+			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.CARD)
 			{
 				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
 				Triggered();
@@ -251,13 +251,13 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		base.OnAfterBeingDamage(damager, damageSource);
 		// Only damage from action effects counts, so damage from other sources cannot
 		// chain-trigger this buff.
-		if (damageSource.source == CB_DamageInfo.EDamageSource.ACTION_EFFECT)
+		if (damageSource.source == EB_EffectSource.CARD)
 		{
 			if (buffInfo.Event == EventType.ON_AFTER_BEING_DAMAGE)
 			{
 				// HEAL and other damage types are excluded; a hit reduced to 0 (for example by a
 				// protect buff) does not trigger.
-				if (damageSource.damage.damageType == EB_DamageType.NO_DAMAGETYPE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
+				if (damageSource.damage.damageType == EB_DamageType.NONE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
 				{
 					if (damageSource.damage.damage > 0)
 					{
@@ -273,11 +273,11 @@ public class CB_Buff_OnEvent : CB_Buff_General
 	protected override void OnAfterDamage(CB_UnitObject target, CB_DamageInfo damageSource)
 	{
 		base.OnAfterDamage(target, damageSource);
-		if (damageSource.source == CB_DamageInfo.EDamageSource.ACTION_EFFECT)
+		if (damageSource.source == EB_EffectSource.CARD)
 		{
 			if (buffInfo.Event == EventType.ON_AFTER_DAMAGE)
 			{
-				if (damageSource.damage.damageType == EB_DamageType.NO_DAMAGETYPE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
+				if (damageSource.damage.damageType == EB_DamageType.NONE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
 				{
 					if (damageSource.damage.damage > 0)
 					{

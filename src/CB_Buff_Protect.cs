@@ -27,7 +27,7 @@ public class CB_Buff_Protect : CB_Buff_General
 		// one type each.
 		if (string.IsNullOrEmpty(buffInfo.DamageType))
 		{
-			if (damageInfo.damage.damageType == EB_DamageType.NO_DAMAGETYPE || damageInfo.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageInfo.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
+			if (damageInfo.damage.damageType == EB_DamageType.NONE || damageInfo.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageInfo.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
 			{
 				damageInfo.damage.damage = 0;
 			}
@@ -54,7 +54,7 @@ public class CB_Buff_Protect : CB_Buff_General
 		// counter-buff.
 		if (string.IsNullOrEmpty(buffInfo.DamageType))
 		{
-			if (damageInfo.damage.damageType == EB_DamageType.NO_DAMAGETYPE || damageInfo.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageInfo.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
+			if (damageInfo.damage.damageType == EB_DamageType.NONE || damageInfo.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageInfo.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
 			{
 				AttachBuffToTargets(damager, null, null);
 				Triggered();

@@ -64,7 +64,7 @@ public class CB_Buff_Voice : CB_Buff
 		{
 			return;
 		}
-		if (damageSource.source == EB_EffectSource.SELF && (damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE))
+		if (damageSource.source == EB_EffectSource.CARD && (damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE))
 		{
 			if (lastActionNode != null && lastActionNode.actionContainer.m_actionData.m_param.ContainsKey("PlayVoice") && !lastActionNode.actionContainer.m_actionData.m_param.GetBoolean("PlayVoice", defaultValue: true))
 			{
@@ -73,7 +73,7 @@ public class CB_Buff_Voice : CB_Buff
 			CB_Coroutine_Utility.Next(PlayVoice("Attack"));
 		}
 		// Heal lines need a self-sourced heal or no-type effect on a teammate.
-		if (damageSource.source != EB_EffectSource.SELF || (damageSource.damage.damageType != EB_DamageType.HEAL && damageSource.damage.damageType != EB_DamageType.NONE) || target.m_team != unitObject.m_team)
+		if (damageSource.source != EB_EffectSource.CARD || (damageSource.damage.damageType != EB_DamageType.HEAL && damageSource.damage.damageType != EB_DamageType.NONE) || target.m_team != unitObject.m_team)
 		{
 			return;
 		}
@@ -87,7 +87,7 @@ public class CB_Buff_Voice : CB_Buff
 	protected override void OnAfterDamage(CB_UnitObject target, CB_DamageInfo damageSource)
 	{
 		// Kill lines play on about half of kills, 0.25 s late and after any other current line.
-		if (damageSource.source == EB_EffectSource.SELF && target.GetStatus("Health").String == "Dead" && Random.value > 0.5f)
+		if (damageSource.source == EB_EffectSource.CARD && target.GetStatus("Health").String == "Dead" && Random.value > 0.5f)
 		{
 			CB_Coroutine_Utility.Next(PlayVoice("Target Dead", 0.25f, waitUntilCurrentCVFinish: true));
 		}
@@ -97,7 +97,7 @@ public class CB_Buff_Voice : CB_Buff
 	{
 		// Pain lines need positive self-sourced damage of a hurting type while the unit is still
 		// healthy.
-		if (damageSource.source == EB_EffectSource.SELF && damageSource.damage.damage > 0 && (damageSource.damage.damageType == EB_DamageType.NONE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE) && unitObject.GetStatus("Health").String == "Healthy")
+		if (damageSource.source == EB_EffectSource.CARD && damageSource.damage.damage > 0 && (damageSource.damage.damageType == EB_DamageType.NONE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE) && unitObject.GetStatus("Health").String == "Healthy")
 		{
 			CB_Coroutine_Utility.Next(PlayVoice("Damage"));
 		}
