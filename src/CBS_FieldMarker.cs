@@ -37,8 +37,8 @@ public class CBS_FieldMarker : MonoBehaviour
 
 	/// <summary>
 	/// A point is usable only if no BLOCK area (box or circle) overlaps the unit's radius and some
-	/// GROUND box fully contains it; ground circles are never checked here, so a point inside only
-	/// a ground circle is rejected.
+	/// FIELD box fully contains it; field circles are never checked here, so a point inside only
+	/// a field circle is rejected.
 	/// </summary>
 	public bool LocationAvaliable(CGridVector point, CGridUnit radius)
 	{
@@ -60,7 +60,7 @@ public class CBS_FieldMarker : MonoBehaviour
 
 		foreach (var area in fieldData.m_area_OBB)
 		{
-			if (area.AreaUsage == CBS_FieldAreaData.EAreaUsage.GROUND &&area.collision.Inscribe(CGridVector.zero, CRotation.zero, point, radius))
+			if (area.AreaUsage == CBS_FieldAreaData.EAreaUsage.FIELD &&area.collision.Inscribe(CGridVector.zero, CRotation.zero, point, radius))
 			{
 				return true;
 			}
@@ -166,7 +166,7 @@ public class CBS_FieldMarker : MonoBehaviour
 		int xmax = int.MinValue;
 		for (int i = 0; i < fieldData.m_area_OBB.Count; i++)
 		{
-			if(fieldData.m_area_OBB[i].AreaUsage == CBS_FieldAreaData.EAreaUsage.GROUND)
+			if(fieldData.m_area_OBB[i].AreaUsage == CBS_FieldAreaData.EAreaUsage.FIELD)
 			{
 				if(xmax < fieldData.m_area_OBB[i].Position.x.unit + fieldData.m_area_OBB[i].Position.y.unit + fieldData.m_area_OBB[i].Size.x.unit + fieldData.m_area_OBB[i].Size.y.unit)
 				{
@@ -177,7 +177,7 @@ public class CBS_FieldMarker : MonoBehaviour
 
 		for (int i = 0; i < fieldData.m_area_Circle.Count; i++)
 		{
-			if (fieldData.m_area_Circle[i].AreaUsage == CBS_FieldAreaData.EAreaUsage.GROUND)
+			if (fieldData.m_area_Circle[i].AreaUsage == CBS_FieldAreaData.EAreaUsage.FIELD)
 			{
 				if(xmax < fieldData.m_area_Circle[i].Position.x.unit + fieldData.m_area_Circle[i].Position.y.unit + fieldData.m_area_Circle[i].radius.unit)
 				{

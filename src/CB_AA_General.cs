@@ -183,9 +183,9 @@ public abstract class CB_AA_General : CB_ActionAnimation, IB_AnimationSequenceDr
 			}
 			for (int j = 0; j < anim_prefabs.Length; j++)
 			{
-				// Only StartOnPhase sequences are stored here; CallbackOnPhase ones are collected
+				// Only SpawnOnPhase sequences are stored here; CallbackOnPhase ones are collected
 				// from spawned instances.
-				if (anim_prefabs[j].m_mode == CB_AnimationSequence.Mode.StartOnPhase)
+				if (anim_prefabs[j].m_mode == CB_AnimationSequence.Mode.SpawnOnPhase)
 				{
 					SequencePrefabs_Data.Add(anim_prefabs[j]);
 				}
@@ -289,9 +289,9 @@ public abstract class CB_AA_General : CB_ActionAnimation, IB_AnimationSequenceDr
 					CheckAndSaveCallback(CB_AnimationSequenceUtility.SpawnSequenceAtUnit(this, TargetsAfter[k], SequencePrefabs_Data[j]));
 				}
 			}
-			else if (SequencePrefabs_Data[j].m_Position == EAA_Position.MAIN_TARGET)
+			else if (SequencePrefabs_Data[j].m_Position == EAA_Position.SELF)
 			{
-				// MAIN_TARGET spawns on the acting unit's after-state object, not on a target.
+				// SELF spawns on the acting unit's after-state object.
 				CheckAndSaveCallback(CB_AnimationSequenceUtility.SpawnSequenceAtUnit(this, unitAfter, SequencePrefabs_Data[j]));
 			}
 			else if (SequencePrefabs_Data[j].m_Position == EAA_Position.ACTION_POSITION)

@@ -97,11 +97,11 @@ public class CB_AnimationSequence : MonoBehaviour
 #if ODIN_INSPECTOR
     [ShowIf("IsSpawnMode")]
 #endif
-    public EAA_Position m_Position = EAA_Position.AnimatorRoot;
+    public EAA_Position m_Position = EAA_Position.SELF;
 #if ODIN_INSPECTOR
     [ShowIf("IsSpawnMode")]
 #endif
-    public EAA_BodyParts m_bodyParts = EAA_BodyParts.Root;
+    public EAA_BodyParts m_bodyParts = EAA_BodyParts.NONE;
 #if ODIN_INSPECTOR
     [ShowIf("IsSpawnMode")]
 #endif

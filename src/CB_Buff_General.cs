@@ -102,7 +102,7 @@ public abstract class CB_Buff_General : CB_Buff, IB_AnimationSequenceDriver
         }
     }
     /// <summary>
-    /// Only components in CallbackOnPhase mode are kept. Normal-mode components are not tracked
+    /// Only components in CallbackOnPhase mode are kept. SpawnOnPhase components are not tracked
     /// after spawning.
     /// </summary>
     private void CheckAndSaveCallback(CB_AnimationSequence asq)
@@ -209,9 +209,9 @@ public abstract class CB_Buff_General : CB_Buff, IB_AnimationSequenceDriver
                 CB_AnimationSequenceUtility.LoadAnimationSequence(data.Animation.Sequence[i]);
                 for (int j = 0; j < rt.Length; j++)
                 {
-                    // Only Normal-mode sequences are stored as prefabs to spawn. Callback-mode
+                    // Only SpawnOnPhase sequences are stored as prefabs to spawn. Callback-mode
                     // ones come in later through CheckAndSaveCallback.
-                    if (rt[j].m_mode == CB_AnimationSequence.Mode.Normal)
+                    if (rt[j].m_mode == CB_AnimationSequence.Mode.SpawnOnPhase)
                     {
                         SequencePrefabs_Data.Add(rt[j]);
                     }
