@@ -75,7 +75,7 @@ public class CLocalizationManager : MonoBehaviour {
                     CLocalizationPackageRecord record = findSubById(package.Records[j], ids);
                     if(record != null)
                     {
-                        if(record.RecordType == ELocalizationRecordType.STR)
+                        if(record.RecordType == ELocalizationRecordType.VALUE)
                         {
                             return record.Value;
                         }
@@ -105,7 +105,7 @@ public class CLocalizationManager : MonoBehaviour {
         {
             // A leaf matches even when ids still has elements left, so extra path parts are
             // ignored.
-            if(record.RecordType == ELocalizationRecordType.STR || record.RecordType == ELocalizationRecordType.REF)
+            if(record.RecordType == ELocalizationRecordType.VALUE || record.RecordType == ELocalizationRecordType.REF)
             {
                 return record;
             }

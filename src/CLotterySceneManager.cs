@@ -99,7 +99,7 @@ public class CLotterySceneManager : CSingleton<CLotterySceneManager> {
 	IEnumerator SetUp() {
 		CGlobalManager.CLotteryScene.Param param = CGlobalManager.Lottery.param;
 
-		if (param.LotteryType == CGlobalManager.CLotteryScene.Param.ELotteryType.UNIT){
+		if (param.LotteryType == CGlobalManager.CLotteryScene.Param.ELotteryType.CHARACTER){
 			// Not awaited, so the fade below starts alongside the setup. Each SetUp also fades in
 			// itself, so FadeOut runs twice.
 			StartCoroutine(Character.SetUp());	
