@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Keeps the effect alive until the buff detach sequence runs instead of using a timed lifetime.
 /// </summary>
-public class Cb_AnimationSequence_Effect_DestroySelfOnBuffDetach : CB_AnimationSequence_Effect
+public class CB_AnimationSequence_Effect_DestroySelfOnBuffDetach : CB_AnimationSequence_Effect
 {
     public CB_AnimationSequence OnBuffDetachSeq;
 

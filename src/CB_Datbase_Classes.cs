@@ -23,7 +23,7 @@ public class CB_Database_Action : CScriptableObject {
       if (m_Data[i] != null) {
         using (var memoryStream = new System.IO.MemoryStream(m_Data[i].bytes)) {
           var cb_ActionList =
-              Serializer.Deserialize<CB_ActionList>(memoryStream);
+              ProtoBuf.Serializer.Deserialize<CB_ActionList>(memoryStream);
           // Rows from all assets are concatenated in asset order; duplicate ids are kept, and the
           // indexer returns the first one.
           for (var j = 0; j < cb_ActionList.actionList.Count; j += 1)
@@ -138,7 +138,7 @@ public class CB_Database_ActionAnimation : IB_Database<CB_Database_ActionAnimati
     for (var i = 0; i < m_Data.Count; i += 1)
       using (var memoryStream = new System.IO.MemoryStream(m_Data[i].bytes)) {
         var cb_Database_ActionAnimationList =
-            Serializer.Deserialize<CB_Database_ActionAnimationList>(memoryStream);
+            ProtoBuf.Serializer.Deserialize<CB_Database_ActionAnimationList>(memoryStream);
         for (var j = 0; j < cb_Database_ActionAnimationList.m_actionAnimation.Count; j += 1)
           AllRows.Add(cb_Database_ActionAnimationList.m_actionAnimation[j]);
       }
@@ -222,7 +222,7 @@ public class CB_Database_Buff : IB_Database<CB_Database_BuffData> {
     AllRows = new List<CB_Database_BuffData>();
     for (var i = 0; i < m_Data.Count; i += 1)
       using (var memoryStream = new System.IO.MemoryStream(m_Data[i].bytes)) {
-        var cb_Database_BuffList = Serializer.Deserialize<CB_Database_BuffList>(memoryStream);
+        var cb_Database_BuffList = ProtoBuf.Serializer.Deserialize<CB_Database_BuffList>(memoryStream);
         for (var j = 0; j < cb_Database_BuffList.m_buffs.Count; j += 1)
           AllRows.Add(cb_Database_BuffList.m_buffs[j]);
       }
