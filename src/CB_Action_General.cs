@@ -564,7 +564,7 @@ public abstract class CB_Action_General : CB_Action
             }
             // The action node is merged into the buff parameters before the buff is attached to
             // anyone.
-            buffData.param.AddCSON(CSON.ToCSON(actionNode));
+            buffData.param.AddCSON(CSON.ToCSON<CB_ActionNode>(actionNode));
             // Entries with an empty type are skipped after being read.
             if (!string.IsNullOrEmpty(buffData.type))
             {

@@ -67,13 +67,13 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		// Done before attaching so the follow-up buffs see this action node in the parameters.
 		if (buffInfo.RefreshActionNode)
 		{
-			buffData.m_param.RepaceElement(CSON.ToCSON(actionNode));
+			buffData.m_param.RepaceElement(CSON.ToCSON<CB_ActionNode>(actionNode));
 		}
 		if (buffInfo.Event == EventType.BEFORE_ACTION)
 		{
 			// Passes the explicit "Buff" list and the serialized action node, unlike the
 			// no-argument calls used by other events.
-			AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+			AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 			Triggered();
 		}
 		else if (buffInfo.Event == EventType.BEFORE_USE_CARD)
@@ -82,7 +82,7 @@ public class CB_Buff_OnEvent : CB_Buff_General
 			// Only actions whose category is CARD count as card use here.
 			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.CARD)
 			{
-				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 				Triggered();
 			}
 		}
@@ -98,11 +98,11 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		}
 		if (buffInfo.RefreshActionNode)
 		{
-			buffData.m_param.RepaceElement(CSON.ToCSON(actionNode));
+			buffData.m_param.RepaceElement(CSON.ToCSON<CB_ActionNode>(actionNode));
 		}
 		if (buffInfo.Event == EventType.AFTER_ACTION)
 		{
-			AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+			AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 			Triggered();
 		}
 		else if (buffInfo.Event == EventType.AFTER_USE_CARD)
@@ -110,7 +110,7 @@ public class CB_Buff_OnEvent : CB_Buff_General
 			IxriTro.Discription.Standard.CActionReader.CActionNodeInfo actionNodeInfo = IxriTro.Discription.Standard.CActionReader.ReadActionNodeInfo(unitObject, actionNode);
 			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.CARD)
 			{
-				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 				Triggered();
 			}
 		}
@@ -146,12 +146,12 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		}
 		if (buffInfo.RefreshActionNode)
 		{
-			buffData.m_param.RepaceElement(CSON.ToCSON(actionNode));
+			buffData.m_param.RepaceElement(CSON.ToCSON<CB_ActionNode>(actionNode));
 		}
 		if (buffInfo.Event == EventType.BEFORE_ANY_UNIT_ACTION)
 		{
 			// Targets the acting unit, which may be any unit rather than the owner of this buff.
-			AttachBuffToTargets(unit, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+			AttachBuffToTargets(unit, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 			Triggered();
 		}
 		yield break;
@@ -166,11 +166,11 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		}
 		if (buffInfo.RefreshActionNode)
 		{
-			buffData.m_param.RepaceElement(CSON.ToCSON(actionNode));
+			buffData.m_param.RepaceElement(CSON.ToCSON<CB_ActionNode>(actionNode));
 		}
 		if (buffInfo.Event == EventType.AFTER_ANY_UNIT_ACTION)
 		{
-			AttachBuffToTargets(unit, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+			AttachBuffToTargets(unit, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 			Triggered();
 		}
 		yield break;
