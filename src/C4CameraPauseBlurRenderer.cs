@@ -230,7 +230,7 @@ public class C4CameraPauseBlurRenderer : CSingleton<C4CameraPauseBlurRenderer>
       {
         blurCacheRTB = RenderTexture.GetTemporary(cacheRTWidth, cacheRTHeight);
 
-        C4GraphicsUtil.Blit(blurCacheRTA, blurCacheRTB, blurMat, 0, shouldClearRT: false, shouldReleaseSourceTexture: true, shouldFlipTextureResult: true);
+        C4GraphicsUtil.Blit(blurCacheRTA, blurCacheRTB, blurMat, 0, insertClearInCustomBlitMethod: false, flipY: true);
 
         RenderTexture.ReleaseTemporary(blurCacheRTA);
         blurCacheRTA = null;
@@ -240,7 +240,7 @@ public class C4CameraPauseBlurRenderer : CSingleton<C4CameraPauseBlurRenderer>
       {
         blurCacheRTA = RenderTexture.GetTemporary(cacheRTWidth, cacheRTHeight);
 
-        C4GraphicsUtil.Blit(blurCacheRTB, blurCacheRTA, blurMat, 0, shouldClearRT: false, shouldReleaseSourceTexture: true, shouldFlipTextureResult: true);
+        C4GraphicsUtil.Blit(blurCacheRTB, blurCacheRTA, blurMat, 0, insertClearInCustomBlitMethod: false, flipY: true);
 
         RenderTexture.ReleaseTemporary(blurCacheRTB);
         blurCacheRTB = null;
@@ -275,7 +275,7 @@ public class C4CameraPauseBlurRenderer : CSingleton<C4CameraPauseBlurRenderer>
 
     textureToBlit = this.finalBlitTexture;
 
-    C4GraphicsUtil.Blit(textureToBlit, CSingleton<C4FrameBufferWrapperRTManager>.Instance.CorrectFrameBufferRT, blurMat, pass: 1, shouldClearRT: false, shouldReleaseSourceTexture: true, shouldFlipTextureResult: true);
+    C4GraphicsUtil.Blit(textureToBlit, CSingleton<C4FrameBufferWrapperRTManager>.Instance.CorrectFrameBufferRT, blurMat, passNum: 1, insertClearInCustomBlitMethod: false, flipY: true);
   }
   protected override void OnDestroy()
   {

@@ -76,8 +76,8 @@ public class C4_SpawnEffectProjectile : MonoBehaviour {
         
             startTransform: projectileStartTransform,
             allTargetGOs: allTargetGOs,
-            projectileActionEndPos: projectileActionEndPos,
-            actionAnimationControl: AA_General_SequenceScript);
+            actionEndPos: projectileActionEndPos,
+            newActionAnimationControl: AA_General_SequenceScript);
 
         // Destroying this object while the coroutine is still running stops the coroutine here, so
         // nothing should follow this line.

@@ -40,7 +40,7 @@ public class CB_Buff_Channel : CB_Buff_General
 	{
 		anv = action.CreateActionNodeView();
 
-		anv.SetView(this.UnitAfter, actionNode);
+		anv.SetView(this.UnitAfter, actionNode, false);
 		anv.SetLocationAvailable(true);
 		
 		CB_Buff_Channel_Helper helper = anv.gameObject.AddComponent<CB_Buff_Channel_Helper>();

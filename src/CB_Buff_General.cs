@@ -49,12 +49,12 @@ public abstract class CB_Buff_General : CB_Buff, IB_AnimationSequenceDriver
     {
         if (showDamageNumber == false)
         {
-            unit.unitView.reference.animationHelper.PlayDamage();
+            unit.unitView.reference.animationHelper.PlayDamage(null);
         }
         else
         {
             UnityEngine.Debug.Log("TODO: BUFF DAMAGE NUMBER");
-            unit.unitView.reference.animationHelper.PlayDamage();
+            unit.unitView.reference.animationHelper.PlayDamage(null);
         }
     }
 

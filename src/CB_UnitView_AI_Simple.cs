@@ -185,7 +185,7 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
                     unitView.unitObject.m_status.GetObject("AI").SetFloat(FlagName.Value, Value.Value);
                     break;
                 case OperationType.Get:
-                    Value.Value = unitView.unitObject.m_status.GetObject("AI").GetFloat(FlagName.Value);
+                    Value.Value = unitView.unitObject.m_status.GetObject("AI").GetFloat(FlagName.Value, 0);
                     break;
             }
 
@@ -602,7 +602,7 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
                     {
                         if (allPointsInMove[i] == unitObject.m_position)
                             continue;
-                        if (!CSingleton<CB_Manager>.Instance.Collision.IsObjectCollides(unitObject.m_id, allPointsInMove[i], unitObject.m_radius.unit, true) && !CSingleton<CB_Manager>.Instance.Collision.AnyUnitCrossLine(unitObject.m_id, unitObject.m_position, allPointsInMove[i]))
+                        if (!CSingleton<CB_Manager>.Instance.Collision.IsObjectCollides(unitObject.m_id, allPointsInMove[i], unitObject.m_radius.unit, true) && !CSingleton<CB_Manager>.Instance.Collision.AnyUnitCrossLine(unitObject.m_id, unitObject.m_position, allPointsInMove[i], CB_Manager.CB_Manager_Collision.EUnitPassBlockMode.ENEMY))
                         {
                             allmovablepos.Add(allPointsInMove[i]);
                         }
@@ -943,7 +943,7 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
             for (float distanceIndex = usefulMoveDistance.unit; distanceIndex >= 0; distanceIndex -= 0.5f)
             {
                 CGridVector movePos = CGridVector.NearestGrid(ActionNode.m_posUnitStart, ActionNode.m_posUnitStart + dist * distanceIndex);
-                if (!CSingleton<CB_Manager>.Instance.Collision.IsObjectCollides(unitObject.m_id, movePos, unitObject.m_radius.unit, true) && !CSingleton<CB_Manager>.Instance.Collision.AnyUnitCrossLine(unitObject.m_id, ActionNode.m_posUnitStart, movePos))
+                if (!CSingleton<CB_Manager>.Instance.Collision.IsObjectCollides(unitObject.m_id, movePos, unitObject.m_radius.unit, true) && !CSingleton<CB_Manager>.Instance.Collision.AnyUnitCrossLine(unitObject.m_id, ActionNode.m_posUnitStart, movePos, CB_Manager.CB_Manager_Collision.EUnitPassBlockMode.ENEMY))
                 {
                     if (CGridVector.Distance(movePos,target.m_position) < leastDistanceFromTarget)
                     {
@@ -1031,8 +1031,8 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
         aiStatus.RepaceElement(param);
         this.unitViewData = CSON.FromCSON<UnitViewData>(aiStatus);
 
-        ActionId_Move = CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Move");
-        ActionId_Wait = CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Wait");
+        ActionId_Move = CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Move", string.Empty);
+        ActionId_Wait = CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Wait", string.Empty);
 
         // Falls back to the "_ai_simple" template when none was configured.
         if (this.unitViewData.FSM == null)
