@@ -270,7 +270,7 @@ public partial class CBUI_ActionSelection : CSingleton<CBUI_ActionSelection>
                                 ActionSelection.cursor.gameObject.SetActive(false);
 
                                 waitingMoveConfrim = true;
-                                ActionSelection.reference.MoveConfirm.Show(node.m_posUnitEnd.ToVector3());
+                                ActionSelection.reference.MoveConfirm.Show(ActionSelection.actionChainViews.actionNode.m_posUnitEnd.ToVector3());
 
                             }
                             else if (cardType == UICardType.SKILL)
