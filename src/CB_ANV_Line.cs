@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 using IxriTro.Discription.Standard;
 using CMath;
 
@@ -155,5 +156,60 @@ public class CB_ANV_Line : CB_ANV_General
 		output_actionNode.m_direction = dir.ToGridVector();
 		m_line.transform.position = tempTarget;
 		this.m_innerCircle.transform.position = tempTarget;
+	}
+
+	/// <summary>
+	/// As in the circle view, every targetable unit is dimmed first, then a probe aimed at each one
+	/// raises the units it would hit to Selectable. ControlInner lays out each probe as if the
+	/// cursor were on that unit; the ControlInner call that follows redraws the view.
+	/// </summary>
+	protected override void InitControl(Vector3 origin, Vector3 target, CB_UnitObject unit, CB_ActionNode output_actionNode)
+	{
+		CB_UnitObject[] units = CSingleton<CB_Manager>.Instance.WorldData.m_activeTargetableUnits;
+		for (int i = 0; i < units.Length; i++)
+		{
+			units[i].unitView.SetColor(CB_UnitView.EUnitColorMode.InActive);
+		}
+		CB_ActionNode tempNode = output_actionNode.Clone();
+		for (int k = 0; k < units.Length; k++)
+		{
+			tempNode.m_TargetUnitIds.Clear();
+			this.ControlInner(origin, units[k].m_position.ToVector3(), unit, tempNode);
+			if (tempNode.actionContainer.m_actionData.m_action.Valid(unit, tempNode))
+			{
+				List<CB_UnitObject> targets = tempNode.actionContainer.m_actionData.m_action.GetTarget(unit, tempNode);
+				for (int j = 0; j < targets.Count; j++)
+				{
+					targets[j].unitView.SetColor(CB_UnitView.EUnitColorMode.Selectable);
+				}
+			}
+		}
+	}
+
+	protected override void InitView(CB_UnitObject unit, CB_ActionNode actionNode)
+	{
+		this.m_innerCircle.Init(unit.m_radius.unityUnit, -0.2f, 1, Color.white);
+	}
+
+	/// <summary>
+	/// Draws a given node the way ControlInner lays it out: the move from start to end, the action
+	/// line from end to the action position, and the line area at the action position facing the
+	/// node's direction.
+	/// </summary>
+	protected override void SetViewInner(CB_UnitObject unit, CB_ActionNode actionNode, bool showControl)
+	{
+		Vector3 dir = actionNode.m_direction.ToVector3();
+		this.m_line.transform.eulerAngles = new Vector3(0, -57.295776f * Mathf.Atan2(dir.z, dir.x) + 90f, 0);
+		this.m_line.transform.position = actionNode.m_actionPosition.ToVector3();
+		this.m_innerCircle.transform.position = actionNode.m_posUnitEnd.ToVector3();
+
+		if (areaInfo.movable)
+		{
+			this.m_movementLine.Set(actionNode.m_posUnitStart.ToVector3(), actionNode.m_posUnitEnd.ToVector3());
+		}
+		if (!areaInfo.movable || areaInfo.GetMaxActionDistance(unit.m_radius).unit != 0)
+		{
+			this.m_actionLine.Set(actionNode.m_posUnitEnd.ToVector3(), actionNode.m_actionPosition.ToVector3());
+		}
 	}
 }
