@@ -595,7 +595,7 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
                     }
 
                     // Candidate cells lie within the unit's move distance. The current cell, cells
-                    // that collide and cells whose straight path crosses a unit are dropped.
+                    // that collide and cells whose straight path crosses an enemy unit are dropped.
                     CGridVector[] allPointsInMove = CSingleton<CBS_Manager>.Instance.m_fieldMarker.GetAllPoints(unitObject.m_position, unitObject.m_radius, unitObject.GetStatus("MoveDistance").GridUnit);
                     List<CGridVector> allmovablepos = new List<CGridVector>();
                     for (int i = 0; i < allPointsInMove.Length; i++)
