@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Base for action animations: loads StartOnPhase sequences at setup, then spawns them whenever
+/// Base for action animations: loads SpawnOnPhase sequences at setup, then spawns them whenever
 /// SetTimePhase names their phase.
 /// </summary>
 public abstract class CB_AA_General : CB_ActionAnimation, IB_AnimationSequenceDriver

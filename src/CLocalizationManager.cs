@@ -55,7 +55,7 @@ public class CLocalizationManager : MonoBehaviour {
 
 
     /// <summary>
-    /// Returns the first STR match across packages of this language, scanning records in order. An
+    /// Returns the first VALUE match across packages of this language, scanning records in order. An
     /// empty ids array throws in findSubById.
     /// </summary>
     static string GetStringInner(string language, string[] ids )
