@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 /// <summary>
-/// Scales incoming hurt, physical and magical damage by a percentage; other damage types pass
+/// Scales incoming untyped, physical and magical damage by a percentage; other damage types pass
 /// through untouched.
 /// </summary>
 public class CB_Buff_DamageReduction : CB_Buff_General
