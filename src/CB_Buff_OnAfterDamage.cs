@@ -4,8 +4,8 @@
 public class CB_Buff_OnAfterDamage : CB_Buff_General
 {
     /// <summary>
-    /// Passes its buffs on to any target it damages with an action, but only with untyped, physical or
-    /// magical damage.
+    /// Passes its buffs on to any target it damages with an action, but only with untyped,
+    /// physical or magical damage.
     /// </summary>
     public const string BuffClassName = "OnAfterDamage";
 
