@@ -1,8 +1,8 @@
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 
 using Sirenix.OdinInspector;
+using CALDAREX;
 
 /// <summary>
 /// Runs in edit mode as well, so the shadow follows the character in the Scene view too.

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using IxriTro.Action.C4;
 using IxriTro.Discription.Standard;
 
 [RequireComponent(typeof(CB_AnimationSequence))]
@@ -77,8 +76,8 @@ public class C4_SpawnEffectProjectile : MonoBehaviour {
         
             startTransform: projectileStartTransform,
             allTargetGOs: allTargetGOs,
-            projectileActionEndPos: projectileActionEndPos,
-            actionAnimationControl: AA_General_SequenceScript);
+            actionEndPos: projectileActionEndPos,
+            newActionAnimationControl: AA_General_SequenceScript);
 
         // Destroying this object while the coroutine is still running stops the coroutine here, so
         // nothing should follow this line.

@@ -2,6 +2,7 @@ using IxriTro.Discription.Standard;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Previews a single-target action: range rings, target tinting, snapping the aim to the nearest
@@ -61,7 +62,7 @@ public class CB_ANV_Single : CB_ANV_General
 
         // A blocked action draws a flat line; otherwise it draws an arc. The pointer is shown in
         // both cases.
-        if(circleInfo.actionBlock == CRangeActionNodeInfo.EBlockType._True)
+        if(circleInfo.actionBlock != CAreaInfo.EActionBlock.NONE)
         {
             m_actionLineNormal.SetMode(true,true);
 

@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MiniJSON;
 using IxriTro;
 using IxriTro.Discription.Standard;
 using UnityEngine;
+using CMath;
 
 /// <summary>
 /// Base for configured actions. SetUp must run before Valid or GetTarget, since both read the area
@@ -564,7 +564,7 @@ public abstract class CB_Action_General : CB_Action
             }
             // The action node is merged into the buff parameters before the buff is attached to
             // anyone.
-            buffData.param.AddCSON(CSON.ToCSON(actionNode));
+            buffData.param.AddCSON(CSON.ToCSON<CB_ActionNode>(actionNode));
             // Entries with an empty type are skipped after being read.
             if (!string.IsNullOrEmpty(buffData.type))
             {

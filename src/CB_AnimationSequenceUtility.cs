@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using CMath;
 
 /// <summary>
 /// Static helpers that gather animation sequences from prefabs and spawn them on units or grid
@@ -78,7 +79,7 @@ public class CB_AnimationSequenceUtility
             {
                 g.transform.parent = t;
                 g.transform.position = t.position;
-                CDirection_8 d = unit.m_rotation;
+                CRotation d = unit.m_rotation;
                 g.transform.rotation = Quaternion.Euler(d.ToEuler());
                 g.transform.localScale = Vector3.one;
             }
@@ -97,7 +98,7 @@ public class CB_AnimationSequenceUtility
             if (t != null)
             {
                 g.transform.position = t.position;
-                CDirection_8 d = unit.m_rotation;
+                CRotation d = unit.m_rotation;
                 g.transform.rotation = Quaternion.Euler(d.ToEuler());
                 g.transform.localScale = Vector3.one;
             }
@@ -106,7 +107,7 @@ public class CB_AnimationSequenceUtility
                 // Placed once at the unit's root, with no parent, so it does not follow the unit
                 // if it moves later.
                 g.transform.position = unit.unitView.transform.position;
-                CDirection_8 d = unit.m_rotation;
+                CRotation d = unit.m_rotation;
                 g.transform.rotation = Quaternion.Euler(d.ToEuler());
                 g.transform.localScale = Vector3.one;
             }

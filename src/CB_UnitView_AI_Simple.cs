@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using CMath;
 
 public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
 {
@@ -184,7 +185,7 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
                     unitView.unitObject.m_status.GetObject("AI").SetFloat(FlagName.Value, Value.Value);
                     break;
                 case OperationType.Get:
-                    Value.Value = unitView.unitObject.m_status.GetObject("AI").GetFloat(FlagName.Value);
+                    Value.Value = unitView.unitObject.m_status.GetObject("AI").GetFloat(FlagName.Value, 0);
                     break;
             }
 
@@ -594,14 +595,14 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
                     }
 
                     // Candidate cells lie within the unit's move distance. The current cell, cells
-                    // that collide and cells whose straight path crosses a unit are dropped.
+                    // that collide and cells whose straight path crosses an enemy unit are dropped.
                     CGridVector[] allPointsInMove = CSingleton<CBS_Manager>.Instance.m_fieldMarker.GetAllPoints(unitObject.m_position, unitObject.m_radius, unitObject.GetStatus("MoveDistance").GridUnit);
                     List<CGridVector> allmovablepos = new List<CGridVector>();
                     for (int i = 0; i < allPointsInMove.Length; i++)
                     {
                         if (allPointsInMove[i] == unitObject.m_position)
                             continue;
-                        if (!CSingleton<CB_Manager>.Instance.Collision.IsObjectCollides(unitObject.m_id, allPointsInMove[i], unitObject.m_radius.unit, true) && !CSingleton<CB_Manager>.Instance.Collision.AnyUnitCrossLine(unitObject.m_id, unitObject.m_position, allPointsInMove[i]))
+                        if (!CSingleton<CB_Manager>.Instance.Collision.IsObjectCollides(unitObject.m_id, allPointsInMove[i], unitObject.m_radius.unit, true) && !CSingleton<CB_Manager>.Instance.Collision.AnyUnitCrossLine(unitObject.m_id, unitObject.m_position, allPointsInMove[i], CB_Manager.CB_Manager_Collision.EUnitPassBlockMode.ENEMY))
                         {
                             allmovablepos.Add(allPointsInMove[i]);
                         }
@@ -942,7 +943,7 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
             for (float distanceIndex = usefulMoveDistance.unit; distanceIndex >= 0; distanceIndex -= 0.5f)
             {
                 CGridVector movePos = CGridVector.NearestGrid(ActionNode.m_posUnitStart, ActionNode.m_posUnitStart + dist * distanceIndex);
-                if (!CSingleton<CB_Manager>.Instance.Collision.IsObjectCollides(unitObject.m_id, movePos, unitObject.m_radius.unit, true) && !CSingleton<CB_Manager>.Instance.Collision.AnyUnitCrossLine(unitObject.m_id, ActionNode.m_posUnitStart, movePos))
+                if (!CSingleton<CB_Manager>.Instance.Collision.IsObjectCollides(unitObject.m_id, movePos, unitObject.m_radius.unit, true) && !CSingleton<CB_Manager>.Instance.Collision.AnyUnitCrossLine(unitObject.m_id, ActionNode.m_posUnitStart, movePos, CB_Manager.CB_Manager_Collision.EUnitPassBlockMode.ENEMY))
                 {
                     if (CGridVector.Distance(movePos,target.m_position) < leastDistanceFromTarget)
                     {
@@ -1030,8 +1031,8 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
         aiStatus.RepaceElement(param);
         this.unitViewData = CSON.FromCSON<UnitViewData>(aiStatus);
 
-        ActionId_Move = CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Move");
-        ActionId_Wait = CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Wait");
+        ActionId_Move = CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Move", string.Empty);
+        ActionId_Wait = CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Wait", string.Empty);
 
         // Falls back to the "_ai_simple" template when none was configured.
         if (this.unitViewData.FSM == null)
