@@ -103,16 +103,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        internal Component GetComponent(Type type)
-        {
-            foreach (var c in m_Components)
-            {
-                if (type.IsInstanceOfType(c) && !c.m_Destroyed)
-                    return c;
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
