@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using UnityEngine;
+using CMath;
 
 [System.Serializable]
 public abstract class CCollision2D

@@ -15,6 +15,7 @@ namespace UnityEngine
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
 
         public float sqrMagnitude { get { return x * x + y * y; } }
+        public float magnitude { get { return (float)System.Math.Sqrt(x * x + y * y); } }
 
         public void Scale(Vector2 scale) { x *= scale.x; y *= scale.y; }
 
