@@ -1,0 +1,136 @@
+// The host's part of the start, shared by the player and the tests: setup, frames, input and the screen.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Game
+{
+    // When set, Frames keeps to real time (60 frames a second), so real-time work such as the
+    // web request can finish while frames run.
+    public static bool Paced;
+
+    // The folder holding Assets/Resources (the repository), found above the program's own folder.
+    public static string RepoFolder
+    {
+        get
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "Resources")))
+                    return dir.FullName;
+            }
+            throw new DirectoryNotFoundException("Assets/Resources not found above " + AppContext.BaseDirectory);
+        }
+    }
+
+    // Resets the engine, keeps persistentDataPath (saves, PlayerPrefs) in dataFolder/persistent,
+    // imports the data and registers the scenes. Then SceneManager.LoadScene("Title") and a frame
+    // start the game.
+    public static void Setup(string dataFolder)
+    {
+        EngineHost.Reset(Path.Combine(Path.GetFullPath(dataFolder), "persistent"));
+        EngineHost.ResourcesFolder = Path.Combine(RepoFolder, "Assets", "Resources");
+        Data.Import();
+        Scenes.Register();
+    }
+
+    public static void Frames(int n)
+    {
+        var clock = Stopwatch.StartNew();
+        for (int i = 1; i <= n; i++)
+        {
+            EngineHost.Step();
+            if (Paced)
+            {
+                int wait = (int)(i * 1000 / 60 - clock.ElapsedMilliseconds);
+                if (wait > 0)
+                    Thread.Sleep(wait);
+            }
+        }
+    }
+
+    // A click on empty space: button 0 down in one frame, up in the next.
+    public static void Click()
+    {
+        EngineHost.MouseButton(0, true);
+        Frames(1);
+        EngineHost.MouseButton(0, false);
+        Frames(1);
+    }
+
+    // A click on the active object at path ("Root/Child/..."): the mouse over it, button 0 down
+    // and up over two frames, OnMouseDown/Up/UpAsButton when it has a collider, and the UI Button
+    // or Toggle on it or above it. False when there is no such object.
+    public static bool Click(string path)
+    {
+        GameObject go = GameObject.Find("/" + path);
+        if (go == null)
+            return false;
+        Camera camera = Camera.main;
+        EngineHost.MousePosition = camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position;
+        bool collider = go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null;
+        EngineHost.MouseButton(0, true);
+        if (collider)
+            EngineHost.SendMessage(go, "OnMouseDown");
+        Frames(1);
+        EngineHost.MouseButton(0, false);
+        if (collider)
+        {
+            EngineHost.SendMessage(go, "OnMouseUp");
+            EngineHost.SendMessage(go, "OnMouseUpAsButton");
+        }
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            var button = t.GetComponent<Button>();
+            var toggle = t.GetComponent<Toggle>();
+            if (button == null && toggle == null)
+                continue;
+            if (button != null && button.isActiveAndEnabled && button.interactable)
+                button.onClick.Invoke();
+            else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable)
+                toggle.isOn = !toggle.isOn;
+            break;
+        }
+        Frames(1);
+        return true;
+    }
+
+    public static void Key(KeyCode key)
+    {
+        EngineHost.Key(key, true);
+        Frames(1);
+        EngineHost.Key(key, false);
+        Frames(1);
+    }
+
+    // The active hierarchy: each active object's path, then its texts.
+    public static string Screen()
+    {
+        var screen = new StringBuilder();
+        screen.AppendLine("-- screen, frame " + Time.frameCount + " --");
+        foreach (var root in EngineHost.SceneRoots())
+            Print(root.transform, root.name, screen);
+        return screen.ToString();
+    }
+
+    static void Print(Transform t, string path, StringBuilder screen)
+    {
+        if (!t.gameObject.activeSelf)
+            return;
+        screen.Append(path);
+        foreach (var text in t.GetComponents<Text>())
+            screen.Append(" \"" + text.text + "\"");
+        foreach (var text in t.GetComponents<TMP_Text>())
+            screen.Append(" \"" + text.text + "\"");
+        foreach (var text in t.GetComponents<TextMesh>())
+            screen.Append(" \"" + text.text + "\"");
+        screen.AppendLine();
+        foreach (Transform child in t)
+            Print(child, path + "/" + child.name, screen);
+    }
+}

@@ -1,0 +1,64 @@
+// The player: starts the game at the title and runs the commands typed on stdin (README, "Start").
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    const string Help = "commands: click [<hierarchy path>], key <KeyCode>, frames <N>, screen, quit";
+
+    public static int Main(string[] args)
+    {
+        string dataFolder = args.Length > 0 ? args[0]
+            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Assembly-CSharp");
+        Game.Paced = true;
+        Game.Setup(dataFolder);
+        SceneManager.LoadScene("Title");
+        Game.Frames(1);
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                continue;
+            // Commands read from a file or pipe are echoed, so the output reads as a transcript.
+            if (Console.IsInputRedirected)
+                Console.WriteLine("> " + line.Trim());
+            string arg = words.Length > 1 ? words[1].Trim() : null;
+            KeyCode key;
+            int n;
+            switch (words[0])
+            {
+                case "click":
+                    if (arg == null)
+                        Game.Click();
+                    else if (!Game.Click(arg))
+                        Console.WriteLine("no active object " + arg);
+                    break;
+                case "key":
+                    if (Enum.TryParse(arg, out key))
+                        Game.Key(key);
+                    else
+                        Console.WriteLine("no key " + arg);
+                    break;
+                case "frames":
+                    if (int.TryParse(arg, out n))
+                        Game.Frames(n);
+                    else
+                        Console.WriteLine(Help);
+                    break;
+                case "screen":
+                    Console.Write(Game.Screen());
+                    break;
+                case "quit":
+                    return 0;
+                default:
+                    Console.WriteLine(Help);
+                    break;
+            }
+        }
+        return 0;
+    }
+}

@@ -1,0 +1,118 @@
+// The scene and prefab stand-ins: the objects each scene holds that the code looks up or has serialized, with blank art.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+    static GameObject s_MessageBox;
+
+    public static void Register()
+    {
+        s_MessageBox = MessageBoxPrefab();
+        EngineHost.RegisterScene("Title", Title);
+        EngineHost.RegisterScene("InterScene", () => { });
+    }
+
+    // The first scene: the global manager with its managers, and the title.
+    static void Title()
+    {
+        new GameObject("Main Camera").AddComponent<Camera>();
+
+        var global = new GameObject("GlobalManager");
+        var manager = global.AddComponent<CGlobalManager>();
+        manager.SaveManager = Child(global, "SaveManager").AddComponent<CSaveManager>();
+        manager.PlayerInfo = Child(global, "PlayerInfo").AddComponent<CPlayerInfo>();
+
+        var audio = Child(global, "AudioManager").AddComponent<CAudioManager>();
+        audio.audioSource = Child(audio.gameObject, "SFX").AddComponent<AudioSource>();
+        audio.audioSource_Voice = Child(audio.gameObject, "Voice").AddComponent<AudioSource>();
+        audio.audioMixer = new AudioMixer();
+        audio.DefaultSound = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
+        manager.AudioManager = audio;
+
+        // Off until a scene change fades it in.
+        var loading = Child(global, "Loading");
+        loading.SetActive(false);
+        manager.Loading = loading.AddComponent<CLoadingScreen>();
+        manager.Loading.BlackScreen = Child(loading, "BlackScreen").AddComponent<SpriteRenderer>();
+        manager.Loading.BlackScreen.color = new Color(0, 0, 0, 0);
+
+        var overlay = Child(global, "UIOverlay");
+        manager.UIOverlay = overlay.AddComponent<CUI_OverlayManager>();
+        Serialize(manager.UIOverlay, "overlayitemParent", Child(overlay, "Items").transform);
+
+        manager.UIUtility = Child(global, "UIUtility").AddComponent<CUI_Utility>();
+        Serialize(manager.UIUtility, "MessageBoxPerfab", s_MessageBox);
+        manager.Coroutine = Child(global, "Coroutine").AddComponent<CB_Coroutine>();
+
+        var database = Child(global, "Database").AddComponent<CDatabase>();
+        database.UnitDatabase = Resources.Load<CB_Database_Unit>("_db_unit");
+        database.ActionDatabse = Resources.Load<CB_Database_Action>("_db_action");
+        database.LevelDatabase = Resources.Load<CB_Database_Level>("_db_level");
+        database.BuffDatabase = Resources.Load<CB_Database_Buff>("_db_buff");
+        database.ActionAnimationDatabase = Resources.Load<CB_Database_ActionAnimation>("_db_actionanimation");
+        database.ItemDatabase = Resources.Load<CB_Database_Item>("_db_item");
+        database.RecipeDatabase = Resources.Load<CB_Database_Recipe>("_db_recipe");
+        database.ChapterDatabase = Resources.Load<CB_Database_Chapter>("_db_chapter");
+        Serialize(manager, "database", database);
+
+        var team = Child(global, "BattleParam").AddComponent<CB_TeamDataBehaviour>();
+        team.teamData = new CB_TeamData();
+        var battle = (CGlobalManager.CBattleScene)Serialized(manager, "battle");
+        battle.BattleParam = new CGlobalManager.CBattleScene.CBattleParam { teamData = new[] { team } };
+        var lobby = (CGlobalManager.CLobbyScene)Serialized(manager, "lobby");
+        lobby.UrlHistory = new CGlobalManager.CLobbyScene.CLobbyUrlHistory();
+        manager.page = CGlobalManager.Page.Menu;
+
+        var title = new GameObject("Title").AddComponent<CTitleManager>();
+        title.start = Label(title.gameObject, "start", "TOUCH TO START");
+        title.connecting = Label(title.gameObject, "connecting", "CONNECTING...");
+        title.connecting.SetActive(false);
+    }
+
+    // The message box (CUI_MessageBox): its text, the OK / YES / NO buttons and the animator.
+    static GameObject MessageBoxPrefab()
+    {
+        var prefab = EngineHost.NewPrefab("MessageBox");
+        var box = prefab.AddComponent<CUI_MessageBox>();
+        Serialize(box, "anim", prefab.AddComponent<Animator>());
+        Serialize(box, "Message", Child(prefab, "Message").AddComponent<Text>());
+        Serialize(box, "Ok", Label(prefab, "Ok", "OK").AddComponent<Button>());
+        Serialize(box, "Yes", Label(prefab, "Yes", "YES").AddComponent<Button>());
+        Serialize(box, "No", Label(prefab, "No", "NO").AddComponent<Button>());
+        return prefab;
+    }
+
+    // A child object (parented before it gets components, as a prefab's children must be).
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static GameObject Label(GameObject parent, string name, string text)
+    {
+        var go = Child(parent, name);
+        go.AddComponent<Text>().text = text;
+        return go;
+    }
+
+    // A private [SerializeField] field, set as the inspector sets it.
+    static void Serialize(object target, string field, object value)
+    {
+        Field(target, field).SetValue(target, value);
+    }
+
+    static object Serialized(object target, string field)
+    {
+        return Field(target, field).GetValue(target);
+    }
+
+    static FieldInfo Field(object target, string field)
+    {
+        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+    }
+}
