@@ -10,8 +10,7 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        string dataFolder = args.Length > 0 ? args[0]
-            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Assembly-CSharp");
+        string dataFolder = args.Length > 0 ? args[0] : Path.Combine(Game.RepoFolder, ".data");
         Game.Paced = true;
         Game.Setup(dataFolder);
         SceneManager.LoadScene("Title");
