@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using CMath;
 using UnityEngine;
 using YamlDotNet.Core;
 using YamlDotNet.Core.Events;
@@ -97,7 +96,7 @@ public static class Data
     {
         public bool Accepts(Type type)
         {
-            return typeof(ILevelCurve).IsAssignableFrom(type) || type == typeof(CSON);
+            return typeof(CMath.ILevelCurve).IsAssignableFrom(type) || type == typeof(CSON);
         }
 
         public object ReadYaml(IParser parser, Type type)
