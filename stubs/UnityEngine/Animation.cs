@@ -73,7 +73,7 @@ namespace UnityEngine
     {
         [SerializeField] private RuntimeAnimatorController m_Controller;
         [SerializeField] private AnimatorUpdateMode m_UpdateMode;
-        [SerializeField] private float m_Speed = 1f;
+        [System.NonSerialized] private float m_Speed = 1f;
         private readonly Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
         private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();

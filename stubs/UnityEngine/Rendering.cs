@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static readonly Dictionary<int, object> s_Globals = new Dictionary<int, object>();
         private static readonly HashSet<string> s_Keywords = new HashSet<string>();
 
-        public int maximumLOD = -1;
+        public int maximumLOD { get; set; } = -1;
 
         // Every shader of the project is taken to exist: the same name gives the same Shader.
         public static Shader Find(string name)
