@@ -5,7 +5,7 @@ using UnityEngine.Rendering;
 namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
+    public enum RenderingPath { UsePlayerSettings = -1 }
 
     public sealed class Camera : Behaviour
     {

@@ -1,8 +1,8 @@
 // Stands in for UnityEngine.ParticleSystem: play state and module values are kept (the module structs write through to their system), no particle is made.
 namespace UnityEngine
 {
-    public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, ConeVolume = 7, Circle = 10, SingleSidedEdge = 12, MeshRenderer = 13, SkinnedMeshRenderer = 14, BoxShell = 15, BoxEdge = 16, Donut = 17, Rectangle = 18, Sprite = 19, SpriteRenderer = 20 }
-    public enum ParticleSystemMeshShapeType { Vertex, Edge, Triangle }
+    public enum ParticleSystemShapeType { Cone = 4, MeshRenderer = 13, SkinnedMeshRenderer = 14 }
+    public enum ParticleSystemMeshShapeType { Vertex = 0 }
 
     public sealed class ParticleSystem : Component
     {

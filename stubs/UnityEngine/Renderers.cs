@@ -3,8 +3,8 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+    public enum SkinQuality { Auto = 0, Bone4 = 4 }
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1 }
 
     public class Renderer : Component
     {

@@ -3,25 +3,25 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off = 0, On = 1 }
     public enum OpaqueSortMode { Default, FrontToBack, NoDistanceSort }
-    public enum CameraEvent { BeforeDepthTexture, AfterDepthTexture, BeforeDepthNormalsTexture, AfterDepthNormalsTexture, BeforeGBuffer, AfterGBuffer, BeforeLighting, AfterLighting, BeforeFinalPass, AfterFinalPass, BeforeForwardOpaque, AfterForwardOpaque, BeforeImageEffectsOpaque, AfterImageEffectsOpaque, BeforeSkybox, AfterSkybox, BeforeForwardAlpha, AfterForwardAlpha, BeforeImageEffects, AfterImageEffects, AfterEverything, BeforeReflections, AfterReflections, BeforeHaloAndLensFlares, AfterHaloAndLensFlares }
-    public enum GraphicsDeviceType { OpenGL2 = 0, Direct3D9 = 1, Direct3D11 = 2, PlayStation3 = 3, Null = 4, Xbox360 = 6, OpenGLES2 = 8, OpenGLES3 = 11, PlayStationVita = 12, PlayStation4 = 13, XboxOne = 14, PlayStationMobile = 15, Metal = 16, OpenGLCore = 17, Direct3D12 = 18, N3DS = 19, Vulkan = 21 }
+    public enum CameraEvent { AfterImageEffectsOpaque = 13 }
+    public enum GraphicsDeviceType { Direct3D9 = 1, Direct3D11 = 2, OpenGLES2 = 8, Metal = 16, Direct3D12 = 18, Vulkan = 21 }
 }
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGB2101010 = 8, DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, ARGBInt = 17, RGInt = 18, RInt = 19, BGRA32 = 20, RGB111110Float = 22, RG32 = 23, RGBAUShort = 24, RG16 = 25 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum TextureFormat { ARGB32 = 5 }
+    public enum RenderTextureFormat { ARGB32 = 0, RGB565 = 4, ARGB4444 = 5, Default = 7, DefaultHDR = 9, RGB111110Float = 22 }
+    public enum RenderTextureReadWrite { Default = 0 }
 
     public class Shader : Object
     {
         private static readonly Dictionary<string, Shader> s_Found = new Dictionary<string, Shader>();
         private static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
-        internal static readonly Dictionary<int, object> s_Globals = new Dictionary<int, object>();
+        private static readonly Dictionary<int, object> s_Globals = new Dictionary<int, object>();
         private static readonly HashSet<string> s_Keywords = new HashSet<string>();
 
         public int maximumLOD { get; set; } = -1;
