@@ -46,11 +46,11 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             m_Operation = new UnityWebRequestAsyncOperation();
-            _ = Send(MapHost(m_Url));
+            _ = Send(MapHost(m_Url), m_Operation);
             return m_Operation;
         }
 
-        private async Task Send(string url)
+        private async Task Send(string url, AsyncOperation operation)
         {
             try
             {
@@ -69,7 +69,7 @@ namespace UnityEngine.Networking
             }
             finally
             {
-                m_Operation.m_Done = true;
+                operation.m_Done = true;
             }
         }
 
