@@ -1,5 +1,5 @@
 using UnityEngine;
-using LorvaNo.AppDev.Core;
+using CALDAREX;
 
 /// <summary>
 /// Also runs in edit mode, so scene settings show in the editor.

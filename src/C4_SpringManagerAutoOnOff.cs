@@ -1,5 +1,5 @@
 using UnityEngine;
-using LorvaNo.AppDev.Core;
+using CALDAREX;
 
 public class C4_SpringManagerAutoOnOff : MonoBehaviour
 {

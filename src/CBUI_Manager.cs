@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using CMath;
+using CALDAREX;
 
 public class CBUI_Manager : CSingleton<CBUI_Manager>
 {

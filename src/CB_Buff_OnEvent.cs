@@ -2,9 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-
-using IxriTro.Mods.ExpeditionDetails;
 
 
 /// <summary>
@@ -70,22 +67,22 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		// Done before attaching so the follow-up buffs see this action node in the parameters.
 		if (buffInfo.RefreshActionNode)
 		{
-			buffData.m_param.RepaceElement(CSON.ToCSON(actionNode));
+			buffData.m_param.RepaceElement(CSON.ToCSON<CB_ActionNode>(actionNode));
 		}
 		if (buffInfo.Event == EventType.BEFORE_ACTION)
 		{
 			// Passes the explicit "Buff" list and the serialized action node, unlike the
 			// no-argument calls used by other events.
-			AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+			AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 			Triggered();
 		}
 		else if (buffInfo.Event == EventType.BEFORE_USE_CARD)
 		{
 			IxriTro.Discription.Standard.CActionReader.CActionNodeInfo actionNodeInfo = IxriTro.Discription.Standard.CActionReader.ReadActionNodeInfo(unitObject, actionNode);
-			// Only actions whose category reads as NONE count as card use here.
-			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.NONE)
+			// Only actions whose category is CARD count as card use here.
+			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.CARD)
 			{
-				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 				Triggered();
 			}
 		}
@@ -101,19 +98,19 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		}
 		if (buffInfo.RefreshActionNode)
 		{
-			buffData.m_param.RepaceElement(CSON.ToCSON(actionNode));
+			buffData.m_param.RepaceElement(CSON.ToCSON<CB_ActionNode>(actionNode));
 		}
 		if (buffInfo.Event == EventType.AFTER_ACTION)
 		{
-			AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+			AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 			Triggered();
 		}
 		else if (buffInfo.Event == EventType.AFTER_USE_CARD)
 		{
 			IxriTro.Discription.Standard.CActionReader.CActionNodeInfo actionNodeInfo = IxriTro.Discription.Standard.CActionReader.ReadActionNodeInfo(unitObject, actionNode);
-			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.NONE)
+			if (actionNodeInfo.ActionType == CB_ActionData.EActionCategory.CARD)
 			{
-				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+				AttachBuffToTargets(unitObject, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 				Triggered();
 			}
 		}
@@ -149,12 +146,12 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		}
 		if (buffInfo.RefreshActionNode)
 		{
-			buffData.m_param.RepaceElement(CSON.ToCSON(actionNode));
+			buffData.m_param.RepaceElement(CSON.ToCSON<CB_ActionNode>(actionNode));
 		}
 		if (buffInfo.Event == EventType.BEFORE_ANY_UNIT_ACTION)
 		{
 			// Targets the acting unit, which may be any unit rather than the owner of this buff.
-			AttachBuffToTargets(unit, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+			AttachBuffToTargets(unit, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 			Triggered();
 		}
 		yield break;
@@ -169,11 +166,11 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		}
 		if (buffInfo.RefreshActionNode)
 		{
-			buffData.m_param.RepaceElement(CSON.ToCSON(actionNode));
+			buffData.m_param.RepaceElement(CSON.ToCSON<CB_ActionNode>(actionNode));
 		}
 		if (buffInfo.Event == EventType.AFTER_ANY_UNIT_ACTION)
 		{
-			AttachBuffToTargets(unit, buffData.m_param.GetArray("Buff"), CSON.ToCSON(actionNode));
+			AttachBuffToTargets(unit, buffData.m_param.GetArray("Buff"), CSON.ToCSON<CB_ActionNode>(actionNode));
 			Triggered();
 		}
 		yield break;
@@ -254,13 +251,13 @@ public class CB_Buff_OnEvent : CB_Buff_General
 		base.OnAfterBeingDamage(damager, damageSource);
 		// Only damage from action effects counts, so damage from other sources cannot
 		// chain-trigger this buff.
-		if (damageSource.source == CB_DamageInfo.EDamageSource.ACTION_EFFECT)
+		if (damageSource.source == EB_EffectSource.CARD)
 		{
 			if (buffInfo.Event == EventType.ON_AFTER_BEING_DAMAGE)
 			{
 				// HEAL and other damage types are excluded; a hit reduced to 0 (for example by a
 				// protect buff) does not trigger.
-				if (damageSource.damage.damageType == EB_DamageType.NO_DAMAGETYPE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
+				if (damageSource.damage.damageType == EB_DamageType.NONE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
 				{
 					if (damageSource.damage.damage > 0)
 					{
@@ -276,11 +273,11 @@ public class CB_Buff_OnEvent : CB_Buff_General
 	protected override void OnAfterDamage(CB_UnitObject target, CB_DamageInfo damageSource)
 	{
 		base.OnAfterDamage(target, damageSource);
-		if (damageSource.source == CB_DamageInfo.EDamageSource.ACTION_EFFECT)
+		if (damageSource.source == EB_EffectSource.CARD)
 		{
 			if (buffInfo.Event == EventType.ON_AFTER_DAMAGE)
 			{
-				if (damageSource.damage.damageType == EB_DamageType.NO_DAMAGETYPE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
+				if (damageSource.damage.damageType == EB_DamageType.NONE || damageSource.damage.damageType == EB_DamageType.PHYISCAL_DAMAGE || damageSource.damage.damageType == EB_DamageType.MAGICAL_DAMAGE)
 				{
 					if (damageSource.damage.damage > 0)
 					{

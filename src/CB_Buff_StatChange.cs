@@ -1,7 +1,5 @@
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-
-using IxriTro.Mods.ExpeditionDetails;
+using CMath;
 
 
 /// <summary>

@@ -1,6 +1,6 @@
 using ProtoBuf;
 using UnityEngine;
-using GameResource;
+using CMath;
 [System.Serializable]
 [ProtoContractAttribute(Name = @"UnitData")]
 public class CB_UnitData : IExtensible
