@@ -159,6 +159,17 @@ namespace UnityEngine
             return go;
         }
 
+        // Unity's serializer never leaves a serialized string, list, array or serializable class
+        // null, so an object made in code gets them empty too (before its Awake).
+        internal static void FillNulls(Object target)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                if (!IsEngine(f.DeclaringType) && f.GetValue(target) == null)
+                    f.SetValue(target, CopyValue(null, f.FieldType, new Dictionary<Object, Object>(), 0, false));
+            }
+        }
+
         static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth)
         {
             foreach (var f in SerializedFields(source.GetType()))

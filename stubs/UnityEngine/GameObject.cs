@@ -86,6 +86,7 @@ namespace UnityEngine
                 return transform.ReplaceWith(type);
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
+            Cloner.FillNulls(c);
             m_Components.Add(c);
             PlayerLoop.Register(c);
             c.OnAttached();

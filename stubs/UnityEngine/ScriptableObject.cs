@@ -6,6 +6,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject
         {
             T so = (T)System.Activator.CreateInstance(typeof(T), true);
+            Cloner.FillNulls(so);
             PlayerLoop.Send(so, "Awake");
             PlayerLoop.Send(so, "OnEnable");
             return so;
