@@ -59,7 +59,8 @@ public static class Scenes
         Serialize(manager, "database", database);
 
         var team = Child(global, "BattleParam").AddComponent<CB_TeamDataBehaviour>();
-        team.teamData = new CB_TeamData();
+        // Unity's serializer would have these nested serialized classes non-null; the stand-in
+        // fills only a component's own null fields.
         var battle = (CGlobalManager.CBattleScene)Serialized(manager, "battle");
         battle.BattleParam = new CGlobalManager.CBattleScene.CBattleParam { teamData = new[] { team } };
         var lobby = (CGlobalManager.CLobbyScene)Serialized(manager, "lobby");
