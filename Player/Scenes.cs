@@ -59,12 +59,7 @@ public static class Scenes
         Serialize(manager, "database", database);
 
         var team = Child(global, "BattleParam").AddComponent<CB_TeamDataBehaviour>();
-        // Unity's serializer would have these nested serialized classes non-null; the stand-in
-        // fills only a component's own null fields.
-        var battle = (CGlobalManager.CBattleScene)Serialized(manager, "battle");
-        battle.BattleParam = new CGlobalManager.CBattleScene.CBattleParam { teamData = new[] { team } };
-        var lobby = (CGlobalManager.CLobbyScene)Serialized(manager, "lobby");
-        lobby.UrlHistory = new CGlobalManager.CLobbyScene.CLobbyUrlHistory();
+        ((CGlobalManager.CBattleScene)Serialized(manager, "battle")).BattleParam.teamData = new[] { team };
         manager.page = CGlobalManager.Page.Menu;
 
         var title = new GameObject("Title").AddComponent<CTitleManager>();

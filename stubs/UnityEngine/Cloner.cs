@@ -161,12 +161,17 @@ namespace UnityEngine
 
         // Unity's serializer never leaves a serialized string, list, array or serializable class
         // null, so an object made in code gets them empty too (before its Awake).
-        internal static void FillNulls(Object target)
+        internal static void FillNulls(object target, int depth = 0)
         {
             foreach (var f in SerializedFields(target.GetType()))
             {
-                if (!IsEngine(f.DeclaringType) && f.GetValue(target) == null)
-                    f.SetValue(target, CopyValue(null, f.FieldType, new Dictionary<Object, Object>(), 0, false));
+                if (IsEngine(f.DeclaringType))
+                    continue;
+                object value = f.GetValue(target);
+                if (value == null)
+                    f.SetValue(target, CopyValue(null, f.FieldType, new Dictionary<Object, Object>(), depth, false));
+                else if (depth < MaxDepth && !(value is Object) && !(value is string) && !f.FieldType.IsValueType && ElementType(f.FieldType) == null)
+                    FillNulls(value, depth + 1);
             }
         }
 
