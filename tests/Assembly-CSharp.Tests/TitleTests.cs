@@ -1,10 +1,8 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The tests share the engine stand-in's statics: one at a time.
@@ -25,13 +23,10 @@ public class TitleTests
         free.Stop();
         HttpListener server = FlagServer.Start(port);
         string hosts = Environment.GetEnvironmentVariable("UNITY_HOSTS");
-        string data = Path.Combine(Path.GetTempPath(), "title-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("UNITY_HOSTS", "assets.example=127.0.0.1:" + port);
         try
         {
-            Game.Setup(data);
-            SceneManager.LoadScene("Title");
-            Game.Frames(1);
+            TestGame.Play("Title");
             Assert.Contains("Title/start \"TOUCH TO START\"", Game.Screen());
 
             Game.Click();
@@ -56,7 +51,6 @@ public class TitleTests
         {
             Environment.SetEnvironmentVariable("UNITY_HOSTS", hosts);
             server.Stop();
-            Directory.Delete(data, true);
         }
     }
 }

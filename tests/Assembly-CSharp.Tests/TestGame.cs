@@ -1,0 +1,19 @@
+using System.IO;
+using UnityEngine.SceneManagement;
+
+// Starts the game as the player builds it, at the scene a test plays (as the editor plays a
+// scene), in one data folder that is emptied first: src keeps the first persistentDataPath in
+// its statics, as one Unity session would.
+static class TestGame
+{
+    public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "assembly-csharp-tests");
+
+    public static void Play(string scene)
+    {
+        if (Directory.Exists(DataFolder))
+            Directory.Delete(DataFolder, true);
+        Game.Setup(DataFolder);
+        SceneManager.LoadScene(scene);
+        Game.Frames(1);
+    }
+}
