@@ -4,7 +4,8 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 
-public static class Scenes
+// Partial: each scene group has its own file (Scenes.<group>.cs) and a line in Register.
+public static partial class Scenes
 {
     static GameObject s_MessageBox;
 
@@ -19,7 +20,18 @@ public static class Scenes
     static void Title()
     {
         new GameObject("Main Camera").AddComponent<Camera>();
+        GlobalManager(CGlobalManager.Page.Menu);
 
+        var title = new GameObject("Title").AddComponent<CTitleManager>();
+        title.start = Label(title.gameObject, "start", "TOUCH TO START");
+        title.connecting = Label(title.gameObject, "connecting", "CONNECTING...");
+        title.connecting.SetActive(false);
+    }
+
+    // The global manager with its managers. Every scene holds one, as the editor plays any scene:
+    // the first to wake stays (DontDestroyOnLoad) and later copies destroy themselves.
+    static CGlobalManager GlobalManager(CGlobalManager.Page page)
+    {
         var global = new GameObject("GlobalManager");
         var manager = global.AddComponent<CGlobalManager>();
         manager.SaveManager = Child(global, "SaveManager").AddComponent<CSaveManager>();
@@ -60,12 +72,8 @@ public static class Scenes
 
         var team = Child(global, "BattleParam").AddComponent<CB_TeamDataBehaviour>();
         ((CGlobalManager.CBattleScene)Serialized(manager, "battle")).BattleParam.teamData = new[] { team };
-        manager.page = CGlobalManager.Page.Menu;
-
-        var title = new GameObject("Title").AddComponent<CTitleManager>();
-        title.start = Label(title.gameObject, "start", "TOUCH TO START");
-        title.connecting = Label(title.gameObject, "connecting", "CONNECTING...");
-        title.connecting.SetActive(false);
+        manager.page = page;
+        return manager;
     }
 
     // The message box (CUI_MessageBox): its text, the OK / YES / NO buttons and the animator.
