@@ -13,7 +13,8 @@ using YamlDotNet.Serialization;
 
 public static class Data
 {
-    // Each database id, read from Assets/Resources/<id>.yaml (no file: no rows). The file is the
+    // Each database id, read from Assets/Resources/<id>.yaml and <id>.<part>.yaml, one TextAsset
+    // each in m_Data (in name order; no file: no rows). A file is the
     // list message in its YAML form: UnitList, ActionList, LevelList, BuffList,
     // ActionAnimationList, ItemList, RecipeList, ChapterList, PackageList.
     public static void Import()
@@ -34,9 +35,10 @@ public static class Data
         var database = ScriptableObject.CreateInstance<TDatabase>();
         database.name = id;
         var assets = new List<TextAsset>();
-        string file = Path.Combine(EngineHost.ResourcesFolder, id + ".yaml");
-        if (File.Exists(file))
-            assets.Add(EngineHost.NewTextAsset(id, ToProtobuf<TList>(File.ReadAllText(file))));
+        var files = new List<string>(Directory.GetFiles(EngineHost.ResourcesFolder, id + ".*yaml"));
+        files.Sort(StringComparer.Ordinal);
+        foreach (string file in files)
+            assets.Add(EngineHost.NewTextAsset(Path.GetFileNameWithoutExtension(file), ToProtobuf<TList>(File.ReadAllText(file))));
         typeof(TDatabase).GetField("m_Data").SetValue(database, assets);
         EngineHost.RegisterAsset(id, database);
     }
