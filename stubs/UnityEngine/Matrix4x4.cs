@@ -68,31 +68,6 @@ namespace UnityEngine
         }
 
         // OpenGL-style projections, as Unity's.
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float cot = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-            float depth = zNear - zFar;
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = cot / aspect;
-            m.m11 = cot;
-            m.m22 = (zFar + zNear) / depth;
-            m.m23 = 2f * zFar * zNear / depth;
-            m.m32 = -1f;
-            return m;
-        }
-
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = 2f / (right - left);
-            m.m11 = 2f / (top - bottom);
-            m.m22 = -2f / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left);
-            m.m13 = -(top + bottom) / (top - bottom);
-            m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
-
         // The zero matrix when not invertible, as Unity.
         public Matrix4x4 inverse
         {
@@ -138,14 +113,6 @@ namespace UnityEngine
             float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
             float w = 1f / (m30 * point.x + m31 * point.y + m32 * point.z + m33);
             return new Vector3(x * w, y * w, z * w);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            return new Vector3(
-                m00 * point.x + m01 * point.y + m02 * point.z + m03,
-                m10 * point.x + m11 * point.y + m12 * point.z + m13,
-                m20 * point.x + m21 * point.y + m22 * point.z + m23);
         }
 
         public Vector3 MultiplyVector(Vector3 vector)

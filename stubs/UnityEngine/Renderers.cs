@@ -138,7 +138,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
 
         public void SetPositions(Vector3[] positions)
         {
