@@ -14,6 +14,8 @@ public static partial class Scenes
         s_MessageBox = MessageBoxPrefab();
         EngineHost.RegisterScene("Title", Title);
         EngineHost.RegisterScene("InterScene", () => { });
+        BattlePrefabs();
+        EngineHost.RegisterScene("Battle_c00", Battle);
     }
 
     // The first scene: the global manager with its managers, and the title.

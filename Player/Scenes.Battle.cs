@@ -1,0 +1,264 @@
+// The battle stand-ins: the level's battle scene, "BattleResult", the victory scene, the battle prefabs, unit assets and settings.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CMath;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    static readonly string[] s_Units = { "c0001", "c0002", "c0003", "c0004", "e0001" };
+    static readonly string[] s_Cards = { "_Card_sw001v1", "_Card_bw001v1", "_Card_bk001v1", "_Card_wd001v1", "_Card_en001v1" };
+    static readonly string[] s_Classes = { "Sword", "Bow", "Book", "Wand" };
+    static GameObject s_CostView, s_WeaponView, s_ClassShield, s_UnitThumb;
+
+    // The battle's prefabs and assets: unit prefabs and unit assets, card icons, the battle system,
+    // the field unit root, the action node views, the hit effect, the buff icons and the settings.
+    static void BattlePrefabs()
+    {
+        foreach (string id in s_Units)
+        {
+            EngineHost.RegisterAsset("_unit_" + id, UnitPrefab("_unit_" + id));
+            var asset = Named(ScriptableObject.CreateInstance<CB_UnitAsset>(), "_ua_" + id);
+            asset.QuadThumb = asset.CircleThumb = asset.TallThumb = asset.ShortThumb = asset.LargeThumb = Named(new Sprite(), "_thumb_" + id);
+            asset.UnitNameSprite = ScriptableObject.CreateInstance<CLocalizationSprite>();
+            asset.SoundBoard = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
+            asset.FullImageAssetId = "_full_" + id;
+            EngineHost.RegisterAsset(asset.name, asset);
+            EngineHost.RegisterAsset(asset.FullImageAssetId, Named(new Sprite(), asset.FullImageAssetId));
+        }
+        foreach (string card in s_Cards)
+            EngineHost.RegisterAsset("_icon" + card, Named(new Sprite(), "_icon" + card));
+
+        s_CostView = Prefab<CB_CostView>("CostView").gameObject;
+        s_ClassShield = Prefab<CClassShield>("ClassShield").gameObject;
+        var thumb = Prefab<CUnitThumbView>("UnitThumb");
+        thumb.ClassShieldPerfab = s_ClassShield;
+        s_UnitThumb = thumb.gameObject;
+        var weapon = EngineHost.NewPrefab("WeaponView").AddComponent<CB_WeaponView_Sprite>();
+        typeof(CB_WeaponView).GetField("CostViewPerfab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(weapon, s_CostView);
+        s_WeaponView = Wire(weapon).gameObject;
+
+        EngineHost.RegisterAsset("_BattleSystem", Prefab<CB_Manager>("_BattleSystem").gameObject);
+        var hud = Prefab<CBFI_HUD>("_fi_FieldUnitRoot");
+        hud.hudBase.gameObject.AddComponent<CGeo2D_Cricle>();
+        hud.hudBaseF.gameObject.AddComponent<CGeo2D_Cricle>();
+        EngineHost.RegisterAsset("_fi_FieldUnitRoot", hud.gameObject);
+        EngineHost.RegisterAsset("_st_battle", Named(ScriptableObject.CreateInstance<CB_Setting>(), "_st_battle"));
+    }
+
+    // A unit model: the view references, the animation helper and its animator, the bone
+    // hierarchy the hierarchy helper looks parts up in, and a renderer.
+    static GameObject UnitPrefab(string id)
+    {
+        var prefab = EngineHost.NewPrefab(id);
+        prefab.AddComponent<Animator>();
+        prefab.AddComponent<CB_AnimationHelper>().animator = prefab.GetComponent<Animator>();
+        prefab.AddComponent<C4_CharGraphicsController>();
+        prefab.AddComponent<CB_HierarchyHelper>();
+        Child(prefab, "Mesh").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+        prefab.AddComponent<CB_UnitViewRef>();
+        return prefab;
+    }
+
+    // The battle scene of a level: the global manager holding the player team (as the editor
+    // plays it), the cameras, the field with its formation and wave areas, and the battle UI.
+    static void Battle()
+    {
+        var global = GlobalManager(CGlobalManager.Page.Battle);
+        var battle = (CGlobalManager.CBattleScene)Serialized(global, "battle");
+        battle.BattleParam.levelId = "_Stage_c00s01n";
+        battle.BattleParam.teamData[0].teamData = new CB_TeamData { m_teamName = EB_Team.Player1 };
+        foreach (string id in new[] { "c0001", "c0004" })
+            battle.BattleParam.teamData[0].teamData.m_unit.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + id, m_level = 5 });
+
+        var rig = new GameObject("BattleCamera").AddComponent<CB_Camera>();
+        rig.m_cameraTarget = Child(rig.gameObject, "Target").transform;
+        rig.m_cameraTransfrom = Child(rig.gameObject, "Main Camera").transform;
+        rig.mainCamera = rig.m_cameraTransfrom.gameObject.AddComponent<Camera>();
+        rig.m_cameraPos0 = new Vector3(0, 10, -10);
+        rig.m_cameraPosUp = new Vector3(0, 14, -14);
+        rig.m_cameraPosDown = new Vector3(0, 6, -6);
+        rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(-10, -10, 20, 20);
+        var uiCamera = new GameObject("UICamera").AddComponent<CBUI_Camera>();
+        uiCamera.mainCamera = uiCamera.gameObject.AddComponent<Camera>();
+        uiCamera.mainCamera.orthographic = true;
+
+        var field = new GameObject("Field").AddComponent<CBS_Manager>();
+        field.m_fieldMarker = field.gameObject.AddComponent<CBS_FieldMarker>();
+        var data = field.m_fieldMarker.fieldData = ScriptableObject.CreateInstance<CBS_FieldData>();
+        data.m_area_OBB.Add(new CBS_FieldAreaData_OBB { Id = "Field", AreaUsage = CBS_FieldAreaData.EAreaUsage.FIELD, Size = new CGridVector(24, 24) });
+        data.m_area_OBB.Add(new CBS_FieldAreaData_OBB { Id = "W1", AreaUsage = CBS_FieldAreaData.EAreaUsage.GAME, Position = new CGridVector(6, 0), Size = new CGridVector(6, 8) });
+        data.m_area_OBB.Add(new CBS_FieldAreaData_OBB { Id = "W2", AreaUsage = CBS_FieldAreaData.EAreaUsage.GAME, Position = new CGridVector(8, 0), Size = new CGridVector(4, 6) });
+        var formation = new CB_FormationSet { name = "1" };
+        for (int i = 0; i < 2; i++)
+        {
+            var marker = Child(field.gameObject, "Marker" + i).AddComponent<CBS_Marker>();
+            marker.m_team = EB_Team.Player1;
+            marker.m_markerType = EBS_MarkerType.UNIT;
+            marker.m_position = new CGridVector(-6, i * 4 - 2);
+            marker.m_sceneUnitData = new CBS_SceneUnitData { m_unitIndex = i, m_behaviourType = CB_UnitView.BehaviourType.MANUAL, m_behaviourParam = new CSON() };
+            formation.m_unitMarkers.Add(marker);
+        }
+        field.formation.Add(formation);
+
+        BattleUI();
+    }
+
+    // The battle UI singletons with their serialized parts.
+    static void BattleUI()
+    {
+        var ui = new GameObject("BattleUI");
+        var manager = Child(ui, "Manager").AddComponent<CBUI_Manager>();
+        manager.m_SceneControlArea = manager.m_ViewControlArea = new Rect(-10000, -10000, 20000, 20000);
+        var deck = manager.reference.DeckCount = Child(manager.gameObject, "DeckCount").AddComponent<CBUI_DeckCount>();
+        foreach (string c in s_Classes)
+        {
+            var count = Wire(Child(deck.gameObject, c).AddComponent<CBUI_DeckCount_Class>());
+            count.Class = c;
+            deck.ClassCount.Add(count);
+        }
+        var thumb = manager.reference.BigThumb = Child(ui, "BigThumb").AddComponent<CBUI_BigThumbInfo>();
+        thumb.ClassShieldPerfab = s_ClassShield;
+        thumb.UnitThumbPerfab = s_UnitThumb;
+        Wire(thumb);
+        Serialize(thumb.SkillCard, "weaponViewPrefab", s_WeaponView);
+        Wire(manager);
+        manager.tutorial = new CBUI_Tutorial[0];
+        manager.reference.VictoryStamp.enabled = false;
+        manager.reference.VictoryStamp.gameObject.SetActive(false);
+        manager.reference.Victory.gameObject.SetActive(false);
+
+        var selection = Child(ui, "ActionSelection").AddComponent<CBUI_ActionSelection>();
+        var bar = selection.m_cardBar = Child(ui, "CardBar").AddComponent<CBUI_CardBar>();
+        bar.CardCountPos = new Transform[10];
+        for (int i = 0; i < bar.CardCountPos.Length; i++)
+            bar.CardCountPos[i] = Child(bar.gameObject, "CardCount" + i).transform;
+        bar.CardSet = Child(bar.gameObject, "CardSet").transform;
+        var card = Child(bar.CardSet.gameObject, "Card").AddComponent<CBUI_Card>();
+        Serialize(card, "weaponViewPrefab", s_WeaponView);
+        card.gameObject.AddComponent<BoxCollider>();
+        bar.m_cards.Add(Wire(card));
+        Wire(bar);
+        selection.m_waitBtn = Child(ui, "WaitBtn").AddComponent<CBUI_WaitBtn>();
+        selection.m_waitBtn.CostView = s_CostView;
+        selection.bigThumbInfo = thumb;
+        selection.reference.MoveConfirm = Child(ui, "MoveConfirm").AddComponent<CBUI_ActionSelection_MoveConfrim>();
+        selection.reference.MoveConfirm.CostViewPrefab = s_CostView;
+        selection.reference.MoveConfirm.gameObject.AddComponent<BoxCollider>();
+        Wire(selection.m_waitBtn);
+        Wire(selection.reference.MoveConfirm);
+        Wire(selection);
+
+        var move = Child(ui, "MoveBtn").AddComponent<CBUI_MoveBtn>();
+        move.CostViewPrefab = s_CostView;
+        move.gameObject.AddComponent<BoxCollider>();
+        var bin = Child(ui, "RubbishBin").AddComponent<CBUI_RubbishBin>();
+        bin.CostViewPrefab = s_CostView;
+        bin.gameObject.AddComponent<BoxCollider>();
+        var queue = Child(ui, "UnitQueue").AddComponent<CBUI_UnitQueue>();
+        Serialize(queue, "UnitQueueElementTemplate", Prefab<CBUI_UnitQueueElement>("UnitQueueElement").gameObject);
+        Wire(move);
+        Wire(bin);
+        Wire(queue);
+        Wire(Child(ui, "CostMeter").AddComponent<CBUI_CostMeter>());
+        Wire(Child(ui, "Menu").AddComponent<CBUI_Menu>());
+        Wire(Child(ui, "ErrorMessage").AddComponent<CBUI_ErrorMessage>());
+        Wire(Child(ui, "ViewControl").AddComponent<CBUI_ViewControl>());
+        Wire(Child(ui, "EnemyMovingPanel").AddComponent<CBUI_EnemyMovingPanel>());
+        Wire(Child(ui, "BGM").AddComponent<CB_BGMControl>());
+        Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
+        Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
+        Wire(Child(ui, "EnviromentGraphics").AddComponent<CALDAREX.C4_EnviromentGraphicsManager>());
+    }
+
+    // A prefab holding T, its serialized parts filled.
+    static T Prefab<T>(string name) where T : Component
+    {
+        return Wire(EngineHost.NewPrefab(name).AddComponent<T>());
+    }
+
+    static T Named<T>(T asset, string name) where T : UnityEngine.Object
+    {
+        asset.name = name;
+        return asset;
+    }
+
+    static readonly MethodInfo s_AddComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
+
+    // Fills each unset serialized reference of c (and of the serializable classes it holds) as a
+    // scene stand-in has it, blank: a child named after the field holding the component (its own
+    // references filled in turn), a child object, or a blank asset. Lists are left as they are.
+    static T Wire<T>(T c, int depth = 0) where T : Component
+    {
+        WireFields(c, c.gameObject, depth);
+        return c;
+    }
+
+    static void WireFields(object target, GameObject go, int depth)
+    {
+        for (Type t = target.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+        {
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
+                    continue;
+                object value = f.GetValue(target);
+                Type type = f.FieldType;
+                Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+                if (element != null && typeof(UnityEngine.Object).IsAssignableFrom(element) && (value == null || ((System.Collections.IList)value).Count == 0) && depth < 3)
+                {
+                    // Eight blank elements: as many as the longest enum a list is indexed by.
+                    var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+                    for (int i = 0; i < 8; i++)
+                        list.Add(Blank(go, f.Name + i, element, depth));
+                    if (type.IsArray)
+                    {
+                        var array = Array.CreateInstance(element, 8);
+                        list.CopyTo(array, 0);
+                        list = array;
+                    }
+                    f.SetValue(target, list);
+                }
+                else if (value != null && !(value is UnityEngine.Object) && type.IsClass && type.GetCustomAttribute<SerializableAttribute>() != null)
+                    WireFields(value, go, depth);
+                else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && (UnityEngine.Object)value == null && depth < 3)
+                {
+                    object blank = Blank(go, f.Name, type, depth);
+                    if (blank != null)
+                        f.SetValue(target, blank);
+                }
+            }
+        }
+    }
+
+    static object Blank(GameObject parent, string name, Type type, int depth)
+    {
+        if (type == typeof(GameObject))
+            return Child(parent, name);
+        if (type == typeof(Transform))
+            return Child(parent, name).transform;
+        if (type == typeof(Material))
+            return new Material((Shader)null);
+        if (type == typeof(Sprite))
+            return new Sprite();
+        if (type == typeof(TMPro.TMP_Text))
+            type = typeof(TMPro.TextMeshPro);
+        if (type.IsAbstract)
+            return null;
+        if (typeof(ScriptableObject).IsAssignableFrom(type))
+            return typeof(ScriptableObject).GetMethod("CreateInstance").MakeGenericMethod(type).Invoke(null, null);
+        if (!typeof(Component).IsAssignableFrom(type))
+            return null;
+        var go = Child(parent, name);
+        if (typeof(CGeo2D).IsAssignableFrom(type) || type == typeof(MeshRenderer))
+        {
+            go.AddComponent<MeshFilter>();
+            if (type != typeof(MeshRenderer))
+                go.AddComponent<MeshRenderer>();
+        }
+        var c = (Component)s_AddComponent.MakeGenericMethod(type).Invoke(go, null);
+        return Wire(c, depth + 1);
+    }
+}
