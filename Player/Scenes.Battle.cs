@@ -11,7 +11,7 @@ public static partial class Scenes
     static readonly string[] s_Units = { "c0001", "c0002", "c0003", "c0004", "e0001" };
     static readonly string[] s_Cards = { "_Card_sw001v1", "_Card_bw001v1", "_Card_bk001v1", "_Card_wd001v1", "_Card_en001v1" };
     static readonly string[] s_Classes = { "Sword", "Bow", "Book", "Wand" };
-    static GameObject s_CostView, s_WeaponView, s_ClassShield, s_UnitThumb;
+    static GameObject s_CostView, s_WeaponView, s_WeaponDiscription, s_ClassShield, s_UnitThumb;
 
     // The battle's prefabs and assets: unit prefabs and unit assets, card icons, the battle system,
     // the field unit root, the action node views, the hit effect, the buff icons and the settings.
@@ -39,12 +39,22 @@ public static partial class Scenes
         var weapon = EngineHost.NewPrefab("WeaponView").AddComponent<CB_WeaponView_Sprite>();
         typeof(CB_WeaponView).GetField("CostViewPerfab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(weapon, s_CostView);
         s_WeaponView = Wire(weapon).gameObject;
+        var discription = EngineHost.NewPrefab("WeaponDiscription").AddComponent<CWeaponDiscription>();
+        discription.WeaponViewPrefab = s_WeaponView;
+        s_WeaponDiscription = Wire(discription).gameObject;
 
         EngineHost.RegisterAsset("_BattleSystem", Prefab<CB_Manager>("_BattleSystem").gameObject);
-        var hud = Prefab<CBFI_HUD>("_fi_FieldUnitRoot");
+        var hud = EngineHost.NewPrefab("_fi_FieldUnitRoot").AddComponent<CBFI_HUD>();
+        hud.ClickCollider = hud.gameObject.AddComponent<CapsuleCollider>();
+        Wire(hud);
         hud.hudBase.gameObject.AddComponent<CGeo2D_Cricle>();
         hud.hudBaseF.gameObject.AddComponent<CGeo2D_Cricle>();
         EngineHost.RegisterAsset("_fi_FieldUnitRoot", hud.gameObject);
+        EngineHost.RegisterAsset("_anv_circle", Prefab<CB_ANV_Circle>("_anv_circle").gameObject);
+        EngineHost.RegisterAsset("_anv_line", Prefab<CB_ANV_Line>("_anv_line").gameObject);
+        EngineHost.RegisterAsset("_anv_single", Prefab<CB_ANV_Single>("_anv_single").gameObject);
+        EngineHost.RegisterAsset("_effect_HitEffect", Prefab<CBUI_HitDamageEffect>("_effect_HitEffect").gameObject);
+        EngineHost.RegisterAsset("_sprite_BuffIcon", Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon"));
         EngineHost.RegisterAsset("_st_battle", Named(ScriptableObject.CreateInstance<CB_Setting>(), "_st_battle"));
     }
 
@@ -58,6 +68,8 @@ public static partial class Scenes
         prefab.AddComponent<C4_CharGraphicsController>();
         prefab.AddComponent<CB_HierarchyHelper>();
         Child(prefab, "Mesh").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+        Child(prefab, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>().shadowXZCenter = prefab.transform;
+        Child(prefab, "Sequences").AddComponent<C4_CharAnimationSequenceManager>();
         prefab.AddComponent<CB_UnitViewRef>();
         return prefab;
     }
@@ -70,7 +82,7 @@ public static partial class Scenes
         var battle = (CGlobalManager.CBattleScene)Serialized(global, "battle");
         battle.BattleParam.levelId = "_Stage_c00s01n";
         battle.BattleParam.teamData[0].teamData = new CB_TeamData { m_teamName = EB_Team.Player1 };
-        foreach (string id in new[] { "c0001", "c0004" })
+        foreach (string id in new[] { "c0001", "c0002" })
             battle.BattleParam.teamData[0].teamData.m_unit.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + id, m_level = 5 });
 
         var rig = new GameObject("BattleCamera").AddComponent<CB_Camera>();
@@ -126,6 +138,7 @@ public static partial class Scenes
         Serialize(thumb.SkillCard, "weaponViewPrefab", s_WeaponView);
         Wire(manager);
         manager.tutorial = new CBUI_Tutorial[0];
+        manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;
         manager.reference.VictoryStamp.enabled = false;
         manager.reference.VictoryStamp.gameObject.SetActive(false);
         manager.reference.Victory.gameObject.SetActive(false);
@@ -148,7 +161,7 @@ public static partial class Scenes
         selection.reference.MoveConfirm.CostViewPrefab = s_CostView;
         selection.reference.MoveConfirm.gameObject.AddComponent<BoxCollider>();
         Wire(selection.m_waitBtn);
-        Wire(selection.reference.MoveConfirm);
+        Wire(selection.reference.MoveConfirm).gameObject.SetActive(false);
         Wire(selection);
 
         var move = Child(ui, "MoveBtn").AddComponent<CBUI_MoveBtn>();
@@ -258,6 +271,8 @@ public static partial class Scenes
             if (type != typeof(MeshRenderer))
                 go.AddComponent<MeshRenderer>();
         }
+        if (type == typeof(CUI_Button))
+            go.AddComponent<BoxCollider>();
         var c = (Component)s_AddComponent.MakeGenericMethod(type).Invoke(go, null);
         return Wire(c, depth + 1);
     }
