@@ -14,6 +14,9 @@ public static partial class Scenes
         s_MessageBox = MessageBoxPrefab();
         EngineHost.RegisterScene("Title", Title);
         EngineHost.RegisterScene("InterScene", () => { });
+        LobbyPrefabs();
+        EngineHost.RegisterScene("Lobby", Lobby);
+        EngineHost.RegisterScene("WeaponStoreA_001 v7", WeaponStore);
     }
 
     // The first scene: the global manager with its managers, and the title.
