@@ -19,6 +19,7 @@ public class CB_ChapterStageData : IExtensible
         m_win = new List<string>();
         m_lose = new List<string>();
         m_extraTarget = new List<string>();
+        m_teamLevel = 1;
     }
 
     // ID.
