@@ -16,6 +16,9 @@ public static partial class Scenes
         EngineHost.RegisterScene("InterScene", () => { });
         BattlePrefabs();
         EngineHost.RegisterScene("Battle_c00", Battle);
+        LobbyPrefabs();
+        EngineHost.RegisterScene("Lobby", Lobby);
+        EngineHost.RegisterScene("WeaponStoreA_001 v7", WeaponStore);
     }
 
     // The first scene: the global manager with its managers, and the title.
