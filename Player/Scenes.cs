@@ -1,4 +1,5 @@
 // The scene and prefab stand-ins: the objects each scene holds that the code looks up or has serialized, with blank art.
+using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -14,6 +15,9 @@ public static partial class Scenes
         s_MessageBox = MessageBoxPrefab();
         EngineHost.RegisterScene("Title", Title);
         EngineHost.RegisterScene("InterScene", () => { });
+        LotteryAssets();
+        EngineHost.RegisterScene("LotteryCharacterPage", LotteryCharacterPage);
+        EngineHost.RegisterScene("LotteryWeaponPage", LotteryWeaponPage);
     }
 
     // The first scene: the global manager with its managers, and the title.
@@ -115,8 +119,12 @@ public static partial class Scenes
         return Field(target, field).GetValue(target);
     }
 
+    // Private fields of base classes too (as the inspector shows them).
     static FieldInfo Field(object target, string field)
     {
-        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        Type type = target.GetType();
+        while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+            type = type.BaseType;
+        return type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
     }
 }
