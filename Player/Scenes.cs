@@ -1,5 +1,4 @@
 // The scene and prefab stand-ins: the objects each scene holds that the code looks up or has serialized, with blank art.
-using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -119,12 +118,8 @@ public static partial class Scenes
         return Field(target, field).GetValue(target);
     }
 
-    // Private fields of base classes too (as the inspector shows them).
     static FieldInfo Field(object target, string field)
     {
-        Type type = target.GetType();
-        while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-            type = type.BaseType;
-        return type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
     }
 }
