@@ -18,7 +18,7 @@ public static partial class Scenes
             package.m_object = asset;
             EngineHost.RegisterAsset("_ua_" + unit, package);
         }
-        // Each model one unit tall, so the reveal's fit scale is 30 / (2 x 1) = 15.
+        // Each model one unit tall (the reveal scales it to fit).
         foreach (string weapon in new[] { "sword", "bow", "book", "wand" })
         {
             var model = EngineHost.NewPrefab("_wp_" + weapon);

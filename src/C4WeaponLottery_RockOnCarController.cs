@@ -55,6 +55,7 @@ public class C4WeaponLottery_RockOnCarController : C4WeaponLottery_AbstractTensi
     // Use this for initialization
     void Start()
     {
+        base.Start();
     }
 
     // Update is called once per frame
