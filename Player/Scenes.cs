@@ -19,6 +19,9 @@ public static partial class Scenes
         LobbyPrefabs();
         EngineHost.RegisterScene("Lobby", Lobby);
         EngineHost.RegisterScene("WeaponStoreA_001 v7", WeaponStore);
+        LotteryAssets();
+        EngineHost.RegisterScene("LotteryCharacterPage", LotteryCharacterPage);
+        EngineHost.RegisterScene("LotteryWeaponPage", LotteryWeaponPage);
     }
 
     // The first scene: the global manager with its managers, and the title.
