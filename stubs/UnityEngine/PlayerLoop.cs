@@ -515,7 +515,7 @@ namespace UnityEngine
             s_StartQueue.Clear();
             foreach (var mb in queue)
             {
-                if (mb.m_Destroyed)
+                if (mb.m_Destroyed || DestroyDue(mb))
                     continue;
                 if (!mb.m_EnabledState)
                 {
@@ -528,6 +528,22 @@ namespace UnityEngine
                 if (routine != null)
                     StartCoroutine(mb, routine, null);
             }
+        }
+
+        // Unity runs no Start on what a Destroy without delay has doomed (a copy that destroys
+        // itself in Awake).
+        static bool DestroyDue(MonoBehaviour mb)
+        {
+            return s_DestroyQueue.Exists(e => e.Value <= Time.s_Time + 1e-6 && (ReferenceEquals(e.Key, mb)
+                || (e.Key is GameObject && IsUnder(mb.transform, ((GameObject)e.Key).transform))));
+        }
+
+        static bool IsUnder(Transform t, Transform root)
+        {
+            for (; t != null; t = t.m_Parent)
+                if (ReferenceEquals(t, root))
+                    return true;
+            return false;
         }
 
         static void SendToAll(string message)
