@@ -92,8 +92,9 @@ public static class Data
     }
 
     // Level curves are written as their ToString prints them: "value|level ~ value|level" (a
-    // value without a level stands at int.MinValue, which ToString leaves out). CSON members are
-    // skipped here and set by SetParams.
+    // value without a level stands at int.MinValue, which ToString leaves out), and stored after
+    // Precalc, whose end sentinels ToString leaves out too. CSON members are skipped here and set
+    // by SetParams.
     class CurveConverter : IYamlTypeConverter
     {
         public bool Accepts(Type type)
@@ -120,6 +121,7 @@ public static class Data
                 int level = parts.Length > 1 ? int.Parse(parts[1].Trim(), CultureInfo.InvariantCulture) : int.MinValue;
                 setValue.Invoke(curve, new object[] { value, level });
             }
+            type.GetMethod("Precalc").Invoke(curve, null);
             return curve;
         }
 
