@@ -354,10 +354,14 @@ static class MetaGame
         Game.Frames(1);
     }
 
-    public static void Database<TDatabase, TList>(string id, string yaml) where TDatabase : ScriptableObject
+    // One TextAsset per part, as the editor kept several.
+    public static void Database<TDatabase, TList>(string id, params string[] parts) where TDatabase : ScriptableObject
     {
         var database = ScriptableObject.CreateInstance<TDatabase>();
-        typeof(TDatabase).GetField("m_Data").SetValue(database, new List<TextAsset> { EngineHost.NewTextAsset(id, Data.ToProtobuf<TList>(yaml)) });
+        var data = new List<TextAsset>();
+        foreach (string yaml in parts)
+            data.Add(EngineHost.NewTextAsset(id, Data.ToProtobuf<TList>(yaml)));
+        typeof(TDatabase).GetField("m_Data").SetValue(database, data);
         EngineHost.RegisterAsset(id, database);
     }
 
@@ -374,6 +378,7 @@ static class MetaGame
         Forget(typeof(CLocalizationManager), "_lzdb");
         Forget(typeof(CGameSetting), "gamesetting");
         Forget(typeof(CB_Setting), "_instance");
+        CAssetLoader.CleanCache();
     }
 
     static void Forget(Type type, string field)
