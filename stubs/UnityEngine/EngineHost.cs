@@ -137,5 +137,21 @@ namespace UnityEngine
         {
             set { Application.systemLanguage = value; }
         }
+
+        // The device SystemInfo reports (Reset brings back the desktop one).
+        public static void Device(Rendering.GraphicsDeviceType type, string gpuName, int shaderLevel, int systemMemoryMB, int graphicsMemoryMB)
+        {
+            SystemInfo.graphicsDeviceType = type;
+            SystemInfo.graphicsDeviceName = gpuName;
+            SystemInfo.graphicsShaderLevel = shaderLevel;
+            SystemInfo.systemMemorySize = systemMemoryMB;
+            SystemInfo.graphicsMemorySize = graphicsMemoryMB;
+        }
+
+        // Temporary render textures taken (RenderTexture.GetTemporary) and not released yet.
+        public static IList<RenderTexture> TemporaryRenderTextures
+        {
+            get { return RenderTexture.s_Temporary.AsReadOnly(); }
+        }
     }
 }

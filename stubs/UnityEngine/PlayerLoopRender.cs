@@ -25,6 +25,8 @@ namespace UnityEngine
             Shader.ResetState();
             QualitySettings.ResetState();
             Screen.ResetState();
+            SystemInfo.ResetState();
+            RenderTexture.s_Temporary.Clear();
             RenderTexture.active = null;
             GUI.color = Color.white;
             Gizmos.color = Color.white;

@@ -267,13 +267,18 @@ namespace UnityEngine
             rt.depth = depthBuffer;
             rt.format = format;
             rt.antiAliasing = antiAliasing;
+            s_Temporary.Add(rt);
             return rt;
         }
 
         public static void ReleaseTemporary(RenderTexture temp)
         {
+            s_Temporary.Remove(temp);
             if (temp != null && active == temp) active = null;
         }
+
+        // Taken by GetTemporary and not released yet.
+        internal static readonly List<RenderTexture> s_Temporary = new List<RenderTexture>();
 
         public void DiscardContents() { }
         public void DiscardContents(bool discardColor, bool discardDepth) { }

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.QualitySettings, Screen (with Resolution) and SystemInfo: settings are kept, the device is a fixed desktop-class machine.
+// Stands in for UnityEngine.QualitySettings, Screen (with Resolution) and SystemInfo: settings are kept, the device is a desktop-class machine unless the host sets another.
 namespace UnityEngine
 {
     public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
@@ -61,14 +61,19 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Desktop PC"; } }
-        public static string graphicsDeviceName { get { return "Desktop GPU"; } }
-        public static Rendering.GraphicsDeviceType graphicsDeviceType { get { return Rendering.GraphicsDeviceType.Direct3D11; } }
-        public static int graphicsMemorySize { get { return 4096; } }
-        public static int graphicsShaderLevel { get { return 50; } }
+        public static string graphicsDeviceName { get; internal set; } = "Desktop GPU";
+        public static Rendering.GraphicsDeviceType graphicsDeviceType { get; internal set; } = Rendering.GraphicsDeviceType.Direct3D11;
+        public static int graphicsMemorySize { get; internal set; } = 4096;
+        public static int graphicsShaderLevel { get; internal set; } = 50;
         public static int processorCount { get { return 8; } }
-        public static int systemMemorySize { get { return 16384; } }
+        public static int systemMemorySize { get; internal set; } = 16384;
         public static bool supports3DTextures { get { return true; } }
 
         public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
+
+        internal static void ResetState()
+        {
+            EngineHost.Device(Rendering.GraphicsDeviceType.Direct3D11, "Desktop GPU", 50, 16384, 4096);
+        }
     }
 }
