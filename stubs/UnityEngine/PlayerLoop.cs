@@ -509,7 +509,16 @@ namespace UnityEngine
             ProcessDestroys();
         }
 
+        // Behaviours added by a Start are started too, before this frame's Update.
         static void RunStarts()
+        {
+            var waiting = new List<MonoBehaviour>();
+            while (s_StartQueue.Count > 0)
+                RunStarts(waiting);
+            s_StartQueue.AddRange(waiting);
+        }
+
+        static void RunStarts(List<MonoBehaviour> waiting)
         {
             var queue = s_StartQueue.ToArray();
             s_StartQueue.Clear();
@@ -519,7 +528,7 @@ namespace UnityEngine
                     continue;
                 if (!mb.m_EnabledState)
                 {
-                    s_StartQueue.Add(mb);
+                    waiting.Add(mb);
                     continue;
                 }
                 mb.m_StartQueued = false;
