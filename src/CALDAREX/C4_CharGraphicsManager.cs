@@ -51,13 +51,13 @@ namespace CALDAREX
 				return enableSpringBones;
 			}
 			set{
-				// Subscribers are notified before the field changes, so a handler reading
-				// EnableSpringBones still sees the old value.
+				// The field changes before subscribers are notified, so a handler reading
+				// EnableSpringBones sees the new value.
 				if(enableSpringBones!=value){
+					enableSpringBones = value;
 					if(OnEnableSpringBoneChanges != null){
 						OnEnableSpringBoneChanges.Invoke();
 					}
-					enableSpringBones = value;
 				}
 			}
 		}
@@ -186,10 +186,8 @@ namespace CALDAREX
 		}
 		void ReleaseCharShaderBaseColorLut(){
 			
-			// Releasing also forgets the source texture, so after a percentage of zero the texture
-			// must be assigned again before a later percentage brings the LUT back.
-			_charShaderBaseColorLut = null;
-			
+			// The source texture is kept, so the LUT is built whichever of texture and percentage
+			// is set last.
 			if(convertedCharSurfaceColor3DLutTex){
 				DestroyImmediate(convertedCharSurfaceColor3DLutTex);
 			}

@@ -173,8 +173,6 @@ namespace CALDAREX{
 		}
 		void ReleaseEnviShaderBaseColorLut(){
 			
-			_enviShaderBaseColorLut = null;
-			
 			if(convertedEnviSurfaceColor3DLutTex){
 				DestroyImmediate(convertedEnviSurfaceColor3DLutTex);
 			}

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using CALDAREX;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// G11-G21: graphics components as scenes hold them, run through the engine's frames.
+public class GraphicsTests2
+{
+    // Loads a scene made by build (Awake/OnEnable after it, as Unity wires serialized fields
+    // first) and runs its first frame.
+    static void Play(Action build)
+    {
+        EngineHost.Reset(Path.Combine(Path.GetTempPath(), "graphics-tests2"));
+        EngineHost.RegisterScene("Graphics", build);
+        SceneManager.LoadScene("Graphics");
+        EngineHost.Step();
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // The camera rig the environment manager reads the zoom of (Start sets the zoom to 0.3).
+    static CB_Camera CameraRig()
+    {
+        var rig = new GameObject("CameraRig").AddComponent<CB_Camera>();
+        rig.m_cameraTarget = rig.transform;
+        rig.m_cameraTransfrom = Child(rig.gameObject, "Main Camera").transform;
+        rig.mainCamera = rig.m_cameraTransfrom.gameObject.AddComponent<Camera>();
+        return rig;
+    }
+
+    // G11
+    [Fact]
+    public void ShadingGlobalsFollowTheManagersEachFrame()
+    {
+        MeshRenderer shadow = null;
+        Camera camera = null;
+        Play(() =>
+        {
+            camera = CameraRig().mainCamera;
+            camera.gameObject.AddComponent<C4_SetMainCameraClearColorToFogColor>().mainCamera = camera;
+            Scenes.ShadingManagers(new GameObject("Graphics"));
+            var unit = new GameObject("Unit");
+            unit.transform.position = new Vector3(2, 1, 3);
+            var plane = Child(unit, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>();
+            plane.shadowXZCenter = unit.transform;
+            shadow = plane.meshRenderer = plane.gameObject.AddComponent<MeshRenderer>();
+            shadow.enabled = false;
+            new GameObject("Edge").AddComponent<C4_EdgeThicknessPerDeviceAutoAdjustment>().autoAdjustEdgeThickness = true;
+        });
+        EngineHost.Step();
+
+        // Normal shading with outline; circular plane shadow with outline.
+        Assert.Equal(500, Shader.Find("IxriTro/_WeaponStoreCore/Enviroment/Standard").maximumLOD);
+        Assert.Equal(300, Shader.Find("IxriTro/_WeaponStoreCore/Character/Standard(+Outline+Shadow)").maximumLOD);
+        Assert.True(shadow.enabled);
+        Assert.Equal(new Vector3(2, 0, 3), shadow.transform.position);
+        // Zoom 0.3 pushes the fog end from 11 by 0.3 of 20: 1 / (7 - 17).
+        Assert.Equal(-0.1f, Shader.GetGlobalFloat("_GlobalFogParamFinalMul"), 5);
+        Assert.Equal(Color.gray, camera.backgroundColor);
+        Assert.Equal(1f, Shader.GetGlobalFloat("_GlobalEdgeThicknessDPIMultiplier"));
+        Assert.False(Shader.IsKeywordEnabled("globalTintColor_ON"));
+
+        var envi = CSingleton<C4_EnviromentGraphicsManager>.Instance;
+        var chars = CSingleton<C4_CharGraphicsManager>.Instance;
+        envi.globalEffectEnviTintColor = Color.red;
+        envi._ShaderOption = C4_EnviromentGraphicsManager.ShaderOption.ForcedOnlyLightmap;
+        chars.CurrentShadowType = C4_CharGraphicsManager.ShadowType.VertexPlanarStencil;
+        EngineHost.Step();
+        Assert.True(Shader.IsKeywordEnabled("globalTintColor_ON"));
+        Assert.Equal(Color.red, Shader.GetGlobalColor("_GlobalEnviTintColor"));
+        Assert.Equal(100, Shader.Find("IxriTro/_WeaponStoreCore/Enviroment/Standard(+Outline)").maximumLOD);
+        Assert.Equal(500, Shader.Find("Hidden/IxriTro/ScriptingUse/CharacterStandard(+Outline+Shadow)+SelectionEdge").maximumLOD);
+        Assert.False(shadow.enabled);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G11: spring bones follow the developer toggle; the surface LUT set as the per-scene
+    // manager sets it (texture, then percentage) is applied and released.
+    [Fact]
+    public void SpringBonesAndSurfaceLutTakeTheValuesSet()
+    {
+        IxriTro.SpringManager spring = null;
+        Play(() =>
+        {
+            CameraRig();
+            var graphics = new GameObject("Graphics");
+            Scenes.ShadingManagers(graphics);
+            Scenes.LutResources(graphics);
+            spring = new GameObject("Unit").AddComponent<IxriTro.SpringManager>();
+            spring.gameObject.AddComponent<C4_SpringManagerAutoOnOff>().springManager = spring;
+        });
+        var chars = CSingleton<C4_CharGraphicsManager>.Instance;
+        chars.EnableSpringBones = false;
+        Assert.False(spring.enabled);
+        chars.EnableSpringBones = true;
+        Assert.True(spring.enabled);
+
+        Texture2D lut = CSingleton<C4_3DLUTResources>.Instance.Identity3DLutTex;
+        var envi = CSingleton<C4_EnviromentGraphicsManager>.Instance;
+        envi.EnviShaderBaseColorLut = lut;
+        envi.EnviShaderBaseColorLutUsePercentage = 0.5f;
+        chars.CharShaderBaseColorLut = lut;
+        chars.CharShaderBaseColorLutUsePercentage = 1f;
+        Assert.True(Shader.IsKeywordEnabled("globalEnviSurface3DLutColorCorrect_ON"));
+        Assert.True(Shader.IsKeywordEnabled("globalCharSurface3DLutColorCorrect_ON"));
+        Assert.Equal(16, Shader.GetGlobalTexture("_GlobalCharSurface3DLutTex").width);
+        Assert.Equal(15f / 16, Shader.GetGlobalFloat("_GlobalEnviSurface3DLutTex_Scale"));
+        Assert.Equal(1f / 32, Shader.GetGlobalFloat("_GlobalCharSurface3DLutTex_Offset"));
+
+        envi.EnviShaderBaseColorLutUsePercentage = 0f;
+        Assert.False(Shader.IsKeywordEnabled("globalEnviSurface3DLutColorCorrect_ON"));
+        Assert.True(Shader.IsKeywordEnabled("globalCharSurface3DLutColorCorrect_ON"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
