@@ -119,4 +119,50 @@ public class GraphicsTests2
         Assert.True(Shader.IsKeywordEnabled("globalCharSurface3DLutColorCorrect_ON"));
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // G12: a unit as its prefab holds it, near a point light. Selecting it adds the outline draw
+    // once, deselecting removes it; the glow and the tint reach the unit's own materials.
+    [Fact]
+    public void UnitOutlineIsAddedOnceAndGlowAndTintReachItsMaterials()
+    {
+        CB_UnitViewRef unit = null;
+        Renderer body = null;
+        Play(() =>
+        {
+            var graphics = new GameObject("Graphics");
+            Scenes.AdditionalRenders(graphics);
+            Child(graphics, "VertexPointLightManager").AddComponent<C4VertexPointLightManager>();
+            var light = new GameObject("Light").AddComponent<C4VertexPointLight>();
+            light.fullIntensityRadius = 1;
+            light.transform.position = new Vector3(1.5f, 0, 0);
+            unit = new GameObject("Unit").AddComponent<CB_UnitViewRef>();
+            unit.gameObject.AddComponent<C4_CharGraphicsController>();
+            body = Child(unit.gameObject, "Body").AddComponent<SkinnedMeshRenderer>();
+            body.materials = new[] { new Material(Shader.Find("Char")), new Material(Shader.Find("Char")) };
+        });
+        var draws = (System.Collections.IList)typeof(C4CommandBufferAdditionalRender)
+            .GetField("singlePersistenceAdditionalRenderList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(CSingleton<C4CommandBufferAdditionalRender>.Instance);
+
+        unit.Select(true);
+        unit.SetMaxSelectHighlightWidth(2, false);
+        EngineHost.Step(2);
+        var outline = (C4CommandBufferAdditionalRender.AdditionalRender)Assert.Single(draws);
+        Assert.Same(body, outline.renderer);
+        Assert.Equal(6f, outline.material.GetFloat("_HighLightEdgeThickness"));
+        unit.Select(false);
+        EngineHost.Step(2);
+        Assert.Empty(draws);
+
+        // 1.5 from the light: half way down its fall-off, times the half it gives characters.
+        Material[] materials = body.materials;
+        Assert.True(materials[1].IsKeywordEnabled("colorMulAdd_ON"));
+        Assert.Equal(0.25f, materials[1].GetColor("_ColorAdd").r, 5);
+        Assert.Equal(Color.white, materials[1].GetColor("_ColorMul"));
+        unit.SetMulAddColor(new Color(0.5f, 0.5f, 0.5f));
+        EngineHost.Step();
+        Assert.Equal(0.5f, materials[0].GetColor("_ColorMul").g, 5);
+        Assert.Equal(0.75f, materials[0].GetColor("_ColorAdd").g, 5);
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
