@@ -165,4 +165,77 @@ public class GraphicsTests2
         Assert.Equal(0.75f, materials[0].GetColor("_ColorAdd").g, 5);
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // G17: a ribbon along a straight Bezier (evenly spaced handles, so position = 3t along x),
+    // startT 1 and endT 0 spanning t 0..3/4 over 3 segments; the follower sits on the curve.
+    [Fact]
+    public void SplineRibbonHasItsVerticesUvsAndTriangles()
+    {
+        C4SplineTester ribbon = null;
+        Play(() =>
+        {
+            ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
+            Transform[] points = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                points[i] = Child(ribbon.gameObject, "Point" + i).transform;
+                points[i].localPosition = new Vector3(i, 0, 0);
+            }
+            ribbon.startPoint = points[0];
+            ribbon.startPointHandle = points[1];
+            ribbon.endPointHandle = points[2];
+            ribbon.endPoint = points[3];
+            ribbon.colorCurve = new Gradient();
+            ribbon.color = Color.white;
+            ribbon.segmentCount = 3;
+            ribbon.startT = 1;
+            ribbon.endT = 0;
+            ribbon.additionalGOFollow = new GameObject("Follower");
+            ribbon.additionalGOFollowT01 = 0.5f;
+        });
+        Mesh mesh = ribbon.GetComponent<MeshFilter>().sharedMesh;
+
+        // Layer i at t = i/4: x = 3t, half-width 1 - t (the width curve) along the binormal z.
+        Vector3[] vertices = mesh.vertices;
+        Assert.Equal(8, vertices.Length);
+        Assert.Equal(new Vector3(0.75f, 0, 0.75f), vertices[2]);
+        Assert.Equal(new Vector3(2.25f, 0, -0.25f), vertices[7]);
+        // Along the ribbon the UV follows arc length: here t itself.
+        Assert.Equal(new Vector2(1, 0.5f), mesh.uv[5]);
+        Assert.Equal(new[] { 2, 1, 0, 2, 3, 1, 4, 3, 2, 4, 5, 3, 6, 5, 4, 6, 7, 5 }, mesh.triangles);
+        Assert.Equal(new Vector3(1.5f, 0, 0), ribbon.additionalGOFollow.transform.position);
+        Assert.True(ribbon.additionalGOFollow.transform.forward == new Vector3(1, 0, 0));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G18: a scene's inverting surface LUT (a 256x16 strip) at a quarter strength becomes a 16^3
+    // cube blended toward the identity: 0.75 x + 0.25 (1 - x) on each axis; a strip whose width is
+    // not the square of its height is refused.
+    [Fact]
+    public void SurfaceLutStripBecomesABlendedCube()
+    {
+        Play(() =>
+        {
+            CameraRig();
+            var graphics = new GameObject("Graphics");
+            Scenes.ShadingManagers(graphics);
+            Scenes.LutResources(graphics);
+        });
+        Color[] identity = CSingleton<C4_3DLUTResources>.Instance.Identity3DLutTex.GetPixels();
+        var inverted = new Texture2D(256, 16);
+        inverted.SetPixels(Array.ConvertAll(identity, c => new Color(1 - c.r, 1 - c.g, 1 - c.b)));
+        var chars = CSingleton<C4_CharGraphicsManager>.Instance;
+        chars.CharShaderBaseColorLut = inverted;
+        chars.CharShaderBaseColorLutUsePercentage = 0.25f;
+
+        var cube = (Texture3D)Shader.GetGlobalTexture("_GlobalCharSurface3DLutTex");
+        Assert.Equal(16, cube.depth);
+        Color c357 = cube.GetPixels()[3 + 5 * 16 + 7 * 256];
+        Assert.Equal(0.5f * 3 / 15 + 0.25f, c357.r, 5);
+        Assert.Equal(0.5f * 5 / 15 + 0.25f, c357.g, 5);
+        Assert.Equal(0.5f * 7 / 15 + 0.25f, c357.b, 5);
+        Assert.True(C4_3DLUTUtil.ValidDimensions(inverted));
+        Assert.False(C4_3DLUTUtil.ValidDimensions(new Texture2D(256, 15)));
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
