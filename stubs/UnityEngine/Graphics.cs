@@ -22,14 +22,18 @@ namespace UnityEngine
         public static void Vertex3(float x, float y, float z) { }
     }
 
-    // Immediate-mode GUI: nothing is shown, so no button is ever pressed.
+    // Immediate-mode GUI: nothing is shown; a button is pressed in the frame mouse button 0 goes
+    // up over its rect (GUI space: y from the top of the screen).
     public static class GUI
     {
         public static Color color { get; set; } = Color.white;
 
         public static void Box(Rect position, string text) { }
         public static void Label(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
+        public static bool Button(Rect position, string text)
+        {
+            return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
+        }
     }
 
     public static class Gizmos
