@@ -238,4 +238,69 @@ public class GraphicsTests2
         Assert.False(C4_3DLUTUtil.ValidDimensions(new Texture2D(256, 15)));
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // A click at a screen point (y from the bottom): button 0 down in one frame, up in the next.
+    static void ClickAt(float x, float y)
+    {
+        EngineHost.MousePosition = new Vector3(x, y, 0);
+        EngineHost.MouseButton(0, true);
+        EngineHost.Step();
+        EngineHost.MouseButton(0, false);
+        EngineHost.Step();
+    }
+
+    static object Private(object target, string field)
+    {
+        return target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+    }
+
+    // G21: the demo camera's bloom weights, the UV rotation matrix, the orbiting camera after one
+    // second, and the debug page switch wrapping back to the first page.
+    [Fact]
+    public void DebugToolsComputeWeightsMatrixOrbitAndPage()
+    {
+        MinimumFxPro fx = null;
+        CamRotate orbit = null;
+        Renderer quad = null;
+        GameObject[] pages = null;
+        Play(() =>
+        {
+            fx = new GameObject("Main Camera").AddComponent<MinimumFxPro>();
+            fx.gameObject.AddComponent<Camera>();
+            fx.FxProShader = fx.BloomProShader = fx.FxProTapShader = Shader.Find("FxPro");
+            orbit = new GameObject("Orbit").AddComponent<CamRotate>();
+            orbit.target = new GameObject("Target").transform;
+            orbit.speed = 90;
+            orbit.transform.position = new Vector3(0, 0, -10);
+            quad = new GameObject("Quad").AddComponent<MeshRenderer>();
+            quad.material = new Material(Shader.Find("UV"));
+            quad.gameObject.AddComponent<UVRotationLearn>().rotationInDegree = 90;
+            pages = new[] { new GameObject("Page0"), new GameObject("Page1") };
+            new GameObject("Pages").AddComponent<C4GraphicsDebugger_SwithcPage>().pages = Array.ConvertAll(pages,
+                page => new C4GraphicsDebugger_SwithcPage.Page { pageContents = new[] { page } });
+        });
+        EngineHost.Step(59);
+
+        // Softness 1: three weights lerped from 1 to e - 1, scaled to sum to one.
+        Vector4 weights = ((Material)Private(fx, "_BloomProMat")).GetVector("_BloomTexFactors1");
+        float e1 = Mathf.Exp(1) - 1, sum = 1 + (1 + e1) / 2 + e1;
+        Assert.Equal(1 / sum, weights.x, 5);
+        Assert.Equal(e1 / sum, weights.z, 5);
+        // 90 degrees about the UV centre: (1, 0.5) goes to (0.5, 1).
+        Vector4 uv = quad.material.GetMatrix("uvMatrix") * new Vector4(1, 0.5f, 1, 0);
+        Assert.Equal(0.5f, uv.x, 5);
+        Assert.Equal(1f, uv.y, 5);
+        // 60 frames at 90 degrees a second: a quarter turn about the target, still facing it.
+        Assert.True(orbit.transform.position == new Vector3(-10, 0, 0));
+        Assert.True(orbit.transform.forward == new Vector3(1, 0, 0));
+
+        // The switch button sits 400 px from the right edge, 30 to 80 px from the top.
+        ClickAt(Screen.width - 300, Screen.height - 50);
+        Assert.False(pages[0].activeSelf);
+        Assert.True(pages[1].activeSelf);
+        ClickAt(Screen.width - 300, Screen.height - 50);
+        Assert.True(pages[0].activeSelf);
+        Assert.False(pages[1].activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
