@@ -63,6 +63,9 @@ public class CBUI_CardBar : CSingleton<CBUI_CardBar>
             obj.transform.localRotation = Quaternion.identity;
 
             m_cards.Add(obj.GetComponent<CBUI_Card>());
+            // The clone starts blank; it would otherwise keep the first card's action as a second
+            // copy of it.
+            m_cards[i].ReSetUp(unitObj, null);
         }
         for (int i = 0; i < incard.Count; i++)
         {
