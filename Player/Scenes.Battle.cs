@@ -198,11 +198,12 @@ public static partial class Scenes
         return asset;
     }
 
+    static readonly Type[] s_Instanced = { typeof(CB_CostView), typeof(CBUI_Card), typeof(CClassShield), typeof(CItemView), typeof(CUnitThumbView) };
     static readonly MethodInfo s_AddComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
 
     // Fills each unset serialized reference of c (and of the serializable classes it holds) as a
     // scene stand-in has it, blank: a child named after the field holding the component (its own
-    // references filled in turn), a child object, or a blank asset. Lists are left as they are.
+    // references filled in turn), a child object, or a blank asset; an empty list gets eight.
     static T Wire<T>(T c, int depth = 0) where T : Component
     {
         WireFields(c, c.gameObject, depth);
@@ -215,7 +216,9 @@ public static partial class Scenes
         {
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
+                // "_x" fields of the prefab types are caches the code instantiates itself.
+                if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || (f.Name.StartsWith("_") && Array.IndexOf(s_Instanced, f.FieldType) >= 0)
+                    || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
                     continue;
                 object value = f.GetValue(target);
                 Type type = f.FieldType;
