@@ -1,0 +1,240 @@
+using System;
+using System.IO;
+using System.Linq;
+using CALDAREX;
+using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Preset = C4_GraphicsSettingForPlayer.MasterQualityPreset;
+using MSAA = C4_MSAA_Manager.MSAAQuality;
+
+// G1-G10: the graphics layer as the 3D scenes hold it (Scenes.CameraRig + Scenes.Graphics), run
+// through the engine's frames. The desktop stand-in device recommends Standard: 1553x874 (720 to
+// 1080 lines at 3/7 of the 1920x1080 screen), main RT scale 0.8857, 30 FPS, MSAA off, bloom
+// allowed, 4 point lights.
+public class GraphicsTests
+{
+    static C4_GraphicsSettingForPlayer Setting;
+    static Camera Cam;
+
+    static C4GeneralPostProcessFramework Framework { get { return C4_PostProcessManager.Instance.postprocesFrameworkScript; } }
+    static C4WSPostProcessMaterialControl PostMaterial { get { return C4_PostProcessManager.Instance.postprocessMaterialScript; } }
+    static C4PlanarReflectionRender Planar { get { return C4PlanarReflectionRender.Instance; } }
+    static C4BloomDepthRTRenderer Bloom { get { return C4BloomDepthRTRenderer.Instance; } }
+    static C4DynamicResolutionManager DynRes { get { return C4DynamicResolutionManager.Instance; } }
+
+    // A fresh install (empty data folder) playing a 3D scene with what build adds; one frame run.
+    static void Play(Action<Camera> build = null)
+    {
+        if (Directory.Exists(TestGame.DataFolder))
+            Directory.Delete(TestGame.DataFolder, true);
+        Game.Setup(TestGame.DataFolder);
+        EngineHost.RegisterScene("Graphics", () =>
+        {
+            Cam = Scenes.CameraRig().mainCamera;
+            Setting = Scenes.Graphics(Cam);
+            if (build != null)
+                build(Cam);
+        });
+        Reload();
+    }
+
+    static void Reload()
+    {
+        SceneManager.LoadScene("Graphics");
+        Game.Frames(1);
+    }
+
+    // The camera rig settles on its zoom (while it moves, the frame rate is forced to 60).
+    static void Settle()
+    {
+        Game.Frames(40);
+    }
+
+    // The player's own choice, as the graphics page's custom preset sends it.
+    static void Custom(MSAA msaa, int misc = 3, bool cap30 = true)
+    {
+        var preset = ScriptableObject.CreateInstance<C4MasterAbstractGraphicsSettingPreset>();
+        preset.resolution = C4_GraphicsSettingForPlayer.OverallResolutionPreset.Standard;
+        preset.miscQualityPreset = (C4_GraphicsSettingForPlayer.MiscQualityPreset)misc;
+        preset.MSAA = msaa;
+        preset.shouldCap30FPS = cap30;
+        Setting.SetAndSaveToTargetQualityPresetByUI(Preset.Custom, preset);
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // What the main camera renders into once the post-process stack has set it up (OnPreCull),
+    // and the temporary render textures alive then.
+    class RenderProbe : MonoBehaviour
+    {
+        public RenderTexture Target;
+        public RenderTexture[] Live;
+
+        void OnPreRender()
+        {
+            Target = GetComponent<Camera>().targetTexture;
+            Live = EngineHost.TemporaryRenderTextures.ToArray();
+        }
+    }
+
+    static RenderProbe Probe { get { return Cam.GetComponent<RenderProbe>(); } }
+
+    static void AddProbe(Camera camera)
+    {
+        camera.gameObject.AddComponent<RenderProbe>();
+    }
+
+    // An effect on the bloom camera's bloom-only layer (a glow that comes and goes).
+    static GameObject Glow()
+    {
+        var glow = new GameObject("Glow");
+        glow.layer = Scenes.BloomOnlyLayer;
+        glow.AddComponent<MeshRenderer>();
+        return glow;
+    }
+
+    // ---- G1 ----
+
+    // The graphics page as its prefab holds it (one toggle per master preset, named as the
+    // presets), spawned by C4SpawnPrefab_GraphicsSettingForPlayer; each toggle calls
+    // OnMasterPresetToggleTurnOn with its index, as the prefab's toggle events do.
+    static void SettingPage(Camera camera)
+    {
+        var prefab = EngineHost.NewPrefab("GraphicsSettingUI");
+        var ui = prefab.AddComponent<C4GraphicsSettingUIForPlayer>();
+        var toggles = Enum.GetNames(typeof(Preset)).Select(n => Child(prefab, n).AddComponent<Toggle>()).ToArray();
+        ui.fastestPresetToggle = toggles[0];
+        ui.veryFastPresetToggle = toggles[1];
+        ui.fastPresetToggle = toggles[2];
+        ui.standardPresetToggle = toggles[3];
+        ui.highPresetToggle = toggles[4];
+        ui.veryHighPresetToggle = toggles[5];
+        ui.highestPresetToggle = toggles[6];
+        ui.realHighestPresetToggle = toggles[7];
+        ui.customPresetToggle = toggles[8];
+        ui.lockFPSToggle = Child(prefab, "LockFPS").AddComponent<Toggle>();
+        ui.resolutionPresetSlider = Child(prefab, "Resolution").AddComponent<Slider>();
+        ui.MSAAPresetSlider = Child(prefab, "MSAA").AddComponent<Slider>();
+        ui.miscQualityPresetSlider = Child(prefab, "Misc").AddComponent<Slider>();
+        ui.recommendTex = Child(prefab, "Recommended").AddComponent<Text>();
+        ui.customPresetAreablackBlock = Child(prefab, "CustomBlock").AddComponent<Image>();
+        ui.resetToDefaultButton = Child(prefab, "Reset").AddComponent<Button>();
+        new GameObject("SettingPage").AddComponent<C4SpawnPrefab_GraphicsSettingForPlayer>().targetPrefabToSpawn = prefab;
+    }
+
+    const string Page = "SettingPage/GraphicsSettingUI(Clone)/";
+
+    static C4GraphicsSettingUIForPlayer SettingUI()
+    {
+        var ui = UnityEngine.Object.FindObjectOfType<C4GraphicsSettingUIForPlayer>();
+        var names = Enum.GetNames(typeof(Preset));
+        for (int i = 0; i < names.Length; i++)
+        {
+            int index = i;
+            ui.transform.Find(names[i]).GetComponent<Toggle>().onValueChanged.AddListener(on => ui.OnMasterPresetToggleTurnOn(index));
+        }
+        return ui;
+    }
+
+    static bool IsOn(string toggle)
+    {
+        return GameObject.Find("/" + Page + toggle).GetComponent<Toggle>().isOn;
+    }
+
+    // G1
+    [Fact]
+    public void FreshInstallAppliesTheRecommendedPresetAndThePlayersChoiceIsSavedAndReloaded()
+    {
+        Play(SettingPage);
+        SettingUI();
+        Settle();
+        Assert.Equal(3, PlayerPrefs.GetInt("Graphics_MasterPreset"));
+        Assert.Equal(new[] { 1553, 874 }, new[] { Screen.width, Screen.height });
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Equal(0, QualitySettings.vSyncCount);
+        Assert.True(IsOn("Standard"));
+        Assert.False(GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().interactable);
+
+        Assert.True(Game.Click(Page + "VeryHigh"));
+        Assert.Equal(5, PlayerPrefs.GetInt("Graphics_MasterPreset"));
+        Assert.Equal(new[] { 1736, 977 }, new[] { Screen.width, Screen.height });
+        Assert.Equal(0.942857f, Framework.mainRTScale, 5);
+        Assert.Equal(8, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
+        Assert.True(Planar.allowRenderPlanarReflection);
+
+        Reload();
+        Assert.Equal(Preset.VeryHigh, Setting.GetCurrent_MasterQualityPreset());
+        Assert.Equal(0.942857f, Framework.mainRTScale, 5);
+        Assert.True(Planar.allowRenderPlanarReflection);
+        Assert.True(IsOn("VeryHigh"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G1: the recommended preset, a check at a time, the last match winning; the page's label
+    // moves 85 per step from Standard.
+    [Fact]
+    public void RecommendedPresetFollowsTheDeviceLastMatchWinning()
+    {
+        var devices = new (GraphicsDeviceType type, int shader, int mem, int gfx, Preset expected)[]
+        {
+            (GraphicsDeviceType.Direct3D11, 50, 16384, 4096, Preset.Standard),
+            (GraphicsDeviceType.Metal, 50, 4096, 1024, Preset.High),
+            (GraphicsDeviceType.OpenGLES2, 30, 1024, 256, Preset.VeryFast),
+            (GraphicsDeviceType.Vulkan, 45, 512, 256, Preset.VeryFast),
+            (GraphicsDeviceType.Vulkan, 45, 2048, 128, Preset.VeryFast),
+            (GraphicsDeviceType.Metal, 20, 4096, 1024, Preset.Fastest),
+        };
+        foreach (var d in devices)
+        {
+            Play(camera =>
+            {
+                EngineHost.Device(d.type, "GPU", d.shader, d.mem, d.gfx);
+                SettingPage(camera);
+            });
+            Assert.Equal(d.expected, (Preset)PlayerPrefs.GetInt("Graphics_MasterPreset"));
+            Assert.Equal(((int)d.expected - 3) * 85, GameObject.Find("/" + Page + "Recommended").transform.localPosition.x, 3);
+        }
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G1: the custom preset from the page: MSAA x8 is taken as x4, a Mali GPU's x2 too, unlocking
+    // the FPS gives 60, and the custom values come back in the next scene.
+    [Fact]
+    public void CustomPresetCoercesMsaaAndComesBackInTheNextScene()
+    {
+        Play(SettingPage);
+        SettingUI();
+        Settle();
+        Assert.True(Game.Click(Page + "Custom"));
+        Assert.True(GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().interactable);
+        GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().value = 3;
+        Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Assert.Equal(4, PlayerPrefs.GetInt("Graphics_MSAA"));
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.True(Game.Click(Page + "LockFPS"));
+        Assert.Equal(60, Application.targetFrameRate);
+        GameObject.Find("/" + Page + "Misc").GetComponent<Slider>().value = 6;
+
+        Reload();
+        Settle();
+        Assert.Equal(Preset.Custom, Setting.GetCurrent_MasterQualityPreset());
+        Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.Equal(8, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
+
+        Play(camera => EngineHost.Device(GraphicsDeviceType.Vulkan, "Mali-G72", 45, 4096, 1024));
+        Custom(MSAA.X2);
+        Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Custom(MSAA.Off);
+        Assert.Equal(MSAA.Off, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
