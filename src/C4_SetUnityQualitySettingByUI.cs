@@ -35,9 +35,9 @@ public class C4_SetUnityQualitySettingByUI : MonoBehaviour {
                 antiAliasing.value = 0;
                 break;
         }
-        // This reads the raw enum value (1, 2 or 4), but SetBlendWeights writes 2 to the power of
-        // the index, so the two directions use different numbering.
-        blendWeights.value = (int)QualitySettings.blendWeights;
+        // Bone counts 1, 2 and 4 halve to the indices 0, 1 and 2 that SetBlendWeights turns back
+        // into 2 to the power of the index.
+        blendWeights.value = (int)QualitySettings.blendWeights / 2;
         lodBias.value = QualitySettings.lodBias;
     }
 

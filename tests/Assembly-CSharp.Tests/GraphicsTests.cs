@@ -237,4 +237,150 @@ public class GraphicsTests
         Assert.Equal(MSAA.Off, C4_MSAA_Manager.Instance.MSAAQualitySetting);
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // ---- G2 ----
+
+    // The developer panels as a debug canvas holds them (closed): the quality panel's dropdowns
+    // and slider call its handlers, as their inspector events do.
+    static void DeveloperPanels(Camera camera)
+    {
+        var panel = new GameObject("QualityPanel");
+        panel.SetActive(false);
+        var quality = panel.AddComponent<C4_SetUnityQualitySettingByUI>();
+        quality.textureQuality = Child(panel, "TextureQuality").AddComponent<Dropdown>();
+        quality.textureQuality.onValueChanged.AddListener(quality.SetTextureQuality);
+        quality.anisotropicFiltering = Child(panel, "Anisotropic").AddComponent<Dropdown>();
+        quality.anisotropicFiltering.onValueChanged.AddListener(quality.SetAnisotropicTexture);
+        quality.antiAliasing = Child(panel, "AntiAliasing").AddComponent<Dropdown>();
+        quality.antiAliasing.onValueChanged.AddListener(quality.SetAntiAliasing);
+        quality.blendWeights = Child(panel, "BlendWeights").AddComponent<Dropdown>();
+        quality.blendWeights.onValueChanged.AddListener(quality.SetBlendWeights);
+        quality.lodBias = Child(panel, "LodBias").AddComponent<Slider>();
+        quality.lodBias.onValueChanged.AddListener(quality.SetLodBias);
+        panel.AddComponent<C4_SetPostProcessByUI>();
+        panel.AddComponent<C4_SetVertexPointLightByUI>();
+        panel.AddComponent<C4_SetResolution>();
+    }
+
+    static GameObject OpenPanel()
+    {
+        var panel = EngineHost.SceneRoots().First(go => go.name == "QualityPanel");
+        panel.SetActive(true);
+        Game.Frames(1);
+        return panel;
+    }
+
+    static Dropdown Dropdown(string name)
+    {
+        return GameObject.Find("/QualityPanel/" + name).GetComponent<Dropdown>();
+    }
+
+    // G2
+    [Fact]
+    public void DeveloperPanelsShowTheCurrentSettingsAndChangeThem()
+    {
+        Play(DeveloperPanels);
+        var panel = OpenPanel();
+        Assert.Equal(0, Dropdown("AntiAliasing").value);
+        Assert.Equal(0.3f, GameObject.Find("/QualityPanel/LodBias").GetComponent<Slider>().value, 5);
+
+        Dropdown("AntiAliasing").value = 2;
+        Dropdown("TextureQuality").value = 3;
+        panel.GetComponent<C4_SetPostProcessByUI>().SetPlanarReflectionBufferRTDownSample(2.9f);
+        panel.GetComponent<C4_SetVertexPointLightByUI>().SetVertexPointLightCount(5.7f);
+        panel.GetComponent<C4_SetResolution>().SetResolution(2);
+        Game.Frames(1);
+        Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Assert.Equal(4, Framework.MainRT.antiAliasing);
+        Assert.Equal(100, QualitySettings.masterTextureLimit);
+        Assert.Equal(2, Planar.planarReflectionDownSample);
+        Assert.Equal(5, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
+        Assert.Equal(new[] { 1278, 719 }, new[] { Screen.width, Screen.height });
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G2: the blend-weights dropdown writes bone count 2^index; opening the panel shows the
+    // current count at its index and keeps it (one bone from the presets, four as the battle
+    // result forces).
+    [Fact]
+    public void OpeningTheQualityPanelKeepsTheSkinningBoneCount()
+    {
+        Play(DeveloperPanels);
+        Assert.Equal(BlendWeights.OneBone, QualitySettings.blendWeights);
+        OpenPanel();
+        Assert.Equal(BlendWeights.OneBone, QualitySettings.blendWeights);
+
+        Play(DeveloperPanels);
+        Setting.ShouldForceHighestBoneCountForSkinninfBlendWeight = true;
+        Custom(MSAA.Off);
+        Assert.Equal(BlendWeights.FourBones, QualitySettings.blendWeights);
+        OpenPanel();
+        Assert.Equal(2, Dropdown("BlendWeights").value);
+        Assert.Equal(BlendWeights.FourBones, QualitySettings.blendWeights);
+        Dropdown("BlendWeights").value = 1;
+        Assert.Equal(BlendWeights.TwoBones, QualitySettings.blendWeights);
+    }
+
+    // ---- G3 ----
+
+    static void MoveCamera(Vector3 step, int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            CB_Camera.Instance.MoveCenterPoint(CB_Camera.Instance.transform.position + step);
+            Game.Frames(1);
+        }
+    }
+
+    // G3
+    [Fact]
+    public void MovingCameraGets60FpsAndEveryReflectionFrame()
+    {
+        Play();
+        Settle();
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.True(Planar.shouldSkipFrameNow);
+
+        MoveCamera(new Vector3(0.05f, 0, 0), 3);
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.False(Planar.shouldSkipFrameNow);
+
+        Game.Frames(1);
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.True(Planar.shouldSkipFrameNow);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G3: dragging with the left button asks for 60 FPS (reflection still skips frames), moving
+    // the mouse alone or a drift under 0.1 units a second does not; the lottery's flag always does.
+    [Fact]
+    public void DragDriftAndTheAlwaysFlagDecideTheFrameRate()
+    {
+        Play();
+        Settle();
+        EngineHost.MouseButton(0, true);
+        for (int i = 1; i <= 3; i++)
+        {
+            EngineHost.MousePosition = new Vector3(500 + 20 * i, 400, 0);
+            Game.Frames(1);
+        }
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.True(Planar.shouldSkipFrameNow);
+
+        EngineHost.MouseButton(0, false);
+        for (int i = 1; i <= 3; i++)
+        {
+            EngineHost.MousePosition = new Vector3(600 + 20 * i, 400, 0);
+            Game.Frames(1);
+        }
+        Assert.Equal(30, Application.targetFrameRate);
+
+        MoveCamera(new Vector3(0.001f, 0, 0), 3);
+        Assert.Equal(30, Application.targetFrameRate);
+
+        C4_Force60FpsWhenNeeded.Instance.shouldForceAlways60FPS = true;
+        Game.Frames(1);
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
