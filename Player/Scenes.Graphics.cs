@@ -84,8 +84,8 @@ public static partial class Scenes
 
     // Eight presets per list, in enum order (Fastest .. RealHighest), rising in quality: master
     // preset i picks resolution i and misc preset i, MSAA off; resolution i goes from 720 to
-    // 1080 lines and a main RT of 0.8 to 1; misc i allows 2, 4 or 8 point lights, bloom from
-    // Standard and planar reflection from VeryHigh.
+    // 1080 lines and a main RT of 0.8 to 1; misc i allows 2, 4 or 8 point lights, bloom and the
+    // screen copy effects sample from Standard, planar reflection from VeryHigh.
     static C4_GraphicsSettingForPlayer GraphicsSettingForPlayer(GameObject parent)
     {
         var setting = Child(parent, "GraphicsSettingForPlayer").AddComponent<C4_GraphicsSettingForPlayer>();
@@ -110,6 +110,7 @@ public static partial class Scenes
             var misc = ScriptableObject.CreateInstance<C4GraphicsSettingPreset>();
             misc.maxVertexPointLightCount = i < 2 ? 2 : i < 5 ? 4 : 8;
             misc.bloomQualityPreset = i >= 3 ? bloom : null;
+            misc.allowRelyMainRTRender = i >= 3;
             misc.planarReflectionQualityPreset = i >= 5 ? planar : null;
             setting.overallGraphicsQualityPresetList.Add(misc);
         }

@@ -345,6 +345,8 @@ public class C4GeneralPostProcessFramework : MonoBehaviour
         else
         {
             Shader.DisableKeyword("MainRTCopyExist");
+            // Bloom still renders when it is needed, so its textures are released here too.
+            CSingleton<C4BloomDepthRTRenderer>.Instance.ReleaseAllBloomRelatedRT();
         }
 
         // The forced frame lasts one frame only.

@@ -205,8 +205,6 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
     {
         if (!stillHaveAvalibleShockWave())
         {
-            // The queue can still hold ids of waves that already ended on their own, so the
-            // dequeued id may not be the oldest live wave.
             int oldestTime = shockwaveQueueRecord.Dequeue();
             StopCoroutine(runningShockWaves[oldestTime]);
             avalibleShockWaves[oldestTime] = true;
@@ -501,8 +499,10 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
             distortionParams[id] = new Vector4(currentIntensity, currentRadius, currentWidth, aspectRatio);
             yield return null;
         }
-        // The last params stay in distortionParams but are skipped once the slot is free.
+        // The last params stay in distortionParams but are skipped once the slot is free; the
+        // id leaves the queue, so it holds the running waves only.
         avalibleShockWaves[id] = true;
+        shockwaveQueueRecord = new Queue<int>(shockwaveQueueRecord.Where(queued => queued != id));
     }
 
     //Radial Blur   

@@ -383,4 +383,153 @@ public class GraphicsTests
         Assert.Equal(60, Application.targetFrameRate);
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // ---- G4 ----
+
+    // G4
+    [Fact]
+    public void PerSceneSettingReachesTheManagers()
+    {
+        var setting = ScriptableObject.CreateInstance<C4PerSceneSettingScriptableObject>();
+        setting.fogColor = Color.blue;
+        setting.fogEnd = 20;
+        setting.UE4_bloomIntensity = 2;
+        setting.UE4_upsampleAddFactorFromLessBlurrySource = 2;
+        setting.UE4_upsampleAddFactorTintColorFromLessBlurrySource = new Color(1, 0.5f, 0.25f, 1);
+        setting.needThersholdExtractionFromMainRT = true;
+        setting.alwaysNeedPlanarReflection = true;
+        setting.planarReflectionWorldY = -0.5f;
+        setting.globalPointLightIntensityMultiplier = 0.5f;
+        setting.dynamicResolutionFinalMultiplierX = 0.8f;
+        setting.enableCharLOD = false;
+        Play(camera => new GameObject("PerSceneSetting").AddComponent<C4PerSceneSettingManager>().sceneSetting = setting);
+        Game.Frames(1);
+
+        var envi = C4_EnviromentGraphicsManager.Instance;
+        Assert.Equal(new object[] { Color.blue, 20f }, new object[] { envi.globalFogColor, envi.globalFogEnd });
+        Assert.Equal(2, Bloom.bloomIntensity);
+        Assert.Equal(new Color(2, 1, 0.5f, 2), Bloom.UE4_upsampleAddFactorColorFromLessBlurrySource);
+        Assert.True(Bloom.shouldRenderLDR_Extraction_IgnoreQualitySetting);
+        Assert.True(Planar.sceneNeedPlanarReflection);
+        Assert.Equal(-0.5f, Planar.planarWorldYSetting.flipAlongTargetWorldYHeight);
+        Assert.Equal(0.5f, C4VertexPointLightManager.Instance.globalPointLightMultiplier);
+        Assert.Equal(0.8f, DynRes.dynamicResolutionFinalMultiplierX);
+        Assert.False(C4_CharGraphicsManager.Instance.enableCharLOD);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G5 ----
+
+    // An effect whose particle system starts a radial blur (quality x7, 1 s) at the camera's
+    // target, as the battle's effects do.
+    static ParticleSystem RadialBlurEffect()
+    {
+        var effect = new GameObject("RadialBlurEffect");
+        var particles = effect.AddComponent<ParticleSystem>();
+        effect.AddComponent<C4RadialBlurCaller>();
+        return particles;
+    }
+
+    // G5
+    [Fact]
+    public void RadialBlurEffectTurnsThePostProcessOnForItsDuration()
+    {
+        Play(AddProbe);
+        var effect = RadialBlurEffect();
+        Settle();
+        Assert.Null(Probe.Target);
+        Assert.Empty(Probe.Live);
+
+        effect.Play();
+        Game.Frames(10);
+        RenderTexture mainRT = Probe.Target;
+        Assert.Equal(new[] { 1375, 774 }, new[] { mainRT.width, mainRT.height });
+        Assert.Equal(RenderTextureFormat.RGB565, mainRT.format);
+        Assert.Equal(FilterMode.Bilinear, mainRT.filterMode);
+        Assert.Equal(new[] { mainRT }, Probe.Live);
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2")); // x7 capped to the preset's x2
+        Vector4 param = PostMaterial.Mat.GetVector("_RadialBlurParam");
+        Assert.Equal(0.25f, param.x, 3); // the screen centre, times the dynamic resolution floor 0.5
+        Assert.Equal(0.25f, param.y, 3);
+        Assert.Equal(1553f / 874f, param.w, 4);
+        Assert.False(Framework.shouldZPrePass2DUIArea);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+
+        Game.Frames(60);
+        Assert.False(PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2"));
+        Assert.True(Framework.shouldZPrePass2DUIArea);
+        Assert.Null(Probe.Target);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G5: every temporary render texture of a frame is released by its end: the bloom buffers
+    // also when the post process is switched off, and the main RT copy an effect samples, in both
+    // its fast and slow paths.
+    [Fact]
+    public void TemporaryRenderTexturesAreReleasedEachFrame()
+    {
+        Play(AddProbe);
+        Glow();
+        C4_PostProcessManager.Instance.ToggleWholePostProcess(false);
+        Game.Frames(3);
+        Assert.Null(Probe.Target);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+
+        C4_PostProcessManager.Instance.ToggleWholePostProcess(true);
+        var effect = new GameObject("Distortion");
+        effect.AddComponent<MeshRenderer>();
+        effect.AddComponent<C4RelyPreDataRenderer>();
+        Game.Frames(1);
+        Assert.True(Shader.IsKeywordEnabled("MainRTCopyExist"));
+        var copy = (RenderTexture)Shader.GetGlobalTexture("_C4ScreenTexture");
+        Assert.Equal(new[] { Probe.Target.width / 2, Probe.Target.height / 2 }, new[] { copy.width, copy.height });
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Framework.fastIgnoreDepthRenderLast = false;
+        Game.Frames(1);
+        Assert.Equal(Probe.Target, Framework.relyMainRTCopyCamera.targetTexture);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+
+        UnityEngine.Object.Destroy(effect);
+        Game.Frames(1);
+        Assert.False(Shader.IsKeywordEnabled("MainRTCopyExist"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G5: four shock-wave slots; a fifth wave stops the oldest running one (here the second,
+    // after the first ended on its own), and the live waves are packed to the front for the
+    // shader with the keyword for their count.
+    [Fact]
+    public void ShockWaveAllocatorStopsTheOldestRunningWave()
+    {
+        Play();
+        Func<float, float, C4WSPostProcessMaterialControl.ShockWaveDataSet> wave = (intensity, duration) => new C4WSPostProcessMaterialControl.ShockWaveDataSet
+        {
+            intensityCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            radiusCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            widthCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            duration = duration,
+            intensity = intensity,
+            size = 1,
+            width = 1,
+        };
+        Func<float[]> live = () => PostMaterial.Mat.GetVectorArray("_distortionParam").Select(p => p.x).ToArray();
+        var manager = C4_PostProcessManager.Instance;
+        manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(1, 0.1f));
+        Game.Frames(1);
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_VertexShockWaveDistortion"));
+        for (int i = 2; i <= 4; i++)
+            manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(i, 2));
+        Game.Frames(1);
+        Assert.Equal(new float[] { 1, 2, 3, 4 }, live());
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_VertexShockWaveDistortion4"));
+        Game.Frames(10); // the first wave ends
+
+        manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(5, 2));
+        Game.Frames(1);
+        manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(6, 2));
+        Game.Frames(1);
+        Assert.Equal(new float[] { 5, 6, 3, 4 }, live());
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
