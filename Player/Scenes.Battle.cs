@@ -85,14 +85,10 @@ public static partial class Scenes
         foreach (string id in new[] { "c0001", "c0002" })
             battle.BattleParam.teamData[0].teamData.m_unit.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + id, m_level = 5 });
 
-        var rig = new GameObject("BattleCamera").AddComponent<CB_Camera>();
-        rig.m_cameraTarget = Child(rig.gameObject, "Target").transform;
-        rig.m_cameraTransfrom = Child(rig.gameObject, "Main Camera").transform;
-        rig.mainCamera = rig.m_cameraTransfrom.gameObject.AddComponent<Camera>();
-        rig.m_cameraPos0 = new Vector3(0, 10, -10);
-        rig.m_cameraPosUp = new Vector3(0, 14, -14);
-        rig.m_cameraPosDown = new Vector3(0, 6, -6);
+        var rig = CameraRig();
         rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(-10, -10, 20, 20);
+        Graphics(rig.mainCamera);
+        AdditionalRenders(rig.gameObject);
         var uiCamera = new GameObject("UICamera").AddComponent<CBUI_Camera>();
         uiCamera.mainCamera = uiCamera.gameObject.AddComponent<Camera>();
         uiCamera.mainCamera.orthographic = true;
@@ -183,7 +179,6 @@ public static partial class Scenes
         Wire(Child(ui, "BGM").AddComponent<CB_BGMControl>());
         Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
-        Wire(Child(ui, "EnviromentGraphics").AddComponent<CALDAREX.C4_EnviromentGraphicsManager>());
     }
 
     // A prefab holding T, its serialized parts filled.
