@@ -58,6 +58,37 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_st_battle", Named(ScriptableObject.CreateInstance<CB_Setting>(), "_st_battle"));
     }
 
+    // The result screen: stage texts, a unit icon and a reward slot (cloned as needed), the quit
+    // button, the default victory pose.
+    static void BattleResult()
+    {
+        GlobalManager(CGlobalManager.Page.BattleResult);
+        var result = new GameObject("BattleResult").AddComponent<CBR_Manager>();
+        result.DefaultVictoryPose = Prefab<CBR_VictoryPose>("VictoryPose").gameObject;
+        result.weaponViewPerfab = s_WeaponView;
+        var icon = Child(result.gameObject, "UnitIcon").AddComponent<CBR_UnitIcon>();
+        icon.UnitThumbPrefab = s_UnitThumb;
+        result.UnitIcons = new List<CBR_UnitIcon> { Wire(icon) };
+        var reward = Child(result.gameObject, "RewardItem").AddComponent<CBR_RewardItem>();
+        var item = Prefab<CItemView>("ItemView");
+        item.gameObject.AddComponent<CUI_SpriteMaskHelper>();
+        reward.ItemViewPerfab = item.gameObject;
+        result.RewardItems = new List<CBR_RewardItem> { Wire(reward) };
+        result.QuitButton = Label(result.gameObject, "QuitButton", "QUIT").AddComponent<Button>();
+        Wire(result);
+    }
+
+    // The victory scene, loaded additively by the result screen: the camera and graphics, the
+    // music, and the spot the pose stands on.
+    static void Victory()
+    {
+        var rig = CameraRig();
+        Graphics(rig.mainCamera);
+        AdditionalRenders(rig.gameObject);
+        Wire(new GameObject("BGM").AddComponent<CB_BGMControl>());
+        new GameObject("_VictoryPose");
+    }
+
     // A unit model: the view references, the animation helper and its animator, the bone
     // hierarchy the hierarchy helper looks parts up in, and a renderer.
     static GameObject UnitPrefab(string id)
@@ -67,7 +98,9 @@ public static partial class Scenes
         prefab.AddComponent<CB_AnimationHelper>().animator = prefab.GetComponent<Animator>();
         prefab.AddComponent<C4_CharGraphicsController>();
         prefab.AddComponent<CB_HierarchyHelper>();
-        Child(prefab, "Mesh").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+        var mesh = Child(prefab, "Mesh");
+        mesh.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+        mesh.AddComponent<C4Experiment_RendererLOD>();
         Child(prefab, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>().shadowXZCenter = prefab.transform;
         Child(prefab, "Sequences").AddComponent<C4_CharAnimationSequenceManager>();
         prefab.AddComponent<CB_UnitViewRef>();
@@ -89,6 +122,9 @@ public static partial class Scenes
         rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(-10, -10, 20, 20);
         Graphics(rig.mainCamera);
         AdditionalRenders(rig.gameObject);
+        var blur = new GameObject("PauseBlur");
+        blur.AddComponent<Camera>().enabled = false;
+        blur.AddComponent<C4CameraPauseBlurRenderer>();
         var uiCamera = new GameObject("UICamera").AddComponent<CBUI_Camera>();
         uiCamera.mainCamera = uiCamera.gameObject.AddComponent<Camera>();
         uiCamera.mainCamera.orthographic = true;
@@ -137,6 +173,7 @@ public static partial class Scenes
         manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;
         manager.reference.VictoryStamp.enabled = false;
         manager.reference.VictoryStamp.gameObject.SetActive(false);
+        manager.reference.Victory.gameObject.AddComponent<BoxCollider>();
         manager.reference.Victory.gameObject.SetActive(false);
 
         var selection = Child(ui, "ActionSelection").AddComponent<CBUI_ActionSelection>();

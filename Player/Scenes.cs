@@ -16,6 +16,8 @@ public static partial class Scenes
         EngineHost.RegisterScene("InterScene", () => { });
         BattlePrefabs();
         EngineHost.RegisterScene("Battle_c00", Battle);
+        EngineHost.RegisterScene("BattleResult", BattleResult);
+        EngineHost.RegisterScene("Victory_c00", Victory);
         LobbyPrefabs();
         EngineHost.RegisterScene("Lobby", Lobby);
         EngineHost.RegisterScene("WeaponStoreA_001 v7", WeaponStore);
