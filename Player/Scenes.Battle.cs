@@ -25,7 +25,10 @@ public static partial class Scenes
             asset.UnitNameSprite = ScriptableObject.CreateInstance<CLocalizationSprite>();
             asset.SoundBoard = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
             asset.FullImageAssetId = "_full_" + id;
-            EngineHost.RegisterAsset(asset.name, asset);
+            // Packaged, as the thumbnails' asynchronous load asks for a package.
+            var package = ScriptableObject.CreateInstance<CAssetPackage>();
+            package.m_object = asset;
+            EngineHost.RegisterAsset(asset.name, package);
             EngineHost.RegisterAsset(asset.FullImageAssetId, Named(new Sprite(), asset.FullImageAssetId));
         }
         foreach (string card in s_Cards)
@@ -63,6 +66,7 @@ public static partial class Scenes
     static void BattleResult()
     {
         GlobalManager(CGlobalManager.Page.BattleResult);
+        new GameObject("Cache").AddComponent<CPerSceneCache>();
         var result = new GameObject("BattleResult").AddComponent<CBR_Manager>();
         result.DefaultVictoryPose = Prefab<CBR_VictoryPose>("VictoryPose").gameObject;
         result.weaponViewPerfab = s_WeaponView;
@@ -216,6 +220,7 @@ public static partial class Scenes
         Wire(Child(ui, "BGM").AddComponent<CB_BGMControl>());
         Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
+        Child(ui, "Cache").AddComponent<CPerSceneCache>();
     }
 
     // A prefab holding T, its serialized parts filled.
@@ -255,7 +260,7 @@ public static partial class Scenes
                 object value = f.GetValue(target);
                 Type type = f.FieldType;
                 Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-                if (element != null && typeof(UnityEngine.Object).IsAssignableFrom(element) && (value == null || ((System.Collections.IList)value).Count == 0) && depth < 3)
+                if (element != null && typeof(UnityEngine.Object).IsAssignableFrom(element) && !element.IsAbstract && (value == null || ((System.Collections.IList)value).Count == 0) && depth < 3)
                 {
                     // Eight blank elements: as many as the longest enum a list is indexed by.
                     var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
