@@ -213,7 +213,11 @@ public static partial class Scenes
         Wire(bin);
         Wire(queue);
         Wire(Child(ui, "CostMeter").AddComponent<CBUI_CostMeter>());
-        Wire(Child(ui, "Menu").AddComponent<CBUI_Menu>());
+        // The menu hides itself at Start; its toggle stays outside it.
+        var menu = Child(ui, "Menu").AddComponent<CBUI_Menu>();
+        menu.MenuToogleBtn = Child(ui, "MenuToggle").AddComponent<CUI_Button>();
+        menu.MenuToogleBtn.gameObject.AddComponent<BoxCollider>();
+        Wire(menu);
         Wire(Child(ui, "ErrorMessage").AddComponent<CBUI_ErrorMessage>());
         Wire(Child(ui, "ViewControl").AddComponent<CBUI_ViewControl>());
         Wire(Child(ui, "EnemyMovingPanel").AddComponent<CBUI_EnemyMovingPanel>());

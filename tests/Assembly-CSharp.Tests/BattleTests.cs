@@ -113,6 +113,8 @@ public class BattleTests
         Assert.Equal(12, Manager.m_currentTurnData.m_currentSP);
         Assert.Equal("Wave 1 / 2", CBUI_Menu.Instance.WaveNumber.text);
         Assert.Contains(unit.m_id + " _Unit_c0001/hpNum \"159\"", Game.Screen());
+        // F12: the camera has come to the unit whose turn it is.
+        Assert.True((CB_Camera.Instance.transform.position - unit.unitView.transform.position).magnitude < 0.2f);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -254,6 +256,52 @@ public class BattleTests
         Assert.NotEmpty(dead);
         Assert.All(dead, e => Assert.Equal("Dead", e.GetStatus("Health").String));
         Assert.All(dead, e => Assert.DoesNotContain(e, Manager.TrueWorldData.m_activeTargetableUnits));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F7: enemies on AI_BASIC come at the nearest player unit (a move, or their card when in
+    // reach) on their own turns.
+    [Fact]
+    public void EnemiesComeAtTheTeamOnTheirTurns()
+    {
+        Play();
+        TurnOf("_Unit_c0001");
+        var team = Player1.m_units.Select(id => Manager.TrueWorldData.GetUnitObject(id)).ToArray();
+        Func<CB_UnitObject, float> gap = e => team.Min(u => (u.m_position - e.m_position).magnitude.unit);
+        var enemies = Enemies();
+        var before = enemies.Select(gap).ToArray();
+        int hp = team.Sum(u => u.m_hp);
+        // Base delay 14: both enemies have acted once the clock passes 14.
+        while (Manager.TrueWorldData.TimeTick <= 14)
+        {
+            Until(() => CBUI_ActionSelection.Instance.InSelection);
+            Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+            Game.Frames(2);
+        }
+        for (int i = 0; i < enemies.Length; i++)
+            Assert.True(gap(enemies[i]) < before[i] || team.Sum(u => u.m_hp) < hp);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F10: the menu's speed button sets the game speed (saved), give up goes to the lobby.
+    [Fact]
+    public void TheMenuSetsTheSpeedAndGivesUp()
+    {
+        const string Box = "GlobalManager/UIOverlay/Items/MessageBox(Clone)";
+        Play();
+        TurnOf("_Unit_c0001");
+        Assert.DoesNotContain("BattleUI/Menu/", Game.Screen());
+        Assert.True(Game.Click("BattleUI/MenuToggle"));
+        Assert.True(Game.Click("BattleUI/Menu/Speed1Btn"));
+        Assert.Equal(1.5f, Time.timeScale);
+        Assert.Equal(1.5f, PlayerPrefs.GetFloat("GameSetting_GameSpeedF"));
+        Assert.Contains("BattleUI/Menu/Speed2Btn", Game.Screen());
+        Assert.True(Game.Click("BattleUI/Menu/GiveupBtn"));
+        Until(() => Game.Screen().Contains(Box + "/Message \"Give up this battle?\""));
+        Game.Frames(20);
+        Assert.True(Game.Click(Box + "/Yes"));
+        Until(() => SceneManager.GetActiveScene().name == "Lobby");
+        Assert.Equal(1f, Time.timeScale);
         Assert.Empty(EngineHost.Exceptions);
     }
 
