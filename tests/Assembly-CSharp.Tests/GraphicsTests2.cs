@@ -303,4 +303,60 @@ public class GraphicsTests2
         Assert.False(pages[1].activeSelf);
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // G20: file names built for an id are the ones the checks accept, and the id comes back.
+    [Fact]
+    public void AssetNamesAreBuiltAndCheckedByTheSameRules()
+    {
+        string face3 = C4_CharAssetNaming.GetFileNameFromID("c0001", C4_CharAssetNaming.AdditionalAssetType.TexCharFace3_Processed);
+        Assert.Equal("c0001_TexChar(Processed)_Face3", face3);
+        Assert.True(C4_CharAssetNaming.isProcessedFaceTexture(face3));
+        Assert.False(C4_CharAssetNaming.isRawFaceTexture(face3));
+        Assert.Equal("c0001", C4_CharAssetNaming.GetIDFromFileName(face3, C4_CharAssetNaming.AssetType.TexCharFace_Processed));
+        string lod2 = C4_CharAssetNaming.GetFileNameFromID("c_01", C4_CharAssetNaming.AdditionalAssetType.RigMeshChar_RawLOD2);
+        Assert.Equal("c_01_RigMeshChar_LOD2", lod2);
+        Assert.True(C4_CharAssetNaming.isRawRigMesh(lod2));
+        Assert.False(C4_CharAssetNaming.isProcessedRigMesh(lod2));
+
+        Assert.Equal("sword01_WeaponPrefab(Processed)", C4_WeaponAssetNaming.GetFileNameFromID("sword01", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed));
+        Assert.True(C4_WeaponAssetNaming.isFileNameCorrect("SWORD01_weaponprefab(processed)", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed, "sword01"));
+        Assert.False(C4_WeaponAssetNaming.isFileNameMatched("sword01_WeaponPrefab(Raw)", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed));
+
+        string mesh = C4_StaticSceneObjAssetNaming.GetFileNameFromID("rock_01", C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Processed);
+        Assert.Equal("rock_01", C4_StaticSceneObjAssetNaming.getIDFromFileName(mesh, C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Processed));
+        Assert.False(C4_StaticSceneObjAssetNaming.isFileNameMatched(mesh, C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Raw));
+
+        string clip = C4_AnimAssetNamingFormat.getAnimationFileNameFromID("attack_01", "Sword");
+        Assert.Equal("Sword_@attack_01", clip);
+        Assert.Equal("attack_01", C4_AnimAssetNamingFormat.GetIDFromFileName(clip, "Sword"));
+        Assert.True(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect(clip, "sword"));
+        Assert.False(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect("Sword_attack", "Sword"));
+    }
+
+    // G20: the shared graphics resources must be one asset; the layer helper gives an index; a
+    // sprite board picks among the entries of an id.
+    [Fact]
+    public void SharedResourcesLayersAndSpriteBoards()
+    {
+        Play(() => { });
+        var resources = ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>();
+        resources.SceneGraphicsSettingPrefab = EngineHost.NewPrefab("SceneGraphicsSetting");
+        EngineHost.RegisterAsset("GraphicsResources", resources);
+        Assert.Equal("SceneGraphicsSetting(Clone)", C4_AddPerSceneGraphicsSettingPrefabToScene.Add().name);
+        EngineHost.RegisterAsset("Graphics/Copy", ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>());
+        Assert.Throws<Exception>(() => C4_GeneralSharedGraphicsResources.ResorucesLoadSelf());
+
+        Assert.Equal(5, (int)C4ProjectLayerStringUtil.GetLayer(C4ProjectLayerStringUtil.LayerInProject.UI));
+
+        var board = ScriptableObject.CreateInstance<CSpriteBoard>();
+        Sprite a = new Sprite(), b = new Sprite(), c = new Sprite();
+        foreach (var entry in new[] { Tuple.Create("Buff", a), Tuple.Create("Other", c), Tuple.Create("Buff", b) })
+            board.SpriteBoard.Add(new CSpriteBoard.SpriteboardData { Id = entry.Item1, Sprite = entry.Item2 });
+        Assert.Same(a, board.GetASpriteById("Buff"));
+        Assert.Null(board.GetRandomSpriteById("None"));
+        var drawn = new System.Collections.Generic.HashSet<Sprite>();
+        for (int i = 0; i < 50; i++)
+            drawn.Add(board.GetRandomSpriteById("Buff"));
+        Assert.True(drawn.SetEquals(new[] { a, b }));
+    }
 }
