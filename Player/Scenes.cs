@@ -14,6 +14,14 @@ public static partial class Scenes
         s_MessageBox = MessageBoxPrefab();
         EngineHost.RegisterScene("Title", Title);
         EngineHost.RegisterScene("InterScene", () => { });
+        BattlePrefabs();
+        EngineHost.RegisterScene("Battle_c00", Battle);
+        LobbyPrefabs();
+        EngineHost.RegisterScene("Lobby", Lobby);
+        EngineHost.RegisterScene("WeaponStoreA_001 v7", WeaponStore);
+        LotteryAssets();
+        EngineHost.RegisterScene("LotteryCharacterPage", LotteryCharacterPage);
+        EngineHost.RegisterScene("LotteryWeaponPage", LotteryWeaponPage);
     }
 
     // The first scene: the global manager with its managers, and the title.
