@@ -35,6 +35,13 @@ public class GraphicsTests2
         return rig;
     }
 
+    // The environment and character shading managers, as the 3D scenes hold them.
+    static void ShadingManagers(GameObject graphics)
+    {
+        graphics.AddComponent<C4_EnviromentGraphicsManager>();
+        graphics.AddComponent<C4_CharGraphicsManager>();
+    }
+
     // G11
     [Fact]
     public void ShadingGlobalsFollowTheManagersEachFrame()
@@ -45,7 +52,7 @@ public class GraphicsTests2
         {
             camera = CameraRig().mainCamera;
             camera.gameObject.AddComponent<C4_SetMainCameraClearColorToFogColor>().mainCamera = camera;
-            Scenes.ShadingManagers(new GameObject("Graphics"));
+            ShadingManagers(new GameObject("Graphics"));
             var unit = new GameObject("Unit");
             unit.transform.position = new Vector3(2, 1, 3);
             var plane = Child(unit, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>();
@@ -91,8 +98,8 @@ public class GraphicsTests2
         {
             CameraRig();
             var graphics = new GameObject("Graphics");
-            Scenes.ShadingManagers(graphics);
-            Scenes.LutResources(graphics);
+            ShadingManagers(graphics);
+            Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
             spring = new GameObject("Unit").AddComponent<IxriTro.SpringManager>();
             spring.gameObject.AddComponent<C4_SpringManagerAutoOnOff>().springManager = spring;
         });
@@ -218,8 +225,8 @@ public class GraphicsTests2
         {
             CameraRig();
             var graphics = new GameObject("Graphics");
-            Scenes.ShadingManagers(graphics);
-            Scenes.LutResources(graphics);
+            ShadingManagers(graphics);
+            Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
         });
         Color[] identity = CSingleton<C4_3DLUTResources>.Instance.Identity3DLutTex.GetPixels();
         var inverted = new Texture2D(256, 16);
