@@ -366,4 +366,55 @@ public class GraphicsTests2
             drawn.Add(board.GetRandomSpriteById("Buff"));
         Assert.True(drawn.SetEquals(new[] { a, b }));
     }
+
+    // G13 (the cache variant on a camera of its own): the first frame renders into a cache sized
+    // from the memory budget, earlier cameras are switched off, three passes ping-pong between two
+    // textures, a restore asked for mid-blur waits for the last pass, then the fade puts all back.
+    [Fact]
+    public void CacheBlurPassesQueuedRestoreAndFade()
+    {
+        C4CameraPauseCacheBlur blur = null;
+        Camera background = null;
+        Play(() =>
+        {
+            background = new GameObject("Background").AddComponent<Camera>();
+            background.depth = -1;
+            blur = new GameObject("Main Camera").AddComponent<C4CameraPauseCacheBlur>();
+            blur.gameObject.AddComponent<Camera>().cullingMask = -1;
+            blur.totalBlurFrameNum = 3;
+        });
+        int finished = 0, restored = 0;
+        blur.OnBlurringFullyFinalized.AddListener(() => finished++);
+        blur.OnRestoreFullyFinished.AddListener(() => restored++);
+        var camera = blur.GetComponent<Camera>();
+
+        blur.SetBlurCacheEnable(true);
+        EngineHost.Step();
+        Assert.False(background.enabled);
+        Assert.Equal(0, camera.cullingMask);
+        // 0.5 MB of 4-byte pixels at 16:9: height sqrt(125000 / (16/9)) = 265.
+        RenderTexture cache = Assert.Single(EngineHost.TemporaryRenderTextures);
+        Assert.Equal(265, cache.height);
+        Assert.Equal(471, cache.width);
+
+        blur.SetBlurCacheEnable(false);
+        EngineHost.Step(2);
+        Assert.Equal(C4CameraPauseCacheBlur.State.BlurringBlit, blur.ProcessState);
+        EngineHost.Step();
+        Assert.Equal(1, finished);
+        Assert.Equal(C4CameraPauseCacheBlur.State.FadingOut, blur.ProcessState);
+        Assert.True(background.enabled);
+        Assert.Equal(-1, camera.cullingMask);
+
+        // Half way through the one-second fade: half way from the tint (0.88) to white, half alpha.
+        EngineHost.Step(30);
+        Color fade = ((Material)Private(blur, "_blurMat")).color;
+        Assert.Equal(0.94f, fade.r, 3);
+        Assert.Equal(0.5f, fade.a, 3);
+        EngineHost.Step(31);
+        Assert.Equal(1, restored);
+        Assert.Equal(C4CameraPauseCacheBlur.State.Disable, blur.ProcessState);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
