@@ -173,6 +173,33 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // G12: a weapon's switch effect is emitted from the weapon's mesh, one at a time, and goes
+    // with the weapon.
+    [Fact]
+    public void WeaponSwitchEffectIsReplacedAndLeavesWithTheWeapon()
+    {
+        C4_WeaponGraphicsController weapon = null;
+        MeshRenderer mesh = null;
+        Play(() =>
+        {
+            weapon = new GameObject("Weapon").AddComponent<C4_WeaponGraphicsController>();
+            mesh = Child(weapon.gameObject, "Mesh").AddComponent<MeshRenderer>();
+            weapon.spawnWeaponParticle = EngineHost.NewPrefab("SwitchEffect");
+            weapon.spawnWeaponParticle.AddComponent<ParticleSystem>();
+        });
+        weapon.PlaySwitchWeaponVfxOnce();
+        weapon.PlaySwitchWeaponVfxOnce();
+        EngineHost.Step();
+        ParticleSystem effect = Assert.Single(UnityEngine.Object.FindObjectsOfType<ParticleSystem>());
+        Assert.Same(weapon.transform, effect.transform.parent);
+        Assert.Equal(ParticleSystemShapeType.MeshRenderer, effect.shape.shapeType);
+        Assert.Same(mesh, effect.shape.meshRenderer);
+        weapon.gameObject.SetActive(false);
+        EngineHost.Step();
+        Assert.True(effect == null);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     // G17: a ribbon along a straight Bezier (evenly spaced handles, so position = 3t along x),
     // startT 1 and endT 0 spanning t 0..3/4 over 3 segments; the follower sits on the curve.
     [Fact]
