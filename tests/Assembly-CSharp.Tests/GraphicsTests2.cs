@@ -394,6 +394,52 @@ public class GraphicsTests2
         Assert.True(drawn.SetEquals(new[] { a, b }));
     }
 
+    // G13: a pause as the lobby asks for it: the main camera's post-process hands one frame to
+    // the pause blur camera (a cache sized from the memory budget), which blurs it one pass a
+    // frame toward the tint; the restore fades it out and wakes the main camera; a pause asked
+    // for during the fade starts when the fade ends.
+    [Fact]
+    public void PauseBlurTakesTheFrameBlursAndFadesOut()
+    {
+        Camera main = null;
+        C4CameraPauseBlurRenderer blur = null;
+        Play(() =>
+        {
+            main = Scenes.CameraRig().mainCamera;
+            Scenes.Graphics(main);
+            var go = new GameObject("PauseBlur");
+            go.AddComponent<Camera>().enabled = false;
+            blur = go.AddComponent<C4CameraPauseBlurRenderer>();
+        });
+        int blurred = 0, restored = 0;
+        C4CameraPauseBlurManager.StartPauseCameraAndBlur(4, 0.25f, Color.gray).AddListener(() => blurred++);
+        EngineHost.Step();
+        Assert.False(main.enabled);
+        Assert.True(blur.GetComponent<Camera>().enabled);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.BlurringBlit, blur.ProcessState);
+        // 0.25 MB of 4-byte pixels at the screen's aspect (1553x874): 187 lines of 332.
+        RenderTexture cache = Assert.Single(EngineHost.TemporaryRenderTextures);
+        Assert.Equal(new Vector2(332, 187), new Vector2(cache.width, cache.height));
+
+        EngineHost.Step(2);
+        var material = (Material)Private(blur, "_blurMat");
+        Assert.Equal(Color.Lerp(Color.white, Color.gray, 0.5f), material.color);
+        EngineHost.Step(3);
+        Assert.Equal(1, blurred);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.BlurFinBlit, blur.ProcessState);
+        Assert.Equal(Color.gray, material.color);
+
+        C4CameraPauseBlurManager.FadeoutBlurAndRestoreToNormal(0.5f).AddListener(() => restored++);
+        Assert.True(main.enabled);
+        EngineHost.Step(15);
+        Assert.Equal(0.5f, material.color.a, 1);
+        C4CameraPauseBlurManager.StartPauseCameraAndBlur(4, 0.25f);
+        EngineHost.Step(17);
+        Assert.Equal(1, restored);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.BlurringBlit, blur.ProcessState);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     // G13 (the cache variant on a camera of its own): the first frame renders into a cache sized
     // from the memory budget, earlier cameras are switched off, three passes ping-pong between two
     // textures, a restore asked for mid-blur waits for the last pass, then the fade puts all back.
