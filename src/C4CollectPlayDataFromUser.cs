@@ -53,8 +53,8 @@ public class C4CollectPlayDataFromUser : CSingleton<C4CollectPlayDataFromUser>
     private float startRecordTime;
 
     /// <summary>
-    /// Preset captured when recording begins; the battle-end report is dropped if the current
-    /// preset differs from it.
+    /// Copy of the preset taken when recording begins; the battle-end report is dropped if the
+    /// current preset differs from it.
     /// </summary>
     private C4MasterAbstractGraphicsSettingPreset abstractPresetAtStart;
 
@@ -83,10 +83,10 @@ public class C4CollectPlayDataFromUser : CSingleton<C4CollectPlayDataFromUser>
             return;
         }
 
-        // The preset is taken on the first recorded frame, not in Start.
+        // The preset is copied on the first recorded frame, not in Start.
         if (!this.abstractPresetAtStart)
         {
-            this.abstractPresetAtStart = graphicsSettingScript.GetCurrent_C4MasterAbstractGraphicsSettingPreset();
+            this.abstractPresetAtStart = Instantiate(graphicsSettingScript.GetCurrent_C4MasterAbstractGraphicsSettingPreset());
         }
 
         // Only targets of exactly 30 or 60 are sampled; any other target records nothing.
@@ -193,9 +193,9 @@ public class C4CollectPlayDataFromUser : CSingleton<C4CollectPlayDataFromUser>
     /// </summary>
     public void SendAverageFpsAndUserGraphicsSettingToUnityAnalytic()
     {
-        // The comparison is by reference, so the same preset object must be returned for the
-        // report to be sent.
-        if (this.abstractPresetAtStart != this.graphicsSettingScript.GetCurrent_C4MasterAbstractGraphicsSettingPreset())
+        // The copy is compared by its field values (as JSON), since the current preset is one
+        // object whose fields change.
+        if (JsonUtility.ToJson(this.abstractPresetAtStart) != JsonUtility.ToJson(this.graphicsSettingScript.GetCurrent_C4MasterAbstractGraphicsSettingPreset()))
         {
             Debug.Log("User changed graphics setting in battle, abort SendAverageFpsAndHardwareDataToUnityAnalytic");
             return;

@@ -490,4 +490,73 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.TemporaryRenderTextures);
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // A 3D scene after the title (whose global manager holds the databases): the graphics stack
+    // with the player's setting, and the telemetry recorder. Frames of the given length.
+    static C4CollectPlayDataFromUser Telemetry(StringWriter log, float frame)
+    {
+        TestGame.Play("Title");
+        EngineHost.Log = log;
+        EngineHost.FrameDelta = frame;
+        EngineHost.RegisterScene("Telemetry", () =>
+        {
+            Scenes.Graphics(Scenes.CameraRig().mainCamera);
+            new GameObject("PlayData").AddComponent<C4CollectPlayDataFromUser>();
+            new GameObject("HardwareInfo").AddComponent<C4CollectHardwareInfoOnAppStart>();
+        });
+        SceneManager.LoadScene("Telemetry");
+        EngineHost.Step();
+        return CSingleton<C4CollectPlayDataFromUser>.Instance;
+    }
+
+    // G19: at 15 frames a second against the 30 target every second-long window reaches half of
+    // it, reported as 15; the battle record counts the team's classes; the device is reported
+    // when the scene starts.
+    [Fact]
+    public void TelemetryReportsFrameRateWindowsAndTheTeam()
+    {
+        var log = new StringWriter();
+        try
+        {
+            C4CollectPlayDataFromUser data = Telemetry(log, 1 / 15f);
+            EngineHost.Step(5 * 15 + 3 * 30);
+            data.SendAverageFpsAndUserGraphicsSettingToUnityAnalytic();
+            var team = new System.Collections.Generic.List<CB_TeamUnitData>();
+            foreach (var unit in new[] { "c0001", "c0002", "c0004" })
+                team.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + unit, m_level = unit == "c0001" ? 6 : 4 });
+            C4CollectPlayDataFromUser.Send_StageID_WinLose_BattleRecord_ToUnityAnalytic("_Stage_c00s01n", true, 42, team);
+        }
+        finally
+        {
+            EngineHost.Log = Console.Error;
+            EngineHost.FrameDelta = 1 / 60f;
+        }
+        string text = log.ToString();
+        Assert.Contains("Analytics.CustomEvent Title_HardwareInfoCollect {GraphicsDeviceName=Desktop GPU,", text);
+        Assert.Contains("Analytics.CustomEvent BattleEnd_PerformanceDataCollect {MiscQualityPreset=Standard, Resolution=Standard, MSAA=Off, Capped30FPS=True, whenTarget30_averageFPS=15, whenTarget60_averageFPS=-60}", text);
+        Assert.Contains("Analytics.CustomEvent BattleEnd_GameplayRecordCollect {StageID=_Stage_c00s01n, IsVictory=True, FinalTickCount=42, TeamMemberCount=3, TeamAverageLevel=4.6666665, SwordUnitUsed=1, BowUnitUsed=1, BookUnitUsed=0, WandUnitUsed=1}", text);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G19: a player who changes the graphics preset during the battle sends no frame-rate report
+    // (it would mix two settings).
+    [Fact]
+    public void FrameRateReportIsDroppedAfterAPresetChange()
+    {
+        var log = new StringWriter();
+        try
+        {
+            C4CollectPlayDataFromUser data = Telemetry(log, 1 / 60f);
+            EngineHost.Step(6 * 60);
+            C4_GraphicsSettingForPlayer.Instance.SetAndSaveToTargetQualityPresetByUI(C4_GraphicsSettingForPlayer.MasterQualityPreset.High, null);
+            EngineHost.Step(60);
+            data.SendAverageFpsAndUserGraphicsSettingToUnityAnalytic();
+        }
+        finally
+        {
+            EngineHost.Log = Console.Error;
+        }
+        Assert.DoesNotContain("BattleEnd_PerformanceDataCollect", log.ToString());
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
