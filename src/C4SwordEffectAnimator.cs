@@ -28,12 +28,10 @@ public class C4SwordEffectAnimator : MonoBehaviour
 
     IEnumerator Start()
     {
-        // While debugLoop is true, a new cycle starts every frame, so cycles overlap and all write
-        // to the same target.
+        // While debugLoop is true, the next cycle starts when one ends.
         do
         {
-            StartCoroutine(ProcessOneAnimationCycle());
-            yield return null;
+            yield return StartCoroutine(ProcessOneAnimationCycle());
         } while (debugLoop);
     }
 

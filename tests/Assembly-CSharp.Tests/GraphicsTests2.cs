@@ -242,6 +242,34 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // G17: the sword trail replays its cycle (wait 0.2 s, sweep 0.5 s) on the ribbon it drives:
+    // half way through a sweep the ribbon is half way along its curves.
+    [Fact]
+    public void SwordTrailSweepsItsRibbonCycleAfterCycle()
+    {
+        C4SwordEffectAnimator sword = null;
+        Play(() =>
+        {
+            var ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
+            ribbon.startPoint = ribbon.startPointHandle = ribbon.endPoint = ribbon.endPointHandle = ribbon.transform;
+            ribbon.colorCurve = new Gradient();
+            ribbon.additionalGOFollow = Child(ribbon.gameObject, "Tip");
+            sword = new GameObject("Sword").AddComponent<C4SwordEffectAnimator>();
+            sword.target = ribbon;
+            sword.color = new Gradient();
+            sword.startT = sword.endT = sword.widthCurve = sword.additionalGOFollowCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        });
+        for (int cycle = 0; cycle < 2; cycle++)
+        {
+            EngineHost.Step(12 + 14);
+            Assert.Equal(0.5f, sword.target.startT, 3);
+            Assert.True(sword.target.additionalGOFollow.activeSelf);
+            EngineHost.Step(16);
+            Assert.False(sword.target.additionalGOFollow.activeSelf);
+        }
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     // G18: a scene's inverting surface LUT (a 256x16 strip) at a quarter strength becomes a 16^3
     // cube blended toward the identity: 0.75 x + 0.25 (1 - x) on each axis; a strip whose width is
     // not the square of its height is refused.
