@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using YamlDotNet.RepresentationModel;
@@ -90,5 +91,62 @@ public class DatabaseTests : IDisposable
         }
         Assert.Equal(1, CDatabase.getUnitDataWithLevel("_Unit_m", 4).m_param.GetArray("Skill").Count);
         Assert.Equal(2, CDatabase.getUnitDataWithLevel("_Unit_m", 5).m_param.GetArray("Skill").Count);
+    }
+
+    static CAssetPackage Package(UnityEngine.Object asset)
+    {
+        var package = ScriptableObject.CreateInstance<CAssetPackage>();
+        package.m_object = asset;
+        return package;
+    }
+
+    // M13: an asset id is looked up in the loader's cache, then as a plain asset of the type, then
+    // as a package holding one; the async loader finds packaged objects.
+    [Fact]
+    public void AssetLookupOrder()
+    {
+        TestGame.Play("Title");
+        Sprite plain = new Sprite(), packed = new Sprite();
+        EngineHost.RegisterAsset("_sprite_plain", plain);
+        EngineHost.RegisterAsset("_sprite_packed", Package(packed));
+        Assert.Same(plain, CAssetLoader.GetAsset<Sprite>("_sprite_plain"));
+        Assert.Same(packed, CAssetLoader.GetAsset<Sprite>("_sprite_packed"));
+        Assert.Null(CAssetLoader.GetAsset<Texture2D>("_sprite_plain"));
+        Assert.Null(CAssetLoader.GetAsset<Sprite>(""));
+        var loader = new CAssetLoader.ObjectLoader<Sprite>();
+        MetaGame.Run(loader.GetAsset("_sprite_packed"));
+        Assert.Same(packed, loader.obj);
+
+        MetaGame.Run(CAssetLoader.LoadOnCache("_sprite_packed"));
+        EngineHost.RegisterAsset("_sprite_packed", Package(new Sprite()));
+        Assert.Same(packed, CAssetLoader.GetAsset<Sprite>("_sprite_packed"));
+        CAssetLoader.CleanCache();
+        Assert.NotSame(packed, CAssetLoader.GetAsset<Sprite>("_sprite_packed"));
+    }
+
+    // M13: the battle settings (_st_battle) and the game constants (_db_gamesetting, a CSON) are
+    // read from their assets; without them their getters throw.
+    [Fact]
+    public void SettingsAssets()
+    {
+        TestGame.Play("InterScene");
+        MetaGame.NewSession();
+        Assert.Throws<NullReferenceException>(() => CB_Setting.MAX_SP);
+        Assert.Throws<NullReferenceException>(() => CGameSetting.Get());
+
+        var battle = ScriptableObject.CreateInstance<CB_Setting>();
+        typeof(CB_Setting).GetField("m_MAX_SP", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(battle, 9);
+        EngineHost.RegisterAsset("_st_battle", battle);
+        Assert.Equal(new[] { 9, 7 }, new[] { CB_Setting.MAX_SP, CB_Setting.MAX_CARD });
+
+        var yaml = new YamlStream();
+        yaml.Load(new StringReader("ActionId: { Move: _card_move, Wait: _card_wait }\nStatMultiple: { A: { Value: 1.5 } }\n"));
+        var bytes = new MemoryStream();
+        ProtoBuf.Serializer.Serialize(bytes, CSON.LoadCSONByYaml(yaml.Documents[0].RootNode));
+        var constants = ScriptableObject.CreateInstance<CGameSetting>();
+        constants.m_Data = EngineHost.NewTextAsset("_db_gamesetting", bytes.ToArray());
+        EngineHost.RegisterAsset("_db_gamesetting", constants);
+        Assert.Equal("_card_wait", CGameSetting.Get().GameConstant.GetObject("ActionId").GetString("Wait", ""));
+        Assert.Equal(1.5f, CGameSetting.Get().GameConstant.GetObject("StatMultiple").GetObject("A").GetFloat("Value", 0));
     }
 }
