@@ -1,0 +1,138 @@
+// The lottery reveal scenes ("LotteryCharacterPage", "LotteryWeaponPage") and the assets of the draw pool's rows, with blank art.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    // The pool's unit assets (_ua_<unit>, with the full image the reveal shows) and weapon models
+    // (_wp_<class>).
+    static void LotteryAssets()
+    {
+        foreach (string unit in new[] { "c0007", "c0008", "c0009", "c0010", "c0011", "c0012", "c0014", "c0017", "c0018", "c0020", "c0021", "c0029" })
+        {
+            var asset = ScriptableObject.CreateInstance<CB_UnitAsset>();
+            asset.QuadThumb = asset.CircleThumb = asset.TallThumb = asset.ShortThumb = asset.LargeThumb = new Sprite();
+            asset.FullImageAssetId = "_full_" + unit;
+            EngineHost.RegisterAsset(asset.FullImageAssetId, new Sprite());
+            // Packaged, as the thumbnail's asynchronous load asks for a package.
+            var package = ScriptableObject.CreateInstance<CAssetPackage>();
+            package.m_object = asset;
+            EngineHost.RegisterAsset("_ua_" + unit, package);
+        }
+        // Each model one unit tall (the reveal scales it to fit).
+        foreach (string weapon in new[] { "sword", "bow", "book", "wand" })
+        {
+            var model = EngineHost.NewPrefab("_wp_" + weapon);
+            model.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up } };
+            model.AddComponent<MeshRenderer>();
+            EngineHost.RegisterAsset(model.name, model);
+        }
+    }
+
+    // What both reveal scenes hold besides the presentation: the camera, the global manager, the
+    // per-scene cache and the graphics singletons the presentations set, and the result list (the
+    // first cell, more are cloned from it; the header; the exit button).
+    static Camera LotteryScene(out CLotterySceneManager manager, out GameObject cell)
+    {
+        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        camera.orthographic = true;
+        var rig = camera.gameObject.AddComponent<CB_Camera>();
+        rig.mainCamera = camera;
+        rig.shouldUpdate = false;
+        GlobalManager(CGlobalManager.Page.Menu);
+        new GameObject("PerSceneCache").AddComponent<CPerSceneCache>();
+        var post = new GameObject("PostProcess");
+        post.AddComponent<C4GeneralPostProcessFramework>();
+        post.AddComponent<C4WSPostProcessMaterialControl>();
+        post.AddComponent<C4_PostProcessManager>();
+        // The singletons whose frames need the whole graphics rig (not built here) are kept
+        // inactive: the values the presentations set stay on them.
+        var graphics = new GameObject("Graphics");
+        graphics.SetActive(false);
+        graphics.AddComponent<C4DynamicResolutionManager>();
+        graphics.AddComponent<C4_Force60FpsWhenNeeded>();
+        graphics.AddComponent<Camera>();
+        graphics.AddComponent<C4CameraPauseBlurRenderer>();
+
+        manager = new GameObject("LotteryScene").AddComponent<CLotterySceneManager>();
+        cell = Child(manager.gameObject, "Item");
+        return camera;
+    }
+
+    static void LotteryCharacterPage()
+    {
+        CLotterySceneManager manager;
+        GameObject cell;
+        Camera camera = LotteryScene(out manager, out cell);
+        var character = manager.Character;
+        character.ExitButton = Add<CUI_Button>(manager.gameObject, "ExitButton");
+        character.ExitButton.gameObject.AddComponent<BoxCollider>();
+        character.Header = Child(manager.gameObject, "Header").transform;
+        var item = cell.AddComponent<CLotteryScene_UnitItem>();
+        item.UnitThumbViewPrefab = s_UnitThumb;
+        item.UnitThumbViewTrs = cell.transform;
+        character.UnitsItems.Add(item);
+
+        var show = new GameObject("CharacterLottery").AddComponent<C4CharacterLotteryMasterController>();
+        show.mainCamera = camera;
+        Fill(show, "fullScreenClickReceiver", "earlyExitButton", "ShockWaveCaller", "ShockWaveCallerFlatten", "RadialBlurCaller", "BrightnessVignetteCaller",
+            "CameraShackCaller", "darken2DLayer", "onShowCharParticle_5Star", "onShowCharParticle_4Star", "onShowCharParticle_3Star", "pullLeverAnimator",
+            "CVStartPos", "CVEndPos", "typeMachineSlider", "typeMachineSliderLeftPos", "typeMachineSliderRightPos", "typeMachineSliderOriginalPos",
+            "CVToClickStartPos", "CVToClickStopPos", "charSpriteRenderer", "Rarity3Star", "Rarity4Star", "Rarity5Star", "charSpritePopOutAnimator",
+            "charRarityPopOutAnimator", "newUnitNotice", "ClickNoticeGO", "clickCVNoticeGO", "machineStopParticle", "audioSourcePlayer");
+        foreach (var go in new[] { show.onShowCharParticle_3Star, show.onShowCharParticle_4Star, show.onShowCharParticle_5Star, show.Rarity3Star.gameObject,
+            show.Rarity4Star.gameObject, show.Rarity5Star.gameObject, show.ClickNoticeGO, show.clickCVNoticeGO })
+            go.SetActive(false);
+        // The paper slips, one per rarity.
+        show.CVGO3Star = EngineHost.NewPrefab("CV3Star");
+        show.CVGO4Star = EngineHost.NewPrefab("CV4Star");
+        show.CVGO5Star = EngineHost.NewPrefab("CV5Star");
+        show.gameObject.AddComponent<C4CharacterLotteryAspectControl>().topRightGroup = show.earlyExitButton.transform;
+        var keys = Add<C4CharacterLotteryTypingButtonManager>(show.gameObject, "TypingKeys");
+        Add<C4CharacterLotteryTypingButton>(keys.gameObject, "Key");
+        // The darken fade also tints the car through the weapon presentation's effect controller.
+        new GameObject("GraphicsEffect").AddComponent<C4WeaponLotteryGraphicsEffectController>();
+    }
+
+    static void LotteryWeaponPage()
+    {
+        CLotterySceneManager manager;
+        GameObject cell;
+        LotteryScene(out manager, out cell);
+        var weapon = manager.Weapon;
+        weapon.ExitButton = Add<CUI_Button>(manager.gameObject, "ExitButton");
+        weapon.ExitButton.gameObject.AddComponent<BoxCollider>();
+        weapon.Header = Child(manager.gameObject, "Header").transform;
+        var item = cell.AddComponent<CLotteryScene_WeaponItem>();
+        item.WeaponViewPrefab = s_WeaponView;
+        item.WeaponViewTrs = cell.transform;
+        weapon.UnitsItems.Add(item);
+
+        var show = new GameObject("WeaponLottery").AddComponent<C4WeaponLotteryMasterController>();
+        Fill(show, "fullScreenClickReceiver", "earlyExitButton", "ShockWaveCaller", "RadialBlurCaller", "BrightnessVignetteCaller", "CameraShackCaller",
+            "darken2DLayer", "carSpawnPos", "carStopPos", "carExitPos", "hammerGameObject", "hammerOnHitParticle", "weaponSpawnPos",
+            "onShowWeaponParticle_5Star", "onShowWeaponParticle_4Star", "onShowWeaponParticle_3Star");
+        foreach (var go in new[] { show.onShowWeaponParticle_3Star, show.onShowWeaponParticle_4Star, show.onShowWeaponParticle_5Star })
+            go.SetActive(false);
+        show.carSpawnPos.position = new Vector3(10, 0, 0);
+        show.carExitPos.position = new Vector3(-10, 0, 0);
+        show.hammerAnimation = show.hammerGameObject.AddComponent<Animation>();
+        foreach (string clip in new[] { "WeaponLotteryHammerFirstPrepareLoop", "WeaponLotteryHammerFirstSwing" })
+            show.hammerAnimation.AddClip(new AnimationClip(), clip);
+        show.hammer_3_4_5_hitSfxArray = new AudioClip[3];
+
+        // The car with its rock (one sprite per state: whole, cracked, broken) and a wheel.
+        show.carPrefab = EngineHost.NewPrefab("Car");
+        show.carPrefab.AddComponent<C4WeaponLottery_CarColorController>();
+        var rock = show.carPrefab.AddComponent<C4WeaponLottery_RockOnCarController>();
+        rock.rock = Add<SpriteRenderer>(show.carPrefab, "Rock");
+        rock.allRockState.AddRange(new[] { new Sprite(), new Sprite(), new Sprite() });
+        Add<C4WeaponLottery_WheelRotator>(show.carPrefab, "Wheel");
+
+        // The effect controller and what follows its tension level.
+        var effects = new GameObject("GraphicsEffect");
+        effects.AddComponent<C4WeaponLotteryGraphicsEffectController>();
+        var environment = Add<SpriteRenderer>(effects, "Environment");
+        environment.gameObject.AddComponent<C4WeapomLottery_EnviDarkenByTensionLevel>();
+        Add<C4WeaponLottery_EnableAfterTensionThreshold>(effects, "Sparks");
+    }
+}
