@@ -3,14 +3,17 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    // The pool's unit assets (_ua_<unit>, with the full image the reveal shows) and weapon models
-    // (_wp_<class>).
+    // The pool's unit prefabs and assets (as the battle's: _unit_<unit>, _ua_<unit> with the full
+    // image the reveal shows) and weapon models (_wp_<class>).
     static void LotteryAssets()
     {
         foreach (string unit in new[] { "c0007", "c0008", "c0009", "c0010", "c0011", "c0012", "c0014", "c0017", "c0018", "c0020", "c0021", "c0029" })
         {
+            EngineHost.RegisterAsset("_unit_" + unit, UnitPrefab("_unit_" + unit));
             var asset = ScriptableObject.CreateInstance<CB_UnitAsset>();
             asset.QuadThumb = asset.CircleThumb = asset.TallThumb = asset.ShortThumb = asset.LargeThumb = new Sprite();
+            asset.UnitNameSprite = ScriptableObject.CreateInstance<CLocalizationSprite>();
+            asset.SoundBoard = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
             asset.FullImageAssetId = "_full_" + unit;
             EngineHost.RegisterAsset(asset.FullImageAssetId, new Sprite());
             // Packaged, as the thumbnail's asynchronous load asks for a package.
@@ -64,11 +67,11 @@ public static partial class Scenes
         GameObject cell;
         Camera camera = LotteryScene(out manager, out cell);
         var character = manager.Character;
-        character.ExitButton = Add<CUI_Button>(manager.gameObject, "ExitButton");
+        character.ExitButton = Part<CUI_Button>(manager.gameObject, "ExitButton");
         character.ExitButton.gameObject.AddComponent<BoxCollider>();
         character.Header = Child(manager.gameObject, "Header").transform;
         var item = cell.AddComponent<CLotteryScene_UnitItem>();
-        item.UnitThumbViewPrefab = s_UnitThumb;
+        item.UnitThumbViewPrefab = s_Thumb;
         item.UnitThumbViewTrs = cell.transform;
         character.UnitsItems.Add(item);
 
@@ -87,8 +90,8 @@ public static partial class Scenes
         show.CVGO4Star = EngineHost.NewPrefab("CV4Star");
         show.CVGO5Star = EngineHost.NewPrefab("CV5Star");
         show.gameObject.AddComponent<C4CharacterLotteryAspectControl>().topRightGroup = show.earlyExitButton.transform;
-        var keys = Add<C4CharacterLotteryTypingButtonManager>(show.gameObject, "TypingKeys");
-        Add<C4CharacterLotteryTypingButton>(keys.gameObject, "Key");
+        var keys = Part<C4CharacterLotteryTypingButtonManager>(show.gameObject, "TypingKeys");
+        Part<C4CharacterLotteryTypingButton>(keys.gameObject, "Key");
         // The darken fade also tints the car through the weapon presentation's effect controller.
         new GameObject("GraphicsEffect").AddComponent<C4WeaponLotteryGraphicsEffectController>();
     }
@@ -99,11 +102,11 @@ public static partial class Scenes
         GameObject cell;
         LotteryScene(out manager, out cell);
         var weapon = manager.Weapon;
-        weapon.ExitButton = Add<CUI_Button>(manager.gameObject, "ExitButton");
+        weapon.ExitButton = Part<CUI_Button>(manager.gameObject, "ExitButton");
         weapon.ExitButton.gameObject.AddComponent<BoxCollider>();
         weapon.Header = Child(manager.gameObject, "Header").transform;
         var item = cell.AddComponent<CLotteryScene_WeaponItem>();
-        item.WeaponViewPrefab = s_WeaponView;
+        item.WeaponViewPrefab = s_Card;
         item.WeaponViewTrs = cell.transform;
         weapon.UnitsItems.Add(item);
 
@@ -124,15 +127,15 @@ public static partial class Scenes
         show.carPrefab = EngineHost.NewPrefab("Car");
         show.carPrefab.AddComponent<C4WeaponLottery_CarColorController>();
         var rock = show.carPrefab.AddComponent<C4WeaponLottery_RockOnCarController>();
-        rock.rock = Add<SpriteRenderer>(show.carPrefab, "Rock");
+        rock.rock = Part<SpriteRenderer>(show.carPrefab, "Rock");
         rock.allRockState.AddRange(new[] { new Sprite(), new Sprite(), new Sprite() });
-        Add<C4WeaponLottery_WheelRotator>(show.carPrefab, "Wheel");
+        Part<C4WeaponLottery_WheelRotator>(show.carPrefab, "Wheel");
 
         // The effect controller and what follows its tension level.
         var effects = new GameObject("GraphicsEffect");
         effects.AddComponent<C4WeaponLotteryGraphicsEffectController>();
-        var environment = Add<SpriteRenderer>(effects, "Environment");
+        var environment = Part<SpriteRenderer>(effects, "Environment");
         environment.gameObject.AddComponent<C4WeapomLottery_EnviDarkenByTensionLevel>();
-        Add<C4WeaponLottery_EnableAfterTensionThreshold>(effects, "Sparks");
+        Part<C4WeaponLottery_EnableAfterTensionThreshold>(effects, "Sparks");
     }
 }
