@@ -129,7 +129,7 @@ public class DatabaseTests : IDisposable
     [Fact]
     public void SettingsAssets()
     {
-        TestGame.Play("InterScene");
+        EngineHost.Reset(Path.Combine(TestGame.DataFolder, "persistent"));
         MetaGame.NewSession();
         Assert.Throws<NullReferenceException>(() => CB_Setting.MAX_SP);
         Assert.Throws<NullReferenceException>(() => CGameSetting.Get());
