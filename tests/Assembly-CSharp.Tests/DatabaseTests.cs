@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -44,11 +43,17 @@ public class DatabaseTests : IDisposable
         MetaGame.NewSession();
     }
 
-    // M13: the eight databases, imported from YAML, load through the title's CDatabase.OnEnable;
-    // each lookup finds its row, and a page's own Get() sees the same rows.
+    // M13: the databases, imported from YAML, load through the title's CDatabase.OnEnable; each of
+    // the eight lookups finds its row, and a page's own Get() sees the same rows.
     [Fact]
     public void DatabasesLoadThroughTheGlobalManager()
     {
+        // The shipped data holds the title's first stage, and its chapter stage for the result.
+        TestGame.Play("Title");
+        Assert.NotNull(CDatabase.getLevelData("_Stage_c00s01n"));
+        Assert.NotNull(CDatabase.Chapter.getChapterStageData("_Stage_c00s01n"));
+        Assert.Empty(EngineHost.Exceptions);
+
         Title();
         Assert.Equal("Sword", CDatabase.getUnitData("_Unit_m").m_class[0]);
         Assert.Equal(2, CDatabase.getActionData("_Card_m").m_param.GetInt("DeckLimit", 0));
