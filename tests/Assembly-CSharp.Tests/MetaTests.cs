@@ -280,13 +280,20 @@ public class MetaTests : IDisposable
         Assert.Equal("", CLocalizationManager.GetString("TitleError", "CBOver"));
     }
 
+    // The title's global manager, the title itself off (any click would ask the server).
+    static void TitleAsleep()
+    {
+        TestGame.Play("Title");
+        GameObject.Find("Title").SetActive(false);
+    }
+
     // M12: an OK box from the title's global manager: it shows the text and only OK, takes no
     // click for 0.3 s, leaves on OK and is destroyed 1 s later; the empty overlay turns itself
     // off 3 s after.
     [Fact]
     public void MessageBoxOkShowsAndLeaves()
     {
-        TestGame.Play("Title");
+        TitleAsleep();
         CUI_MessageBox box = CGlobalManager.Instance.UIUtility.MessageBoxOk("Hello");
         Game.Frames(1);
         string screen = Game.Screen();
@@ -315,7 +322,7 @@ public class MetaTests : IDisposable
     [Fact]
     public void MessageBoxStackAndResults()
     {
-        TestGame.Play("Title");
+        TitleAsleep();
         var results = new List<string>();
         Action<CUI_MessageBox, CUI_MessageBox.Result> note = (mb, r) => results.Add(mb.name + " " + r);
         CUI_MessageBox a = CGlobalManager.Instance.UIUtility.MessageBox("A", CUI_MessageBox.MessageBoxType.YES_NO, note);
