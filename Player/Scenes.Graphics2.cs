@@ -22,4 +22,21 @@ public static partial class Scenes
         Serialize(resources, "identity3DLutTex", identity);
         return resources;
     }
+
+    // The projectile action animation (G16): "_aa_simple" plays the Sequence of the action that
+    // names it; "_seq_projectile", spawned on the caster when the action starts, shoots a straight
+    // projectile (10 units a second) from its right hand. A card uses them with the param
+    // Animation: {AssetId: !a _aa_simple, Sequence: [!a _seq_projectile]}.
+    public static void ProjectileAssets()
+    {
+        var simple = EngineHost.NewPrefab("_aa_simple");
+        simple.AddComponent<CB_AA_Simple>();
+        EngineHost.RegisterAsset(simple.name, simple);
+        var projectile = EngineHost.NewPrefab("Projectile").AddComponent<C4_BasicStraightLineMovementProjectile>();
+        projectile.projectileTravelSpeed = 10;
+        var sequence = EngineHost.NewPrefab("_seq_projectile");
+        sequence.AddComponent<CB_AnimationSequence>();
+        sequence.AddComponent<C4_SpawnEffectProjectile>().projectileToSpawn = projectile;
+        EngineHost.RegisterAsset(sequence.name, sequence);
+    }
 }

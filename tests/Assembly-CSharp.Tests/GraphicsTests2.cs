@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CALDAREX;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -586,5 +587,119 @@ public class GraphicsTests2
         }
         Assert.DoesNotContain("BattleEnd_PerformanceDataCollect", log.ToString());
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // The first battle after its start, with the projectile assets: the caster (c0004) gets the
+    // right hand its rig has (1 above its root).
+    static CB_UnitObject ProjectileBattle(out Transform hand)
+    {
+        TestGame.Play("Battle_c00");
+        Game.Frames(60);
+        Scenes.ProjectileAssets();
+        CB_UnitObject caster = CB_Manager.Instance.TrueWorldData.m_allUnits.Values.First(u => u.unitData.m_id == "_Unit_c0004");
+        GameObject rig = caster.unitView.reference.gameObject;
+        foreach (string bone in new[] { "Group", "Main", "DeformationSystem", "Root_M", "Wrist_R" })
+            rig = Child(rig, bone);
+        hand = rig.transform;
+        hand.localPosition = new Vector3(0, 1, 0);
+        return caster;
+    }
+
+    // The caster's card aimed at the target, its param naming the projectile animation.
+    static CB_ActionNode ProjectileAction(string card, CB_UnitObject caster, CB_UnitObject target)
+    {
+        var yaml = new YamlDotNet.RepresentationModel.YamlStream();
+        yaml.Load(new StringReader("{AssetId: !a _aa_simple, Sequence: [!a _seq_projectile]}"));
+        CB_ActionNode node = CB_ActionNode.Build(card, caster);
+        node.actionContainer.m_actionData.m_param.SetObject("Animation", CSON.LoadCSONByYaml(yaml.Documents[0].RootNode));
+        node.m_actionPosition = target.m_position;
+        return node;
+    }
+
+    static CB_UnitObject[] Enemies()
+    {
+        return CB_Manager.Instance.TrueWorldData.m_allUnits.Values.Where(u => u.m_team == EB_Team.Enemy).ToArray();
+    }
+
+    // Plays the action's animation as the action does (its AssetId's DoAnimation).
+    static CB_ActionAnimation Animate(CB_ActionNode node, CB_UnitObject caster, params CB_UnitObject[] targets)
+    {
+        var animation = UnityEngine.Object.Instantiate(CAssetLoader.GetAsset<GameObject>("_aa_simple")).GetComponent<CB_ActionAnimation>();
+        CB_TurnData turn = CB_Manager.Instance.m_currentTurnData;
+        CB_Coroutine.StartNewCoroutine(animation.DoAnimation(caster.m_id, targets.Select(t => t.m_id).ToList(),
+            new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<CB_DamageInfo>>(), node, turn, turn));
+        return animation;
+    }
+
+    // G16: the Wand card (single target) with the projectile: it leaves the caster's hand, flies
+    // to the target's point at the hand's height in distance / speed, and at the hit the action's
+    // animation ends; the projectile goes its wait (here 1 s) later.
+    [Fact]
+    public void ProjectileFliesFromTheHandToTheTargetAndEndsTheAction()
+    {
+        Transform hand;
+        CB_UnitObject caster = ProjectileBattle(out hand);
+        CB_UnitObject target = Enemies()[0];
+        CB_ActionNode node = ProjectileAction("_Card_wd001v1", caster, target);
+        Vector3 end = target.m_position.ToVector3();
+        end.y = hand.position.y;
+        float flight = Vector3.Distance(hand.position, end) / 10;
+
+        CAssetLoader.GetAsset<GameObject>("_seq_projectile").GetComponent<C4_SpawnEffectProjectile>().projectileToSpawn.selfDestroyWaitTimeAfterHit = 1;
+        CB_ActionAnimation animation = Animate(node, caster, target);
+        EngineHost.Step(2);
+        GameObject projectile = GameObject.Find("Spawned - _seq_projectile(Clone)");
+        Assert.Same(target.unitView.gameObject, Assert.Single((GameObject[])Private(projectile.GetComponent<C4_EffectProjectileBase>(), "allTargetGOs")));
+        float start = Time.time - 1 / 60f;
+        while (projectile.transform.position != end && Time.time - start < 2)
+            EngineHost.Step();
+        Assert.InRange(Time.time - start, flight, flight + 1 / 60f);
+        EngineHost.Step(2);
+        Assert.True(animation == null);
+        EngineHost.Step(60);
+        Assert.True(projectile == null);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G16: the projectile's targets follow the card's area: a circle (the Book card) hands it
+    // every target, a single-target card (Wand) only the first; a line (Bow) is not handled. The
+    // curve projectile rises on a Bezier arc whose height grows with the distance.
+    [Fact]
+    public void ProjectileTargetsByAreaAndTheCurveArc()
+    {
+        Transform hand;
+        CB_UnitObject caster = ProjectileBattle(out hand);
+        CB_UnitObject[] enemies = Enemies();
+        var projectiles = new System.Collections.Generic.List<C4_EffectProjectileBase>();
+        foreach (string card in new[] { "_Card_bk001v1", "_Card_wd001v1", "_Card_bw001v1" })
+        {
+            Animate(ProjectileAction(card, caster, enemies[0]), caster, enemies);
+            EngineHost.Step(2);
+            projectiles.Add(UnityEngine.Object.FindObjectsOfType<C4_EffectProjectileBase>().Except(projectiles).Single());
+        }
+        Assert.Equal(enemies.Select(e => e.unitView.gameObject), (GameObject[])Private(projectiles[0], "allTargetGOs"));
+        Assert.Equal(new[] { enemies[0].unitView.gameObject, null }, (GameObject[])Private(projectiles[1], "allTargetGOs"));
+        Assert.Null(Private(projectiles[2], "allTargetGOs"));
+        Assert.IsType<NotImplementedException>(Assert.Single(EngineHost.Exceptions).GetBaseException());
+
+        // The arc: end handles toward the midpoint raised by tan(52 degrees) times the distance,
+        // 3 (start) and 1 (end) long but no longer than that height.
+        var curve = EngineHost.NewPrefab("Curve").AddComponent<C4_CurveShootMovementProjectile>();
+        curve.projectileTravelSpeed = 10;
+        CAssetLoader.GetAsset<GameObject>("_seq_projectile").GetComponent<C4_SpawnEffectProjectile>().projectileToSpawn = curve;
+        Animate(ProjectileAction("_Card_wd001v1", caster, enemies[1]), caster, enemies[1]);
+        EngineHost.Step(2);
+        var arc = UnityEngine.Object.FindObjectsOfType<C4_CurveShootMovementProjectile>().Single(c => c.name.StartsWith("Spawned"));
+        Vector3 start = hand.position, end = enemies[1].m_position.ToVector3();
+        end.y = start.y;
+        float distance = Vector3.Distance(start, end), height = Mathf.Tan(52 * Mathf.Deg2Rad) * distance;
+        Vector3 top = (start + end) / 2 + new Vector3(0, height, 0);
+        Vector3 startHandle = start + (top - start).normalized * Mathf.Min(3, height);
+        Vector3 endHandle = end + (top - end).normalized * Mathf.Min(1, height);
+        int frames = Mathf.RoundToInt(distance / 10 * 30);
+        EngineHost.Step(frames - 1);
+        Vector3 expected = C4SplineUtility.EvaluateSingleSpline(start, startHandle, end, endHandle, frames / 60f / (distance / 10)).position;
+        Assert.True(Vector3.Distance(expected, arc.transform.position) < 1e-3f);
+        Assert.True(arc.transform.position.y > start.y + 1);
     }
 }
