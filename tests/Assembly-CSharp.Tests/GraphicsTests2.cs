@@ -26,14 +26,9 @@ public class GraphicsTests2
         return go;
     }
 
-    // The camera rig the environment manager reads the zoom of (Start sets the zoom to 0.3).
-    static CB_Camera CameraRig()
+    static object Private(object target, string field)
     {
-        var rig = new GameObject("CameraRig").AddComponent<CB_Camera>();
-        rig.m_cameraTarget = rig.transform;
-        rig.m_cameraTransfrom = Child(rig.gameObject, "Main Camera").transform;
-        rig.mainCamera = rig.m_cameraTransfrom.gameObject.AddComponent<Camera>();
-        return rig;
+        return target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
     }
 
     // The environment and character shading managers, as the 3D scenes hold them.
@@ -43,7 +38,9 @@ public class GraphicsTests2
         graphics.AddComponent<C4_CharGraphicsManager>();
     }
 
-    // G11
+    // G11: the shading managers' globals each frame, as a scene with the camera rig holds them:
+    // shader LODs by option, the character shadow's plane, fog (the end pushed by the zoom), the
+    // camera's clear colour, the edge thickness, the tint keyword.
     [Fact]
     public void ShadingGlobalsFollowTheManagersEachFrame()
     {
@@ -51,7 +48,7 @@ public class GraphicsTests2
         Camera camera = null;
         Play(() =>
         {
-            camera = CameraRig().mainCamera;
+            camera = Scenes.CameraRig().mainCamera;
             camera.gameObject.AddComponent<C4_SetMainCameraClearColorToFogColor>().mainCamera = camera;
             ShadingManagers(new GameObject("Graphics"));
             var unit = new GameObject("Unit");
@@ -97,7 +94,7 @@ public class GraphicsTests2
         IxriTro.SpringManager spring = null;
         Play(() =>
         {
-            CameraRig();
+            Scenes.CameraRig();
             var graphics = new GameObject("Graphics");
             ShadingManagers(graphics);
             Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
@@ -201,228 +198,6 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G17: a ribbon along a straight Bezier (evenly spaced handles, so position = 3t along x),
-    // startT 1 and endT 0 spanning t 0..3/4 over 3 segments; the follower sits on the curve.
-    [Fact]
-    public void SplineRibbonHasItsVerticesUvsAndTriangles()
-    {
-        C4SplineTester ribbon = null;
-        Play(() =>
-        {
-            ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
-            Transform[] points = new Transform[4];
-            for (int i = 0; i < 4; i++)
-            {
-                points[i] = Child(ribbon.gameObject, "Point" + i).transform;
-                points[i].localPosition = new Vector3(i, 0, 0);
-            }
-            ribbon.startPoint = points[0];
-            ribbon.startPointHandle = points[1];
-            ribbon.endPointHandle = points[2];
-            ribbon.endPoint = points[3];
-            ribbon.colorCurve = new Gradient();
-            ribbon.color = Color.white;
-            ribbon.segmentCount = 3;
-            ribbon.startT = 1;
-            ribbon.endT = 0;
-            ribbon.additionalGOFollow = new GameObject("Follower");
-            ribbon.additionalGOFollowT01 = 0.5f;
-        });
-        Mesh mesh = ribbon.GetComponent<MeshFilter>().sharedMesh;
-
-        // Layer i at t = i/4: x = 3t, half-width 1 - t (the width curve) along the binormal z.
-        Vector3[] vertices = mesh.vertices;
-        Assert.Equal(8, vertices.Length);
-        Assert.Equal(new Vector3(0.75f, 0, 0.75f), vertices[2]);
-        Assert.Equal(new Vector3(2.25f, 0, -0.25f), vertices[7]);
-        // Along the ribbon the UV follows arc length: here t itself.
-        Assert.Equal(new Vector2(1, 0.5f), mesh.uv[5]);
-        Assert.Equal(new[] { 2, 1, 0, 2, 3, 1, 4, 3, 2, 4, 5, 3, 6, 5, 4, 6, 7, 5 }, mesh.triangles);
-        Assert.Equal(new Vector3(1.5f, 0, 0), ribbon.additionalGOFollow.transform.position);
-        Assert.True(ribbon.additionalGOFollow.transform.forward == new Vector3(1, 0, 0));
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    // G17: the sword trail replays its cycle (wait 0.2 s, sweep 0.5 s) on the ribbon it drives:
-    // half way through a sweep the ribbon is half way along its curves.
-    [Fact]
-    public void SwordTrailSweepsItsRibbonCycleAfterCycle()
-    {
-        C4SwordEffectAnimator sword = null;
-        Play(() =>
-        {
-            var ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
-            ribbon.startPoint = ribbon.startPointHandle = ribbon.endPoint = ribbon.endPointHandle = ribbon.transform;
-            ribbon.colorCurve = new Gradient();
-            ribbon.additionalGOFollow = Child(ribbon.gameObject, "Tip");
-            sword = new GameObject("Sword").AddComponent<C4SwordEffectAnimator>();
-            sword.target = ribbon;
-            sword.color = new Gradient();
-            sword.startT = sword.endT = sword.widthCurve = sword.additionalGOFollowCurve = AnimationCurve.Linear(0, 0, 1, 1);
-        });
-        for (int cycle = 0; cycle < 2; cycle++)
-        {
-            EngineHost.Step(12 + 14);
-            Assert.Equal(0.5f, sword.target.startT, 3);
-            Assert.True(sword.target.additionalGOFollow.activeSelf);
-            EngineHost.Step(16);
-            Assert.False(sword.target.additionalGOFollow.activeSelf);
-        }
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    // G18: a scene's inverting surface LUT (a 256x16 strip) at a quarter strength becomes a 16^3
-    // cube blended toward the identity: 0.75 x + 0.25 (1 - x) on each axis; a strip whose width is
-    // not the square of its height is refused.
-    [Fact]
-    public void SurfaceLutStripBecomesABlendedCube()
-    {
-        Play(() =>
-        {
-            CameraRig();
-            var graphics = new GameObject("Graphics");
-            ShadingManagers(graphics);
-            Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
-        });
-        Color[] identity = CSingleton<C4_3DLUTResources>.Instance.Identity3DLutTex.GetPixels();
-        var inverted = new Texture2D(256, 16);
-        inverted.SetPixels(Array.ConvertAll(identity, c => new Color(1 - c.r, 1 - c.g, 1 - c.b)));
-        var chars = CSingleton<C4_CharGraphicsManager>.Instance;
-        chars.CharShaderBaseColorLut = inverted;
-        chars.CharShaderBaseColorLutUsePercentage = 0.25f;
-
-        var cube = (Texture3D)Shader.GetGlobalTexture("_GlobalCharSurface3DLutTex");
-        Assert.Equal(16, cube.depth);
-        Color c357 = cube.GetPixels()[3 + 5 * 16 + 7 * 256];
-        Assert.Equal(0.5f * 3 / 15 + 0.25f, c357.r, 5);
-        Assert.Equal(0.5f * 5 / 15 + 0.25f, c357.g, 5);
-        Assert.Equal(0.5f * 7 / 15 + 0.25f, c357.b, 5);
-        Assert.True(C4_3DLUTUtil.ValidDimensions(inverted));
-        Assert.False(C4_3DLUTUtil.ValidDimensions(new Texture2D(256, 15)));
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    // A click at a screen point (y from the bottom): button 0 down in one frame, up in the next.
-    static void ClickAt(float x, float y)
-    {
-        EngineHost.MousePosition = new Vector3(x, y, 0);
-        EngineHost.MouseButton(0, true);
-        EngineHost.Step();
-        EngineHost.MouseButton(0, false);
-        EngineHost.Step();
-    }
-
-    static object Private(object target, string field)
-    {
-        return target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
-    }
-
-    // G21: the demo camera's bloom weights, the UV rotation matrix, the orbiting camera after one
-    // second, and the debug page switch wrapping back to the first page.
-    [Fact]
-    public void DebugToolsComputeWeightsMatrixOrbitAndPage()
-    {
-        MinimumFxPro fx = null;
-        CamRotate orbit = null;
-        Renderer quad = null;
-        GameObject[] pages = null;
-        Play(() =>
-        {
-            fx = new GameObject("Main Camera").AddComponent<MinimumFxPro>();
-            fx.gameObject.AddComponent<Camera>();
-            fx.FxProShader = fx.BloomProShader = fx.FxProTapShader = Shader.Find("FxPro");
-            orbit = new GameObject("Orbit").AddComponent<CamRotate>();
-            orbit.target = new GameObject("Target").transform;
-            orbit.speed = 90;
-            orbit.transform.position = new Vector3(0, 0, -10);
-            quad = new GameObject("Quad").AddComponent<MeshRenderer>();
-            quad.material = new Material(Shader.Find("UV"));
-            quad.gameObject.AddComponent<UVRotationLearn>().rotationInDegree = 90;
-            pages = new[] { new GameObject("Page0"), new GameObject("Page1") };
-            new GameObject("Pages").AddComponent<C4GraphicsDebugger_SwithcPage>().pages = Array.ConvertAll(pages,
-                page => new C4GraphicsDebugger_SwithcPage.Page { pageContents = new[] { page } });
-        });
-        EngineHost.Step(59);
-
-        // Softness 1: three weights lerped from 1 to e - 1, scaled to sum to one.
-        Vector4 weights = ((Material)Private(fx, "_BloomProMat")).GetVector("_BloomTexFactors1");
-        float e1 = Mathf.Exp(1) - 1, sum = 1 + (1 + e1) / 2 + e1;
-        Assert.Equal(1 / sum, weights.x, 5);
-        Assert.Equal(e1 / sum, weights.z, 5);
-        // 90 degrees about the UV centre: (1, 0.5) goes to (0.5, 1).
-        Vector4 uv = quad.material.GetMatrix("uvMatrix") * new Vector4(1, 0.5f, 1, 0);
-        Assert.Equal(0.5f, uv.x, 5);
-        Assert.Equal(1f, uv.y, 5);
-        // 60 frames at 90 degrees a second: a quarter turn about the target, still facing it.
-        Assert.True(orbit.transform.position == new Vector3(-10, 0, 0));
-        Assert.True(orbit.transform.forward == new Vector3(1, 0, 0));
-
-        // The switch button sits 400 px from the right edge, 30 to 80 px from the top.
-        ClickAt(Screen.width - 300, Screen.height - 50);
-        Assert.False(pages[0].activeSelf);
-        Assert.True(pages[1].activeSelf);
-        ClickAt(Screen.width - 300, Screen.height - 50);
-        Assert.True(pages[0].activeSelf);
-        Assert.False(pages[1].activeSelf);
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    // G20: file names built for an id are the ones the checks accept, and the id comes back.
-    [Fact]
-    public void AssetNamesAreBuiltAndCheckedByTheSameRules()
-    {
-        string face3 = C4_CharAssetNaming.GetFileNameFromID("c0001", C4_CharAssetNaming.AdditionalAssetType.TexCharFace3_Processed);
-        Assert.Equal("c0001_TexChar(Processed)_Face3", face3);
-        Assert.True(C4_CharAssetNaming.isProcessedFaceTexture(face3));
-        Assert.False(C4_CharAssetNaming.isRawFaceTexture(face3));
-        Assert.Equal("c0001", C4_CharAssetNaming.GetIDFromFileName(face3, C4_CharAssetNaming.AssetType.TexCharFace_Processed));
-        string lod2 = C4_CharAssetNaming.GetFileNameFromID("c_01", C4_CharAssetNaming.AdditionalAssetType.RigMeshChar_RawLOD2);
-        Assert.Equal("c_01_RigMeshChar_LOD2", lod2);
-        Assert.True(C4_CharAssetNaming.isRawRigMesh(lod2));
-        Assert.False(C4_CharAssetNaming.isProcessedRigMesh(lod2));
-
-        Assert.Equal("sword01_WeaponPrefab(Processed)", C4_WeaponAssetNaming.GetFileNameFromID("sword01", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed));
-        Assert.True(C4_WeaponAssetNaming.isFileNameCorrect("SWORD01_weaponprefab(processed)", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed, "sword01"));
-        Assert.False(C4_WeaponAssetNaming.isFileNameMatched("sword01_WeaponPrefab(Raw)", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed));
-
-        string mesh = C4_StaticSceneObjAssetNaming.GetFileNameFromID("rock_01", C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Processed);
-        Assert.Equal("rock_01", C4_StaticSceneObjAssetNaming.getIDFromFileName(mesh, C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Processed));
-        Assert.False(C4_StaticSceneObjAssetNaming.isFileNameMatched(mesh, C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Raw));
-
-        string clip = C4_AnimAssetNamingFormat.getAnimationFileNameFromID("attack_01", "Sword");
-        Assert.Equal("Sword_@attack_01", clip);
-        Assert.Equal("attack_01", C4_AnimAssetNamingFormat.GetIDFromFileName(clip, "Sword"));
-        Assert.True(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect(clip, "sword"));
-        Assert.False(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect("Sword_attack", "Sword"));
-    }
-
-    // G20: the shared graphics resources must be one asset; the layer helper gives an index; a
-    // sprite board picks among the entries of an id.
-    [Fact]
-    public void SharedResourcesLayersAndSpriteBoards()
-    {
-        Play(() => { });
-        var resources = ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>();
-        resources.SceneGraphicsSettingPrefab = EngineHost.NewPrefab("SceneGraphicsSetting");
-        EngineHost.RegisterAsset("GraphicsResources", resources);
-        Assert.Equal("SceneGraphicsSetting(Clone)", C4_AddPerSceneGraphicsSettingPrefabToScene.Add().name);
-        EngineHost.RegisterAsset("Graphics/Copy", ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>());
-        Assert.Throws<Exception>(() => C4_GeneralSharedGraphicsResources.ResorucesLoadSelf());
-
-        Assert.Equal(5, (int)C4ProjectLayerStringUtil.GetLayer(C4ProjectLayerStringUtil.LayerInProject.UI));
-
-        var board = ScriptableObject.CreateInstance<CSpriteBoard>();
-        Sprite a = new Sprite(), b = new Sprite(), c = new Sprite();
-        foreach (var entry in new[] { Tuple.Create("Buff", a), Tuple.Create("Other", c), Tuple.Create("Buff", b) })
-            board.SpriteBoard.Add(new CSpriteBoard.SpriteboardData { Id = entry.Item1, Sprite = entry.Item2 });
-        Assert.Same(a, board.GetASpriteById("Buff"));
-        Assert.Null(board.GetRandomSpriteById("None"));
-        var drawn = new System.Collections.Generic.HashSet<Sprite>();
-        for (int i = 0; i < 50; i++)
-            drawn.Add(board.GetRandomSpriteById("Buff"));
-        Assert.True(drawn.SetEquals(new[] { a, b }));
-    }
-
     // G13: a pause as the lobby asks for it: the main camera's post-process hands one frame to
     // the pause blur camera (a cache sized from the memory budget), which blurs it one pass a
     // frame toward the tint; the restore fades it out and wakes the main camera; a pause asked
@@ -517,75 +292,6 @@ public class GraphicsTests2
         Assert.Equal(1, restored);
         Assert.Equal(C4CameraPauseCacheBlur.State.Disable, blur.ProcessState);
         Assert.Empty(EngineHost.TemporaryRenderTextures);
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    // A 3D scene after the title (whose global manager holds the databases): the graphics stack
-    // with the player's setting, and the telemetry recorder. Frames of the given length.
-    static C4CollectPlayDataFromUser Telemetry(StringWriter log, float frame)
-    {
-        TestGame.Play("Title");
-        EngineHost.Log = log;
-        EngineHost.FrameDelta = frame;
-        EngineHost.RegisterScene("Telemetry", () =>
-        {
-            Scenes.Graphics(Scenes.CameraRig().mainCamera);
-            new GameObject("PlayData").AddComponent<C4CollectPlayDataFromUser>();
-            new GameObject("HardwareInfo").AddComponent<C4CollectHardwareInfoOnAppStart>();
-        });
-        SceneManager.LoadScene("Telemetry");
-        EngineHost.Step();
-        return CSingleton<C4CollectPlayDataFromUser>.Instance;
-    }
-
-    // G19: at 15 frames a second against the 30 target every second-long window reaches half of
-    // it, reported as 15; the battle record counts the team's classes; the device is reported
-    // when the scene starts.
-    [Fact]
-    public void TelemetryReportsFrameRateWindowsAndTheTeam()
-    {
-        var log = new StringWriter();
-        try
-        {
-            C4CollectPlayDataFromUser data = Telemetry(log, 1 / 15f);
-            EngineHost.Step(5 * 15 + 3 * 30);
-            data.SendAverageFpsAndUserGraphicsSettingToUnityAnalytic();
-            var team = new System.Collections.Generic.List<CB_TeamUnitData>();
-            foreach (var unit in new[] { "c0001", "c0002", "c0004" })
-                team.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + unit, m_level = unit == "c0001" ? 6 : 4 });
-            C4CollectPlayDataFromUser.Send_StageID_WinLose_BattleRecord_ToUnityAnalytic("_Stage_c00s01n", true, 42, team);
-        }
-        finally
-        {
-            EngineHost.Log = Console.Error;
-            EngineHost.FrameDelta = 1 / 60f;
-        }
-        string text = log.ToString();
-        Assert.Contains("Analytics.CustomEvent Title_HardwareInfoCollect {GraphicsDeviceName=Desktop GPU,", text);
-        Assert.Contains("Analytics.CustomEvent BattleEnd_PerformanceDataCollect {MiscQualityPreset=Standard, Resolution=Standard, MSAA=Off, Capped30FPS=True, whenTarget30_averageFPS=15, whenTarget60_averageFPS=-60}", text);
-        Assert.Contains("Analytics.CustomEvent BattleEnd_GameplayRecordCollect {StageID=_Stage_c00s01n, IsVictory=True, FinalTickCount=42, TeamMemberCount=3, TeamAverageLevel=4.6666665, SwordUnitUsed=1, BowUnitUsed=1, BookUnitUsed=0, WandUnitUsed=1}", text);
-        Assert.Empty(EngineHost.Exceptions);
-    }
-
-    // G19: a player who changes the graphics preset during the battle sends no frame-rate report
-    // (it would mix two settings).
-    [Fact]
-    public void FrameRateReportIsDroppedAfterAPresetChange()
-    {
-        var log = new StringWriter();
-        try
-        {
-            C4CollectPlayDataFromUser data = Telemetry(log, 1 / 60f);
-            EngineHost.Step(6 * 60);
-            C4_GraphicsSettingForPlayer.Instance.SetAndSaveToTargetQualityPresetByUI(C4_GraphicsSettingForPlayer.MasterQualityPreset.High, null);
-            EngineHost.Step(60);
-            data.SendAverageFpsAndUserGraphicsSettingToUnityAnalytic();
-        }
-        finally
-        {
-            EngineHost.Log = Console.Error;
-        }
-        Assert.DoesNotContain("BattleEnd_PerformanceDataCollect", log.ToString());
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -701,5 +407,290 @@ public class GraphicsTests2
         Vector3 expected = C4SplineUtility.EvaluateSingleSpline(start, startHandle, end, endHandle, frames / 60f / (distance / 10)).position;
         Assert.True(Vector3.Distance(expected, arc.transform.position) < 1e-3f);
         Assert.True(arc.transform.position.y > start.y + 1);
+    }
+    // G17: a ribbon along a straight Bezier (evenly spaced handles, so position = 3t along x),
+    // startT 1 and endT 0 spanning t 0..3/4 over 3 segments; the follower sits on the curve.
+    [Fact]
+    public void SplineRibbonHasItsVerticesUvsAndTriangles()
+    {
+        C4SplineTester ribbon = null;
+        Play(() =>
+        {
+            ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
+            Transform[] points = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                points[i] = Child(ribbon.gameObject, "Point" + i).transform;
+                points[i].localPosition = new Vector3(i, 0, 0);
+            }
+            ribbon.startPoint = points[0];
+            ribbon.startPointHandle = points[1];
+            ribbon.endPointHandle = points[2];
+            ribbon.endPoint = points[3];
+            ribbon.colorCurve = new Gradient();
+            ribbon.color = Color.white;
+            ribbon.segmentCount = 3;
+            ribbon.startT = 1;
+            ribbon.endT = 0;
+            ribbon.additionalGOFollow = new GameObject("Follower");
+            ribbon.additionalGOFollowT01 = 0.5f;
+        });
+        Mesh mesh = ribbon.GetComponent<MeshFilter>().sharedMesh;
+
+        // Layer i at t = i/4: x = 3t, half-width 1 - t (the width curve) along the binormal z.
+        Vector3[] vertices = mesh.vertices;
+        Assert.Equal(8, vertices.Length);
+        Assert.Equal(new Vector3(0.75f, 0, 0.75f), vertices[2]);
+        Assert.Equal(new Vector3(2.25f, 0, -0.25f), vertices[7]);
+        // Along the ribbon the UV follows arc length: here t itself.
+        Assert.Equal(new Vector2(1, 0.5f), mesh.uv[5]);
+        Assert.Equal(new[] { 2, 1, 0, 2, 3, 1, 4, 3, 2, 4, 5, 3, 6, 5, 4, 6, 7, 5 }, mesh.triangles);
+        Assert.Equal(new Vector3(1.5f, 0, 0), ribbon.additionalGOFollow.transform.position);
+        Assert.True(ribbon.additionalGOFollow.transform.forward == new Vector3(1, 0, 0));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G17: the sword trail replays its cycle (wait 0.2 s, sweep 0.5 s) on the ribbon it drives:
+    // half way through a sweep the ribbon is half way along its curves.
+    [Fact]
+    public void SwordTrailSweepsItsRibbonCycleAfterCycle()
+    {
+        C4SwordEffectAnimator sword = null;
+        Play(() =>
+        {
+            var ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
+            ribbon.startPoint = ribbon.startPointHandle = ribbon.endPoint = ribbon.endPointHandle = ribbon.transform;
+            ribbon.colorCurve = new Gradient();
+            ribbon.additionalGOFollow = Child(ribbon.gameObject, "Tip");
+            sword = new GameObject("Sword").AddComponent<C4SwordEffectAnimator>();
+            sword.target = ribbon;
+            sword.color = new Gradient();
+            sword.startT = sword.endT = sword.widthCurve = sword.additionalGOFollowCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        });
+        for (int cycle = 0; cycle < 2; cycle++)
+        {
+            EngineHost.Step(12 + 14);
+            Assert.Equal(0.5f, sword.target.startT, 3);
+            Assert.True(sword.target.additionalGOFollow.activeSelf);
+            EngineHost.Step(16);
+            Assert.False(sword.target.additionalGOFollow.activeSelf);
+        }
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G18: a scene's inverting surface LUT (a 256x16 strip) at a quarter strength becomes a 16^3
+    // cube blended toward the identity: 0.75 x + 0.25 (1 - x) on each axis; a strip whose width is
+    // not the square of its height is refused.
+    [Fact]
+    public void SurfaceLutStripBecomesABlendedCube()
+    {
+        Play(() =>
+        {
+            Scenes.CameraRig();
+            var graphics = new GameObject("Graphics");
+            ShadingManagers(graphics);
+            Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
+        });
+        Color[] identity = CSingleton<C4_3DLUTResources>.Instance.Identity3DLutTex.GetPixels();
+        var inverted = new Texture2D(256, 16);
+        inverted.SetPixels(Array.ConvertAll(identity, c => new Color(1 - c.r, 1 - c.g, 1 - c.b)));
+        var chars = CSingleton<C4_CharGraphicsManager>.Instance;
+        chars.CharShaderBaseColorLut = inverted;
+        chars.CharShaderBaseColorLutUsePercentage = 0.25f;
+
+        var cube = (Texture3D)Shader.GetGlobalTexture("_GlobalCharSurface3DLutTex");
+        Assert.Equal(16, cube.depth);
+        Color c357 = cube.GetPixels()[3 + 5 * 16 + 7 * 256];
+        Assert.Equal(0.5f * 3 / 15 + 0.25f, c357.r, 5);
+        Assert.Equal(0.5f * 5 / 15 + 0.25f, c357.g, 5);
+        Assert.Equal(0.5f * 7 / 15 + 0.25f, c357.b, 5);
+        Assert.True(C4_3DLUTUtil.ValidDimensions(inverted));
+        Assert.False(C4_3DLUTUtil.ValidDimensions(new Texture2D(256, 15)));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // A 3D scene after the title (whose global manager holds the databases): the graphics stack
+    // with the player's setting, and the telemetry recorder. Frames of the given length.
+    static C4CollectPlayDataFromUser Telemetry(StringWriter log, float frame)
+    {
+        TestGame.Play("Title");
+        EngineHost.Log = log;
+        EngineHost.FrameDelta = frame;
+        EngineHost.RegisterScene("Telemetry", () =>
+        {
+            Scenes.Graphics(Scenes.CameraRig().mainCamera);
+            new GameObject("PlayData").AddComponent<C4CollectPlayDataFromUser>();
+            new GameObject("HardwareInfo").AddComponent<C4CollectHardwareInfoOnAppStart>();
+        });
+        SceneManager.LoadScene("Telemetry");
+        EngineHost.Step();
+        return CSingleton<C4CollectPlayDataFromUser>.Instance;
+    }
+
+    // G19: at 15 frames a second against the 30 target every second-long window reaches half of
+    // it, reported as 15; the battle record counts the team's classes; the device is reported
+    // when the scene starts.
+    [Fact]
+    public void TelemetryReportsFrameRateWindowsAndTheTeam()
+    {
+        var log = new StringWriter();
+        try
+        {
+            C4CollectPlayDataFromUser data = Telemetry(log, 1 / 15f);
+            EngineHost.Step(5 * 15 + 3 * 30);
+            data.SendAverageFpsAndUserGraphicsSettingToUnityAnalytic();
+            var team = new System.Collections.Generic.List<CB_TeamUnitData>();
+            foreach (var unit in new[] { "c0001", "c0002", "c0004" })
+                team.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + unit, m_level = unit == "c0001" ? 6 : 4 });
+            C4CollectPlayDataFromUser.Send_StageID_WinLose_BattleRecord_ToUnityAnalytic("_Stage_c00s01n", true, 42, team);
+        }
+        finally
+        {
+            EngineHost.Log = Console.Error;
+            EngineHost.FrameDelta = 1 / 60f;
+        }
+        string text = log.ToString();
+        Assert.Contains("Analytics.CustomEvent Title_HardwareInfoCollect {GraphicsDeviceName=Desktop GPU,", text);
+        Assert.Contains("Analytics.CustomEvent BattleEnd_PerformanceDataCollect {MiscQualityPreset=Standard, Resolution=Standard, MSAA=Off, Capped30FPS=True, whenTarget30_averageFPS=15, whenTarget60_averageFPS=-60}", text);
+        Assert.Contains("Analytics.CustomEvent BattleEnd_GameplayRecordCollect {StageID=_Stage_c00s01n, IsVictory=True, FinalTickCount=42, TeamMemberCount=3, TeamAverageLevel=4.6666665, SwordUnitUsed=1, BowUnitUsed=1, BookUnitUsed=0, WandUnitUsed=1}", text);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G19: a player who changes the graphics preset during the battle sends no frame-rate report
+    // (it would mix two settings).
+    [Fact]
+    public void FrameRateReportIsDroppedAfterAPresetChange()
+    {
+        var log = new StringWriter();
+        try
+        {
+            C4CollectPlayDataFromUser data = Telemetry(log, 1 / 60f);
+            EngineHost.Step(6 * 60);
+            C4_GraphicsSettingForPlayer.Instance.SetAndSaveToTargetQualityPresetByUI(C4_GraphicsSettingForPlayer.MasterQualityPreset.High, null);
+            EngineHost.Step(60);
+            data.SendAverageFpsAndUserGraphicsSettingToUnityAnalytic();
+        }
+        finally
+        {
+            EngineHost.Log = Console.Error;
+        }
+        Assert.DoesNotContain("BattleEnd_PerformanceDataCollect", log.ToString());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G20: file names built for an id are the ones the checks accept, and the id comes back.
+    [Fact]
+    public void AssetNamesAreBuiltAndCheckedByTheSameRules()
+    {
+        string face3 = C4_CharAssetNaming.GetFileNameFromID("c0001", C4_CharAssetNaming.AdditionalAssetType.TexCharFace3_Processed);
+        Assert.Equal("c0001_TexChar(Processed)_Face3", face3);
+        Assert.True(C4_CharAssetNaming.isProcessedFaceTexture(face3));
+        Assert.False(C4_CharAssetNaming.isRawFaceTexture(face3));
+        Assert.Equal("c0001", C4_CharAssetNaming.GetIDFromFileName(face3, C4_CharAssetNaming.AssetType.TexCharFace_Processed));
+        string lod2 = C4_CharAssetNaming.GetFileNameFromID("c_01", C4_CharAssetNaming.AdditionalAssetType.RigMeshChar_RawLOD2);
+        Assert.Equal("c_01_RigMeshChar_LOD2", lod2);
+        Assert.True(C4_CharAssetNaming.isRawRigMesh(lod2));
+        Assert.False(C4_CharAssetNaming.isProcessedRigMesh(lod2));
+
+        Assert.Equal("sword01_WeaponPrefab(Processed)", C4_WeaponAssetNaming.GetFileNameFromID("sword01", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed));
+        Assert.True(C4_WeaponAssetNaming.isFileNameCorrect("SWORD01_weaponprefab(processed)", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed, "sword01"));
+        Assert.False(C4_WeaponAssetNaming.isFileNameMatched("sword01_WeaponPrefab(Raw)", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed));
+
+        string mesh = C4_StaticSceneObjAssetNaming.GetFileNameFromID("rock_01", C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Processed);
+        Assert.Equal("rock_01", C4_StaticSceneObjAssetNaming.getIDFromFileName(mesh, C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Processed));
+        Assert.False(C4_StaticSceneObjAssetNaming.isFileNameMatched(mesh, C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Raw));
+
+        string clip = C4_AnimAssetNamingFormat.getAnimationFileNameFromID("attack_01", "Sword");
+        Assert.Equal("Sword_@attack_01", clip);
+        Assert.Equal("attack_01", C4_AnimAssetNamingFormat.GetIDFromFileName(clip, "Sword"));
+        Assert.True(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect(clip, "sword"));
+        Assert.False(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect("Sword_attack", "Sword"));
+    }
+
+    // G20: the shared graphics resources must be one asset; the layer helper gives an index; a
+    // sprite board picks among the entries of an id.
+    [Fact]
+    public void SharedResourcesLayersAndSpriteBoards()
+    {
+        Play(() => { });
+        var resources = ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>();
+        resources.SceneGraphicsSettingPrefab = EngineHost.NewPrefab("SceneGraphicsSetting");
+        EngineHost.RegisterAsset("GraphicsResources", resources);
+        Assert.Equal("SceneGraphicsSetting(Clone)", C4_AddPerSceneGraphicsSettingPrefabToScene.Add().name);
+        EngineHost.RegisterAsset("Graphics/Copy", ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>());
+        Assert.Throws<Exception>(() => C4_GeneralSharedGraphicsResources.ResorucesLoadSelf());
+
+        Assert.Equal(5, (int)C4ProjectLayerStringUtil.GetLayer(C4ProjectLayerStringUtil.LayerInProject.UI));
+
+        var board = ScriptableObject.CreateInstance<CSpriteBoard>();
+        Sprite a = new Sprite(), b = new Sprite(), c = new Sprite();
+        foreach (var entry in new[] { Tuple.Create("Buff", a), Tuple.Create("Other", c), Tuple.Create("Buff", b) })
+            board.SpriteBoard.Add(new CSpriteBoard.SpriteboardData { Id = entry.Item1, Sprite = entry.Item2 });
+        Assert.Same(a, board.GetASpriteById("Buff"));
+        Assert.Null(board.GetRandomSpriteById("None"));
+        var drawn = new System.Collections.Generic.HashSet<Sprite>();
+        for (int i = 0; i < 50; i++)
+            drawn.Add(board.GetRandomSpriteById("Buff"));
+        Assert.True(drawn.SetEquals(new[] { a, b }));
+    }
+
+    // A click at a screen point (y from the bottom): button 0 down in one frame, up in the next.
+    static void ClickAt(float x, float y)
+    {
+        EngineHost.MousePosition = new Vector3(x, y, 0);
+        EngineHost.MouseButton(0, true);
+        EngineHost.Step();
+        EngineHost.MouseButton(0, false);
+        EngineHost.Step();
+    }
+
+    // G21: the demo camera's bloom weights, the UV rotation matrix, the orbiting camera after one
+    // second, and the debug page switch wrapping back to the first page.
+    [Fact]
+    public void DebugToolsComputeWeightsMatrixOrbitAndPage()
+    {
+        MinimumFxPro fx = null;
+        CamRotate orbit = null;
+        Renderer quad = null;
+        GameObject[] pages = null;
+        Play(() =>
+        {
+            fx = new GameObject("Main Camera").AddComponent<MinimumFxPro>();
+            fx.gameObject.AddComponent<Camera>();
+            fx.FxProShader = fx.BloomProShader = fx.FxProTapShader = Shader.Find("FxPro");
+            orbit = new GameObject("Orbit").AddComponent<CamRotate>();
+            orbit.target = new GameObject("Target").transform;
+            orbit.speed = 90;
+            orbit.transform.position = new Vector3(0, 0, -10);
+            quad = new GameObject("Quad").AddComponent<MeshRenderer>();
+            quad.material = new Material(Shader.Find("UV"));
+            quad.gameObject.AddComponent<UVRotationLearn>().rotationInDegree = 90;
+            pages = new[] { new GameObject("Page0"), new GameObject("Page1") };
+            new GameObject("Pages").AddComponent<C4GraphicsDebugger_SwithcPage>().pages = Array.ConvertAll(pages,
+                page => new C4GraphicsDebugger_SwithcPage.Page { pageContents = new[] { page } });
+        });
+        EngineHost.Step(59);
+
+        // Softness 1: three weights lerped from 1 to e - 1, scaled to sum to one.
+        Vector4 weights = ((Material)Private(fx, "_BloomProMat")).GetVector("_BloomTexFactors1");
+        float e1 = Mathf.Exp(1) - 1, sum = 1 + (1 + e1) / 2 + e1;
+        Assert.Equal(1 / sum, weights.x, 5);
+        Assert.Equal(e1 / sum, weights.z, 5);
+        // 90 degrees about the UV centre: (1, 0.5) goes to (0.5, 1).
+        Vector4 uv = quad.material.GetMatrix("uvMatrix") * new Vector4(1, 0.5f, 1, 0);
+        Assert.Equal(0.5f, uv.x, 5);
+        Assert.Equal(1f, uv.y, 5);
+        // 60 frames at 90 degrees a second: a quarter turn about the target, still facing it.
+        Assert.True(orbit.transform.position == new Vector3(-10, 0, 0));
+        Assert.True(orbit.transform.forward == new Vector3(1, 0, 0));
+
+        // The switch button sits 400 px from the right edge, 30 to 80 px from the top.
+        ClickAt(Screen.width - 300, Screen.height - 50);
+        Assert.False(pages[0].activeSelf);
+        Assert.True(pages[1].activeSelf);
+        ClickAt(Screen.width - 300, Screen.height - 50);
+        Assert.True(pages[0].activeSelf);
+        Assert.False(pages[1].activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
     }
 }
