@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 // its statics, as one Unity session would.
 static class TestGame
 {
-    public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "assembly-csharp-tests");
+    public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "assembly-csharp-tests-" + System.Environment.ProcessId);
 
     public static void Play(string scene)
     {
