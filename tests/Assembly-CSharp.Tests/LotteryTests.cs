@@ -313,4 +313,137 @@ public class LotteryTests
         Assert.False(Shows("_wp_bow(Clone)"));
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    const string Page = "Lobby/LotteryPage/", Box = "GlobalManager/UIOverlay/Items/MessageBox(Clone)/";
+
+    // The lobby's lottery page (bottom menu, third tab, the lottery button), on the given side.
+    static void OpenLottery(string side)
+    {
+        TestGame.Play("Lobby");
+        Game.Frames(60);
+        Game.Click("Lobby/BottomMenu/_tab/Tabs2/OffState/OffStateButton");
+        Game.Frames(30);
+        Game.Click("Lobby/BottomMenu/_tab/Contents2/_gachaBtn");
+        Game.Frames(60);
+        Game.Click(Page + side);
+    }
+
+    static int Bars
+    {
+        get { return CGlobalManager.Instance.PlayerInfo.Inventroy.GetAItemByItemId("_Item_Bar_Magic001").Quantity; }
+        set
+        {
+            var bars = CGlobalManager.Instance.PlayerInfo.Inventroy.GetAItemByItemId("_Item_Bar_Magic001");
+            bars.Quantity = value;
+            CGlobalManager.Instance.PlayerInfo.Inventroy.SetItem(bars);
+        }
+    }
+
+    // Presses Single or Multi and confirms; the box's message.
+    static string Draw(string button)
+    {
+        Game.Click(Page + button);
+        Game.Frames(30);
+        string message = GameObject.Find("/" + Box + "Message").GetComponent<UnityEngine.UI.Text>().text;
+        Game.Click(Box + "Yes");
+        Game.Frames(30);
+        return message;
+    }
+
+    // M8
+    [Fact]
+    public void LobbyDrawPaysAddsTheUnitAtLevelFiveRevealsItAndReturnsToTheLobby()
+    {
+        OpenLottery("CharacterLotteryBtn");
+        EngineHost.RandomSeed(1);
+        Assert.Contains("Lobby/ResourcesBar/Stone \"25\"", Game.Screen());
+        Assert.Equal("Draw?", Draw("SingleBtn"));
+        Until(() => SceneManager.GetActiveScene().name == "LotteryCharacterPage");
+        Assert.Equal(20, Bars);
+        string unit = Assert.Single(CGlobalManager.Lottery.param.Items).ItemId;
+        Assert.Equal(5, CGlobalManager.Instance.PlayerInfo.UnitInventory.GetUnitByUnitId(unit).GetLevel());
+        Assert.Contains(unit, File.ReadAllText(Path.Combine(Application.persistentDataPath, "sv", "s3f0003")));
+
+        Tap(Character);
+        Until(() => Shows(Character + "clickCVNoticeGO"));
+        Tap(Character);
+        Game.Frames(40);
+        Tap(Character);
+        Until(() => Shows("LotteryScene/ExitButton"));
+        Game.Click("LotteryScene/ExitButton");
+        Until(() => SceneManager.GetActiveScene().name == "Lobby");
+        Game.Frames(60);
+        Assert.Contains("Lobby/ResourcesBar/Stone \"20\"", Game.Screen());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    static readonly string[] Units = { "_Unit_c0007", "_Unit_c0008", "_Unit_c0009", "_Unit_c0010", "_Unit_c0011", "_Unit_c0012", "_Unit_c0014", "_Unit_c0017", "_Unit_c0018", "_Unit_c0020", "_Unit_c0021", "_Unit_c0029" };
+
+    // M8: one draw costs 5 magic bars and ten cost 50; short of that the NotEnough box shows and
+    // nothing is spent or drawn. A unit drawn again is neither added twice nor set back to level 5.
+    [Fact]
+    public void DrawCostsFiveOrFiftyBarsAndKeepsUnitsAlreadyOwned()
+    {
+        OpenLottery("CharacterLotteryBtn");
+        var units = CGlobalManager.Instance.PlayerInfo.UnitInventory;
+        foreach (var draw in new[] { new { Button = "SingleBtn", Bars = 4 }, new { Button = "MultiBtn", Bars = 49 } })
+        {
+            Bars = draw.Bars;
+            Draw(draw.Button);
+            Game.Frames(60);
+            Assert.Contains(Box + "Message \"Not enough magic bars.\"", Game.Screen());
+            Assert.Equal(draw.Bars, Bars);
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+            Game.Click(Box + "Ok");
+            Game.Frames(60);
+        }
+
+        foreach (string id in Units)
+        {
+            var unit = units.AddUnit(id);
+            unit.TotalExp = CPlayerInfo.GetTotalExplFromLevel(10);
+            units.SetUnit(unit);
+        }
+        int owned = units.GetAllUnit().Length;
+        Bars = 50;
+        Draw("MultiBtn");
+        Until(() => SceneManager.GetActiveScene().name == "LotteryCharacterPage");
+        Assert.Equal(0, Bars);
+        Assert.Equal(10, CGlobalManager.Lottery.param.Items.Count);
+        Assert.Equal(owned, units.GetAllUnit().Length);
+        Assert.All(CGlobalManager.Lottery.param.Items, i => Assert.Equal(10, units.GetUnitByUnitId(i.ItemId).GetLevel()));
+    }
+
+    // M8: the draw picks by weight (the engine's seeded Random over the summed chances: each unit
+    // of chance 5 about 2.3 times as often as one of chance 2, as no id may follow itself) and
+    // never gives the same id twice in a row; ten weapons are all added, in draw order.
+    [Fact]
+    public void TheDrawIsWeightedNeverRepeatsAnIdAndAddsEveryWeapon()
+    {
+        OpenLottery("WeaponLotteryBtn");
+        EngineHost.RandomSeed(2);
+        const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        var page = UnityEngine.Object.FindObjectOfType<CL_LotteryPage>();
+        object pool = typeof(CL_LotteryPage).GetField("CharacterPool", Private).GetValue(page);
+        var results = (string[])typeof(CL_LotteryPage).GetMethod("GetLotteryResult", Private).Invoke(page, new[] { pool, 20000 });
+        Assert.All(results.Skip(1).Zip(results, (next, last) => next != last), Assert.True);
+        foreach (string id in Units)
+        {
+            double share = results.Count(r => r == id) / 20000.0;
+            if (id == "_Unit_c0020" || id == "_Unit_c0021" || id == "_Unit_c0029")
+                Assert.InRange(share, 0.035, 0.048);
+            else
+                Assert.InRange(share, 0.09, 0.105);
+        }
+
+        var weapons = CGlobalManager.Instance.SaveManager.GetLoadOperation<CSaveManager.WeaponInventory_SaveFile>().Data.Weapons;
+        int owned = weapons.Count;
+        Bars = 50;
+        Draw("MultiBtn");
+        Until(() => SceneManager.GetActiveScene().name == "LotteryWeaponPage");
+        var drawn = CGlobalManager.Lottery.param.Items.Select(i => i.ItemId).ToList();
+        Assert.Equal(10, drawn.Count);
+        Assert.Equal(drawn, weapons.Skip(owned).Select(w => w.ActionId));
+        Assert.All(drawn.Skip(1).Zip(drawn, (next, last) => next != last), Assert.True);
+    }
 }
