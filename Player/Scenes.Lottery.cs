@@ -31,9 +31,9 @@ public static partial class Scenes
         }
     }
 
-    // What both reveal scenes hold besides the presentation: the camera, the global manager, the
-    // per-scene cache and the graphics singletons the presentations set, and the result list (the
-    // first cell, more are cloned from it; the header; the exit button).
+    // What both reveal scenes hold besides the presentation: the camera (a CB_Camera that stays
+    // put), the global manager, the per-scene cache, the graphics objects with the pause blur,
+    // and the result list's manager with its first cell (more are cloned from it).
     static Camera LotteryScene(out CLotterySceneManager manager, out GameObject cell)
     {
         var camera = new GameObject("Main Camera").AddComponent<Camera>();
@@ -43,18 +43,10 @@ public static partial class Scenes
         rig.shouldUpdate = false;
         GlobalManager(CGlobalManager.Page.Menu);
         new GameObject("PerSceneCache").AddComponent<CPerSceneCache>();
-        var post = new GameObject("PostProcess");
-        post.AddComponent<C4GeneralPostProcessFramework>();
-        post.AddComponent<C4WSPostProcessMaterialControl>();
-        post.AddComponent<C4_PostProcessManager>();
-        // The singletons whose frames need the whole graphics rig (not built here) are kept
-        // inactive: the values the presentations set stay on them.
-        var graphics = new GameObject("Graphics");
-        graphics.SetActive(false);
-        graphics.AddComponent<C4DynamicResolutionManager>();
-        graphics.AddComponent<C4_Force60FpsWhenNeeded>();
-        graphics.AddComponent<Camera>();
-        graphics.AddComponent<C4CameraPauseBlurRenderer>();
+        Graphics(camera);
+        var blur = new GameObject("PauseBlur");
+        blur.AddComponent<Camera>().enabled = false;
+        blur.AddComponent<C4CameraPauseBlurRenderer>();
 
         manager = new GameObject("LotteryScene").AddComponent<CLotterySceneManager>();
         cell = Child(manager.gameObject, "Item");
