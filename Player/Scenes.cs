@@ -17,6 +17,8 @@ public static partial class Scenes
         LobbyPrefabs();
         EngineHost.RegisterScene("Lobby", Lobby);
         EngineHost.RegisterScene("WeaponStoreA_001 v7", WeaponStore);
+        BattlePrefabs();
+        EngineHost.RegisterScene("Battle_c00", Battle);
     }
 
     // The first scene: the global manager with its managers, and the title.
