@@ -295,14 +295,14 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // The first battle after its start, with the projectile assets: the caster (c0004) gets the
-    // right hand its rig has (1 above its root).
+    // The first battle after its start, with the projectile assets: the caster (the player's
+    // first unit) gets the right hand its rig has (1 above its root).
     static CB_UnitObject ProjectileBattle(out Transform hand)
     {
         TestGame.Play("Battle_c00");
         Game.Frames(60);
         Scenes.ProjectileAssets();
-        CB_UnitObject caster = CB_Manager.Instance.TrueWorldData.m_allUnits.Values.First(u => u.unitData.m_id == "_Unit_c0004");
+        CB_UnitObject caster = CB_Manager.Instance.TrueWorldData.m_allUnits.Values.First(u => u.m_team == EB_Team.Player1);
         GameObject rig = caster.unitView.reference.gameObject;
         foreach (string bone in new[] { "Group", "Main", "DeformationSystem", "Root_M", "Wrist_R" })
             rig = Child(rig, bone);
