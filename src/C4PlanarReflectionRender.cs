@@ -103,8 +103,8 @@ public class C4PlanarReflectionRender : CSingleton<C4PlanarReflectionRender>{
             int antiAlias = -1;
             antiAlias = (int)planarRTMSAA;
             // Each shift halves a dimension, so 1920x1080 at downsample 2 gives 480x270. Stencil
-            // needs a 24-bit depth buffer; the code picks 16 when stencil is wanted.
-            planarReflectionBufferRT = RenderTexture.GetTemporary(currentWidth >> planarReflectionDownSample, currentHeight >> planarReflectionDownSample, planarReflectionAddStencilBuffer ? 16 : 24, postProcessFrameworkScript.tryRGB565(), RenderTextureReadWrite.Default, antiAlias);
+            // needs a 24-bit depth buffer; 16 bits hold depth only.
+            planarReflectionBufferRT = RenderTexture.GetTemporary(currentWidth >> planarReflectionDownSample, currentHeight >> planarReflectionDownSample, planarReflectionAddStencilBuffer ? 24 : 16, postProcessFrameworkScript.tryRGB565(), RenderTextureReadWrite.Default, antiAlias);
             planarReflectionBufferRT.name = "planarReflectionBufferRT";
             isUsingTempRT = true;
 

@@ -73,15 +73,21 @@ public class GraphicsTests
 
     // What the main camera renders into once the post-process stack has set it up (OnPreCull),
     // and the temporary render textures alive then.
+    // Seen runs then too.
     class RenderProbe : MonoBehaviour
     {
         public RenderTexture Target;
         public RenderTexture[] Live;
+        public Rect Rect;
+        public Action Seen;
 
         void OnPreRender()
         {
             Target = GetComponent<Camera>().targetTexture;
             Live = EngineHost.TemporaryRenderTextures.ToArray();
+            Rect = GetComponent<Camera>().rect;
+            if (Seen != null)
+                Seen();
         }
     }
 
@@ -530,6 +536,340 @@ public class GraphicsTests
         manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(6, 2));
         Game.Frames(1);
         Assert.Equal(new float[] { 5, 6, 3, 4 }, live());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G6 ----
+
+    // G6
+    [Fact]
+    public void GlowingEffectRendersTheBloomBuffers()
+    {
+        Play(AddProbe);
+        Settle();
+        Glow();
+        Game.Frames(2);
+        RenderTexture raw = Bloom.RawBloomBufferRT; // (1280 x 1553/874 / (16/9), 720) >> 2
+        Assert.Equal(new[] { 319, 180, 16 }, new[] { raw.width, raw.height, raw.depth });
+        Assert.Equal(RenderTextureFormat.ARGB4444, raw.format);
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_ScreenBlendBloom"));
+        var glow = PostMaterial.Mat.GetTexture("_BlurryGlowTex"); // 160x90 halved 4 times, doubled 3
+        Assert.Equal(new[] { 80, 48 }, new[] { glow.width, glow.height });
+        Assert.NotNull(Probe.Target);
+        Assert.Equal(0.88f, DynRes.XScale, 5);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G6: what needs bloom: a glow tagged on a scene object only when the preset allows bloom for
+    // those alone, an occluder never; the scene's extraction from the main RT when the preset
+    // allows it or the scene forces it; nothing in a preset without bloom. A material with a
+    // bloom fallback uses it while nothing glows.
+    [Fact]
+    public void BloomFollowsWhatNeedsIt()
+    {
+        Play();
+        var glow = new GameObject("Lamp");
+        glow.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Lamp"));
+        var tag = glow.AddComponent<C4Bloom_AdditionalRenderToBloomBuffer>();
+        tag.type = C4Bloom_AdditionalRenderToBloomBuffer.Type.OpauqeGlow;
+        var fallback = glow.AddComponent<C4_BloomMatFallback>();
+        fallback.fallbackShader = Shader.Find("LampNoGlow");
+        Game.Frames(2);
+        Assert.False(Bloom.final_isAnyBloomPartNeeded());
+        Assert.Equal("LampNoGlow", glow.GetComponent<MeshRenderer>().material.shader.name);
+
+        Bloom.allowBloomRenderEvenOnlyUnlimitedTimeBloomObjectExist = true;
+        Game.Frames(2);
+        Assert.True(Bloom.final_isBloomNeededToOutputWhenFinalBlit());
+        Assert.Equal("Lamp", glow.GetComponent<MeshRenderer>().material.shader.name);
+        tag.type = C4Bloom_AdditionalRenderToBloomBuffer.Type.TransparentOcculder;
+        Game.Frames(1);
+        Assert.False(Bloom.final_isAnyBloomPartNeeded());
+
+        Bloom.sceneNeedExtractFromMainRTIntoBloomBuffer = true;
+        Game.Frames(1);
+        Assert.False(Bloom.final_isAnyBloomPartNeeded()); // the preset allows no extraction
+        Bloom.forceCurrentSceneToAlwaysRenderLDRExtractionIfBloomIsAllowed = true;
+        Bloom.rawBloomRTForceRGBA32 = true;
+        Game.Frames(1);
+        Assert.True(Bloom.final_isBloomNeededToOutputWhenFinalBlit());
+        Assert.Equal(RenderTextureFormat.ARGB32, Bloom.RawBloomBufferRT.format);
+
+        Setting.SetAndSaveToTargetQualityPresetByUI(Preset.Fast, null);
+        Game.Frames(1);
+        Assert.False(Bloom.final_isAnyBloomPartNeeded());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G7 ----
+
+    // G7
+    [Fact]
+    public void MsaaGoesToTheMainRTAndTheUnitDetailViewWrapsTheFrameBuffer()
+    {
+        Play(AddProbe);
+        QualitySettings.antiAliasing = 8;
+        Custom(MSAA.X4);
+        Game.Frames(1);
+        Assert.Equal(C4GeneralPostProcessFramework.RTAA.x4, Framework.RenderTextureAntiAliasing);
+        Assert.Equal(4, Probe.Target.antiAliasing);
+        Assert.Equal(new[] { Probe.Target }, Probe.Live);
+        Assert.Equal(0, QualitySettings.antiAliasing);
+
+        // as the unit detail's 3D view asks when it opens
+        C4_MSAA_Manager.Instance.ShouldForceDefaultFrameBufferUseMsaaAlsoEvenUsingPostProcess = true;
+        C4_MSAA_Manager.Instance.ShouldForceAtLeast4XMSAA = true;
+        Game.Frames(1);
+        var wrapper = Probe.Live.Single(rt => rt.name == "FrameBufferWrapperRT");
+        Assert.Equal(new[] { 1553, 874, 4 }, new[] { wrapper.width, wrapper.height, wrapper.antiAliasing });
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G7: the decision table (any quality but off turns the post process on): the main RT's
+    // samples and the frame-buffer wrapper's, under the two force flags; an invalid quality
+    // turns MSAA off.
+    [Fact]
+    public void MsaaDecisionTable()
+    {
+        Play(AddProbe);
+        var msaa = C4_MSAA_Manager.Instance;
+        Func<int[]> samples = () =>
+        {
+            Game.Frames(1);
+            var wrapper = Probe.Live.SingleOrDefault(rt => rt.name == "FrameBufferWrapperRT");
+            return new[] { (int)Framework.RenderTextureAntiAliasing, wrapper == null ? 0 : wrapper.antiAliasing };
+        };
+        msaa.MSAAQualitySetting = MSAA.X2;
+        Assert.Equal(new[] { 2, 0 }, samples());
+        msaa.ShouldForceAtLeast4XMSAA = true;
+        Assert.Equal(new[] { 4, 0 }, samples());
+        msaa.ShouldForceDefaultFrameBufferUseMsaaAlsoEvenUsingPostProcess = true;
+        Assert.Equal(new[] { 4, 4 }, samples());
+        msaa.MSAAQualitySetting = MSAA.X8;
+        Assert.Equal(new[] { 8, 8 }, samples());
+        msaa.MSAAQualitySetting = MSAA.Off; // no post process: the camera draws into the wrapper
+        Assert.Equal(new[] { 1, 4 }, samples());
+        Assert.Equal("FrameBufferWrapperRT", Probe.Target.name);
+        msaa.MSAAQualitySetting = (MSAA)3;
+        Assert.Equal(1, (int)Framework.RenderTextureAntiAliasing);
+        Assert.Equal(0, QualitySettings.antiAliasing);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G8 ----
+
+    // G8
+    [Fact]
+    public void MovingCameraLowersTheResolution()
+    {
+        Play(AddProbe);
+        Custom(MSAA.X2); // post process on
+        Settle();
+        Assert.Equal(1, DynRes.XScale);
+
+        MoveCamera(new Vector3(0.05f, 0, 0), 3); // 3 units a second: sqrt(1/(1+2.5*0.33)), and 60 FPS: sqrt(0.5)
+        Assert.Equal(0.523424f, DynRes.XScale, 5);
+        Assert.Equal(new Rect(0, 0, DynRes.XScale, DynRes.YScale), Probe.Rect);
+        Vector4 uv = Shader.GetGlobalVector("_globalDynamicResolutionUVScale");
+        Assert.Equal(0.523424f, uv.x, 5);
+        Assert.Equal(0.523424f, uv.z, 5);
+
+        Game.Frames(2);
+        Assert.Equal(1, DynRes.XScale);
+        Assert.Equal(new Rect(0, 0, 1, 1), Probe.Rect);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G8: the floor of 0.5 for a fast camera; a weak radial blur's 1/(1+100 i); off on Metal;
+    // world to screen through the raw projection ignores the scaled viewport and restores it.
+    [Fact]
+    public void DynamicResolutionFloorBlurMetalAndRawProjection()
+    {
+        Play(AddProbe);
+        Custom(MSAA.X2);
+        Settle();
+        Vector2 scaled = Vector2.zero, raw = Vector2.zero;
+        Probe.Seen = () =>
+        {
+            Vector3 target = CB_Camera.Instance.m_cameraTarget.position;
+            scaled = Cam.WorldToScreenPoint(target);
+            raw = Cam.WorldToScreenPointUsingRawProjectionMatrix(target);
+        };
+        MoveCamera(new Vector3(1, 0, 0), 3);
+        Assert.Equal(0.5f, DynRes.XScale);
+        Assert.Equal(1375 / 2f, raw.x, 2); // the centre of the main RT
+        Assert.Equal(774 / 2f, raw.y, 2);
+        Assert.Equal(raw.x * 0.5f, scaled.x, 2);
+        Assert.Equal(raw.y * 0.5f, scaled.y, 2);
+        Assert.Equal(new Rect(0, 0, 0.5f, 0.5f), Probe.Rect);
+        Probe.Seen = null;
+
+        Game.Frames(3);
+        PostMaterial.CreateRadialBlur(Vector3.zero, new C4WSPostProcessMaterialControl.RadialBlurDataSet
+        {
+            quality = C4WSPostProcessMaterialControl.RadialBlurQuality.x2,
+            intensityCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            duration = 1,
+            intensity = 0.002f,
+        });
+        Game.Frames(2);
+        Assert.Equal(1 / 1.2f, DynRes.XScale, 5);
+
+        Play(camera =>
+        {
+            EngineHost.Device(GraphicsDeviceType.Metal, "Apple GPU", 50, 4096, 1024);
+            AddProbe(camera);
+        });
+        Custom(MSAA.X2);
+        MoveCamera(new Vector3(1, 0, 0), 3);
+        Assert.Equal(1, DynRes.XScale);
+        Assert.Equal(new Rect(0, 0, 1, 1), Probe.Rect);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G9 ----
+
+    static RenderTexture PlanarRT { get { return (RenderTexture)Shader.GetGlobalTexture("_GloabalPlanarReflectionBufferTexture"); } }
+
+    // G9
+    [Fact]
+    public void PlanarReflectionRendersEveryOtherFrameWhileTheCameraIsStill()
+    {
+        Play(camera => Planar.sceneNeedPlanarReflection = true);
+        Setting.SetAndSaveToTargetQualityPresetByUI(Preset.VeryHigh, null); // 1736x977, downsample 1
+        Settle();
+        Assert.True(Shader.IsKeywordEnabled("globalRenderPlanarReflection"));
+        Assert.Equal(new[] { 868, 488 }, new[] { PlanarRT.width, PlanarRT.height });
+        Assert.Equal(1 / 3f, Shader.GetGlobalFloat("_GlobalPlanarReflectionHeightFadeMaxHeightInverse"), 5);
+        Vector3 main = Cam.transform.position, mirror = Planar.planarReflectionCamera.transform.position;
+        Assert.Equal(2 * -0.012f - main.y, mirror.y, 4);
+
+        var held = new int[4];
+        var textures = new RenderTexture[4];
+        for (int i = 0; i < 4; i++)
+        {
+            Game.Frames(1);
+            held[i] = EngineHost.TemporaryRenderTextures.Count;
+            textures[i] = PlanarRT;
+        }
+        Assert.Equal(new[] { 0, 1, 0, 1 }, held); // kept over the skipped frame, released after it
+        Assert.Equal(textures[1], textures[2]);
+        Assert.NotEqual(textures[2], textures[3]);
+
+        Custom(MSAA.X2, misc: 5); // post process on: the main RT's size (1553x874 x 0.8857) >> 1
+        Game.Frames(2);
+        Assert.Equal(new[] { 687, 387 }, new[] { PlanarRT.width, PlanarRT.height });
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G9: a stencil needs the 24-bit depth buffer; a moving camera renders each frame; off, the
+    // shaders get half the camera's background; a point on the clip plane lands on the near plane.
+    [Fact]
+    public void PlanarReflectionDepthSkipFallbackAndClipPlane()
+    {
+        Play(camera => Planar.sceneNeedPlanarReflection = true);
+        Setting.SetAndSaveToTargetQualityPresetByUI(Preset.VeryHigh, null);
+        Settle();
+        Assert.Equal(16, PlanarRT.depth);
+        Planar.planarReflectionAddStencilBuffer = true;
+        Game.Frames(2);
+        Assert.Equal(24, PlanarRT.depth);
+
+        var camera = Planar.planarReflectionCamera;
+        Vector3 onPlane = new Vector3(0, 0.01f + 0.012f, 0);
+        Vector4 clip = camera.projectionMatrix * camera.worldToCameraMatrix * new Vector4(onPlane.x, onPlane.y, onPlane.z, 1);
+        Assert.Equal(-1, clip.z / clip.w, 3);
+
+        MoveCamera(new Vector3(0.05f, 0, 0), 1);
+        for (int i = 0; i < 3; i++)
+        {
+            CB_Camera.Instance.MoveCenterPoint(CB_Camera.Instance.transform.position + new Vector3(0.05f, 0, 0));
+            RenderTexture before = PlanarRT;
+            Game.Frames(1);
+            Assert.NotEqual(before, PlanarRT);
+            Assert.Empty(EngineHost.TemporaryRenderTextures);
+        }
+
+        Planar.sceneNeedPlanarReflection = false;
+        camera.backgroundColor = new Color(0.2f, 0.4f, 0.6f, 1);
+        Game.Frames(2);
+        Assert.False(Shader.IsKeywordEnabled("globalRenderPlanarReflection"));
+        Assert.Equal(new Color(0.1f, 0.2f, 0.3f, 0.5f), Shader.GetGlobalColor("_globalPlanarReflectionFallbackColor"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G10 ----
+
+    static C4VertexPointLight Light(string name, Vector3 position, Color color, float intensity = 1, float radius = 2, float falloff = 2)
+    {
+        var light = new GameObject(name).AddComponent<C4VertexPointLight>();
+        light.transform.position = position;
+        light.color = color;
+        light.intensity = intensity;
+        light.fullIntensityRadius = radius;
+        light.fallOffRange = falloff;
+        return light;
+    }
+
+    static Vector4[] LightColors { get { return Shader.GetGlobalVectorArray("_globalVertexPointLightColorXYZ_MulW_List"); } }
+    static Vector4[] LightPositions { get { return Shader.GetGlobalVectorArray("_globalVertexPointLightPosXYZ_AddW_List"); } }
+
+    // G10
+    [Fact]
+    public void PointLightsReachTheShadersAndLightCharacters()
+    {
+        Play(camera =>
+        {
+            Light("Torch", new Vector3(1, 0, 0), Color.white);
+            Light("Ember", new Vector3(-4, 0, 0), new Color(1, 0.5f, 0), 0.5f, 1, 1);
+        });
+        Game.Frames(1);
+        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight2"));
+        // radius 2, falloff 2: 1 - (d - 2)/2 as d * -0.5 + 2; colour x intensity x 4
+        Assert.Equal(new Vector4(1, 0, 0, 2), LightPositions[0]);
+        Assert.Equal(new Vector4(4, 4, 4, -0.5f), LightColors[0]);
+        Assert.Equal(new Vector4(2, 1, 0, -1), LightColors[1]);
+        Assert.Equal(Vector4.zero, LightColors[2]);
+        // 1 unit past full intensity: half, times the characters' share 0.5
+        Color lit = C4VertexPointLightManager.Instance.CalculateAdditiveLightColorAtWorldPos(new Vector3(4, 0, 0));
+        Assert.Equal(0.25f, lit.r, 5);
+        Assert.Equal(0.25f, lit.b, 5);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G10: the allowed count rounds up to 2, 4 or 8 (the shader's variants); with more lights the
+    // most important (brightness x intensity x (radius + falloff/2)) are kept; lights giving no
+    // light take no slot; a disabled light leaves the list.
+    [Fact]
+    public void PointLightLimitImportanceAndRegistration()
+    {
+        Play();
+        var manager = C4VertexPointLightManager.Instance;
+        var lights = Enumerable.Range(1, 6).Select(i => Light("Light" + i, new Vector3(i, 0, 0), Color.white, i * 0.1f)).ToArray();
+        Light("Black", Vector3.zero, Color.black, 8);
+        Light("Off", Vector3.zero, Color.white, 0);
+        Func<float[]> uploaded = () => LightPositions.Take(LightColors.Count(c => c != Vector4.zero)).Select(p => p.x).ToArray();
+
+        manager.maximumVertexPointLightAllowed = 3;
+        Game.Frames(1);
+        Assert.Equal(new float[] { 6, 5, 4, 3 }, uploaded());
+        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight4"));
+        manager.maximumVertexPointLightAllowed = 5;
+        Game.Frames(1);
+        Assert.Equal(new float[] { 6, 5, 4, 3, 2, 1 }, uploaded());
+        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight8"));
+        Assert.False(Shader.IsKeywordEnabled("globalVertexPointLight4"));
+        manager.maximumVertexPointLightAllowed = 1;
+        lights[5].fullIntensityRadius = 0.25f; // 0.6 x 1.25, under 0.5 x 3 and 0.4 x 3
+        Game.Frames(1);
+        Assert.Equal(new float[] { 5, 4 }, uploaded());
+
+        lights[4].gameObject.SetActive(false);
+        Game.Frames(1);
+        Assert.Equal(7, manager.ActiveVertexPointLightList.Count);
+        Assert.Equal(new float[] { 4, 3 }, uploaded());
         Assert.Empty(EngineHost.Exceptions);
     }
 }
