@@ -1,29 +1,11 @@
-// The graphics objects the 3D scenes hold (Lobby, battles, lottery pages, BattleResult): the camera rig, the post-process stack on the main camera, the graphics managers and the player's graphics setting with its presets.
+// The graphics objects the 3D scenes hold (Lobby, battles, lottery pages, BattleResult): the post-process stack on the main camera, the graphics managers and the player's graphics setting with its presets.
 using System.Collections.Generic;
-using CALDAREX;
 using UnityEngine;
 
 public static partial class Scenes
 {
     // The project's ContributeToBloomBufferOnly layer: effects on it glow.
     public const int BloomOnlyLayer = 9;
-
-    // CB_Camera's rig: it turns the rig and puts "Main Camera" on its zoom curve, looking at the
-    // target. For scenes that have no CB_Camera of their own.
-    public static CB_Camera CameraRig()
-    {
-        var rig = new GameObject("CameraRig");
-        var target = Child(rig, "Target");
-        var camera = Child(rig, "Main Camera").AddComponent<Camera>();
-        var cb = rig.AddComponent<CB_Camera>();
-        cb.mainCamera = camera;
-        cb.m_cameraTransfrom = camera.transform;
-        cb.m_cameraTarget = target.transform;
-        cb.m_cameraPos0 = new Vector3(0, 6, -8);
-        cb.m_cameraPosUp = new Vector3(0, 10, -12);
-        cb.m_cameraPosDown = new Vector3(0, 3, -5);
-        return cb;
-    }
 
     // The post-process stack on the scene's main camera (the scene also holds a CB_Camera), the
     // graphics managers, and last the player's graphics setting, whose Awake applies the saved
@@ -64,9 +46,8 @@ public static partial class Scenes
         graphics.AddComponent<C4BloomDepthMainRTCopy_CullingManager>();
         graphics.AddComponent<C4VertexPointLightManager>();
         graphics.AddComponent<C4DepthBlockRenderCommandBufferCaller>();
-        graphics.AddComponent<C4_EnviromentGraphicsManager>();
-        graphics.AddComponent<C4_CharGraphicsManager>();
-        graphics.AddComponent<C4_3DLUTResources>();
+        ShadingManagers(graphics);
+        LutResources(graphics);
         graphics.AddComponent<C4_Force60FpsWhenNeeded>();
         var mask = Child(graphics, "ScreenSpaceSpriteMask");
         mask.AddComponent<SpriteRenderer>();

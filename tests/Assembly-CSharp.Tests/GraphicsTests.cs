@@ -10,7 +10,7 @@ using Xunit;
 using Preset = C4_GraphicsSettingForPlayer.MasterQualityPreset;
 using MSAA = C4_MSAA_Manager.MSAAQuality;
 
-// G1-G10: the graphics layer as the 3D scenes hold it (Scenes.CameraRig + Scenes.Graphics), run
+// G1-G10: the graphics layer as the 3D scenes hold it (a CB_Camera rig + Scenes.Graphics), run
 // through the engine's frames. The desktop stand-in device recommends Standard: 1553x874 (720 to
 // 1080 lines at 3/7 of the 1920x1080 screen), main RT scale 0.8857, 30 FPS, MSAA off, bloom
 // allowed, 4 point lights.
@@ -25,15 +25,31 @@ public class GraphicsTests
     static C4BloomDepthRTRenderer Bloom { get { return C4BloomDepthRTRenderer.Instance; } }
     static C4DynamicResolutionManager DynRes { get { return C4DynamicResolutionManager.Instance; } }
 
-    // A fresh install (empty data folder) playing a 3D scene with what build adds; one frame run.
-    static void Play(Action<Camera> build = null)
+    // A CB_Camera rig as the 3D scenes hold one: it puts "Main Camera" on its zoom curve,
+    // looking at the target.
+    static Camera CameraRig()
     {
-        if (Directory.Exists(TestGame.DataFolder))
+        var rig = new GameObject("CameraRig");
+        var cb = rig.AddComponent<CB_Camera>();
+        cb.m_cameraTarget = Child(rig, "Target").transform;
+        cb.mainCamera = Child(rig, "Main Camera").AddComponent<Camera>();
+        cb.m_cameraTransfrom = cb.mainCamera.transform;
+        cb.m_cameraPos0 = new Vector3(0, 6, -8);
+        cb.m_cameraPosUp = new Vector3(0, 10, -12);
+        cb.m_cameraPosDown = new Vector3(0, 3, -5);
+        return cb.mainCamera;
+    }
+
+    // The game started (a fresh install unless told otherwise) at a 3D scene holding what build
+    // adds; one frame run.
+    static void Play(Action<Camera> build = null, bool fresh = true)
+    {
+        if (fresh && Directory.Exists(TestGame.DataFolder))
             Directory.Delete(TestGame.DataFolder, true);
         Game.Setup(TestGame.DataFolder);
         EngineHost.RegisterScene("Graphics", () =>
         {
-            Cam = Scenes.CameraRig().mainCamera;
+            Cam = CameraRig();
             Setting = Scenes.Graphics(Cam);
             if (build != null)
                 build(Cam);
@@ -54,13 +70,12 @@ public class GraphicsTests
     }
 
     // The player's own choice, as the graphics page's custom preset sends it.
-    static void Custom(MSAA msaa, int misc = 3, bool cap30 = true)
+    static void Custom(MSAA msaa, int misc = 3)
     {
         var preset = ScriptableObject.CreateInstance<C4MasterAbstractGraphicsSettingPreset>();
         preset.resolution = C4_GraphicsSettingForPlayer.OverallResolutionPreset.Standard;
         preset.miscQualityPreset = (C4_GraphicsSettingForPlayer.MiscQualityPreset)misc;
         preset.MSAA = msaa;
-        preset.shouldCap30FPS = cap30;
         Setting.SetAndSaveToTargetQualityPresetByUI(Preset.Custom, preset);
     }
 
@@ -72,8 +87,7 @@ public class GraphicsTests
     }
 
     // What the main camera renders into once the post-process stack has set it up (OnPreCull),
-    // and the temporary render textures alive then.
-    // Seen runs then too.
+    // its viewport and the temporary render textures alive then; Seen runs then too.
     class RenderProbe : MonoBehaviour
     {
         public RenderTexture Target;
@@ -110,8 +124,7 @@ public class GraphicsTests
     // ---- G1 ----
 
     // The graphics page as its prefab holds it (one toggle per master preset, named as the
-    // presets), spawned by C4SpawnPrefab_GraphicsSettingForPlayer; each toggle calls
-    // OnMasterPresetToggleTurnOn with its index, as the prefab's toggle events do.
+    // presets), spawned by C4SpawnPrefab_GraphicsSettingForPlayer.
     static void SettingPage(Camera camera)
     {
         var prefab = EngineHost.NewPrefab("GraphicsSettingUI");
@@ -138,7 +151,9 @@ public class GraphicsTests
 
     const string Page = "SettingPage/GraphicsSettingUI(Clone)/";
 
-    static C4GraphicsSettingUIForPlayer SettingUI()
+    // The spawned page's toggle events, as the prefab's persistent calls give them (Instantiate
+    // copies no runtime listener): each preset toggle calls OnMasterPresetToggleTurnOn(index).
+    static void WireSettingPage()
     {
         var ui = UnityEngine.Object.FindObjectOfType<C4GraphicsSettingUIForPlayer>();
         var names = Enum.GetNames(typeof(Preset));
@@ -147,7 +162,6 @@ public class GraphicsTests
             int index = i;
             ui.transform.Find(names[i]).GetComponent<Toggle>().onValueChanged.AddListener(on => ui.OnMasterPresetToggleTurnOn(index));
         }
-        return ui;
     }
 
     static bool IsOn(string toggle)
@@ -160,7 +174,7 @@ public class GraphicsTests
     public void FreshInstallAppliesTheRecommendedPresetAndThePlayersChoiceIsSavedAndReloaded()
     {
         Play(SettingPage);
-        SettingUI();
+        WireSettingPage();
         Settle();
         Assert.Equal(3, PlayerPrefs.GetInt("Graphics_MasterPreset"));
         Assert.Equal(new[] { 1553, 874 }, new[] { Screen.width, Screen.height });
@@ -176,8 +190,9 @@ public class GraphicsTests
         Assert.Equal(8, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
         Assert.True(Planar.allowRenderPlanarReflection);
 
-        Reload();
+        Play(SettingPage, fresh: false); // the next session
         Assert.Equal(Preset.VeryHigh, Setting.GetCurrent_MasterQualityPreset());
+        Assert.Equal(new[] { 1736, 977 }, new[] { Screen.width, Screen.height });
         Assert.Equal(0.942857f, Framework.mainRTScale, 5);
         Assert.True(Planar.allowRenderPlanarReflection);
         Assert.True(IsOn("VeryHigh"));
@@ -217,7 +232,7 @@ public class GraphicsTests
     public void CustomPresetCoercesMsaaAndComesBackInTheNextScene()
     {
         Play(SettingPage);
-        SettingUI();
+        WireSettingPage();
         Settle();
         Assert.True(Game.Click(Page + "Custom"));
         Assert.True(GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().interactable);
