@@ -28,6 +28,12 @@ public static class Game
         }
     }
 
+    // The project's own layers from 8 on (its tag manager), as C4ProjectLayerStringUtil names them.
+    static readonly string[] ProjectLayers = {
+        "NeedScreenRenderTexture", "ContributeToBloomBufferOnly",
+        "ContributeToPlanarReflectionBufferAlso_StandardReplacement", "ContributeToPlanarReflectionBufferOnly",
+        "ContributeToPlanarReflectionBufferAlso_DirectReRender", "3DUI", "Loading", "BattleVictory" };
+
     // Resets the engine, keeps persistentDataPath (saves, PlayerPrefs) in dataFolder/persistent,
     // imports the data and registers the scenes. Then SceneManager.LoadScene("Title") and a frame
     // start the game.
@@ -35,6 +41,8 @@ public static class Game
     {
         EngineHost.Reset(Path.Combine(Path.GetFullPath(dataFolder), "persistent"));
         EngineHost.ResourcesFolder = Path.Combine(RepoFolder, "Assets", "Resources");
+        for (int i = 0; i < ProjectLayers.Length; i++)
+            EngineHost.LayerName(8 + i, ProjectLayers[i]);
         Data.Import();
         Scenes.Register();
     }

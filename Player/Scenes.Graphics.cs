@@ -1,11 +1,26 @@
-// The graphics objects the 3D scenes hold (Lobby, battles, lottery pages, BattleResult): the post-process stack on the main camera, the graphics managers and the player's graphics setting with its presets.
+// The graphics objects the 3D scenes hold (Lobby, battles, lottery pages, BattleResult): the camera rig, the post-process stack on the main camera, the graphics managers and the player's graphics setting with its presets.
 using System.Collections.Generic;
+using CALDAREX;
 using UnityEngine;
 
 public static partial class Scenes
 {
     // The project's ContributeToBloomBufferOnly layer: effects on it glow.
     public const int BloomOnlyLayer = 9;
+
+    // CB_Camera's rig: it turns the rig and puts "Main Camera" on its zoom curve, looking at the
+    // target.
+    public static CB_Camera CameraRig()
+    {
+        var rig = new GameObject("CameraRig").AddComponent<CB_Camera>();
+        rig.m_cameraTarget = Child(rig.gameObject, "Target").transform;
+        rig.mainCamera = Child(rig.gameObject, "Main Camera").AddComponent<Camera>();
+        rig.m_cameraTransfrom = rig.mainCamera.transform;
+        rig.m_cameraPos0 = new Vector3(0, 6, -8);
+        rig.m_cameraPosUp = new Vector3(0, 10, -12);
+        rig.m_cameraPosDown = new Vector3(0, 3, -5);
+        return rig;
+    }
 
     // The post-process stack on the scene's main camera (the scene also holds a CB_Camera), the
     // graphics managers, and last the player's graphics setting, whose Awake applies the saved
@@ -46,8 +61,9 @@ public static partial class Scenes
         graphics.AddComponent<C4BloomDepthMainRTCopy_CullingManager>();
         graphics.AddComponent<C4VertexPointLightManager>();
         graphics.AddComponent<C4DepthBlockRenderCommandBufferCaller>();
-        ShadingManagers(graphics);
-        LutResources(graphics);
+        graphics.AddComponent<C4_EnviromentGraphicsManager>();
+        graphics.AddComponent<C4_CharGraphicsManager>();
+        IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
         graphics.AddComponent<C4_Force60FpsWhenNeeded>();
         var mask = Child(graphics, "ScreenSpaceSpriteMask");
         mask.AddComponent<SpriteRenderer>();

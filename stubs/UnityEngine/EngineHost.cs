@@ -128,6 +128,12 @@ namespace UnityEngine
             set { Input.acceleration = value; }
         }
 
+        // The project's layer names (its tag manager settings): what LayerMask.NameToLayer finds.
+        public static void LayerName(int index, string name)
+        {
+            LayerMask.layerNames[index] = name;
+        }
+
         public static void RandomSeed(int seed)
         {
             Random.s_Random = new System.Random(seed);

@@ -25,21 +25,6 @@ public class GraphicsTests
     static C4BloomDepthRTRenderer Bloom { get { return C4BloomDepthRTRenderer.Instance; } }
     static C4DynamicResolutionManager DynRes { get { return C4DynamicResolutionManager.Instance; } }
 
-    // A CB_Camera rig as the 3D scenes hold one: it puts "Main Camera" on its zoom curve,
-    // looking at the target.
-    static Camera CameraRig()
-    {
-        var rig = new GameObject("CameraRig");
-        var cb = rig.AddComponent<CB_Camera>();
-        cb.m_cameraTarget = Child(rig, "Target").transform;
-        cb.mainCamera = Child(rig, "Main Camera").AddComponent<Camera>();
-        cb.m_cameraTransfrom = cb.mainCamera.transform;
-        cb.m_cameraPos0 = new Vector3(0, 6, -8);
-        cb.m_cameraPosUp = new Vector3(0, 10, -12);
-        cb.m_cameraPosDown = new Vector3(0, 3, -5);
-        return cb.mainCamera;
-    }
-
     // The game started (a fresh install unless told otherwise) at a 3D scene holding what build
     // adds; one frame run.
     static void Play(Action<Camera> build = null, bool fresh = true)
@@ -49,7 +34,7 @@ public class GraphicsTests
         Game.Setup(TestGame.DataFolder);
         EngineHost.RegisterScene("Graphics", () =>
         {
-            Cam = CameraRig();
+            Cam = Scenes.CameraRig().mainCamera;
             Setting = Scenes.Graphics(Cam);
             if (build != null)
                 build(Cam);
