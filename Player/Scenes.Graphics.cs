@@ -9,20 +9,17 @@ public static partial class Scenes
     public const int BloomOnlyLayer = 9;
 
     // CB_Camera's rig: it turns the rig and puts "Main Camera" on its zoom curve, looking at the
-    // target. For scenes that have no CB_Camera of their own.
+    // target.
     public static CB_Camera CameraRig()
     {
-        var rig = new GameObject("CameraRig");
-        var target = Child(rig, "Target");
-        var camera = Child(rig, "Main Camera").AddComponent<Camera>();
-        var cb = rig.AddComponent<CB_Camera>();
-        cb.mainCamera = camera;
-        cb.m_cameraTransfrom = camera.transform;
-        cb.m_cameraTarget = target.transform;
-        cb.m_cameraPos0 = new Vector3(0, 6, -8);
-        cb.m_cameraPosUp = new Vector3(0, 10, -12);
-        cb.m_cameraPosDown = new Vector3(0, 3, -5);
-        return cb;
+        var rig = new GameObject("CameraRig").AddComponent<CB_Camera>();
+        rig.m_cameraTarget = Child(rig.gameObject, "Target").transform;
+        rig.mainCamera = Child(rig.gameObject, "Main Camera").AddComponent<Camera>();
+        rig.m_cameraTransfrom = rig.mainCamera.transform;
+        rig.m_cameraPos0 = new Vector3(0, 6, -8);
+        rig.m_cameraPosUp = new Vector3(0, 10, -12);
+        rig.m_cameraPosDown = new Vector3(0, 3, -5);
+        return rig;
     }
 
     // The post-process stack on the scene's main camera (the scene also holds a CB_Camera), the
@@ -66,7 +63,7 @@ public static partial class Scenes
         graphics.AddComponent<C4DepthBlockRenderCommandBufferCaller>();
         graphics.AddComponent<C4_EnviromentGraphicsManager>();
         graphics.AddComponent<C4_CharGraphicsManager>();
-        graphics.AddComponent<C4_3DLUTResources>();
+        IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
         graphics.AddComponent<C4_Force60FpsWhenNeeded>();
         var mask = Child(graphics, "ScreenSpaceSpriteMask");
         mask.AddComponent<SpriteRenderer>();

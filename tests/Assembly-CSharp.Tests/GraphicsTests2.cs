@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CALDAREX;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,17 +26,21 @@ public class GraphicsTests2
         return go;
     }
 
-    // The camera rig the environment manager reads the zoom of (Start sets the zoom to 0.3).
-    static CB_Camera CameraRig()
+    static object Private(object target, string field)
     {
-        var rig = new GameObject("CameraRig").AddComponent<CB_Camera>();
-        rig.m_cameraTarget = rig.transform;
-        rig.m_cameraTransfrom = Child(rig.gameObject, "Main Camera").transform;
-        rig.mainCamera = rig.m_cameraTransfrom.gameObject.AddComponent<Camera>();
-        return rig;
+        return target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
     }
 
-    // G11
+    // The environment and character shading managers, as the 3D scenes hold them.
+    static void ShadingManagers(GameObject graphics)
+    {
+        graphics.AddComponent<C4_EnviromentGraphicsManager>();
+        graphics.AddComponent<C4_CharGraphicsManager>();
+    }
+
+    // G11: the shading managers' globals each frame, as a scene with the camera rig holds them:
+    // shader LODs by option, the character shadow's plane, fog (the end pushed by the zoom), the
+    // camera's clear colour, the edge thickness, the tint keyword.
     [Fact]
     public void ShadingGlobalsFollowTheManagersEachFrame()
     {
@@ -43,9 +48,9 @@ public class GraphicsTests2
         Camera camera = null;
         Play(() =>
         {
-            camera = CameraRig().mainCamera;
+            camera = Scenes.CameraRig().mainCamera;
             camera.gameObject.AddComponent<C4_SetMainCameraClearColorToFogColor>().mainCamera = camera;
-            Scenes.ShadingManagers(new GameObject("Graphics"));
+            ShadingManagers(new GameObject("Graphics"));
             var unit = new GameObject("Unit");
             unit.transform.position = new Vector3(2, 1, 3);
             var plane = Child(unit, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>();
@@ -89,10 +94,10 @@ public class GraphicsTests2
         IxriTro.SpringManager spring = null;
         Play(() =>
         {
-            CameraRig();
+            Scenes.CameraRig();
             var graphics = new GameObject("Graphics");
-            Scenes.ShadingManagers(graphics);
-            Scenes.LutResources(graphics);
+            ShadingManagers(graphics);
+            Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
             spring = new GameObject("Unit").AddComponent<IxriTro.SpringManager>();
             spring.gameObject.AddComponent<C4_SpringManagerAutoOnOff>().springManager = spring;
         });
@@ -166,6 +171,243 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // G12: a weapon's switch effect is emitted from the weapon's mesh, one at a time, and goes
+    // with the weapon.
+    [Fact]
+    public void WeaponSwitchEffectIsReplacedAndLeavesWithTheWeapon()
+    {
+        C4_WeaponGraphicsController weapon = null;
+        MeshRenderer mesh = null;
+        Play(() =>
+        {
+            weapon = new GameObject("Weapon").AddComponent<C4_WeaponGraphicsController>();
+            mesh = Child(weapon.gameObject, "Mesh").AddComponent<MeshRenderer>();
+            weapon.spawnWeaponParticle = EngineHost.NewPrefab("SwitchEffect");
+            weapon.spawnWeaponParticle.AddComponent<ParticleSystem>();
+        });
+        weapon.PlaySwitchWeaponVfxOnce();
+        weapon.PlaySwitchWeaponVfxOnce();
+        EngineHost.Step();
+        ParticleSystem effect = Assert.Single(UnityEngine.Object.FindObjectsOfType<ParticleSystem>());
+        Assert.Same(weapon.transform, effect.transform.parent);
+        Assert.Equal(ParticleSystemShapeType.MeshRenderer, effect.shape.shapeType);
+        Assert.Same(mesh, effect.shape.meshRenderer);
+        weapon.gameObject.SetActive(false);
+        EngineHost.Step();
+        Assert.True(effect == null);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G13: a pause as the lobby asks for it: the main camera's post-process hands one frame to
+    // the pause blur camera (a cache sized from the memory budget), which blurs it one pass a
+    // frame toward the tint; the restore fades it out and wakes the main camera; a pause asked
+    // for during the fade starts when the fade ends.
+    [Fact]
+    public void PauseBlurTakesTheFrameBlursAndFadesOut()
+    {
+        Camera main = null;
+        C4CameraPauseBlurRenderer blur = null;
+        Play(() =>
+        {
+            main = Scenes.CameraRig().mainCamera;
+            Scenes.Graphics(main);
+            var go = new GameObject("PauseBlur");
+            go.AddComponent<Camera>().enabled = false;
+            blur = go.AddComponent<C4CameraPauseBlurRenderer>();
+        });
+        int blurred = 0, restored = 0;
+        C4CameraPauseBlurManager.StartPauseCameraAndBlur(4, 0.25f, Color.gray).AddListener(() => blurred++);
+        EngineHost.Step();
+        Assert.False(main.enabled);
+        Assert.True(blur.GetComponent<Camera>().enabled);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.BlurringBlit, blur.ProcessState);
+        // 0.25 MB of 4-byte pixels at the screen's aspect (1553x874): 187 lines of 332.
+        RenderTexture cache = Assert.Single(EngineHost.TemporaryRenderTextures);
+        Assert.Equal(new Vector2(332, 187), new Vector2(cache.width, cache.height));
+
+        EngineHost.Step(2);
+        var material = (Material)Private(blur, "_blurMat");
+        Assert.Equal(Color.Lerp(Color.white, Color.gray, 0.5f), material.color);
+        EngineHost.Step(3);
+        Assert.Equal(1, blurred);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.BlurFinBlit, blur.ProcessState);
+        Assert.Equal(Color.gray, material.color);
+
+        C4CameraPauseBlurManager.FadeoutBlurAndRestoreToNormal(0.5f).AddListener(() => restored++);
+        Assert.True(main.enabled);
+        EngineHost.Step(15);
+        Assert.Equal(0.5f, material.color.a, 1);
+        C4CameraPauseBlurManager.StartPauseCameraAndBlur(4, 0.25f);
+        EngineHost.Step(17);
+        Assert.Equal(1, restored);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.BlurringBlit, blur.ProcessState);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G13 (the cache variant on a camera of its own): the first frame renders into a cache sized
+    // from the memory budget, earlier cameras are switched off, three passes ping-pong between two
+    // textures, a restore asked for mid-blur waits for the last pass, then the fade puts all back.
+    [Fact]
+    public void CacheBlurPassesQueuedRestoreAndFade()
+    {
+        C4CameraPauseCacheBlur blur = null;
+        Camera background = null;
+        Play(() =>
+        {
+            background = new GameObject("Background").AddComponent<Camera>();
+            background.depth = -1;
+            blur = new GameObject("Main Camera").AddComponent<C4CameraPauseCacheBlur>();
+            blur.gameObject.AddComponent<Camera>().cullingMask = -1;
+            blur.totalBlurFrameNum = 3;
+        });
+        int finished = 0, restored = 0;
+        blur.OnBlurringFullyFinalized.AddListener(() => finished++);
+        blur.OnRestoreFullyFinished.AddListener(() => restored++);
+        var camera = blur.GetComponent<Camera>();
+
+        blur.SetBlurCacheEnable(true);
+        EngineHost.Step();
+        Assert.False(background.enabled);
+        Assert.Equal(0, camera.cullingMask);
+        // 0.5 MB of 4-byte pixels at 16:9: height sqrt(125000 / (16/9)) = 265.
+        RenderTexture cache = Assert.Single(EngineHost.TemporaryRenderTextures);
+        Assert.Equal(265, cache.height);
+        Assert.Equal(471, cache.width);
+
+        blur.SetBlurCacheEnable(false);
+        EngineHost.Step(2);
+        Assert.Equal(C4CameraPauseCacheBlur.State.BlurringBlit, blur.ProcessState);
+        EngineHost.Step();
+        Assert.Equal(1, finished);
+        Assert.Equal(C4CameraPauseCacheBlur.State.FadingOut, blur.ProcessState);
+        Assert.True(background.enabled);
+        Assert.Equal(-1, camera.cullingMask);
+
+        // Half way through the one-second fade: half way from the tint (0.88) to white, half alpha.
+        EngineHost.Step(30);
+        Color fade = ((Material)Private(blur, "_blurMat")).color;
+        Assert.Equal(0.94f, fade.r, 3);
+        Assert.Equal(0.5f, fade.a, 3);
+        EngineHost.Step(31);
+        Assert.Equal(1, restored);
+        Assert.Equal(C4CameraPauseCacheBlur.State.Disable, blur.ProcessState);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // The first battle after its start, with the projectile assets: the caster (the player's
+    // first unit) gets the right hand its rig has (1 above its root).
+    static CB_UnitObject ProjectileBattle(out Transform hand)
+    {
+        TestGame.Play("Battle_c00");
+        Game.Frames(60);
+        Scenes.ProjectileAssets();
+        CB_UnitObject caster = CB_Manager.Instance.TrueWorldData.m_allUnits.Values.First(u => u.m_team == EB_Team.Player1);
+        GameObject rig = caster.unitView.reference.gameObject;
+        foreach (string bone in new[] { "Group", "Main", "DeformationSystem", "Root_M", "Wrist_R" })
+            rig = Child(rig, bone);
+        hand = rig.transform;
+        hand.localPosition = new Vector3(0, 1, 0);
+        return caster;
+    }
+
+    // The caster's card aimed at the target, its param naming the projectile animation.
+    static CB_ActionNode ProjectileAction(string card, CB_UnitObject caster, CB_UnitObject target)
+    {
+        var yaml = new YamlDotNet.RepresentationModel.YamlStream();
+        yaml.Load(new StringReader("{AssetId: !a _aa_simple, Sequence: [!a _seq_projectile]}"));
+        CB_ActionNode node = CB_ActionNode.Build(card, caster);
+        node.actionContainer.m_actionData.m_param.SetObject("Animation", CSON.LoadCSONByYaml(yaml.Documents[0].RootNode));
+        node.m_actionPosition = target.m_position;
+        return node;
+    }
+
+    static CB_UnitObject[] Enemies()
+    {
+        return CB_Manager.Instance.TrueWorldData.m_allUnits.Values.Where(u => u.m_team == EB_Team.Enemy).ToArray();
+    }
+
+    // Plays the action's animation as the action does (its AssetId's DoAnimation).
+    static CB_ActionAnimation Animate(CB_ActionNode node, CB_UnitObject caster, params CB_UnitObject[] targets)
+    {
+        var animation = UnityEngine.Object.Instantiate(CAssetLoader.GetAsset<GameObject>("_aa_simple")).GetComponent<CB_ActionAnimation>();
+        CB_TurnData turn = CB_Manager.Instance.m_currentTurnData;
+        CB_Coroutine.StartNewCoroutine(animation.DoAnimation(caster.m_id, targets.Select(t => t.m_id).ToList(),
+            new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<CB_DamageInfo>>(), node, turn, turn));
+        return animation;
+    }
+
+    // G16: the Wand card (single target) with the projectile: it leaves the caster's hand, flies
+    // to the target's point at the hand's height in distance / speed, and at the hit the action's
+    // animation ends; the projectile goes its wait (here 1 s) later.
+    [Fact]
+    public void ProjectileFliesFromTheHandToTheTargetAndEndsTheAction()
+    {
+        Transform hand;
+        CB_UnitObject caster = ProjectileBattle(out hand);
+        CB_UnitObject target = Enemies()[0];
+        CB_ActionNode node = ProjectileAction("_Card_wd001v1", caster, target);
+        Vector3 end = target.m_position.ToVector3();
+        end.y = hand.position.y;
+        float flight = Vector3.Distance(hand.position, end) / 10;
+
+        CAssetLoader.GetAsset<GameObject>("_seq_projectile").GetComponent<C4_SpawnEffectProjectile>().projectileToSpawn.selfDestroyWaitTimeAfterHit = 1;
+        CB_ActionAnimation animation = Animate(node, caster, target);
+        EngineHost.Step(2);
+        GameObject projectile = GameObject.Find("Spawned - _seq_projectile(Clone)");
+        Assert.Same(target.unitView.gameObject, Assert.Single((GameObject[])Private(projectile.GetComponent<C4_EffectProjectileBase>(), "allTargetGOs")));
+        float start = Time.time - 1 / 60f;
+        while (projectile.transform.position != end && Time.time - start < 2)
+            EngineHost.Step();
+        Assert.InRange(Time.time - start, flight, flight + 1 / 60f);
+        EngineHost.Step(2);
+        Assert.True(animation == null);
+        EngineHost.Step(60);
+        Assert.True(projectile == null);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G16: the projectile's targets follow the card's area: a circle (the Book card) hands it
+    // every target, a single-target card (Wand) only the first; a line (Bow) is not handled. The
+    // curve projectile rises on a Bezier arc whose height grows with the distance.
+    [Fact]
+    public void ProjectileTargetsByAreaAndTheCurveArc()
+    {
+        Transform hand;
+        CB_UnitObject caster = ProjectileBattle(out hand);
+        CB_UnitObject[] enemies = Enemies();
+        var projectiles = new System.Collections.Generic.List<C4_EffectProjectileBase>();
+        foreach (string card in new[] { "_Card_bk001v1", "_Card_wd001v1", "_Card_bw001v1" })
+        {
+            Animate(ProjectileAction(card, caster, enemies[0]), caster, enemies);
+            EngineHost.Step(2);
+            projectiles.Add(UnityEngine.Object.FindObjectsOfType<C4_EffectProjectileBase>().Except(projectiles).Single());
+        }
+        Assert.Equal(enemies.Select(e => e.unitView.gameObject), (GameObject[])Private(projectiles[0], "allTargetGOs"));
+        Assert.Equal(new[] { enemies[0].unitView.gameObject, null }, (GameObject[])Private(projectiles[1], "allTargetGOs"));
+        Assert.Null(Private(projectiles[2], "allTargetGOs"));
+        Assert.IsType<NotImplementedException>(Assert.Single(EngineHost.Exceptions).GetBaseException());
+
+        // The arc: end handles toward the midpoint raised by tan(52 degrees) times the distance,
+        // 3 (start) and 1 (end) long but no longer than that height.
+        var curve = EngineHost.NewPrefab("Curve").AddComponent<C4_CurveShootMovementProjectile>();
+        curve.projectileTravelSpeed = 10;
+        CAssetLoader.GetAsset<GameObject>("_seq_projectile").GetComponent<C4_SpawnEffectProjectile>().projectileToSpawn = curve;
+        Animate(ProjectileAction("_Card_wd001v1", caster, enemies[1]), caster, enemies[1]);
+        EngineHost.Step(2);
+        var arc = UnityEngine.Object.FindObjectsOfType<C4_CurveShootMovementProjectile>().Single(c => c.name.StartsWith("Spawned"));
+        Vector3 start = hand.position, end = enemies[1].m_position.ToVector3();
+        end.y = start.y;
+        float distance = Vector3.Distance(start, end), height = Mathf.Tan(52 * Mathf.Deg2Rad) * distance;
+        Vector3 top = (start + end) / 2 + new Vector3(0, height, 0);
+        Vector3 startHandle = start + (top - start).normalized * Mathf.Min(3, height);
+        Vector3 endHandle = end + (top - end).normalized * Mathf.Min(1, height);
+        int frames = Mathf.RoundToInt(distance / 10 * 30);
+        EngineHost.Step(frames - 1);
+        Vector3 expected = C4SplineUtility.EvaluateSingleSpline(start, startHandle, end, endHandle, frames / 60f / (distance / 10)).position;
+        Assert.True(Vector3.Distance(expected, arc.transform.position) < 1e-3f);
+        Assert.True(arc.transform.position.y > start.y + 1);
+    }
     // G17: a ribbon along a straight Bezier (evenly spaced handles, so position = 3t along x),
     // startT 1 and endT 0 spanning t 0..3/4 over 3 segments; the follower sits on the curve.
     [Fact]
@@ -208,6 +450,34 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // G17: the sword trail replays its cycle (wait 0.2 s, sweep 0.5 s) on the ribbon it drives:
+    // half way through a sweep the ribbon is half way along its curves.
+    [Fact]
+    public void SwordTrailSweepsItsRibbonCycleAfterCycle()
+    {
+        C4SwordEffectAnimator sword = null;
+        Play(() =>
+        {
+            var ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
+            ribbon.startPoint = ribbon.startPointHandle = ribbon.endPoint = ribbon.endPointHandle = ribbon.transform;
+            ribbon.colorCurve = new Gradient();
+            ribbon.additionalGOFollow = Child(ribbon.gameObject, "Tip");
+            sword = new GameObject("Sword").AddComponent<C4SwordEffectAnimator>();
+            sword.target = ribbon;
+            sword.color = new Gradient();
+            sword.startT = sword.endT = sword.widthCurve = sword.additionalGOFollowCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        });
+        for (int cycle = 0; cycle < 2; cycle++)
+        {
+            EngineHost.Step(12 + 14);
+            Assert.Equal(0.5f, sword.target.startT, 3);
+            Assert.True(sword.target.additionalGOFollow.activeSelf);
+            EngineHost.Step(16);
+            Assert.False(sword.target.additionalGOFollow.activeSelf);
+        }
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     // G18: a scene's inverting surface LUT (a 256x16 strip) at a quarter strength becomes a 16^3
     // cube blended toward the identity: 0.75 x + 0.25 (1 - x) on each axis; a strip whose width is
     // not the square of its height is refused.
@@ -216,10 +486,10 @@ public class GraphicsTests2
     {
         Play(() =>
         {
-            CameraRig();
+            Scenes.CameraRig();
             var graphics = new GameObject("Graphics");
-            Scenes.ShadingManagers(graphics);
-            Scenes.LutResources(graphics);
+            ShadingManagers(graphics);
+            Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
         });
         Color[] identity = CSingleton<C4_3DLUTResources>.Instance.Identity3DLutTex.GetPixels();
         var inverted = new Texture2D(256, 16);
@@ -239,6 +509,131 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // A 3D scene after the title (whose global manager holds the databases): the graphics stack
+    // with the player's setting, and the telemetry recorder. Frames of the given length.
+    static C4CollectPlayDataFromUser Telemetry(StringWriter log, float frame)
+    {
+        TestGame.Play("Title");
+        EngineHost.Log = log;
+        EngineHost.FrameDelta = frame;
+        EngineHost.RegisterScene("Telemetry", () =>
+        {
+            Scenes.Graphics(Scenes.CameraRig().mainCamera);
+            new GameObject("PlayData").AddComponent<C4CollectPlayDataFromUser>();
+            new GameObject("HardwareInfo").AddComponent<C4CollectHardwareInfoOnAppStart>();
+        });
+        SceneManager.LoadScene("Telemetry");
+        EngineHost.Step();
+        return CSingleton<C4CollectPlayDataFromUser>.Instance;
+    }
+
+    // G19: at 15 frames a second against the 30 target every second-long window reaches half of
+    // it, reported as 15; the battle record counts the team's classes; the device is reported
+    // when the scene starts.
+    [Fact]
+    public void TelemetryReportsFrameRateWindowsAndTheTeam()
+    {
+        var log = new StringWriter();
+        try
+        {
+            C4CollectPlayDataFromUser data = Telemetry(log, 1 / 15f);
+            EngineHost.Step(5 * 15 + 3 * 30);
+            data.SendAverageFpsAndUserGraphicsSettingToUnityAnalytic();
+            var team = new System.Collections.Generic.List<CB_TeamUnitData>();
+            foreach (var unit in new[] { "c0001", "c0002", "c0004" })
+                team.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + unit, m_level = unit == "c0001" ? 6 : 4 });
+            C4CollectPlayDataFromUser.Send_StageID_WinLose_BattleRecord_ToUnityAnalytic("_Stage_c00s01n", true, 42, team);
+        }
+        finally
+        {
+            EngineHost.Log = Console.Error;
+            EngineHost.FrameDelta = 1 / 60f;
+        }
+        string text = log.ToString();
+        Assert.Contains("Analytics.CustomEvent Title_HardwareInfoCollect {GraphicsDeviceName=Desktop GPU,", text);
+        Assert.Contains("Analytics.CustomEvent BattleEnd_PerformanceDataCollect {MiscQualityPreset=Standard, Resolution=Standard, MSAA=Off, Capped30FPS=True, whenTarget30_averageFPS=15, whenTarget60_averageFPS=-60}", text);
+        Assert.Contains("Analytics.CustomEvent BattleEnd_GameplayRecordCollect {StageID=_Stage_c00s01n, IsVictory=True, FinalTickCount=42, TeamMemberCount=3, TeamAverageLevel=4.6666665, SwordUnitUsed=1, BowUnitUsed=1, BookUnitUsed=0, WandUnitUsed=1}", text);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G19: a player who changes the graphics preset during the battle sends no frame-rate report
+    // (it would mix two settings).
+    [Fact]
+    public void FrameRateReportIsDroppedAfterAPresetChange()
+    {
+        var log = new StringWriter();
+        try
+        {
+            C4CollectPlayDataFromUser data = Telemetry(log, 1 / 60f);
+            EngineHost.Step(6 * 60);
+            C4_GraphicsSettingForPlayer.Instance.SetAndSaveToTargetQualityPresetByUI(C4_GraphicsSettingForPlayer.MasterQualityPreset.High, null);
+            EngineHost.Step(60);
+            data.SendAverageFpsAndUserGraphicsSettingToUnityAnalytic();
+        }
+        finally
+        {
+            EngineHost.Log = Console.Error;
+        }
+        Assert.DoesNotContain("BattleEnd_PerformanceDataCollect", log.ToString());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G20: file names built for an id are the ones the checks accept, and the id comes back.
+    [Fact]
+    public void AssetNamesAreBuiltAndCheckedByTheSameRules()
+    {
+        string face3 = C4_CharAssetNaming.GetFileNameFromID("c0001", C4_CharAssetNaming.AdditionalAssetType.TexCharFace3_Processed);
+        Assert.Equal("c0001_TexChar(Processed)_Face3", face3);
+        Assert.True(C4_CharAssetNaming.isProcessedFaceTexture(face3));
+        Assert.False(C4_CharAssetNaming.isRawFaceTexture(face3));
+        Assert.Equal("c0001", C4_CharAssetNaming.GetIDFromFileName(face3, C4_CharAssetNaming.AssetType.TexCharFace_Processed));
+        string lod2 = C4_CharAssetNaming.GetFileNameFromID("c_01", C4_CharAssetNaming.AdditionalAssetType.RigMeshChar_RawLOD2);
+        Assert.Equal("c_01_RigMeshChar_LOD2", lod2);
+        Assert.True(C4_CharAssetNaming.isRawRigMesh(lod2));
+        Assert.False(C4_CharAssetNaming.isProcessedRigMesh(lod2));
+
+        Assert.Equal("sword01_WeaponPrefab(Processed)", C4_WeaponAssetNaming.GetFileNameFromID("sword01", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed));
+        Assert.True(C4_WeaponAssetNaming.isFileNameCorrect("SWORD01_weaponprefab(processed)", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed, "sword01"));
+        Assert.False(C4_WeaponAssetNaming.isFileNameMatched("sword01_WeaponPrefab(Raw)", C4_WeaponAssetNaming.AssetType.WeaponPrefab_Processed));
+
+        string mesh = C4_StaticSceneObjAssetNaming.GetFileNameFromID("rock_01", C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Processed);
+        Assert.Equal("rock_01", C4_StaticSceneObjAssetNaming.getIDFromFileName(mesh, C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Processed));
+        Assert.False(C4_StaticSceneObjAssetNaming.isFileNameMatched(mesh, C4_StaticSceneObjAssetNaming.AssetType.StaticSceneObjMesh_Raw));
+
+        string clip = C4_AnimAssetNamingFormat.getAnimationFileNameFromID("attack_01", "Sword");
+        Assert.Equal("Sword_@attack_01", clip);
+        Assert.Equal("attack_01", C4_AnimAssetNamingFormat.GetIDFromFileName(clip, "Sword"));
+        Assert.True(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect(clip, "sword"));
+        Assert.False(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect("Sword_attack", "Sword"));
+    }
+
+    // G20: the shared graphics resources must be one asset; the layer helper gives an index; a
+    // sprite board picks among the entries of an id.
+    [Fact]
+    public void SharedResourcesLayersAndSpriteBoards()
+    {
+        Play(() => { });
+        var resources = ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>();
+        resources.SceneGraphicsSettingPrefab = EngineHost.NewPrefab("SceneGraphicsSetting");
+        EngineHost.RegisterAsset("GraphicsResources", resources);
+        Assert.Equal("SceneGraphicsSetting(Clone)", C4_AddPerSceneGraphicsSettingPrefabToScene.Add().name);
+        EngineHost.RegisterAsset("Graphics/Copy", ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>());
+        Assert.Throws<Exception>(() => C4_GeneralSharedGraphicsResources.ResorucesLoadSelf());
+
+        Assert.Equal(5, (int)C4ProjectLayerStringUtil.GetLayer(C4ProjectLayerStringUtil.LayerInProject.UI));
+
+        var board = ScriptableObject.CreateInstance<CSpriteBoard>();
+        Sprite a = new Sprite(), b = new Sprite(), c = new Sprite();
+        foreach (var entry in new[] { Tuple.Create("Buff", a), Tuple.Create("Other", c), Tuple.Create("Buff", b) })
+            board.SpriteBoard.Add(new CSpriteBoard.SpriteboardData { Id = entry.Item1, Sprite = entry.Item2 });
+        Assert.Same(a, board.GetASpriteById("Buff"));
+        Assert.Null(board.GetRandomSpriteById("None"));
+        var drawn = new System.Collections.Generic.HashSet<Sprite>();
+        for (int i = 0; i < 50; i++)
+            drawn.Add(board.GetRandomSpriteById("Buff"));
+        Assert.True(drawn.SetEquals(new[] { a, b }));
+    }
+
     // A click at a screen point (y from the bottom): button 0 down in one frame, up in the next.
     static void ClickAt(float x, float y)
     {
@@ -247,11 +642,6 @@ public class GraphicsTests2
         EngineHost.Step();
         EngineHost.MouseButton(0, false);
         EngineHost.Step();
-    }
-
-    static object Private(object target, string field)
-    {
-        return target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
     }
 
     // G21: the demo camera's bloom weights, the UV rotation matrix, the orbiting camera after one
