@@ -225,8 +225,6 @@ public class BattleTests
         // 5 + 1.0 * 26 (Str at level 5) - 2 (Def at level 1)
         Assert.Equal(31, target.m_hp);
         Assert.Equal(60, other.m_hp);
-        PlayCard("_Card_bw001v1", target.m_position);
-        Assert.Equal(2, target.m_hp);
         Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
 
         // The sword waits for an enemy to come within a move and a strike, walks up and strikes
@@ -251,11 +249,34 @@ public class BattleTests
             Game.Frames(30);
         }
         PlayCard("_Card_sw001v1", struck.m_position);
-        Assert.Equal(Mathf.Max(0, hp - 36), struck.m_hp);
+        // 10 + 1.0 * 28 - Def (2, or 0 under the bow's armour break).
+        Assert.Equal(Mathf.Max(0, hp - 38 + struck.GetStatus("Def").Int), struck.m_hp);
         var dead = new[] { target, other }.Where(e => e.m_hp == 0).ToArray();
-        Assert.NotEmpty(dead);
         Assert.All(dead, e => Assert.Equal("Dead", e.GetStatus("Health").String));
         Assert.All(dead, e => Assert.DoesNotContain(e, Manager.TrueWorldData.m_activeTargetableUnits));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F6: the bow's hit leaves its armour break (a _db_buff row): Def -2 on the target for two
+    // of its turns, so the next hit deals 2 more.
+    [Fact]
+    public void TheArmourBreakLowersDefenceForTwoTurns()
+    {
+        Play();
+        TurnOf("_Unit_c0001");
+        Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+        var bow = TurnOf("_Unit_c0002");
+        var target = Enemies().OrderBy(e => (e.m_position - bow.m_position).magnitude.unit).First();
+        PlayCard("_Card_bw001v1", target.m_position);
+        Assert.Equal(31, target.m_hp);
+        Assert.Equal(0, target.GetStatus("Def").Int);
+        Assert.Contains(target.m_buff, b => b.m_buffClassName == "StatChange");
+        PlayCard("_Card_bw001v1", target.m_position);
+        // 5 + 26 - 0: the second arrow kills.
+        Assert.Equal(0, target.m_hp);
+
+        var other = Enemies().Single();
+        Assert.Equal(2, other.GetStatus("Def").Int);
         Assert.Empty(EngineHost.Exceptions);
     }
 
