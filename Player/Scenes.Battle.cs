@@ -1,10 +1,13 @@
 // The battle stand-ins: the level's battle scene, "BattleResult", the victory scene, the battle prefabs, unit assets and settings.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using HutongGames.PlayMaker;
 using CMath;
 using UnityEngine;
 using UnityEngine.UI;
+using YamlDotNet.RepresentationModel;
 
 public static partial class Scenes
 {
@@ -58,6 +61,16 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_anv_single", Prefab<CB_ANV_Single>("_anv_single").gameObject);
         EngineHost.RegisterAsset("_effect_HitEffect", Prefab<CBUI_HitDamageEffect>("_effect_HitEffect").gameObject);
         EngineHost.RegisterAsset("_sprite_BuffIcon", Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon"));
+        EngineHost.RegisterAsset("_ai_simple", AiSimple());
+        var setting = Named(ScriptableObject.CreateInstance<CGameSetting>(), "_db_gamesetting");
+        var constants = new YamlStream();
+        constants.Load(new StringReader(File.ReadAllText(Path.Combine(EngineHost.ResourcesFolder, "_db_gamesetting.yaml"))));
+        using (var bytes = new MemoryStream())
+        {
+            ProtoBuf.Serializer.Serialize(bytes, CSON.LoadCSONByYaml(constants.Documents[0].RootNode));
+            setting.m_Data = EngineHost.NewTextAsset("_db_gamesetting", bytes.ToArray());
+        }
+        EngineHost.RegisterAsset(setting.name, setting);
         EngineHost.RegisterAsset("_st_battle", Named(ScriptableObject.CreateInstance<CB_Setting>(), "_st_battle"));
     }
 
@@ -91,6 +104,43 @@ public static partial class Scenes
         AdditionalRenders(rig.gameObject);
         Wire(new GameObject("BGM").AddComponent<CB_BGMControl>());
         new GameObject("_VictoryPose");
+    }
+
+    // The simple AI's graph from its actions: on its turn it picks a target and uses its card on
+    // it; out of reach it walks towards it and tries once more; then it ends the turn.
+    static FsmTemplate AiSimple()
+    {
+        var ai = Named(ScriptableObject.CreateInstance<FsmTemplate>(), "_ai_simple");
+        var target = new FsmObject { Name = "Target" };
+        ai.Variables.Add(new FsmObject { Name = "UnitView" });
+        ai.Variables.Add(new FsmObject { Name = "Target" });
+        FsmEvent succeed = new FsmEvent("SUCCEED"), notFound = new FsmEvent("NOT_FOUND"), stop = new FsmEvent("STOP");
+        ai.StartState = "Idle";
+        ai.States.Add(State("Idle", "ON_ACTION", "GetTarget"));
+        ai.States.Add(State("GetTarget", "SUCCEED", "Attack", "STOP", "End",
+            new CB_UnitView_AI_Simple.GetTarget { ReturnTarget = target, OnSucceed = succeed, OnNoTarget = stop }));
+        ai.States.Add(State("Attack", "SUCCEED", "End", "STOP", "End", "NOT_FOUND", "Trace",
+            new CB_UnitView_AI_Simple.DoAction { ActionId = new FsmString { Value = "_Card_en001v1" }, Target = target, OnSucced = succeed, OnNoSpLeft = stop, OnLocationNotFound = notFound }));
+        ai.States.Add(State("Trace", "SUCCEED", "Attack", "STOP", "End",
+            new CB_UnitView_AI_Simple.TraceTarget { Target = target, OnSucceed = succeed, OnPathNotFound = stop, OnNoMoveCount = stop, OnNoSpLeft = stop }));
+        ai.States.Add(State("End", "FINISHED", "Idle", new CB_UnitView_AI_Simple.ActionEnd()));
+        return ai;
+    }
+
+    // A state: transitions as event, state pairs, then its actions.
+    static FsmState State(string name, params object[] parts)
+    {
+        var state = new FsmState { Name = name };
+        var actions = new List<FsmStateAction>();
+        for (int i = 0; i < parts.Length; i++)
+        {
+            if (parts[i] is string)
+                state.Transitions[(string)parts[i]] = (string)parts[++i];
+            else
+                actions.Add((FsmStateAction)parts[i]);
+        }
+        state.Actions = actions.ToArray();
+        return state;
     }
 
     // A unit model: the view references, the animation helper and its animator, the bone

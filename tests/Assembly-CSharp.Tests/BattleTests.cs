@@ -225,6 +225,9 @@ public class BattleTests
         // 5 + 1.0 * 26 (Str at level 5) - 2 (Def at level 1)
         Assert.Equal(31, target.m_hp);
         Assert.Equal(60, other.m_hp);
+        // F13: the target's HUD shows the HP left.
+        Game.Frames(30);
+        Assert.Contains(target.m_id + " _Unit_e0001/hpNum \"31\"", Game.Screen());
         Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
 
         // The sword waits for an enemy to come within a move and a strike, walks up and strikes
@@ -301,6 +304,31 @@ public class BattleTests
         }
         for (int i = 0; i < enemies.Length; i++)
             Assert.True(gap(enemies[i]) < before[i] || team.Sum(u => u.m_hp) < hp);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F7: the second wave's unit runs the simple AI (the _ai_simple graph): it takes the
+    // nearest target and walks at it or uses its card on it.
+    [Fact]
+    public void TheSimpleAiWalksAtItsTargetOrStrikes()
+    {
+        Play();
+        TurnOf("_Unit_c0001");
+        foreach (var e in Enemies())
+            e.Kill();
+        Until(() => Enemies().Length == 1 && Enemies()[0].unitView.GetComponent<CB_UnitView_AI_Simple>() != null);
+        var ai = Enemies()[0];
+        var team = Player1.m_units.Select(id => Manager.TrueWorldData.GetUnitObject(id)).ToArray();
+        float gap = team.Min(u => (u.m_position - ai.m_position).magnitude.unit);
+        int hp = team.Sum(u => u.m_hp);
+        int tick = Manager.TrueWorldData.TimeTick + ai.m_delay.m_delay;
+        while (Manager.TrueWorldData.TimeTick <= tick)
+        {
+            Until(() => CBUI_ActionSelection.Instance.InSelection);
+            Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+            Game.Frames(2);
+        }
+        Assert.True(team.Min(u => (u.m_position - ai.m_position).magnitude.unit) < gap || team.Sum(u => u.m_hp) < hp);
         Assert.Empty(EngineHost.Exceptions);
     }
 
