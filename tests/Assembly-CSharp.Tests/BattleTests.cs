@@ -118,6 +118,24 @@ public class BattleTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // F1: from the lobby, CBattleScene.load fades out, passes InterScene, loads the level's scene
+    // and builds the battle system; the lobby's global manager stays, the scene's copy goes.
+    [Fact]
+    public void TheLobbyStartsTheBattleByLevelId()
+    {
+        TestGame.Play("Lobby");
+        Game.Frames(120);
+        var global = CGlobalManager.Instance;
+        CGlobalManager.Battle.load("_Stage_c00s01n");
+        Until(() => SceneManager.GetActiveScene().name == "Battle_c00");
+        TurnOf("_Unit_c0001");
+        Assert.Same(global, CGlobalManager.Instance);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<CGlobalManager>());
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<CB_Manager>());
+        Assert.Equal(2, Enemies().Length);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     // F2: the queue ticks every delay down; the wait card's SP becomes the unit's delay.
     [Fact]
     public void WaitingEndsTheTurnAndTheQueueMovesByDelay()
