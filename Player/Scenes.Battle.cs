@@ -43,7 +43,7 @@ public static partial class Scenes
         thumb.ClassShieldPerfab = s_ClassShield;
         s_UnitThumb = thumb.gameObject;
         var weapon = EngineHost.NewPrefab("WeaponView").AddComponent<CB_WeaponView_Sprite>();
-        Serialize(weapon, "CostViewPerfab", s_CostView);
+        typeof(CB_WeaponView).GetField("CostViewPerfab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(weapon, s_CostView);
         s_WeaponView = Wire(weapon).gameObject;
         var discription = EngineHost.NewPrefab("WeaponDiscription").AddComponent<CWeaponDiscription>();
         discription.WeaponViewPrefab = s_WeaponView;
