@@ -72,6 +72,67 @@ public static partial class Scenes
         }
         EngineHost.RegisterAsset(setting.name, setting);
         EngineHost.RegisterAsset("_st_battle", Named(ScriptableObject.CreateInstance<CB_Setting>(), "_st_battle"));
+        TutorialView();
+        ActionAnimationAssets();
+    }
+
+    // The tutorial's field-buff view (the tutorial level names it): the hint animator on its root
+    // (its clips' events call StopAnimation and EndedAnimation), the wrap with a continue button,
+    // a spot for the "next" button and a chapter title, the hints, the bow card's weapon view.
+    static void TutorialView()
+    {
+        var view = EngineHost.NewPrefab("_fbv_Tutorial").AddComponent<CB_FieldBuffView_Tutorial>();
+        view.Animator = view.gameObject.AddComponent<Animator>();
+        view.Wrap = Child(view.gameObject, "Wrap");
+        var next = Child(view.Wrap, "ContinueBtn");
+        next.AddComponent<BoxCollider>();
+        view.ContBtns = new[] { next.AddComponent<CUI_Button>() };
+        view.Next = new[] { Child(view.Wrap, "Next") };
+        view.Chapter = new[] { Child(view.Wrap, "Chapter") };
+        view.NextBtnTemplate = Child(view.gameObject, "NextBtn");
+        view.NextBtnTemplate.SetActive(false);
+        view.WeaponViewPrefab = s_WeaponView;
+        EngineHost.RegisterAsset(view.name, Wire(view).gameObject);
+    }
+
+    // The action animations' prefabs (F14). The book spell's sequences: the cast on the caster
+    // (its clip; HIT_TARGET at 0.25 s, the damage shown then, END at 0.5 s), the burst at the
+    // action point and a spark on each target at HIT_TARGET. The throw with its clip, flask and
+    // splash (0.3 s); the projectile flight with the enemy's spit.
+    static void ActionAnimationAssets()
+    {
+        ProjectileAssets();
+        var cast = Sequence("_seq_cast", "START", EAA_Position.SELF);
+        cast.m_TimeSequence = new[] { new CAA_TimePhaseSequence { Time = 0.25f, TimePhase = "HIT_TARGET" }, new CAA_TimePhaseSequence { Time = 0.5f, TimePhase = "END" } };
+        cast.m_DamageTiming = new[] { new CAA_DamageTiming { Time = 0.25f, ShowDamageNumber = true } };
+        var clip = cast.gameObject.AddComponent<CB_AnimationSequence_AnimationClip>();
+        clip.m_seqence = cast;
+        clip.m_animationClip = Named(new AnimationClip(), "_clip_cast");
+        var burst = Sequence("_seq_burst", "HIT_TARGET", EAA_Position.ACTION_POSITION);
+        burst.gameObject.AddComponent<CB_AnimationSequence_Delete>().m_seqence = burst;
+        var spark = Sequence("_seq_spark", "HIT_TARGET", EAA_Position.ALL_TARGETS).gameObject.AddComponent<CB_AnimationSequence_Effect>();
+        spark.m_seqence = spark.GetComponent<CB_AnimationSequence>();
+        spark.effectShowMethod = CB_AnimationSequence_Effect.EffectShowMethod.InstaniateGO;
+        spark.m_effectGameObject = EngineHost.NewPrefab("Spark");
+        spark.m_LifeTime = 1;
+
+        EngineHost.RegisterAsset("_aa_throw", EngineHost.NewPrefab("_aa_throw").AddComponent<CB_AA_Throw>().gameObject);
+        EngineHost.RegisterAsset("_clip_throw", Named(new AnimationClip(), "_clip_throw"));
+        EngineHost.RegisterAsset("_weapon_flask", EngineHost.NewPrefab("_weapon_flask"));
+        var splash = EngineHost.NewPrefab("_fx_splash").AddComponent<CB_AA_General_Helper>();
+        splash.Length = 0.3f;
+        EngineHost.RegisterAsset(splash.name, splash.gameObject);
+        EngineHost.RegisterAsset("_aa_projectile", EngineHost.NewPrefab("_aa_projectile").AddComponent<CB_AA_Projectile>().gameObject);
+        EngineHost.RegisterAsset("_fx_spit", EngineHost.NewPrefab("_fx_spit"));
+    }
+
+    static CB_AnimationSequence Sequence(string id, string phase, EAA_Position position)
+    {
+        var sequence = EngineHost.NewPrefab(id).AddComponent<CB_AnimationSequence>();
+        sequence.m_TimePhase = phase;
+        sequence.m_Position = position;
+        EngineHost.RegisterAsset(id, sequence.gameObject);
+        return sequence;
     }
 
     // The result screen: stage texts, a unit icon and a reward slot (cloned as needed), the quit
@@ -152,6 +213,10 @@ public static partial class Scenes
         prefab.AddComponent<CB_AnimationHelper>().animator = prefab.GetComponent<Animator>();
         prefab.AddComponent<C4_CharGraphicsController>();
         prefab.AddComponent<CB_HierarchyHelper>();
+        // The rig's root and hands, 1 above the unit's root.
+        var root = Child(Child(Child(Child(prefab, "Group"), "Main"), "DeformationSystem"), "Root_M");
+        Child(root, "Wrist_L").transform.localPosition = Vector3.up;
+        Child(root, "Wrist_R").transform.localPosition = Vector3.up;
         var mesh = Child(prefab, "Mesh");
         mesh.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
         mesh.AddComponent<C4Experiment_RendererLOD>();
@@ -161,13 +226,24 @@ public static partial class Scenes
         return prefab;
     }
 
+    static void Battle()
+    {
+        Battle("_Stage_c00s01n");
+    }
+
+    // The tutorial stage's scene: the first stage's field and UI, its tutorial pager shown.
+    static void Tutorial()
+    {
+        Battle("_Stage_c00s00t").tutorial[0].gameObject.SetActive(true);
+    }
+
     // The battle scene of a level: the global manager holding the player team (as the editor
     // plays it), the cameras, the field with its formation and wave areas, and the battle UI.
-    static void Battle()
+    static CBUI_Manager Battle(string levelId)
     {
         var global = GlobalManager(CGlobalManager.Page.Battle);
         var battle = (CGlobalManager.CBattleScene)Serialized(global, "battle");
-        battle.BattleParam.levelId = "_Stage_c00s01n";
+        battle.BattleParam.levelId = levelId;
         battle.BattleParam.teamData[0].teamData = new CB_TeamData { m_teamName = EB_Team.Player1 };
         foreach (string id in new[] { "c0001", "c0002" })
             battle.BattleParam.teamData[0].teamData.m_unit.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + id, m_level = 5 });
@@ -189,6 +265,7 @@ public static partial class Scenes
         data.m_area_OBB.Add(new CBS_FieldAreaData_OBB { Id = "Field", AreaUsage = CBS_FieldAreaData.EAreaUsage.FIELD, Size = new CGridVector(24, 24) });
         data.m_area_OBB.Add(new CBS_FieldAreaData_OBB { Id = "W1", AreaUsage = CBS_FieldAreaData.EAreaUsage.GAME, Position = new CGridVector(6, 0), Size = new CGridVector(6, 8) });
         data.m_area_OBB.Add(new CBS_FieldAreaData_OBB { Id = "W2", AreaUsage = CBS_FieldAreaData.EAreaUsage.GAME, Position = new CGridVector(8, 0), Size = new CGridVector(4, 6) });
+        data.m_area_OBB.Add(new CBS_FieldAreaData_OBB { Id = "W3", AreaUsage = CBS_FieldAreaData.EAreaUsage.GAME, Position = new CGridVector(-1, 0), Size = new CGridVector(2, 6) });
         var formation = new CB_FormationSet { name = "1" };
         for (int i = 0; i < 2; i++)
         {
@@ -201,11 +278,11 @@ public static partial class Scenes
         }
         field.formation.Add(formation);
 
-        BattleUI();
+        return BattleUI();
     }
 
     // The battle UI singletons with their serialized parts.
-    static void BattleUI()
+    static CBUI_Manager BattleUI()
     {
         var ui = new GameObject("BattleUI");
         var manager = Child(ui, "Manager").AddComponent<CBUI_Manager>();
@@ -222,8 +299,20 @@ public static partial class Scenes
         thumb.UnitThumbPerfab = s_UnitThumb;
         Wire(thumb);
         Serialize(thumb.SkillCard, "weaponViewPrefab", s_WeaponView);
+        // The tutorial stage's pager (three pages, a dot per page, the arrows and the exit), off.
+        var pager = Child(ui, "Tutorial").AddComponent<CBUI_Tutorial>();
+        pager.gameObject.SetActive(false);
+        pager.stageId = "_Stage_c00s00t";
+        pager.Pages = new[] { Label(pager.gameObject, "Page0", "Drag a unit to move it."), Label(pager.gameObject, "Page1", "Play cards on the enemies."),
+            Label(pager.gameObject, "Page2", "End the turn with the wait button.") };
+        pager.PagesDot = new List<Image> { Child(Child(pager.gameObject, "Dots"), "Dot").AddComponent<Image>() };
+        pager.DotOn = Named(new Sprite(), "DotOn");
+        pager.DotOff = Named(new Sprite(), "DotOff");
+        pager.Left = Label(pager.gameObject, "Left", "<").AddComponent<Button>();
+        pager.Right = Label(pager.gameObject, "Right", ">").AddComponent<Button>();
+        pager.Exit = Label(pager.gameObject, "Exit", "OK").AddComponent<Button>();
+        manager.tutorial = new[] { pager };
         Wire(manager);
-        manager.tutorial = new CBUI_Tutorial[0];
         manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;
         manager.reference.VictoryStamp.enabled = false;
         manager.reference.VictoryStamp.gameObject.SetActive(false);
@@ -275,6 +364,7 @@ public static partial class Scenes
         Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
         Child(ui, "Cache").AddComponent<CPerSceneCache>();
+        return manager;
     }
 
     // A prefab holding T, its serialized parts filled.

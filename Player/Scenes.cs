@@ -16,6 +16,7 @@ public static partial class Scenes
         EngineHost.RegisterScene("InterScene", () => { });
         BattlePrefabs();
         EngineHost.RegisterScene("Battle_c00", Battle);
+        EngineHost.RegisterScene("Tutorial_c00", Tutorial);
         EngineHost.RegisterScene("BattleResult", BattleResult);
         EngineHost.RegisterScene("Victory_c00", Victory);
         LobbyPrefabs();

@@ -1,0 +1,233 @@
+using System;
+using System.Linq;
+using CMath;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+// The tutorial stage (Tutorial_c00: one sword unit, one enemy near it, the tutorial view) and the
+// animated stage (_Stage_c00s02n: the book's spell, the wand's thrown flask, the enemies' spit).
+public class BattleTests2
+{
+    readonly ITestOutputHelper output;
+    public BattleTests2(ITestOutputHelper o) { output = o; }
+
+    const string View = "BattleUI/Manager/_fbv_Tutorial(Clone)";
+
+    static CB_Manager Manager { get { return CB_Manager.Instance; } }
+
+    static CB_FieldBuffView_Tutorial Tutorial { get { return UnityEngine.Object.FindObjectOfType<CB_FieldBuffView_Tutorial>(); } }
+
+    static CB_UnitObject Enemy { get { return Manager.TrueWorldData.m_activeTargetableUnits.First(u => u.m_team == EB_Team.Enemy); } }
+
+    static void Until(Func<bool> condition)
+    {
+        for (int i = 0; i < 3600 && !condition(); i++)
+            Game.Frames(1);
+        Assert.True(condition());
+    }
+
+    // The tutorial as the editor plays its scene, until the unit's first turn.
+    static CB_UnitObject PlayTutorial()
+    {
+        TestGame.Play("Tutorial_c00");
+        EngineHost.RandomSeed(1);
+        return TurnOf("_Unit_c0001t");
+    }
+
+    static CB_UnitObject TurnOf(string unitId)
+    {
+        Until(() => CBUI_ActionSelection.Instance.InSelection && Manager.m_currentUnit.unitData.m_id == unitId);
+        Game.Frames(60);
+        return Manager.m_currentUnit;
+    }
+
+    static void Aim(CGridVector point, int n)
+    {
+        for (int i = 0; i <= n; i++)
+        {
+            EngineHost.MousePosition = CB_Camera.Instance.mainCamera.WorldToScreenPoint(point.ToVector3());
+            if (i < n)
+                Game.Frames(1);
+        }
+    }
+
+    // Drags the unit to a floor point and confirms the move.
+    static void Move(CB_UnitObject unit, CGridVector to)
+    {
+        Aim(unit.m_position, 0);
+        EngineHost.MouseButton(0, true);
+        EngineHost.SendMessage(unit.unitView.gameObject, "OnMouseDown");
+        Aim(to, 30);
+        EngineHost.MouseButton(0, false);
+        EngineHost.SendMessage(unit.unitView.gameObject, "OnMouseUp");
+        Game.Frames(2);
+        Assert.True(Game.Click("BattleUI/MoveConfirm/confrimBtn"));
+        Game.Frames(30);
+    }
+
+    static bool Shown(string path)
+    {
+        return Game.Screen().Split('\n').Any(l => l == path || l.StartsWith(path + " "));
+    }
+
+    static bool Playing(string state)
+    {
+        return Tutorial.Animator.GetCurrentAnimatorStateInfo(0).IsName(state);
+    }
+
+    // F11: the tutorial starts with the card bar, wait button, bin and menu toggle hidden and its
+    // pager on the first page; the first wave plays the control hint and the enemy speaks its
+    // line; the hint's end (its clip's event) hides it.
+    [Fact]
+    public void TheTutorialHidesTheControlsAndPlaysTheControlHint()
+    {
+        PlayTutorial();
+        Assert.True(Shown("BattleUI/Tutorial/Page0 \"Drag a unit to move it.\""));
+        foreach (string hidden in new[] { "BattleUI/CardBar", "BattleUI/WaitBtn", "BattleUI/RubbishBin", "BattleUI/MenuToggle" })
+            Assert.False(Shown(hidden));
+        Assert.True(Shown(View + "/Wrap"));
+        Assert.True(Playing("Tutorial_Control"));
+        Assert.True(Shown("BattleUI/DialogManager/Dialogs0/dialog \"Who goes there?\""));
+
+        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        Assert.False(Shown(View + "/Wrap"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F11: until the card-control step a move must end within 5.2 of an enemy: a move away is
+    // refused with the tutorial's error and the unit stays; a move near it passes, and the move
+    // (the unit's AFTER_MOVE buff sends TutorialUnitMove) plays the card-control hint and brings
+    // the card bar, wait button and bin back once it has run. Then the gate is off.
+    [Fact]
+    public void TutorialMovesMustEndNearAnEnemyUntilTheCardStep()
+    {
+        var unit = PlayTutorial();
+        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        Move(unit, new CGridVector(-10, -2));
+        Assert.True(Shown("BattleUI/ErrorMessage/Message \"Move next to the enemy first.\""));
+        Assert.Equal(new CGridVector(-6, -2), unit.m_position);
+        Assert.Equal(12, Manager.m_currentTurnData.m_currentSP);
+        Assert.False(Shown("BattleUI/CardBar"));
+
+        var near = new CGridVector(-3, -1);
+        Assert.InRange((Enemy.m_position - near).magnitude.unit, 0, 5.2f);
+        Move(unit, near);
+        Assert.Equal(near, unit.m_position);
+        Assert.True(Playing("Tutorial_ControlCard"));
+        Assert.True(Shown(View + "/Wrap"));
+        foreach (string shown in new[] { "BattleUI/CardBar", "BattleUI/WaitBtn", "BattleUI/RubbishBin" })
+            Assert.True(Shown(shown));
+        Assert.False(Shown("BattleUI/MenuToggle"));
+
+        // The next turn a move away passes.
+        Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+        TurnOf("_Unit_c0001t");
+        Move(unit, new CGridVector(-7, -1));
+        Assert.Equal(new CGridVector(-7, -1), unit.m_position);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F11: each event plays its step once: the unit's first card (TutorialUnitAction) the base
+    // hint, whose end shows the end-turn hint until the turn ends (TutorialUnitEndedTurn); the
+    // enemy's first turn (TutorialEnemyChannel) the channel hint, which then follows the enemy's
+    // queue icon (x and y, its own depth kept). A clip's StopAnimation event pauses the hint until
+    // the continue button is pressed.
+    [Fact]
+    public void EachTutorialEventPlaysItsStepOnce()
+    {
+        var unit = PlayTutorial();
+        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        Move(unit, CGridVector.NearestGrid(unit.m_position, Enemy.m_position + (unit.m_position - Enemy.m_position).normalized * 2.4f));
+        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        Assert.False(Shown(View + "/EndTurnTutorial"));
+
+        Aim(Enemy.m_position, 0);
+        Game.Key(CBUI_CardBar.Instance.m_cards.First(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK).keybind);
+        Aim(Enemy.m_position, 10);
+        Game.Click();
+        Game.Frames(60);
+        Assert.True(Enemy.m_hp < 60);
+        Assert.True(Playing("Tutorial_Base"));
+        EngineHost.SendMessage(Tutorial.gameObject, "StopAnimation");
+        Assert.Equal(0, Tutorial.Animator.speed);
+        Assert.True(Game.Click(View + "/Wrap/ContinueBtn"));
+        Assert.Equal(1, Tutorial.Animator.speed);
+        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        Assert.True(Shown(View + "/EndTurnTutorial"));
+
+        Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+        Until(() => Manager.m_currentUnit == Enemy);
+        Assert.False(Shown(View + "/EndTurnTutorial"));
+        Until(() => Playing("Tutorial_EnemyChannel"));
+        Transform hint = Tutorial.ChannelUnitQueueElement.transform;
+        hint.position = new Vector3(0, 0, -5);
+        Game.Frames(120);
+        Vector3 icon = CBUI_UnitQueue.Instance.QueueElements[Enemy.m_id].transform.position;
+        Assert.True(Vector3.Distance(new Vector3(icon.x, icon.y, -5), hint.position) < 0.01f);
+
+        var wave = new CSON();
+        wave["Wave"].Int = 1;
+        Manager.StartCoroutine(Manager.SendCustomMessage("TutorialUnitMove", new CSON()));
+        Manager.StartCoroutine(Manager.SendCustomMessage("WaveChange", wave));
+        Game.Frames(10);
+        Assert.True(Playing("Tutorial_EnemyChannel"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F11: the pager shows one page and lights its dot (dots 50 apart around 0); the arrows step
+    // and hide at the ends; the exit shows on the last page and stays when stepping back; it
+    // closes the pager and gives the view control back, which the pager keeps off.
+    [Fact]
+    public void TheTutorialPagerStepsThroughItsPages()
+    {
+        const string Pager = "BattleUI/Tutorial";
+        TestGame.Play("Tutorial_c00");
+        var pager = UnityEngine.Object.FindObjectOfType<CBUI_Tutorial>();
+        Assert.Equal(new[] { -50f, 0, 50 }, pager.PagesDot.Select(d => d.transform.localPosition.x));
+        Assert.Equal(new[] { pager.DotOn, pager.DotOff, pager.DotOff }, pager.PagesDot.Select(d => d.sprite));
+        Assert.False(CBUI_ViewControl.Instance.enabled);
+        Assert.False(Shown(Pager + "/Left"));
+        Assert.False(Shown(Pager + "/Exit"));
+
+        Assert.True(Game.Click(Pager + "/Right"));
+        Assert.True(Shown(Pager + "/Page1 \"Play cards on the enemies.\""));
+        Assert.False(Shown(Pager + "/Page0"));
+        Assert.True(Shown(Pager + "/Left"));
+        Assert.True(Game.Click(Pager + "/Right"));
+        Assert.True(Shown(Pager + "/Page2"));
+        Assert.Equal(new[] { pager.DotOff, pager.DotOff, pager.DotOn }, pager.PagesDot.Select(d => d.sprite));
+        Assert.False(Shown(Pager + "/Right"));
+        Assert.True(Game.Click(Pager + "/Left"));
+        Assert.True(Shown(Pager + "/Page1"));
+        Assert.True(Shown(Pager + "/Right"));
+        // The arrows bob between 489 and 522 out with |sin(5 t)|.
+        Assert.Equal(Mathf.Lerp(-489, -522, Mathf.Abs(Mathf.Sin(Time.timeSinceLevelLoad * 5))), pager.Left.transform.localPosition.x, 3);
+
+        Assert.True(Game.Click(Pager + "/Exit"));
+        Assert.False(Shown(Pager));
+        Assert.True(CBUI_ViewControl.Instance.enabled);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F11: the enemy's dialog buff (as it comes) shows its line and portrait on the first dialog,
+    // which slides in from x -900 over 0.5 s and out again 2 s after it was shown.
+    [Fact]
+    public void TheDialogLineSlidesInAndOut()
+    {
+        TestGame.Play("Tutorial_c00");
+        var dialog = CB_DialogManager.Instance.Dialogs[0];
+        Until(() => dialog.dialog.text == "Who goes there?");
+        Assert.Same(CDatabase.getUnitData("_Unit_e0001").UnitAsset.CircleThumb, dialog.icon.sprite);
+        Assert.Equal(-900, dialog.wrap.transform.localPosition.x, 0);
+        // The tween starts on the next frame.
+        Game.Frames(31);
+        Assert.Equal(0, dialog.wrap.transform.localPosition.x, 3);
+        Game.Frames(88);
+        Assert.Equal(0, dialog.wrap.transform.localPosition.x, 3);
+        Game.Frames(32);
+        Assert.Equal(-900, dialog.wrap.transform.localPosition.x, 3);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
