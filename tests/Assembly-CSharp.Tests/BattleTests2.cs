@@ -230,4 +230,102 @@ public class BattleTests2
         Assert.Equal(-900, dialog.wrap.transform.localPosition.x, 3);
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    static CB_UnitObject[] Enemies()
+    {
+        return Manager.TrueWorldData.m_activeTargetableUnits.Where(u => u.m_team == EB_Team.Enemy).ToArray();
+    }
+
+    // The animated stage, from the lobby as the stage select starts it.
+    static void PlayAnimatedStage()
+    {
+        TestGame.Play("Lobby");
+        Game.Frames(120);
+        EngineHost.RandomSeed(1);
+        CGlobalManager.Battle.load("_Stage_c00s02n");
+        Until(() => SceneManager.GetActiveScene().name == "Battle_c00" && CB_Manager.Instance != null);
+    }
+
+    static void PlayCard(string actionId, CGridVector at)
+    {
+        Aim(at, 0);
+        Game.Key(CBUI_CardBar.Instance.m_cards.First(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK
+            && c.actionContainer.m_actionData.m_desc.m_id == actionId).keybind);
+        Aim(at, 10);
+        Game.Click();
+    }
+
+    static GameObject Find(string name)
+    {
+        return GameObject.Find(name);
+    }
+
+    static string Hp(CB_UnitObject unit)
+    {
+        return Game.Screen().Split('\n').First(l => l.Contains(unit.m_id + " " + unit.unitData.m_id + "/hpNum")).Split('"')[1];
+    }
+
+    // F14: the book's spell names its action animation by id: the row's simple animation runs
+    // its sequences while both targets' HUDs still show the state before the hit; at its end the
+    // views snap to the state after it.
+    [Fact]
+    public void TheBookSpellPlaysItsAnimationThenShowsTheHit()
+    {
+        PlayAnimatedStage();
+        var book = TurnOf("_Unit_c0003");
+        var enemies = Enemies();
+        PlayCard("_Card_bk002v1", enemies[0].m_position);
+        Until(() => Find("_aa_simple(Clone)") != null);
+        Until(() => Find("_seq_spark(Clone)") != null);
+        // 5 + 1.0 * 28 (Int at level 5) - 2 (Res at level 1) each, shown only at the end.
+        Assert.All(enemies, e => Assert.Equal(29, e.m_hp));
+        Assert.All(enemies, e => Assert.Equal("60", Hp(e)));
+        Until(() => Find("_aa_simple(Clone)") == null);
+        Assert.All(enemies, e => Assert.Equal("29", Hp(e)));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+
+    // F14: the spell's phases by time: at START the cast plays its clip on the caster (the
+    // helper's override of the action clip, the action trigger, then idle); its time sequence
+    // sets HIT_TARGET 0.25 s later, which spawns the burst at the action point and a spark (with
+    // its effect) on each target, facing as the target faces, and shows the damage (a hit
+    // effect per target) then; END at 0.5 s ends the animation. The burst goes 0.5 s after it
+    // came, the sparks after their 1 s lifetime.
+    [Fact]
+    public void TheSpellsPhasesSpawnTheirSequencesInOrderAndPlace()
+    {
+        PlayAnimatedStage();
+        var book = TurnOf("_Unit_c0003");
+        var enemies = Enemies();
+        PlayCard("_Card_bk002v1", enemies[0].m_position);
+        var animator = book.unitView.reference.animationHelper.animator;
+        Until(() => animator.runtimeAnimatorController is AnimatorOverrideController);
+        float start = Time.time;
+        Assert.Equal("_clip_cast", ((AnimatorOverrideController)animator.runtimeAnimatorController)["_anim_action_base"].name);
+        Assert.Null(Find("_seq_burst(Clone)"));
+
+        Until(() => Find("_seq_burst(Clone)") != null);
+        float hit = Time.time;
+        Assert.Equal(0.25f, hit - start, 2);
+        CB_ActionNode node = Manager.m_currentTurnData.m_actions.Last();
+        Assert.Equal(node.m_actionPosition.ToVector3(), Find("_seq_burst(Clone)").transform.position);
+        var sparks = UnityEngine.Object.FindObjectsOfType<CB_AnimationSequence_Effect>().Where(e => e.name == "_seq_spark(Clone)").ToArray();
+        Assert.Equal(2, sparks.Length);
+        foreach (var e in enemies)
+        {
+            var spark = Assert.Single(sparks, s => s.transform.position == e.unitView.transform.position);
+            Assert.True(Vector3.Distance(Quaternion.Euler(e.m_rotation.ToEuler()) * Vector3.forward, spark.transform.forward) < 1e-3f);
+            Assert.Equal("Spark(Clone)", Assert.Single(spark.transform.Cast<Transform>()).name);
+        }
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<CBUI_HitDamageEffect>().Length);
+
+        Until(() => Find("_aa_simple(Clone)") == null);
+        Assert.Equal(0.5f, Time.time - start, 2);
+        Until(() => Find("_seq_burst(Clone)") == null);
+        Assert.Equal(0.5f, Time.time - hit, 2);
+        Until(() => Find("_seq_spark(Clone)") == null);
+        Assert.Equal(1f, Time.time - hit, 2);
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
