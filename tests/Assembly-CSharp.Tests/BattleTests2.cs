@@ -328,4 +328,51 @@ public class BattleTests2
         Assert.Equal(1f, Time.time - hit, 2);
         Assert.Empty(EngineHost.Exceptions);
     }
+
+    // F14: the wand's throw: the target turns to the thrower, the flask waits in the thrower's
+    // left hand for the clip's "Throw" event (which the engine would raise; raised here through
+    // the helper), then flies from the hand to 0.5 above the target over the arc raised 0.4 at
+    // the middle, for distance / 6 s; then the splash comes at the action point and 0.3 s later
+    // (its length) the animation ends and the hit shows.
+    [Fact]
+    public void TheThrowWaitsForItsEventAndFliesToTheTarget()
+    {
+        PlayAnimatedStage();
+        TurnOf("_Unit_c0003");
+        Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+        var wand = TurnOf("_Unit_c0004");
+        var target = Enemies().OrderBy(e => (e.m_position - wand.m_position).magnitude.unit).First();
+        PlayCard("_Card_wd002v1", target.m_position);
+        Game.Frames(120);
+        var flask = Find("_weapon_flask(Clone)").transform;
+        Assert.Equal("Wrist_L", flask.parent.parent.name);
+        Assert.Equal("_clip_throw", ((AnimatorOverrideController)wand.unitView.reference.animationHelper.animator.runtimeAnimatorController)["_anim_action_base"].name);
+        Transform model = target.unitView.reference.transform;
+        Vector3 toThrower = wand.unitView.transform.position - model.position;
+        Assert.True(Vector3.Distance(new Vector3(toThrower.x, 0, toThrower.z).normalized, model.forward) < 1e-3f);
+        Assert.Equal("60", Hp(target));
+
+        Vector3 from = flask.position, to = target.unitView.transform.position + new Vector3(0, 0.5f, 0);
+        Vector3 top = (from + to) / 2 + new Vector3(0, 0.4f, 0);
+        float flight = Vector3.Distance(from, to) / 6;
+        wand.unitView.reference.animationHelper.CallAnimationEvent("Throw");
+        Game.Frames(1);
+        Assert.Null(flask.parent);
+        float release = Time.time;
+        float closest = float.MaxValue;
+        while (flask != null)
+        {
+            closest = Mathf.Min(closest, Vector3.Distance(top, flask.position));
+            Game.Frames(1);
+        }
+        // Through the top (a frame's flight from it at most), not along the straight line.
+        Assert.InRange(closest, 0, 0.1f);
+        Assert.InRange(Time.time - release, flight, flight + 1.5f / 60);
+        Assert.Equal(Manager.m_currentTurnData.m_actions.Last().m_actionPosition.ToVector3(), Find("_fx_splash(Clone)").transform.position);
+        float splash = Time.time;
+        Until(() => Find("_aa_throw(Clone)") == null);
+        Assert.Equal(0.3f, Time.time - splash, 2);
+        Assert.Equal(target.m_hp.ToString(), Hp(target));
+        Assert.Empty(EngineHost.Exceptions);
+    }
 }
