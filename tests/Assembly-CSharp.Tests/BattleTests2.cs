@@ -4,15 +4,11 @@ using CMath;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 // The tutorial stage (Tutorial_c00: one sword unit, one enemy near it, the tutorial view) and the
 // animated stage (_Stage_c00s02n: the book's spell, the wand's thrown flask, the enemies' spit).
 public class BattleTests2
 {
-    readonly ITestOutputHelper output;
-    public BattleTests2(ITestOutputHelper o) { output = o; }
-
     const string View = "BattleUI/Manager/_fbv_Tutorial(Clone)";
 
     static CB_Manager Manager { get { return CB_Manager.Instance; } }
@@ -89,6 +85,7 @@ public class BattleTests2
             Assert.False(Shown(hidden));
         Assert.True(Shown(View + "/Wrap"));
         Assert.True(Playing("Tutorial_Control"));
+        Assert.False(Shown(View + "/Wrap/Chapter"));
         Assert.True(Shown("BattleUI/DialogManager/Dialogs0/dialog \"Who goes there?\""));
 
         EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
@@ -272,7 +269,7 @@ public class BattleTests2
     public void TheBookSpellPlaysItsAnimationThenShowsTheHit()
     {
         PlayAnimatedStage();
-        var book = TurnOf("_Unit_c0003");
+        TurnOf("_Unit_c0003");
         var enemies = Enemies();
         PlayCard("_Card_bk002v1", enemies[0].m_position);
         Until(() => Find("_aa_simple(Clone)") != null);
@@ -285,13 +282,12 @@ public class BattleTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-
     // F14: the spell's phases by time: at START the cast plays its clip on the caster (the
-    // helper's override of the action clip, the action trigger, then idle); its time sequence
-    // sets HIT_TARGET 0.25 s later, which spawns the burst at the action point and a spark (with
-    // its effect) on each target, facing as the target faces, and shows the damage (a hit
-    // effect per target) then; END at 0.5 s ends the animation. The burst goes 0.5 s after it
-    // came, the sparks after their 1 s lifetime.
+    // helper's override of the action clip); its time sequence sets HIT_TARGET 0.25 s later,
+    // which spawns the burst at the action point and a spark (with its effect) on each target,
+    // facing as the target faces, and shows the damage (a hit effect per target) then; END at
+    // 0.5 s ends the animation. The burst goes 0.5 s after it came, the sparks after their 1 s
+    // lifetime.
     [Fact]
     public void TheSpellsPhasesSpawnTheirSequencesInOrderAndPlace()
     {
@@ -343,6 +339,7 @@ public class BattleTests2
         var wand = TurnOf("_Unit_c0004");
         var target = Enemies().OrderBy(e => (e.m_position - wand.m_position).magnitude.unit).First();
         PlayCard("_Card_wd002v1", target.m_position);
+        // With no event the flask stays in the hand.
         Game.Frames(120);
         var flask = Find("_weapon_flask(Clone)").transform;
         Assert.Equal("Wrist_L", flask.parent.parent.name);
@@ -372,6 +369,37 @@ public class BattleTests2
         float splash = Time.time;
         Until(() => Find("_aa_throw(Clone)") == null);
         Assert.Equal(0.3f, Time.time - splash, 2);
+        Assert.Equal(target.m_hp.ToString(), Hp(target));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // F14: the enemies' spit (the projectile animation, on the card the basic AI plays): it flies
+    // in a straight line from the enemy to the action point at the card's speed (8 a second), while
+    // the target's HUD shows the state before the hit; at the point it goes and the hit shows.
+    [Fact]
+    public void TheSpitFliesStraightAtItsSpeed()
+    {
+        PlayAnimatedStage();
+        TurnOf("_Unit_c0003");
+        Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+        TurnOf("_Unit_c0004");
+        Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+        Until(() => Find("_fx_spit(Clone)") != null);
+        var spit = Find("_fx_spit(Clone)").transform;
+        CB_ActionNode node = Manager.m_currentTurnData.m_actions.Last();
+        Vector3 from = node.m_posUnitEnd.ToVector3(), to = node.m_actionPosition.ToVector3();
+        var target = Manager.TrueWorldData.m_activeTargetableUnits.Single(u => u.m_team == EB_Team.Player1 && u.m_hp < u.GetStatus("HpMax").Int);
+        int frames = 0;
+        while (spit != null)
+        {
+            Assert.Equal(target.GetStatus("HpMax").Int.ToString(), Hp(target));
+            Game.Frames(1);
+            frames++;
+            if (spit != null)
+                Assert.True(Vector3.Distance(Vector3.MoveTowards(from, to, frames * 8 / 60f), spit.position) < 1e-3f);
+        }
+        // It goes on the frame it arrives.
+        Assert.Equal(Mathf.CeilToInt(Vector3.Distance(from, to) / 8 * 60), frames);
         Assert.Equal(target.m_hp.ToString(), Hp(target));
         Assert.Empty(EngineHost.Exceptions);
     }
