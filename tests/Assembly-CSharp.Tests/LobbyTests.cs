@@ -344,6 +344,32 @@ public class LobbyTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // M5: the unit picker shows twelve entries a page, owned units in unit-database order after
+    // the empty choice.
+    [Fact]
+    public void TheUnitPickerPagesByTwelve()
+    {
+        Play();
+        // As the lottery adds the units it draws.
+        foreach (string unit in new[] { "c0007", "c0008", "c0009", "c0010", "c0011", "c0012", "c0014", "c0017", "c0018", "c0020", "c0021", "c0029" })
+            Player.UnitInventory.AddUnit("_Unit_" + unit);
+        var owned = CB_Database_Unit.Get().unitData.Select(u => u.m_id).Where(id => Player.UnitInventory.GetUnitByUnitId(id) != null).ToList();
+        Click("Lobby/BottomMenu/_tab/Contents0/_teamBtn");
+        Click("Lobby/TeamPage/Main/TeamBtn");
+        Click(Find<CL_TeamFormationPage>(Formation.TrimEnd('/')).Teams[0].Units[2].UnitEditButton);
+        var select = CUnitSelectPage.Instance;
+        Assert.Equal(11, select.UnitItems.Count(i => i.lvText.gameObject.activeSelf));
+        Assert.DoesNotContain("UnitSelectPage/LeftArrow", Game.Screen());
+
+        Click("UnitSelectPage/RightArrow");
+        Assert.Equal(5, select.UnitItems.Count(i => i.lvText.gameObject.activeSelf));
+        Assert.Contains("UnitSelectPage/LeftArrow", Game.Screen());
+        Assert.DoesNotContain("UnitSelectPage/RightArrow", Game.Screen());
+        Click(select.UnitItems[2].Button);
+        Assert.Equal(Player.UnitInventory.GetUnitByUnitId(owned[13]).InvId, Player.TeamFormation.GetTeam(0).Units[2].UnitInvId);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     // M5: the weapon picker lists owned cards of the unit's class that no deck of the team holds
     // yet; a deck takes no more copies of a card than its deck limit; the deck is saved.
     [Fact]
