@@ -107,11 +107,11 @@ public class CWeaponSelectPage : MonoBehaviour
     }
 
     /// <summary>
-    /// Collects the weapons held by every other team member, then lays out the grid. It only
-    /// appends, so calling Build twice counts those weapons twice.
+    /// Collects the weapons held by every other team member, then lays out the grid.
     /// </summary>
     public void Build()
     {
+        allUsingWeaponInvId.Clear();
         for (int i = 0; i < _teamunit.Team.Units.Count; i++)
         {
             // This unit's own weapons are left out here, because ReBuild reads them live from the

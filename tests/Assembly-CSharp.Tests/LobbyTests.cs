@@ -371,7 +371,8 @@ public class LobbyTests
     }
 
     // M5: the weapon picker lists owned cards of the unit's class that no deck of the team holds
-    // yet; a deck takes no more copies of a card than its deck limit; the deck is saved.
+    // (a card taken out of the deck is offered again, after another unit's deck was edited too);
+    // a deck takes no more copies of a card than its deck limit; the deck is saved.
     [Fact]
     public void TheWeaponPickerFiltersAndKeepsTheDeckLimit()
     {
@@ -382,6 +383,8 @@ public class LobbyTests
         Click("Lobby/BottomMenu/_tab/Contents0/_teamBtn");
         Click("Lobby/TeamPage/Main/TeamBtn");
         var formation = Find<CL_TeamFormationPage>(Formation.TrimEnd('/'));
+        Click(formation.Teams[0].Units[1].WeaponEditButton);
+        Click(formation.Teams[0].Units[1].WeaponSaveButton);
         var unit = formation.Teams[0].Units[0];
         Click(unit.WeaponEditButton);
         Assert.Equal("Lobby/Team/TeamFormation/EditWeapon", Url);
@@ -395,6 +398,7 @@ public class LobbyTests
         Assert.Equal("_Card_sw002v1", Player.WeaponInventory.GetWeaponByInvId(first).ActionId);
         cells = formation.WeaponSelect.GetComponentsInChildren<CWeaponSelectPage_WeaponItem>();
         Assert.Contains("WeaponCount \"x1\"", Game.Screen());
+        Assert.Contains("WeaponCount \"x2\"", Game.Screen());
         Drag(cells.Single(c => c.ActionData.m_desc.m_id == "_Card_sw002v1"), slot);
         Assert.Contains(Box + " \"A deck holds at most 1 of this weapon.\"", Game.Screen());
         Assert.Equal(new[] { first }, unit.WeaponDeck.GetWeaponList());
