@@ -307,6 +307,11 @@ public class LobbyTests
         Assert.Equal(units[1].InvId, Player.TeamFormation.GetTeam(0).Units[2].UnitInvId);
         Assert.Contains("\"" + units[1].InvId + "\"", File.ReadAllText(Save("s3f0001")));
         Assert.Equal("5", team.Units[2].lvText.m_text);
+
+        // The team renamed: the name field ends its edit.
+        Find<CL_TeamFormationPage>(Formation.TrimEnd('/')).TeamNameInput.onEndEdit.Invoke("Vanguard");
+        Assert.Equal("Vanguard", Player.TeamFormation.GetTeam(0).TeamName);
+        Assert.Contains("\"Vanguard\"", File.ReadAllText(Save("s3f0001")));
         Assert.Empty(EngineHost.Exceptions);
     }
 
