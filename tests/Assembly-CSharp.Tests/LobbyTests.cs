@@ -113,8 +113,8 @@ public class LobbyTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // M3: back walks the visited pages (a page visited twice in a row is one entry, the chapter
-    // shown is kept in its entry) and ends on the bare lobby; the camera follows the pages.
+    // M3: a page visited twice in a row is one history entry; coming back to the lobby replays the
+    // last page; back walks the pages and ends on the bare lobby; the camera follows the pages.
     [Fact]
     public void BackWalksTheHistoryToTheBareLobby()
     {
