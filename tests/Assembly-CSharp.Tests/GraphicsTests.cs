@@ -1,0 +1,890 @@
+using System;
+using System.IO;
+using System.Linq;
+using CALDAREX;
+using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Preset = C4_GraphicsSettingForPlayer.MasterQualityPreset;
+using MSAA = C4_MSAA_Manager.MSAAQuality;
+
+// G1-G10: the graphics layer as the 3D scenes hold it (a CB_Camera rig + Scenes.Graphics), run
+// through the engine's frames. The desktop stand-in device recommends Standard: 1553x874 (720 to
+// 1080 lines at 3/7 of the 1920x1080 screen), main RT scale 0.8857, 30 FPS, MSAA off, bloom
+// allowed, 4 point lights.
+public class GraphicsTests
+{
+    static C4_GraphicsSettingForPlayer Setting;
+    static Camera Cam;
+
+    static C4GeneralPostProcessFramework Framework { get { return C4_PostProcessManager.Instance.postprocesFrameworkScript; } }
+    static C4WSPostProcessMaterialControl PostMaterial { get { return C4_PostProcessManager.Instance.postprocessMaterialScript; } }
+    static C4PlanarReflectionRender Planar { get { return C4PlanarReflectionRender.Instance; } }
+    static C4BloomDepthRTRenderer Bloom { get { return C4BloomDepthRTRenderer.Instance; } }
+    static C4DynamicResolutionManager DynRes { get { return C4DynamicResolutionManager.Instance; } }
+
+    // A CB_Camera rig as the 3D scenes hold one: it puts "Main Camera" on its zoom curve,
+    // looking at the target.
+    static Camera CameraRig()
+    {
+        var rig = new GameObject("CameraRig");
+        var cb = rig.AddComponent<CB_Camera>();
+        cb.m_cameraTarget = Child(rig, "Target").transform;
+        cb.mainCamera = Child(rig, "Main Camera").AddComponent<Camera>();
+        cb.m_cameraTransfrom = cb.mainCamera.transform;
+        cb.m_cameraPos0 = new Vector3(0, 6, -8);
+        cb.m_cameraPosUp = new Vector3(0, 10, -12);
+        cb.m_cameraPosDown = new Vector3(0, 3, -5);
+        return cb.mainCamera;
+    }
+
+    // The game started (a fresh install unless told otherwise) at a 3D scene holding what build
+    // adds; one frame run.
+    static void Play(Action<Camera> build = null, bool fresh = true)
+    {
+        if (fresh && Directory.Exists(TestGame.DataFolder))
+            Directory.Delete(TestGame.DataFolder, true);
+        Game.Setup(TestGame.DataFolder);
+        EngineHost.RegisterScene("Graphics", () =>
+        {
+            Cam = CameraRig();
+            Setting = Scenes.Graphics(Cam);
+            if (build != null)
+                build(Cam);
+        });
+        Reload();
+    }
+
+    static void Reload()
+    {
+        SceneManager.LoadScene("Graphics");
+        Game.Frames(1);
+    }
+
+    // The camera rig settles on its zoom (while it moves, the frame rate is forced to 60).
+    static void Settle()
+    {
+        Game.Frames(40);
+    }
+
+    // The player's own choice, as the graphics page's custom preset sends it.
+    static void Custom(MSAA msaa, int misc = 3)
+    {
+        var preset = ScriptableObject.CreateInstance<C4MasterAbstractGraphicsSettingPreset>();
+        preset.resolution = C4_GraphicsSettingForPlayer.OverallResolutionPreset.Standard;
+        preset.miscQualityPreset = (C4_GraphicsSettingForPlayer.MiscQualityPreset)misc;
+        preset.MSAA = msaa;
+        Setting.SetAndSaveToTargetQualityPresetByUI(Preset.Custom, preset);
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // What the main camera renders into once the post-process stack has set it up (OnPreCull),
+    // its viewport and the temporary render textures alive then; Seen runs then too.
+    class RenderProbe : MonoBehaviour
+    {
+        public RenderTexture Target;
+        public RenderTexture[] Live;
+        public Rect Rect;
+        public Action Seen;
+
+        void OnPreRender()
+        {
+            Target = GetComponent<Camera>().targetTexture;
+            Live = EngineHost.TemporaryRenderTextures.ToArray();
+            Rect = GetComponent<Camera>().rect;
+            if (Seen != null)
+                Seen();
+        }
+    }
+
+    static RenderProbe Probe { get { return Cam.GetComponent<RenderProbe>(); } }
+
+    static void AddProbe(Camera camera)
+    {
+        camera.gameObject.AddComponent<RenderProbe>();
+    }
+
+    // An effect on the bloom camera's bloom-only layer (a glow that comes and goes).
+    static GameObject Glow()
+    {
+        var glow = new GameObject("Glow");
+        glow.layer = Scenes.BloomOnlyLayer;
+        glow.AddComponent<MeshRenderer>();
+        return glow;
+    }
+
+    // ---- G1 ----
+
+    // The graphics page as its prefab holds it (one toggle per master preset, named as the
+    // presets), spawned by C4SpawnPrefab_GraphicsSettingForPlayer.
+    static void SettingPage(Camera camera)
+    {
+        var prefab = EngineHost.NewPrefab("GraphicsSettingUI");
+        var ui = prefab.AddComponent<C4GraphicsSettingUIForPlayer>();
+        var toggles = Enum.GetNames(typeof(Preset)).Select(n => Child(prefab, n).AddComponent<Toggle>()).ToArray();
+        ui.fastestPresetToggle = toggles[0];
+        ui.veryFastPresetToggle = toggles[1];
+        ui.fastPresetToggle = toggles[2];
+        ui.standardPresetToggle = toggles[3];
+        ui.highPresetToggle = toggles[4];
+        ui.veryHighPresetToggle = toggles[5];
+        ui.highestPresetToggle = toggles[6];
+        ui.realHighestPresetToggle = toggles[7];
+        ui.customPresetToggle = toggles[8];
+        ui.lockFPSToggle = Child(prefab, "LockFPS").AddComponent<Toggle>();
+        ui.resolutionPresetSlider = Child(prefab, "Resolution").AddComponent<Slider>();
+        ui.MSAAPresetSlider = Child(prefab, "MSAA").AddComponent<Slider>();
+        ui.miscQualityPresetSlider = Child(prefab, "Misc").AddComponent<Slider>();
+        ui.recommendTex = Child(prefab, "Recommended").AddComponent<Text>();
+        ui.customPresetAreablackBlock = Child(prefab, "CustomBlock").AddComponent<Image>();
+        ui.resetToDefaultButton = Child(prefab, "Reset").AddComponent<Button>();
+        new GameObject("SettingPage").AddComponent<C4SpawnPrefab_GraphicsSettingForPlayer>().targetPrefabToSpawn = prefab;
+    }
+
+    const string Page = "SettingPage/GraphicsSettingUI(Clone)/";
+
+    // The spawned page's toggle events, as the prefab's persistent calls give them (Instantiate
+    // copies no runtime listener): each preset toggle calls OnMasterPresetToggleTurnOn(index).
+    static void WireSettingPage()
+    {
+        var ui = UnityEngine.Object.FindObjectOfType<C4GraphicsSettingUIForPlayer>();
+        var names = Enum.GetNames(typeof(Preset));
+        for (int i = 0; i < names.Length; i++)
+        {
+            int index = i;
+            ui.transform.Find(names[i]).GetComponent<Toggle>().onValueChanged.AddListener(on => ui.OnMasterPresetToggleTurnOn(index));
+        }
+    }
+
+    static bool IsOn(string toggle)
+    {
+        return GameObject.Find("/" + Page + toggle).GetComponent<Toggle>().isOn;
+    }
+
+    // G1
+    [Fact]
+    public void FreshInstallAppliesTheRecommendedPresetAndThePlayersChoiceIsSavedAndReloaded()
+    {
+        Play(SettingPage);
+        WireSettingPage();
+        Settle();
+        Assert.Equal(3, PlayerPrefs.GetInt("Graphics_MasterPreset"));
+        Assert.Equal(new[] { 1553, 874 }, new[] { Screen.width, Screen.height });
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Equal(0, QualitySettings.vSyncCount);
+        Assert.True(IsOn("Standard"));
+        Assert.False(GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().interactable);
+
+        Assert.True(Game.Click(Page + "VeryHigh"));
+        Assert.Equal(5, PlayerPrefs.GetInt("Graphics_MasterPreset"));
+        Assert.Equal(new[] { 1736, 977 }, new[] { Screen.width, Screen.height });
+        Assert.Equal(0.942857f, Framework.mainRTScale, 5);
+        Assert.Equal(8, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
+        Assert.True(Planar.allowRenderPlanarReflection);
+
+        Play(SettingPage, fresh: false); // the next session
+        Assert.Equal(Preset.VeryHigh, Setting.GetCurrent_MasterQualityPreset());
+        Assert.Equal(new[] { 1736, 977 }, new[] { Screen.width, Screen.height });
+        Assert.Equal(0.942857f, Framework.mainRTScale, 5);
+        Assert.True(Planar.allowRenderPlanarReflection);
+        Assert.True(IsOn("VeryHigh"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G1: the recommended preset, a check at a time, the last match winning; the page's label
+    // moves 85 per step from Standard.
+    [Fact]
+    public void RecommendedPresetFollowsTheDeviceLastMatchWinning()
+    {
+        var devices = new (GraphicsDeviceType type, int shader, int mem, int gfx, Preset expected)[]
+        {
+            (GraphicsDeviceType.Direct3D11, 50, 16384, 4096, Preset.Standard),
+            (GraphicsDeviceType.Metal, 50, 4096, 1024, Preset.High),
+            (GraphicsDeviceType.OpenGLES2, 30, 1024, 256, Preset.VeryFast),
+            (GraphicsDeviceType.Vulkan, 45, 512, 256, Preset.VeryFast),
+            (GraphicsDeviceType.Vulkan, 45, 2048, 128, Preset.VeryFast),
+            (GraphicsDeviceType.Metal, 20, 4096, 1024, Preset.Fastest),
+        };
+        foreach (var d in devices)
+        {
+            Play(camera =>
+            {
+                EngineHost.Device(d.type, "GPU", d.shader, d.mem, d.gfx);
+                SettingPage(camera);
+            });
+            Assert.Equal(d.expected, (Preset)PlayerPrefs.GetInt("Graphics_MasterPreset"));
+            Assert.Equal(((int)d.expected - 3) * 85, GameObject.Find("/" + Page + "Recommended").transform.localPosition.x, 3);
+        }
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G1: the custom preset from the page: MSAA x8 is taken as x4, a Mali GPU's x2 too, unlocking
+    // the FPS gives 60, and the custom values come back in the next scene.
+    [Fact]
+    public void CustomPresetCoercesMsaaAndComesBackInTheNextScene()
+    {
+        Play(SettingPage);
+        WireSettingPage();
+        Settle();
+        Assert.True(Game.Click(Page + "Custom"));
+        Assert.True(GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().interactable);
+        GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().value = 3;
+        Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Assert.Equal(4, PlayerPrefs.GetInt("Graphics_MSAA"));
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.True(Game.Click(Page + "LockFPS"));
+        Assert.Equal(60, Application.targetFrameRate);
+        GameObject.Find("/" + Page + "Misc").GetComponent<Slider>().value = 6;
+
+        Reload();
+        Settle();
+        Assert.Equal(Preset.Custom, Setting.GetCurrent_MasterQualityPreset());
+        Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.Equal(8, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
+
+        Play(camera => EngineHost.Device(GraphicsDeviceType.Vulkan, "Mali-G72", 45, 4096, 1024));
+        Custom(MSAA.X2);
+        Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Custom(MSAA.Off);
+        Assert.Equal(MSAA.Off, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G2 ----
+
+    // The developer panels as a debug canvas holds them (closed): the quality panel's dropdowns
+    // and slider call its handlers, as their inspector events do.
+    static void DeveloperPanels(Camera camera)
+    {
+        var panel = new GameObject("QualityPanel");
+        panel.SetActive(false);
+        var quality = panel.AddComponent<C4_SetUnityQualitySettingByUI>();
+        quality.textureQuality = Child(panel, "TextureQuality").AddComponent<Dropdown>();
+        quality.textureQuality.onValueChanged.AddListener(quality.SetTextureQuality);
+        quality.anisotropicFiltering = Child(panel, "Anisotropic").AddComponent<Dropdown>();
+        quality.anisotropicFiltering.onValueChanged.AddListener(quality.SetAnisotropicTexture);
+        quality.antiAliasing = Child(panel, "AntiAliasing").AddComponent<Dropdown>();
+        quality.antiAliasing.onValueChanged.AddListener(quality.SetAntiAliasing);
+        quality.blendWeights = Child(panel, "BlendWeights").AddComponent<Dropdown>();
+        quality.blendWeights.onValueChanged.AddListener(quality.SetBlendWeights);
+        quality.lodBias = Child(panel, "LodBias").AddComponent<Slider>();
+        quality.lodBias.onValueChanged.AddListener(quality.SetLodBias);
+        panel.AddComponent<C4_SetPostProcessByUI>();
+        panel.AddComponent<C4_SetVertexPointLightByUI>();
+        panel.AddComponent<C4_SetResolution>();
+    }
+
+    static GameObject OpenPanel()
+    {
+        var panel = EngineHost.SceneRoots().First(go => go.name == "QualityPanel");
+        panel.SetActive(true);
+        Game.Frames(1);
+        return panel;
+    }
+
+    static Dropdown Dropdown(string name)
+    {
+        return GameObject.Find("/QualityPanel/" + name).GetComponent<Dropdown>();
+    }
+
+    // G2
+    [Fact]
+    public void DeveloperPanelsShowTheCurrentSettingsAndChangeThem()
+    {
+        Play(DeveloperPanels);
+        var panel = OpenPanel();
+        Assert.Equal(0, Dropdown("AntiAliasing").value);
+        Assert.Equal(0.3f, GameObject.Find("/QualityPanel/LodBias").GetComponent<Slider>().value, 5);
+
+        Dropdown("AntiAliasing").value = 2;
+        Dropdown("TextureQuality").value = 3;
+        panel.GetComponent<C4_SetPostProcessByUI>().SetPlanarReflectionBufferRTDownSample(2.9f);
+        panel.GetComponent<C4_SetVertexPointLightByUI>().SetVertexPointLightCount(5.7f);
+        panel.GetComponent<C4_SetResolution>().SetResolution(2);
+        Game.Frames(1);
+        Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
+        Assert.Equal(4, Framework.MainRT.antiAliasing);
+        Assert.Equal(100, QualitySettings.masterTextureLimit);
+        Assert.Equal(2, Planar.planarReflectionDownSample);
+        Assert.Equal(5, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
+        Assert.Equal(new[] { 1278, 719 }, new[] { Screen.width, Screen.height });
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G2: the blend-weights dropdown writes bone count 2^index; opening the panel shows the
+    // current count at its index and keeps it (one bone from the presets, four as the battle
+    // result forces).
+    [Fact]
+    public void OpeningTheQualityPanelKeepsTheSkinningBoneCount()
+    {
+        Play(DeveloperPanels);
+        Assert.Equal(BlendWeights.OneBone, QualitySettings.blendWeights);
+        OpenPanel();
+        Assert.Equal(BlendWeights.OneBone, QualitySettings.blendWeights);
+
+        Play(DeveloperPanels);
+        Setting.ShouldForceHighestBoneCountForSkinninfBlendWeight = true;
+        Custom(MSAA.Off);
+        Assert.Equal(BlendWeights.FourBones, QualitySettings.blendWeights);
+        OpenPanel();
+        Assert.Equal(2, Dropdown("BlendWeights").value);
+        Assert.Equal(BlendWeights.FourBones, QualitySettings.blendWeights);
+        Dropdown("BlendWeights").value = 1;
+        Assert.Equal(BlendWeights.TwoBones, QualitySettings.blendWeights);
+    }
+
+    // ---- G3 ----
+
+    static void MoveCamera(Vector3 step, int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            CB_Camera.Instance.MoveCenterPoint(CB_Camera.Instance.transform.position + step);
+            Game.Frames(1);
+        }
+    }
+
+    // G3
+    [Fact]
+    public void MovingCameraGets60FpsAndEveryReflectionFrame()
+    {
+        Play();
+        Settle();
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.True(Planar.shouldSkipFrameNow);
+
+        MoveCamera(new Vector3(0.05f, 0, 0), 3);
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.False(Planar.shouldSkipFrameNow);
+
+        Game.Frames(1);
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.True(Planar.shouldSkipFrameNow);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G3: dragging with the left button asks for 60 FPS (reflection still skips frames), moving
+    // the mouse alone or a drift under 0.1 units a second does not; the lottery's flag always does.
+    [Fact]
+    public void DragDriftAndTheAlwaysFlagDecideTheFrameRate()
+    {
+        Play();
+        Settle();
+        EngineHost.MouseButton(0, true);
+        for (int i = 1; i <= 3; i++)
+        {
+            EngineHost.MousePosition = new Vector3(500 + 20 * i, 400, 0);
+            Game.Frames(1);
+        }
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.True(Planar.shouldSkipFrameNow);
+
+        EngineHost.MouseButton(0, false);
+        for (int i = 1; i <= 3; i++)
+        {
+            EngineHost.MousePosition = new Vector3(600 + 20 * i, 400, 0);
+            Game.Frames(1);
+        }
+        Assert.Equal(30, Application.targetFrameRate);
+
+        MoveCamera(new Vector3(0.001f, 0, 0), 3);
+        Assert.Equal(30, Application.targetFrameRate);
+
+        C4_Force60FpsWhenNeeded.Instance.shouldForceAlways60FPS = true;
+        Game.Frames(1);
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G4 ----
+
+    // G4
+    [Fact]
+    public void PerSceneSettingReachesTheManagers()
+    {
+        var setting = ScriptableObject.CreateInstance<C4PerSceneSettingScriptableObject>();
+        setting.fogColor = Color.blue;
+        setting.fogEnd = 20;
+        setting.UE4_bloomIntensity = 2;
+        setting.UE4_upsampleAddFactorFromLessBlurrySource = 2;
+        setting.UE4_upsampleAddFactorTintColorFromLessBlurrySource = new Color(1, 0.5f, 0.25f, 1);
+        setting.needThersholdExtractionFromMainRT = true;
+        setting.alwaysNeedPlanarReflection = true;
+        setting.planarReflectionWorldY = -0.5f;
+        setting.globalPointLightIntensityMultiplier = 0.5f;
+        setting.dynamicResolutionFinalMultiplierX = 0.8f;
+        setting.enableCharLOD = false;
+        Play(camera => new GameObject("PerSceneSetting").AddComponent<C4PerSceneSettingManager>().sceneSetting = setting);
+        Game.Frames(1);
+
+        var envi = C4_EnviromentGraphicsManager.Instance;
+        Assert.Equal(new object[] { Color.blue, 20f }, new object[] { envi.globalFogColor, envi.globalFogEnd });
+        Assert.Equal(2, Bloom.bloomIntensity);
+        Assert.Equal(new Color(2, 1, 0.5f, 2), Bloom.UE4_upsampleAddFactorColorFromLessBlurrySource);
+        Assert.True(Bloom.shouldRenderLDR_Extraction_IgnoreQualitySetting);
+        Assert.True(Planar.sceneNeedPlanarReflection);
+        Assert.Equal(-0.5f, Planar.planarWorldYSetting.flipAlongTargetWorldYHeight);
+        Assert.Equal(0.5f, C4VertexPointLightManager.Instance.globalPointLightMultiplier);
+        Assert.Equal(0.8f, DynRes.dynamicResolutionFinalMultiplierX);
+        Assert.False(C4_CharGraphicsManager.Instance.enableCharLOD);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G5 ----
+
+    // An effect whose particle system starts a radial blur (quality x7, 1 s) at the camera's
+    // target, as the battle's effects do.
+    static ParticleSystem RadialBlurEffect()
+    {
+        var effect = new GameObject("RadialBlurEffect");
+        var particles = effect.AddComponent<ParticleSystem>();
+        effect.AddComponent<C4RadialBlurCaller>();
+        return particles;
+    }
+
+    // G5
+    [Fact]
+    public void RadialBlurEffectTurnsThePostProcessOnForItsDuration()
+    {
+        Play(AddProbe);
+        var effect = RadialBlurEffect();
+        Settle();
+        Assert.Null(Probe.Target);
+        Assert.Empty(Probe.Live);
+
+        effect.Play();
+        Game.Frames(10);
+        RenderTexture mainRT = Probe.Target;
+        Assert.Equal(new[] { 1375, 774 }, new[] { mainRT.width, mainRT.height });
+        Assert.Equal(RenderTextureFormat.RGB565, mainRT.format);
+        Assert.Equal(FilterMode.Bilinear, mainRT.filterMode);
+        Assert.Equal(new[] { mainRT }, Probe.Live);
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2")); // x7 capped to the preset's x2
+        Vector4 param = PostMaterial.Mat.GetVector("_RadialBlurParam");
+        Assert.Equal(0.25f, param.x, 3); // the screen centre, times the dynamic resolution floor 0.5
+        Assert.Equal(0.25f, param.y, 3);
+        Assert.Equal(1553f / 874f, param.w, 4);
+        Assert.False(Framework.shouldZPrePass2DUIArea);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+
+        Game.Frames(60);
+        Assert.False(PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2"));
+        Assert.True(Framework.shouldZPrePass2DUIArea);
+        Assert.Null(Probe.Target);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G5: every temporary render texture of a frame is released by its end: the bloom buffers
+    // also when the post process is switched off, and the main RT copy an effect samples, in both
+    // its fast and slow paths.
+    [Fact]
+    public void TemporaryRenderTexturesAreReleasedEachFrame()
+    {
+        Play(AddProbe);
+        Glow();
+        C4_PostProcessManager.Instance.ToggleWholePostProcess(false);
+        Game.Frames(3);
+        Assert.Null(Probe.Target);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+
+        C4_PostProcessManager.Instance.ToggleWholePostProcess(true);
+        var effect = new GameObject("Distortion");
+        effect.AddComponent<MeshRenderer>();
+        effect.AddComponent<C4RelyPreDataRenderer>();
+        Game.Frames(1);
+        Assert.True(Shader.IsKeywordEnabled("MainRTCopyExist"));
+        var copy = (RenderTexture)Shader.GetGlobalTexture("_C4ScreenTexture");
+        Assert.Equal(new[] { Probe.Target.width / 2, Probe.Target.height / 2 }, new[] { copy.width, copy.height });
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Framework.fastIgnoreDepthRenderLast = false;
+        Game.Frames(1);
+        Assert.Equal(Probe.Target, Framework.relyMainRTCopyCamera.targetTexture);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+
+        UnityEngine.Object.Destroy(effect);
+        Game.Frames(1);
+        Assert.False(Shader.IsKeywordEnabled("MainRTCopyExist"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G5: four shock-wave slots; a fifth wave stops the oldest running one (here the second,
+    // after the first ended on its own), and the live waves are packed to the front for the
+    // shader with the keyword for their count.
+    [Fact]
+    public void ShockWaveAllocatorStopsTheOldestRunningWave()
+    {
+        Play();
+        Func<float, float, C4WSPostProcessMaterialControl.ShockWaveDataSet> wave = (intensity, duration) => new C4WSPostProcessMaterialControl.ShockWaveDataSet
+        {
+            intensityCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            radiusCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            widthCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            duration = duration,
+            intensity = intensity,
+            size = 1,
+            width = 1,
+        };
+        Func<float[]> live = () => PostMaterial.Mat.GetVectorArray("_distortionParam").Select(p => p.x).ToArray();
+        var manager = C4_PostProcessManager.Instance;
+        manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(1, 0.1f));
+        Game.Frames(1);
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_VertexShockWaveDistortion"));
+        for (int i = 2; i <= 4; i++)
+            manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(i, 2));
+        Game.Frames(1);
+        Assert.Equal(new float[] { 1, 2, 3, 4 }, live());
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_VertexShockWaveDistortion4"));
+        Game.Frames(10); // the first wave ends
+
+        manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(5, 2));
+        Game.Frames(1);
+        manager.CreateScreenSpaceVertexShockWave(Vector3.zero, wave(6, 2));
+        Game.Frames(1);
+        Assert.Equal(new float[] { 5, 6, 3, 4 }, live());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G6 ----
+
+    // G6
+    [Fact]
+    public void GlowingEffectRendersTheBloomBuffers()
+    {
+        Play(AddProbe);
+        Settle();
+        Glow();
+        Game.Frames(2);
+        RenderTexture raw = Bloom.RawBloomBufferRT; // (1280 x 1553/874 / (16/9), 720) >> 2
+        Assert.Equal(new[] { 319, 180, 16 }, new[] { raw.width, raw.height, raw.depth });
+        Assert.Equal(RenderTextureFormat.ARGB4444, raw.format);
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_ScreenBlendBloom"));
+        var glow = PostMaterial.Mat.GetTexture("_BlurryGlowTex"); // 160x90 halved 4 times, doubled 3
+        Assert.Equal(new[] { 80, 48 }, new[] { glow.width, glow.height });
+        Assert.NotNull(Probe.Target);
+        Assert.Equal(0.88f, DynRes.XScale, 5);
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G6: what needs bloom: a glow tagged on a scene object only when the preset allows bloom for
+    // those alone, an occluder never; the scene's extraction from the main RT when the preset
+    // allows it or the scene forces it; nothing in a preset without bloom. A material with a
+    // bloom fallback uses it while nothing glows.
+    [Fact]
+    public void BloomFollowsWhatNeedsIt()
+    {
+        Play();
+        var glow = new GameObject("Lamp");
+        glow.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Lamp"));
+        var tag = glow.AddComponent<C4Bloom_AdditionalRenderToBloomBuffer>();
+        tag.type = C4Bloom_AdditionalRenderToBloomBuffer.Type.OpauqeGlow;
+        var fallback = glow.AddComponent<C4_BloomMatFallback>();
+        fallback.fallbackShader = Shader.Find("LampNoGlow");
+        Game.Frames(2);
+        Assert.False(Bloom.final_isAnyBloomPartNeeded());
+        Assert.Equal("LampNoGlow", glow.GetComponent<MeshRenderer>().material.shader.name);
+
+        Bloom.allowBloomRenderEvenOnlyUnlimitedTimeBloomObjectExist = true;
+        Game.Frames(2);
+        Assert.True(Bloom.final_isBloomNeededToOutputWhenFinalBlit());
+        Assert.Equal("Lamp", glow.GetComponent<MeshRenderer>().material.shader.name);
+        tag.type = C4Bloom_AdditionalRenderToBloomBuffer.Type.TransparentOcculder;
+        Game.Frames(1);
+        Assert.False(Bloom.final_isAnyBloomPartNeeded());
+
+        Bloom.sceneNeedExtractFromMainRTIntoBloomBuffer = true;
+        Game.Frames(1);
+        Assert.False(Bloom.final_isAnyBloomPartNeeded()); // the preset allows no extraction
+        Bloom.forceCurrentSceneToAlwaysRenderLDRExtractionIfBloomIsAllowed = true;
+        Bloom.rawBloomRTForceRGBA32 = true;
+        Game.Frames(1);
+        Assert.True(Bloom.final_isBloomNeededToOutputWhenFinalBlit());
+        Assert.Equal(RenderTextureFormat.ARGB32, Bloom.RawBloomBufferRT.format);
+
+        Setting.SetAndSaveToTargetQualityPresetByUI(Preset.Fast, null);
+        Game.Frames(1);
+        Assert.False(Bloom.final_isAnyBloomPartNeeded());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G7 ----
+
+    // G7
+    [Fact]
+    public void MsaaGoesToTheMainRTAndTheUnitDetailViewWrapsTheFrameBuffer()
+    {
+        Play(AddProbe);
+        QualitySettings.antiAliasing = 8;
+        Custom(MSAA.X4);
+        Game.Frames(1);
+        Assert.Equal(C4GeneralPostProcessFramework.RTAA.x4, Framework.RenderTextureAntiAliasing);
+        Assert.Equal(4, Probe.Target.antiAliasing);
+        Assert.Equal(new[] { Probe.Target }, Probe.Live);
+        Assert.Equal(0, QualitySettings.antiAliasing);
+
+        // as the unit detail's 3D view asks when it opens
+        C4_MSAA_Manager.Instance.ShouldForceDefaultFrameBufferUseMsaaAlsoEvenUsingPostProcess = true;
+        C4_MSAA_Manager.Instance.ShouldForceAtLeast4XMSAA = true;
+        Game.Frames(1);
+        var wrapper = Probe.Live.Single(rt => rt.name == "FrameBufferWrapperRT");
+        Assert.Equal(new[] { 1553, 874, 4 }, new[] { wrapper.width, wrapper.height, wrapper.antiAliasing });
+        Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G7: the decision table (any quality but off turns the post process on): the main RT's
+    // samples and the frame-buffer wrapper's, under the two force flags; an invalid quality
+    // turns MSAA off.
+    [Fact]
+    public void MsaaDecisionTable()
+    {
+        Play(AddProbe);
+        var msaa = C4_MSAA_Manager.Instance;
+        Func<int[]> samples = () =>
+        {
+            Game.Frames(1);
+            var wrapper = Probe.Live.SingleOrDefault(rt => rt.name == "FrameBufferWrapperRT");
+            return new[] { (int)Framework.RenderTextureAntiAliasing, wrapper == null ? 0 : wrapper.antiAliasing };
+        };
+        msaa.MSAAQualitySetting = MSAA.X2;
+        Assert.Equal(new[] { 2, 0 }, samples());
+        msaa.ShouldForceAtLeast4XMSAA = true;
+        Assert.Equal(new[] { 4, 0 }, samples());
+        msaa.ShouldForceDefaultFrameBufferUseMsaaAlsoEvenUsingPostProcess = true;
+        Assert.Equal(new[] { 4, 4 }, samples());
+        msaa.MSAAQualitySetting = MSAA.X8;
+        Assert.Equal(new[] { 8, 8 }, samples());
+        msaa.MSAAQualitySetting = MSAA.Off; // no post process: the camera draws into the wrapper
+        Assert.Equal(new[] { 1, 4 }, samples());
+        Assert.Equal("FrameBufferWrapperRT", Probe.Target.name);
+        msaa.MSAAQualitySetting = (MSAA)3;
+        Assert.Equal(1, (int)Framework.RenderTextureAntiAliasing);
+        Assert.Equal(0, QualitySettings.antiAliasing);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G8 ----
+
+    // G8
+    [Fact]
+    public void MovingCameraLowersTheResolution()
+    {
+        Play(AddProbe);
+        Custom(MSAA.X2); // post process on
+        Settle();
+        Assert.Equal(1, DynRes.XScale);
+
+        MoveCamera(new Vector3(0.05f, 0, 0), 3); // 3 units a second: sqrt(1/(1+2.5*0.33)), and 60 FPS: sqrt(0.5)
+        Assert.Equal(0.523424f, DynRes.XScale, 5);
+        Assert.Equal(new Rect(0, 0, DynRes.XScale, DynRes.YScale), Probe.Rect);
+        Vector4 uv = Shader.GetGlobalVector("_globalDynamicResolutionUVScale");
+        Assert.Equal(0.523424f, uv.x, 5);
+        Assert.Equal(0.523424f, uv.z, 5);
+
+        Game.Frames(2);
+        Assert.Equal(1, DynRes.XScale);
+        Assert.Equal(new Rect(0, 0, 1, 1), Probe.Rect);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G8: the floor of 0.5 for a fast camera; a weak radial blur's 1/(1+100 i); off on Metal;
+    // world to screen through the raw projection ignores the scaled viewport and restores it.
+    [Fact]
+    public void DynamicResolutionFloorBlurMetalAndRawProjection()
+    {
+        Play(AddProbe);
+        Custom(MSAA.X2);
+        Settle();
+        Vector2 scaled = Vector2.zero, raw = Vector2.zero;
+        Probe.Seen = () =>
+        {
+            Vector3 target = CB_Camera.Instance.m_cameraTarget.position;
+            scaled = Cam.WorldToScreenPoint(target);
+            raw = Cam.WorldToScreenPointUsingRawProjectionMatrix(target);
+        };
+        MoveCamera(new Vector3(1, 0, 0), 3);
+        Assert.Equal(0.5f, DynRes.XScale);
+        Assert.Equal(1375 / 2f, raw.x, 2); // the centre of the main RT
+        Assert.Equal(774 / 2f, raw.y, 2);
+        Assert.Equal(raw.x * 0.5f, scaled.x, 2);
+        Assert.Equal(raw.y * 0.5f, scaled.y, 2);
+        Assert.Equal(new Rect(0, 0, 0.5f, 0.5f), Probe.Rect);
+        Probe.Seen = null;
+
+        Game.Frames(3);
+        PostMaterial.CreateRadialBlur(Vector3.zero, new C4WSPostProcessMaterialControl.RadialBlurDataSet
+        {
+            quality = C4WSPostProcessMaterialControl.RadialBlurQuality.x2,
+            intensityCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            duration = 1,
+            intensity = 0.002f,
+        });
+        Game.Frames(2);
+        Assert.Equal(1 / 1.2f, DynRes.XScale, 5);
+
+        Play(camera =>
+        {
+            EngineHost.Device(GraphicsDeviceType.Metal, "Apple GPU", 50, 4096, 1024);
+            AddProbe(camera);
+        });
+        Custom(MSAA.X2);
+        MoveCamera(new Vector3(1, 0, 0), 3);
+        Assert.Equal(1, DynRes.XScale);
+        Assert.Equal(new Rect(0, 0, 1, 1), Probe.Rect);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G9 ----
+
+    static RenderTexture PlanarRT { get { return (RenderTexture)Shader.GetGlobalTexture("_GloabalPlanarReflectionBufferTexture"); } }
+
+    // G9
+    [Fact]
+    public void PlanarReflectionRendersEveryOtherFrameWhileTheCameraIsStill()
+    {
+        Play(camera => Planar.sceneNeedPlanarReflection = true);
+        Setting.SetAndSaveToTargetQualityPresetByUI(Preset.VeryHigh, null); // 1736x977, downsample 1
+        Settle();
+        Assert.True(Shader.IsKeywordEnabled("globalRenderPlanarReflection"));
+        Assert.Equal(new[] { 868, 488 }, new[] { PlanarRT.width, PlanarRT.height });
+        Assert.Equal(1 / 3f, Shader.GetGlobalFloat("_GlobalPlanarReflectionHeightFadeMaxHeightInverse"), 5);
+        Vector3 main = Cam.transform.position, mirror = Planar.planarReflectionCamera.transform.position;
+        Assert.Equal(2 * -0.012f - main.y, mirror.y, 4);
+
+        var held = new int[4];
+        var textures = new RenderTexture[4];
+        for (int i = 0; i < 4; i++)
+        {
+            Game.Frames(1);
+            held[i] = EngineHost.TemporaryRenderTextures.Count;
+            textures[i] = PlanarRT;
+        }
+        Assert.Equal(new[] { 0, 1, 0, 1 }, held); // kept over the skipped frame, released after it
+        Assert.Equal(textures[1], textures[2]);
+        Assert.NotEqual(textures[2], textures[3]);
+
+        Custom(MSAA.X2, misc: 5); // post process on: the main RT's size (1553x874 x 0.8857) >> 1
+        Game.Frames(2);
+        Assert.Equal(new[] { 687, 387 }, new[] { PlanarRT.width, PlanarRT.height });
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G9: a stencil needs the 24-bit depth buffer; a moving camera renders each frame; off, the
+    // shaders get half the camera's background; a point on the clip plane lands on the near plane.
+    [Fact]
+    public void PlanarReflectionDepthSkipFallbackAndClipPlane()
+    {
+        Play(camera => Planar.sceneNeedPlanarReflection = true);
+        Setting.SetAndSaveToTargetQualityPresetByUI(Preset.VeryHigh, null);
+        Settle();
+        Assert.Equal(16, PlanarRT.depth);
+        Planar.planarReflectionAddStencilBuffer = true;
+        Game.Frames(2);
+        Assert.Equal(24, PlanarRT.depth);
+
+        var camera = Planar.planarReflectionCamera;
+        Vector3 onPlane = new Vector3(0, 0.01f + 0.012f, 0);
+        Vector4 clip = camera.projectionMatrix * camera.worldToCameraMatrix * new Vector4(onPlane.x, onPlane.y, onPlane.z, 1);
+        Assert.Equal(-1, clip.z / clip.w, 3);
+
+        MoveCamera(new Vector3(0.05f, 0, 0), 1);
+        for (int i = 0; i < 3; i++)
+        {
+            CB_Camera.Instance.MoveCenterPoint(CB_Camera.Instance.transform.position + new Vector3(0.05f, 0, 0));
+            RenderTexture before = PlanarRT;
+            Game.Frames(1);
+            Assert.NotEqual(before, PlanarRT);
+            Assert.Empty(EngineHost.TemporaryRenderTextures);
+        }
+
+        Planar.sceneNeedPlanarReflection = false;
+        camera.backgroundColor = new Color(0.2f, 0.4f, 0.6f, 1);
+        Game.Frames(2);
+        Assert.False(Shader.IsKeywordEnabled("globalRenderPlanarReflection"));
+        Assert.Equal(new Color(0.1f, 0.2f, 0.3f, 0.5f), Shader.GetGlobalColor("_globalPlanarReflectionFallbackColor"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // ---- G10 ----
+
+    static C4VertexPointLight Light(string name, Vector3 position, Color color, float intensity = 1, float radius = 2, float falloff = 2)
+    {
+        var light = new GameObject(name).AddComponent<C4VertexPointLight>();
+        light.transform.position = position;
+        light.color = color;
+        light.intensity = intensity;
+        light.fullIntensityRadius = radius;
+        light.fallOffRange = falloff;
+        return light;
+    }
+
+    static Vector4[] LightColors { get { return Shader.GetGlobalVectorArray("_globalVertexPointLightColorXYZ_MulW_List"); } }
+    static Vector4[] LightPositions { get { return Shader.GetGlobalVectorArray("_globalVertexPointLightPosXYZ_AddW_List"); } }
+
+    // G10
+    [Fact]
+    public void PointLightsReachTheShadersAndLightCharacters()
+    {
+        Play(camera =>
+        {
+            Light("Torch", new Vector3(1, 0, 0), Color.white);
+            Light("Ember", new Vector3(-4, 0, 0), new Color(1, 0.5f, 0), 0.5f, 1, 1);
+        });
+        Game.Frames(1);
+        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight2"));
+        // radius 2, falloff 2: 1 - (d - 2)/2 as d * -0.5 + 2; colour x intensity x 4
+        Assert.Equal(new Vector4(1, 0, 0, 2), LightPositions[0]);
+        Assert.Equal(new Vector4(4, 4, 4, -0.5f), LightColors[0]);
+        Assert.Equal(new Vector4(2, 1, 0, -1), LightColors[1]);
+        Assert.Equal(Vector4.zero, LightColors[2]);
+        // 1 unit past full intensity: half, times the characters' share 0.5
+        Color lit = C4VertexPointLightManager.Instance.CalculateAdditiveLightColorAtWorldPos(new Vector3(4, 0, 0));
+        Assert.Equal(0.25f, lit.r, 5);
+        Assert.Equal(0.25f, lit.b, 5);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G10: the allowed count rounds up to 2, 4 or 8 (the shader's variants); with more lights the
+    // most important (brightness x intensity x (radius + falloff/2)) are kept; lights giving no
+    // light take no slot; a disabled light leaves the list.
+    [Fact]
+    public void PointLightLimitImportanceAndRegistration()
+    {
+        Play();
+        var manager = C4VertexPointLightManager.Instance;
+        var lights = Enumerable.Range(1, 6).Select(i => Light("Light" + i, new Vector3(i, 0, 0), Color.white, i * 0.1f)).ToArray();
+        Light("Black", Vector3.zero, Color.black, 8);
+        Light("Off", Vector3.zero, Color.white, 0);
+        Func<float[]> uploaded = () => LightPositions.Take(LightColors.Count(c => c != Vector4.zero)).Select(p => p.x).ToArray();
+
+        manager.maximumVertexPointLightAllowed = 3;
+        Game.Frames(1);
+        Assert.Equal(new float[] { 6, 5, 4, 3 }, uploaded());
+        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight4"));
+        manager.maximumVertexPointLightAllowed = 5;
+        Game.Frames(1);
+        Assert.Equal(new float[] { 6, 5, 4, 3, 2, 1 }, uploaded());
+        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight8"));
+        Assert.False(Shader.IsKeywordEnabled("globalVertexPointLight4"));
+        manager.maximumVertexPointLightAllowed = 1;
+        lights[5].fullIntensityRadius = 0.25f; // 0.6 x 1.25, under 0.5 x 3 and 0.4 x 3
+        Game.Frames(1);
+        Assert.Equal(new float[] { 5, 4 }, uploaded());
+
+        lights[4].gameObject.SetActive(false);
+        Game.Frames(1);
+        Assert.Equal(7, manager.ActiveVertexPointLightList.Count);
+        Assert.Equal(new float[] { 4, 3 }, uploaded());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
