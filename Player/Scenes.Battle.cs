@@ -58,6 +58,37 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_st_battle", Named(ScriptableObject.CreateInstance<CB_Setting>(), "_st_battle"));
     }
 
+    // The result screen: stage texts, a unit icon and a reward slot (cloned as needed), the quit
+    // button, the default victory pose.
+    static void BattleResult()
+    {
+        GlobalManager(CGlobalManager.Page.BattleResult);
+        var result = new GameObject("BattleResult").AddComponent<CBR_Manager>();
+        result.DefaultVictoryPose = Prefab<CBR_VictoryPose>("VictoryPose").gameObject;
+        result.weaponViewPerfab = s_WeaponView;
+        var icon = Child(result.gameObject, "UnitIcon").AddComponent<CBR_UnitIcon>();
+        icon.UnitThumbPrefab = s_UnitThumb;
+        result.UnitIcons = new List<CBR_UnitIcon> { Wire(icon) };
+        var reward = Child(result.gameObject, "RewardItem").AddComponent<CBR_RewardItem>();
+        var item = Prefab<CItemView>("ItemView");
+        item.gameObject.AddComponent<CUI_SpriteMaskHelper>();
+        reward.ItemViewPerfab = item.gameObject;
+        result.RewardItems = new List<CBR_RewardItem> { Wire(reward) };
+        result.QuitButton = Label(result.gameObject, "QuitButton", "QUIT").AddComponent<Button>();
+        Wire(result);
+    }
+
+    // The victory scene, loaded additively by the result screen: the camera and graphics, the
+    // music, and the spot the pose stands on.
+    static void Victory()
+    {
+        var rig = CameraRig();
+        Graphics(rig.mainCamera);
+        AdditionalRenders(rig.gameObject);
+        Wire(new GameObject("BGM").AddComponent<CB_BGMControl>());
+        new GameObject("_VictoryPose");
+    }
+
     // A unit model: the view references, the animation helper and its animator, the bone
     // hierarchy the hierarchy helper looks parts up in, and a renderer.
     static GameObject UnitPrefab(string id)
@@ -67,7 +98,9 @@ public static partial class Scenes
         prefab.AddComponent<CB_AnimationHelper>().animator = prefab.GetComponent<Animator>();
         prefab.AddComponent<C4_CharGraphicsController>();
         prefab.AddComponent<CB_HierarchyHelper>();
-        Child(prefab, "Mesh").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+        var mesh = Child(prefab, "Mesh");
+        mesh.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+        mesh.AddComponent<C4Experiment_RendererLOD>();
         Child(prefab, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>().shadowXZCenter = prefab.transform;
         Child(prefab, "Sequences").AddComponent<C4_CharAnimationSequenceManager>();
         prefab.AddComponent<CB_UnitViewRef>();
@@ -85,14 +118,13 @@ public static partial class Scenes
         foreach (string id in new[] { "c0001", "c0002" })
             battle.BattleParam.teamData[0].teamData.m_unit.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + id, m_level = 5 });
 
-        var rig = new GameObject("BattleCamera").AddComponent<CB_Camera>();
-        rig.m_cameraTarget = Child(rig.gameObject, "Target").transform;
-        rig.m_cameraTransfrom = Child(rig.gameObject, "Main Camera").transform;
-        rig.mainCamera = rig.m_cameraTransfrom.gameObject.AddComponent<Camera>();
-        rig.m_cameraPos0 = new Vector3(0, 10, -10);
-        rig.m_cameraPosUp = new Vector3(0, 14, -14);
-        rig.m_cameraPosDown = new Vector3(0, 6, -6);
+        var rig = CameraRig();
         rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(-10, -10, 20, 20);
+        Graphics(rig.mainCamera);
+        AdditionalRenders(rig.gameObject);
+        var blur = new GameObject("PauseBlur");
+        blur.AddComponent<Camera>().enabled = false;
+        blur.AddComponent<C4CameraPauseBlurRenderer>();
         var uiCamera = new GameObject("UICamera").AddComponent<CBUI_Camera>();
         uiCamera.mainCamera = uiCamera.gameObject.AddComponent<Camera>();
         uiCamera.mainCamera.orthographic = true;
@@ -141,6 +173,7 @@ public static partial class Scenes
         manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;
         manager.reference.VictoryStamp.enabled = false;
         manager.reference.VictoryStamp.gameObject.SetActive(false);
+        manager.reference.Victory.gameObject.AddComponent<BoxCollider>();
         manager.reference.Victory.gameObject.SetActive(false);
 
         var selection = Child(ui, "ActionSelection").AddComponent<CBUI_ActionSelection>();
@@ -183,7 +216,6 @@ public static partial class Scenes
         Wire(Child(ui, "BGM").AddComponent<CB_BGMControl>());
         Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
-        Wire(Child(ui, "EnviromentGraphics").AddComponent<CALDAREX.C4_EnviromentGraphicsManager>());
     }
 
     // A prefab holding T, its serialized parts filled.
@@ -198,11 +230,12 @@ public static partial class Scenes
         return asset;
     }
 
+    static readonly Type[] s_Instanced = { typeof(CB_CostView), typeof(CBUI_Card), typeof(CClassShield), typeof(CItemView), typeof(CUnitThumbView) };
     static readonly MethodInfo s_AddComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
 
     // Fills each unset serialized reference of c (and of the serializable classes it holds) as a
     // scene stand-in has it, blank: a child named after the field holding the component (its own
-    // references filled in turn), a child object, or a blank asset. Lists are left as they are.
+    // references filled in turn), a child object, or a blank asset; an empty list gets eight.
     static T Wire<T>(T c, int depth = 0) where T : Component
     {
         WireFields(c, c.gameObject, depth);
@@ -215,7 +248,9 @@ public static partial class Scenes
         {
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
+                // "_x" fields of the prefab types are caches the code instantiates itself.
+                if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || (f.Name.StartsWith("_") && Array.IndexOf(s_Instanced, f.FieldType) >= 0)
+                    || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
                     continue;
                 object value = f.GetValue(target);
                 Type type = f.FieldType;
