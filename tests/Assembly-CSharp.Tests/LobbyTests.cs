@@ -19,24 +19,14 @@ public class LobbyTests
     // The lobby up: its pages set up, the last URL replayed, the fade out done.
     static void Play()
     {
-        if (Directory.Exists(TestGame.DataFolder))
-            Directory.Delete(TestGame.DataFolder, true);
-        Restart();
+        TestGame.Play("Lobby");
+        Game.Frames(60);
     }
 
     // The game started again on the same saves and settings, as a player coming back.
     static void Restart()
     {
         Game.Setup(TestGame.DataFolder);
-        foreach (string id in new[] { "c0001", "c0002", "c0003", "c0004" }) // TEMP until the battle's unit assets are packaged
-        {
-            var asset = Resources.Load("_ua_" + id) as CB_UnitAsset;
-            if (asset == null) continue;
-            var package = ScriptableObject.CreateInstance<CAssetPackage>();
-            package.m_object = asset;
-            EngineHost.RegisterAsset("_ua_" + id, package);
-            Resources.Load<GameObject>("_unit_" + id).AddComponent<C4Experiment_RendererLOD>();
-        }
         SceneManager.LoadScene("Lobby");
         Game.Frames(61);
     }
