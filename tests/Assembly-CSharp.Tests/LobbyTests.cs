@@ -104,7 +104,8 @@ public class LobbyTests
     }
 
     // M3: a page visited twice in a row is one history entry; coming back to the lobby replays the
-    // last page; back walks the pages and ends on the bare lobby; the camera follows the pages.
+    // last page; back walks the pages and ends on the bare lobby; the store camera follows the
+    // pages, and its view is paused and blurred behind the stage select until the bare lobby.
     [Fact]
     public void BackWalksTheHistoryToTheBareLobby()
     {
@@ -112,6 +113,8 @@ public class LobbyTests
         var camera = CL_WeaponStoreCameraControl.Instance;
         Click("Lobby/BottomMenu/_tab/Contents0/_missionBtn");
         Assert.Equal(CL_WeaponStoreCameraControl.EPageName.Map, camera.CurrentPage);
+        Game.Frames(70);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.BlurFinBlit, C4CameraPauseBlurRenderer.Instance.ProcessState);
         Click("Lobby/StageSelectPage/Map/_Chapter_c00/Btn");
         Click("Lobby/StageSelectPage/Map/_Chapter_c00/Btn");
         Click("Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem0");
@@ -134,6 +137,7 @@ public class LobbyTests
         Assert.Equal(CL_WeaponStoreCameraControl.EPageName.Entrance, camera.CurrentPage);
         Game.Frames(300);
         Assert.True((camera.Camera.transform.position - camera.Pages[0].position).magnitude < 0.01f);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.Disable, C4CameraPauseBlurRenderer.Instance.ProcessState);
         Assert.Empty(EngineHost.Exceptions);
     }
 
