@@ -36,7 +36,7 @@ public static class Data
         database.name = id;
         var assets = new List<TextAsset>();
         var files = new List<string>(Directory.GetFiles(EngineHost.ResourcesFolder, id + ".*yaml"));
-        files.Sort(StringComparer.Ordinal);
+        files.Sort((a, b) => string.CompareOrdinal(Path.GetFileNameWithoutExtension(a), Path.GetFileNameWithoutExtension(b)));
         foreach (string file in files)
             assets.Add(EngineHost.NewTextAsset(Path.GetFileNameWithoutExtension(file), ToProtobuf<TList>(File.ReadAllText(file))));
         typeof(TDatabase).GetField("m_Data").SetValue(database, assets);

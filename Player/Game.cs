@@ -84,26 +84,29 @@ public static class Game
         bool collider = go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null;
         EngineHost.MouseButton(0, true);
         if (collider)
-            EngineHost.SendMessage(go, "OnMouseDown");
+            EngineHost.OnNextFrameInput(() => EngineHost.SendMessage(go, "OnMouseDown"));
         Frames(1);
         EngineHost.MouseButton(0, false);
-        if (collider)
+        EngineHost.OnNextFrameInput(() =>
         {
-            EngineHost.SendMessage(go, "OnMouseUp");
-            EngineHost.SendMessage(go, "OnMouseUpAsButton");
-        }
-        for (Transform t = go.transform; t != null; t = t.parent)
-        {
-            var button = t.GetComponent<Button>();
-            var toggle = t.GetComponent<Toggle>();
-            if (button == null && toggle == null)
-                continue;
-            if (button != null && button.isActiveAndEnabled && button.interactable)
-                button.onClick.Invoke();
-            else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable)
-                toggle.isOn = !toggle.isOn;
-            break;
-        }
+            if (collider)
+            {
+                EngineHost.SendMessage(go, "OnMouseUp");
+                EngineHost.SendMessage(go, "OnMouseUpAsButton");
+            }
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                var button = t.GetComponent<Button>();
+                var toggle = t.GetComponent<Toggle>();
+                if (button == null && toggle == null)
+                    continue;
+                if (button != null && button.isActiveAndEnabled && button.interactable)
+                    button.onClick.Invoke();
+                else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable)
+                    toggle.isOn = !toggle.isOn;
+                break;
+            }
+        });
         Frames(1);
         return true;
     }

@@ -74,6 +74,13 @@ namespace UnityEngine
             return roots;
         }
 
+        // Runs input (an OnMouse* message, a UI click) in the next frame, before Update, where
+        // Unity sends them: the frame whose Input state the host has just set.
+        public static void OnNextFrameInput(Action input)
+        {
+            PlayerLoop.s_InputEvents.Add(input);
+        }
+
         // Calls a message (such as OnMouseDown) on every MonoBehaviour of an active object; false
         // when none has it.
         public static bool SendMessage(GameObject go, string methodName)

@@ -25,6 +25,7 @@ namespace UnityEngine
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
         static readonly List<Action> s_PendingLoads = new List<Action>();
+        internal static readonly List<Action> s_InputEvents = new List<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 
         // Registered by the host, in build order.
@@ -60,6 +61,7 @@ namespace UnityEngine
             s_Coroutines.Clear();
             s_DestroyQueue.Clear();
             s_PendingLoads.Clear();
+            s_InputEvents.Clear();
             s_SceneBuilds.Clear();
             activeScene = new SceneData { name = string.Empty, buildIndex = -1 };
             dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1 };
@@ -493,6 +495,11 @@ namespace UnityEngine
                 s_Phase++;
                 RunCoroutines(co => co.m_Wait is WaitForFixedUpdate && co.m_WaitPhase < s_Phase);
             }
+
+            var events = s_InputEvents.ToArray();
+            s_InputEvents.Clear();
+            foreach (var input in events)
+                input();
 
             s_Phase++;
             SendToAll("Update");
