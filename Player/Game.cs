@@ -1,5 +1,6 @@
 // The host's part of the start, shared by the player and the tests: setup, frames, input and the screen.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -71,14 +72,20 @@ public static class Game
         Frames(1);
     }
 
-    // A click on the active object at path ("Root/Child/..."): the mouse over it, button 0 down
+    // A click on the active object at path ("Root/Child/...", as Screen prints it): the mouse over it, button 0 down
     // and up over two frames, OnMouseDown/Up/UpAsButton when it has a collider, and the UI Button
     // or Toggle on it or above it. False when there is no such object.
     public static bool Click(string path)
     {
-        GameObject go = GameObject.Find("/" + path);
+        GameObject go = Find(path);
         if (go == null)
             return false;
+        Click(go);
+        return true;
+    }
+
+    public static void Click(GameObject go)
+    {
         Camera camera = Camera.main;
         EngineHost.MousePosition = camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position;
         bool collider = go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null;
@@ -108,7 +115,6 @@ public static class Game
             }
         });
         Frames(1);
-        return true;
     }
 
     public static void Key(KeyCode key)
@@ -124,24 +130,63 @@ public static class Game
     {
         var screen = new StringBuilder();
         screen.AppendLine("-- screen, frame " + Time.frameCount + " --");
-        foreach (var root in EngineHost.SceneRoots())
-            Print(root.transform, root.name, screen);
+        Print(Roots(), "", screen);
         return screen.ToString();
     }
 
-    static void Print(Transform t, string path, StringBuilder screen)
+    // Active objects print as their path; the second and later active siblings of one name get
+    // "#1", "#2"... (list items cloned from one prefab), which Click takes too.
+    static void Print(List<Transform> level, string parent, StringBuilder screen)
     {
-        if (!t.gameObject.activeSelf)
-            return;
-        screen.Append(path);
-        foreach (var text in t.GetComponents<Text>())
-            screen.Append(" \"" + text.text + "\"");
-        foreach (var text in t.GetComponents<TMP_Text>())
-            screen.Append(" \"" + text.text + "\"");
-        foreach (var text in t.GetComponents<TextMesh>())
-            screen.Append(" \"" + text.text + "\"");
-        screen.AppendLine();
+        var seen = new Dictionary<string, int>();
+        foreach (Transform t in level)
+        {
+            if (!t.gameObject.activeSelf)
+                continue;
+            int n;
+            seen.TryGetValue(t.name, out n);
+            seen[t.name] = n + 1;
+            string path = parent + t.name + (n > 0 ? "#" + n : "");
+            screen.Append(path);
+            foreach (var text in t.GetComponents<Text>())
+                screen.Append(" \"" + text.text + "\"");
+            foreach (var text in t.GetComponents<TMP_Text>())
+                screen.Append(" \"" + text.text + "\"");
+            foreach (var text in t.GetComponents<TextMesh>())
+                screen.Append(" \"" + text.text + "\"");
+            screen.AppendLine();
+            Print(Children(t), path + "/", screen);
+        }
+    }
+
+    // The active object at a path as Screen prints it.
+    static GameObject Find(string path)
+    {
+        Transform found = null;
+        List<Transform> level = Roots();
+        foreach (string part in path.Split('/'))
+        {
+            int hash = part.LastIndexOf('#');
+            string name = hash < 0 ? part : part.Substring(0, hash);
+            int index = hash < 0 ? 0 : int.Parse(part.Substring(hash + 1));
+            found = level.Find(t => t.gameObject.activeSelf && t.name == name && index-- == 0);
+            if (found == null)
+                return null;
+            level = Children(found);
+        }
+        return found.gameObject;
+    }
+
+    static List<Transform> Roots()
+    {
+        return EngineHost.SceneRoots().ConvertAll(go => go.transform);
+    }
+
+    static List<Transform> Children(Transform t)
+    {
+        var children = new List<Transform>();
         foreach (Transform child in t)
-            Print(child, path + "/" + child.name, screen);
+            children.Add(child);
+        return children;
     }
 }

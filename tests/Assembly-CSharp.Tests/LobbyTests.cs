@@ -41,16 +41,10 @@ public class LobbyTests
         Assert.True(Game.Click(path), path);
     }
 
-    // A click on an object the screen can't name apart from its list's other clones.
+    // A click on one of a list's clones.
     static void Click(Component item)
     {
-        string name = item.name;
-        item.name = "Clicked";
-        string path = "Clicked";
-        for (Transform t = item.transform.parent; t != null; t = t.parent)
-            path = t.name + "/" + path;
-        Click(path);
-        item.name = name;
+        Game.Click(item.gameObject);
     }
 
     // A card dragged onto a deck slot: pressed, the pointer over the slot, released.
