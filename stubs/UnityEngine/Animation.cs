@@ -49,7 +49,6 @@ namespace UnityEngine
             m_Length = length;
         }
 
-        public int fullPathHash { get { return m_FullPath; } }
         public int shortNameHash { get { return m_Name; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
@@ -137,7 +136,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { m_Bools[id] = value; }
-        public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(StringToHash(name), out v) && v; }
 
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { m_Floats[id] = value; }

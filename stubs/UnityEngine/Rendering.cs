@@ -178,9 +178,7 @@ namespace UnityEngine
         public Texture GetTexture(int nameID) { return Shader.Get<Texture>(m_Props, nameID); }
 
         public void SetTextureOffset(string name, Vector2 value) { m_Offsets[Shader.PropertyToID(name)] = value; }
-        public Vector2 GetTextureOffset(string name) { Vector2 v; return m_Offsets.TryGetValue(Shader.PropertyToID(name), out v) ? v : Vector2.zero; }
         public void SetTextureScale(string name, Vector2 value) { m_Scales[Shader.PropertyToID(name)] = value; }
-        public Vector2 GetTextureScale(string name) { Vector2 v; return m_Scales.TryGetValue(Shader.PropertyToID(name), out v) ? v : Vector2.one; }
 
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
@@ -189,12 +187,6 @@ namespace UnityEngine
         public void SetOverrideTag(string tag, string val)
         {
             if (string.IsNullOrEmpty(val)) m_Tags.Remove(tag); else m_Tags[tag] = val;
-        }
-
-        public string GetTag(string tag, bool searchFallbacks)
-        {
-            string val;
-            return m_Tags.TryGetValue(tag, out val) ? val : string.Empty;
         }
 
         public bool SetPass(int pass) { return true; }
