@@ -19,24 +19,14 @@ public class LobbyTests
     // The lobby up: its pages set up, the last URL replayed, the fade out done.
     static void Play()
     {
-        if (Directory.Exists(TestGame.DataFolder))
-            Directory.Delete(TestGame.DataFolder, true);
-        Restart();
+        TestGame.Play("Lobby");
+        Game.Frames(60);
     }
 
     // The game started again on the same saves and settings, as a player coming back.
     static void Restart()
     {
         Game.Setup(TestGame.DataFolder);
-        foreach (string id in new[] { "c0001", "c0002", "c0003", "c0004" }) // TEMP until the battle's unit assets are packaged
-        {
-            var asset = Resources.Load("_ua_" + id) as CB_UnitAsset;
-            if (asset == null) continue;
-            var package = ScriptableObject.CreateInstance<CAssetPackage>();
-            package.m_object = asset;
-            EngineHost.RegisterAsset("_ua_" + id, package);
-            Resources.Load<GameObject>("_unit_" + id).AddComponent<C4Experiment_RendererLOD>();
-        }
         SceneManager.LoadScene("Lobby");
         Game.Frames(61);
     }
@@ -51,16 +41,10 @@ public class LobbyTests
         Assert.True(Game.Click(path), path);
     }
 
-    // A click on an object the screen can't name apart from its list's other clones.
+    // A click on one of a list's clones.
     static void Click(Component item)
     {
-        string name = item.name;
-        item.name = "Clicked";
-        string path = "Clicked";
-        for (Transform t = item.transform.parent; t != null; t = t.parent)
-            path = t.name + "/" + path;
-        Click(path);
-        item.name = name;
+        Game.Click(item.gameObject);
     }
 
     // A card dragged onto a deck slot: pressed, the pointer over the slot, released.
@@ -113,8 +97,9 @@ public class LobbyTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // M3: back walks the visited pages (a page visited twice in a row is one entry, the chapter
-    // shown is kept in its entry) and ends on the bare lobby; the camera follows the pages.
+    // M3: a page visited twice in a row is one history entry; coming back to the lobby replays the
+    // last page; back walks the pages and ends on the bare lobby; the store camera follows the
+    // pages, and its view is paused and blurred behind the stage select until the bare lobby.
     [Fact]
     public void BackWalksTheHistoryToTheBareLobby()
     {
@@ -122,6 +107,8 @@ public class LobbyTests
         var camera = CL_WeaponStoreCameraControl.Instance;
         Click("Lobby/BottomMenu/_tab/Contents0/_missionBtn");
         Assert.Equal(CL_WeaponStoreCameraControl.EPageName.Map, camera.CurrentPage);
+        Game.Frames(70);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.BlurFinBlit, C4CameraPauseBlurRenderer.Instance.ProcessState);
         Click("Lobby/StageSelectPage/Map/_Chapter_c00/Btn");
         Click("Lobby/StageSelectPage/Map/_Chapter_c00/Btn");
         Click("Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem0");
@@ -144,6 +131,7 @@ public class LobbyTests
         Assert.Equal(CL_WeaponStoreCameraControl.EPageName.Entrance, camera.CurrentPage);
         Game.Frames(300);
         Assert.True((camera.Camera.transform.position - camera.Pages[0].position).magnitude < 0.01f);
+        Assert.Equal(C4CameraPauseBlurRenderer.State.Disable, C4CameraPauseBlurRenderer.Instance.ProcessState);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -307,6 +295,11 @@ public class LobbyTests
         Assert.Equal(units[1].InvId, Player.TeamFormation.GetTeam(0).Units[2].UnitInvId);
         Assert.Contains("\"" + units[1].InvId + "\"", File.ReadAllText(Save("s3f0001")));
         Assert.Equal("5", team.Units[2].lvText.m_text);
+
+        // The team renamed: the name field ends its edit.
+        Find<CL_TeamFormationPage>(Formation.TrimEnd('/')).TeamNameInput.onEndEdit.Invoke("Vanguard");
+        Assert.Equal("Vanguard", Player.TeamFormation.GetTeam(0).TeamName);
+        Assert.Contains("\"Vanguard\"", File.ReadAllText(Save("s3f0001")));
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -344,8 +337,35 @@ public class LobbyTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // M5: the unit picker shows twelve entries a page, owned units in unit-database order after
+    // the empty choice.
+    [Fact]
+    public void TheUnitPickerPagesByTwelve()
+    {
+        Play();
+        // As the lottery adds the units it draws.
+        foreach (string unit in new[] { "c0007", "c0008", "c0009", "c0010", "c0011", "c0012", "c0014", "c0017", "c0018", "c0020", "c0021", "c0029" })
+            Player.UnitInventory.AddUnit("_Unit_" + unit);
+        var owned = CB_Database_Unit.Get().unitData.Select(u => u.m_id).Where(id => Player.UnitInventory.GetUnitByUnitId(id) != null).ToList();
+        Click("Lobby/BottomMenu/_tab/Contents0/_teamBtn");
+        Click("Lobby/TeamPage/Main/TeamBtn");
+        Click(Find<CL_TeamFormationPage>(Formation.TrimEnd('/')).Teams[0].Units[2].UnitEditButton);
+        var select = CUnitSelectPage.Instance;
+        Assert.Equal(11, select.UnitItems.Count(i => i.lvText.gameObject.activeSelf));
+        Assert.DoesNotContain("UnitSelectPage/LeftArrow", Game.Screen());
+
+        Click("UnitSelectPage/RightArrow");
+        Assert.Equal(5, select.UnitItems.Count(i => i.lvText.gameObject.activeSelf));
+        Assert.Contains("UnitSelectPage/LeftArrow", Game.Screen());
+        Assert.DoesNotContain("UnitSelectPage/RightArrow", Game.Screen());
+        Click(select.UnitItems[2].Button);
+        Assert.Equal(Player.UnitInventory.GetUnitByUnitId(owned[13]).InvId, Player.TeamFormation.GetTeam(0).Units[2].UnitInvId);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     // M5: the weapon picker lists owned cards of the unit's class that no deck of the team holds
-    // yet; a deck takes no more copies of a card than its deck limit; the deck is saved.
+    // (a card taken out of the deck is offered again, after another unit's deck was edited too);
+    // a deck takes no more copies of a card than its deck limit; the deck is saved.
     [Fact]
     public void TheWeaponPickerFiltersAndKeepsTheDeckLimit()
     {
@@ -356,6 +376,8 @@ public class LobbyTests
         Click("Lobby/BottomMenu/_tab/Contents0/_teamBtn");
         Click("Lobby/TeamPage/Main/TeamBtn");
         var formation = Find<CL_TeamFormationPage>(Formation.TrimEnd('/'));
+        Click(formation.Teams[0].Units[1].WeaponEditButton);
+        Click(formation.Teams[0].Units[1].WeaponSaveButton);
         var unit = formation.Teams[0].Units[0];
         Click(unit.WeaponEditButton);
         Assert.Equal("Lobby/Team/TeamFormation/EditWeapon", Url);
@@ -369,6 +391,7 @@ public class LobbyTests
         Assert.Equal("_Card_sw002v1", Player.WeaponInventory.GetWeaponByInvId(first).ActionId);
         cells = formation.WeaponSelect.GetComponentsInChildren<CWeaponSelectPage_WeaponItem>();
         Assert.Contains("WeaponCount \"x1\"", Game.Screen());
+        Assert.Contains("WeaponCount \"x2\"", Game.Screen());
         Drag(cells.Single(c => c.ActionData.m_desc.m_id == "_Card_sw002v1"), slot);
         Assert.Contains(Box + " \"A deck holds at most 1 of this weapon.\"", Game.Screen());
         Assert.Equal(new[] { first }, unit.WeaponDeck.GetWeaponList());
