@@ -7,7 +7,7 @@ using Xunit;
 
 // The first stage's battle as the editor plays its scene (Battle_c00): the team c0001 (Sword)
 // and c0002 (Bow) against two waves.
-public class BattleTests
+public partial class BattleTests
 {
     static CB_Manager Manager { get { return CB_Manager.Instance; } }
 

@@ -7,22 +7,13 @@ using Xunit;
 
 // The tutorial stage (Tutorial_c00: one sword unit, one enemy near it, the tutorial view) and the
 // animated stage (_Stage_c00s02n: the book's spell, the wand's thrown flask, the enemies' spit).
-public class BattleTests2
+public partial class BattleTests
 {
     const string View = "BattleUI/Manager/_fbv_Tutorial(Clone)";
-
-    static CB_Manager Manager { get { return CB_Manager.Instance; } }
 
     static CB_FieldBuffView_Tutorial Tutorial { get { return UnityEngine.Object.FindObjectOfType<CB_FieldBuffView_Tutorial>(); } }
 
     static CB_UnitObject Enemy { get { return Manager.TrueWorldData.m_activeTargetableUnits.First(u => u.m_team == EB_Team.Enemy); } }
-
-    static void Until(Func<bool> condition)
-    {
-        for (int i = 0; i < 3600 && !condition(); i++)
-            Game.Frames(1);
-        Assert.True(condition());
-    }
 
     // The tutorial as the editor plays its scene, until the unit's first turn.
     static CB_UnitObject PlayTutorial()
@@ -32,33 +23,10 @@ public class BattleTests2
         return TurnOf("_Unit_c0001t");
     }
 
-    static CB_UnitObject TurnOf(string unitId)
-    {
-        Until(() => CBUI_ActionSelection.Instance.InSelection && Manager.m_currentUnit.unitData.m_id == unitId);
-        Game.Frames(60);
-        return Manager.m_currentUnit;
-    }
-
-    static void Aim(CGridVector point, int n)
-    {
-        for (int i = 0; i <= n; i++)
-        {
-            EngineHost.MousePosition = CB_Camera.Instance.mainCamera.WorldToScreenPoint(point.ToVector3());
-            if (i < n)
-                Game.Frames(1);
-        }
-    }
-
     // Drags the unit to a floor point and confirms the move.
     static void Move(CB_UnitObject unit, CGridVector to)
     {
-        Aim(unit.m_position, 0);
-        EngineHost.MouseButton(0, true);
-        EngineHost.SendMessage(unit.unitView.gameObject, "OnMouseDown");
-        Aim(to, 30);
-        EngineHost.MouseButton(0, false);
-        EngineHost.SendMessage(unit.unitView.gameObject, "OnMouseUp");
-        Game.Frames(2);
+        DragUnit(unit, to);
         Assert.True(Game.Click("BattleUI/MoveConfirm/confrimBtn"));
         Game.Frames(30);
     }
@@ -228,11 +196,6 @@ public class BattleTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    static CB_UnitObject[] Enemies()
-    {
-        return Manager.TrueWorldData.m_activeTargetableUnits.Where(u => u.m_team == EB_Team.Enemy).ToArray();
-    }
-
     // The animated stage, from the lobby as the stage select starts it.
     static void PlayAnimatedStage()
     {
@@ -241,15 +204,6 @@ public class BattleTests2
         EngineHost.RandomSeed(1);
         CGlobalManager.Battle.load("_Stage_c00s02n");
         Until(() => SceneManager.GetActiveScene().name == "Battle_c00" && CB_Manager.Instance != null);
-    }
-
-    static void PlayCard(string actionId, CGridVector at)
-    {
-        Aim(at, 0);
-        Game.Key(CBUI_CardBar.Instance.m_cards.First(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK
-            && c.actionContainer.m_actionData.m_desc.m_id == actionId).keybind);
-        Aim(at, 10);
-        Game.Click();
     }
 
     static GameObject Find(string name)
