@@ -30,7 +30,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
     }
 
     // A 1920x1080 display at 96 dpi; SetResolution changes the size at once.
@@ -42,7 +41,7 @@ namespace UnityEngine
 
         public static Resolution currentResolution
         {
-            get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; }
+            get { return new Resolution { width = 1920, height = 1080 }; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)
