@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using TMPro;
@@ -72,9 +74,10 @@ public static class Game
         Frames(1);
     }
 
-    // A click on the active object at path ("Root/Child/...", as Screen prints it): the mouse over it, button 0 down
-    // and up over two frames, OnMouseDown/Up/UpAsButton when it has a collider, and the UI Button
-    // or Toggle on it or above it. False when there is no such object.
+    // A click on the active object at path ("Root/Child/...", as Screen prints it; "%20" for a
+    // space): the pointer over it, button 0 down and up over two frames (the engine sends the
+    // collider there its OnMouse* messages), and the UI Button or Toggle on it or above it. False
+    // when there is no such object.
     public static bool Click(string path)
     {
         GameObject go = Find(path);
@@ -86,21 +89,12 @@ public static class Game
 
     public static void Click(GameObject go)
     {
-        Camera camera = Camera.main;
-        EngineHost.MousePosition = camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position;
-        bool collider = go.GetComponent<Collider>() != null || go.GetComponent<Collider2D>() != null;
+        EngineHost.MousePosition = ScreenPoint(go);
         EngineHost.MouseButton(0, true);
-        if (collider)
-            EngineHost.OnNextFrameInput(() => EngineHost.SendMessage(go, "OnMouseDown"));
         Frames(1);
         EngineHost.MouseButton(0, false);
         EngineHost.OnNextFrameInput(() =>
         {
-            if (collider)
-            {
-                EngineHost.SendMessage(go, "OnMouseUp");
-                EngineHost.SendMessage(go, "OnMouseUpAsButton");
-            }
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 var button = t.GetComponent<Button>();
@@ -115,6 +109,77 @@ public static class Game
             }
         });
         Frames(1);
+    }
+
+    // A drag from one active object to another (paths as Click takes them): button 0 down over
+    // the first, the pointer travelling to the second over half a second, button up there. False
+    // when either is missing.
+    public static bool Drag(string from, string to)
+    {
+        GameObject a = Find(from), b = Find(to);
+        if (a == null || b == null)
+            return false;
+        Drag(a, b);
+        return true;
+    }
+
+    public static void Drag(GameObject from, GameObject to)
+    {
+        const int steps = 30;
+        Vector3 start = ScreenPoint(from);
+        EngineHost.MousePosition = start;
+        EngineHost.MouseButton(0, true);
+        Frames(1);
+        for (int i = 1; i <= steps; i++)
+        {
+            EngineHost.MousePosition = Vector3.Lerp(start, ScreenPoint(to), (float)i / steps);
+            Frames(1);
+        }
+        EngineHost.MouseButton(0, false);
+        Frames(1);
+    }
+
+    // Sets the Slider's value, the Dropdown's index or the InputField's text (then ends its
+    // edit) of the active object at path, in a frame, as a user's input does, firing their
+    // events. False when there is no such control that takes input, or the value doesn't fit it.
+    public static bool Set(string path, string value)
+    {
+        GameObject go = Find(path);
+        var control = go != null ? go.GetComponent<Selectable>() : null;
+        float number;
+        int index;
+        if (control == null || !control.isActiveAndEnabled || !control.interactable)
+            return false;
+        if (control is Slider && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+            EngineHost.OnNextFrameInput(() => ((Slider)control).value = number);
+        else if (control is Dropdown && int.TryParse(value, out index))
+            EngineHost.OnNextFrameInput(() => ((Dropdown)control).value = index);
+        else if (control is InputField)
+            EngineHost.OnNextFrameInput(() =>
+            {
+                var input = (InputField)control;
+                input.text = value;
+                input.onEndEdit.Invoke(input.text);
+            });
+        else
+            return false;
+        Frames(1);
+        return true;
+    }
+
+    // Where the pointer is over an object: its position on the screen of the camera that draws
+    // its layer there, the highest depth first.
+    static Vector3 ScreenPoint(GameObject go)
+    {
+        foreach (Camera camera in Camera.allCameras.OrderByDescending(c => c.depth))
+        {
+            if (camera.targetTexture == null && (camera.cullingMask & (1 << go.layer)) != 0)
+            {
+                Vector3 point = camera.WorldToScreenPoint(go.transform.position);
+                return new Vector3(point.x, point.y, 0f);
+            }
+        }
+        return new Vector3(go.transform.position.x, go.transform.position.y, 0f);
     }
 
     public static void Key(KeyCode key)
@@ -159,12 +224,12 @@ public static class Game
         }
     }
 
-    // The active object at a path as Screen prints it.
+    // The active object at a path as Screen prints it ("%20" for a space).
     static GameObject Find(string path)
     {
         Transform found = null;
         List<Transform> level = Roots();
-        foreach (string part in path.Split('/'))
+        foreach (string part in path.Replace("%20", " ").Split('/'))
         {
             int hash = part.LastIndexOf('#');
             string name = hash < 0 ? part : part.Substring(0, hash);

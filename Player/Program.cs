@@ -6,7 +6,8 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    const string Help = "commands: click [<hierarchy path>], key <KeyCode>, frames <N>, screen, quit";
+    const string Help = "commands: click [<hierarchy path>], drag <path> <path>, set <path> <value>, key <KeyCode>, frames <N>, screen, quit"
+        + " (\"%20\" for a space in a path)";
 
     public static int Main(string[] args)
     {
@@ -28,6 +29,7 @@ public static class Program
             string arg = words.Length > 1 ? words[1].Trim() : null;
             KeyCode key;
             int n;
+            string[] two;
             switch (words[0])
             {
                 case "click":
@@ -35,6 +37,18 @@ public static class Program
                         Game.Click();
                     else if (!Game.Click(arg))
                         Console.WriteLine("no active object " + arg);
+                    break;
+                case "drag":
+                    if ((two = Two(arg)) == null)
+                        Console.WriteLine(Help);
+                    else if (!Game.Drag(two[0], two[1]))
+                        Console.WriteLine("no active object " + two[0] + " or " + two[1]);
+                    break;
+                case "set":
+                    if ((two = Two(arg)) == null)
+                        Console.WriteLine(Help);
+                    else if (!Game.Set(two[0], two[1]))
+                        Console.WriteLine("no active control at " + two[0] + " for " + two[1]);
                     break;
                 case "key":
                     if (Enum.TryParse(arg, out key))
@@ -59,5 +73,12 @@ public static class Program
             }
         }
         return 0;
+    }
+
+    // A path and the rest of the line, or null.
+    static string[] Two(string arg)
+    {
+        string[] two = arg == null ? null : arg.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        return two != null && two.Length == 2 ? two : null;
     }
 }

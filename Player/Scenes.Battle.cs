@@ -53,6 +53,9 @@ public static partial class Scenes
         var hud = EngineHost.NewPrefab("_fi_FieldUnitRoot").AddComponent<CBFI_HUD>();
         hud.ClickCollider = hud.gameObject.AddComponent<CapsuleCollider>();
         Wire(hud);
+        // The unit-info buttons over the unit, clear of its collider.
+        ((Component)Serialized(hud, "ShowUnitInfoBtn")).transform.localPosition = new Vector3(0, 2, 0);
+        ((Component)Serialized(hud, "HideUnitInfoBtn")).transform.localPosition = new Vector3(0, 3, 0);
         hud.hudBase.gameObject.AddComponent<CGeo2D_Cricle>();
         hud.hudBaseF.gameObject.AddComponent<CGeo2D_Cricle>();
         EngineHost.RegisterAsset("_fi_FieldUnitRoot", hud.gameObject);
@@ -93,6 +96,7 @@ public static partial class Scenes
         view.NextBtnTemplate.SetActive(false);
         view.WeaponViewPrefab = s_WeaponView;
         EngineHost.RegisterAsset(view.name, Wire(view).gameObject);
+        LayOut(view.gameObject);
     }
 
     // The action animations' prefabs (F14). The book spell's sequences: the cast on the caster
@@ -154,6 +158,8 @@ public static partial class Scenes
         result.RewardItems = new List<CBR_RewardItem> { Wire(reward) };
         result.QuitButton = Label(result.gameObject, "QuitButton", "QUIT").AddComponent<Button>();
         Wire(result);
+        UICamera();
+        LayOut(result.gameObject);
     }
 
     // The victory scene, loaded additively by the result screen: the camera and graphics, the
@@ -161,6 +167,7 @@ public static partial class Scenes
     static void Victory()
     {
         var rig = CameraRig();
+        rig.mainCamera.cullingMask = ~(1 << UILayer);
         Graphics(rig.mainCamera);
         AdditionalRenders(rig.gameObject);
         Wire(new GameObject("BGM").AddComponent<CB_BGMControl>());
@@ -250,14 +257,13 @@ public static partial class Scenes
 
         var rig = CameraRig();
         rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(-10, -10, 20, 20);
+        rig.mainCamera.cullingMask = ~(1 << UILayer);
         Graphics(rig.mainCamera);
         AdditionalRenders(rig.gameObject);
         var blur = new GameObject("PauseBlur");
         blur.AddComponent<Camera>().enabled = false;
         blur.AddComponent<C4CameraPauseBlurRenderer>();
-        var uiCamera = new GameObject("UICamera").AddComponent<CBUI_Camera>();
-        uiCamera.mainCamera = uiCamera.gameObject.AddComponent<Camera>();
-        uiCamera.mainCamera.orthographic = true;
+        UICamera();
 
         var field = new GameObject("Field").AddComponent<CBS_Manager>();
         field.m_fieldMarker = field.gameObject.AddComponent<CBS_FieldMarker>();
@@ -287,6 +293,8 @@ public static partial class Scenes
         var ui = new GameObject("BattleUI");
         var manager = Child(ui, "Manager").AddComponent<CBUI_Manager>();
         manager.m_SceneControlArea = manager.m_ViewControlArea = new Rect(-10000, -10000, 20000, 20000);
+        // The turn notice in a bar of its own, which the win slides away.
+        manager.reference.TurnNotice = Wire(Part<CBUI_TurnNotice>(Child(ui, "TopBar"), "TurnNotice"));
         var deck = manager.reference.DeckCount = Child(manager.gameObject, "DeckCount").AddComponent<CBUI_DeckCount>();
         foreach (string c in s_Classes)
         {
@@ -314,40 +322,60 @@ public static partial class Scenes
         manager.tutorial = new[] { pager };
         Wire(manager);
         manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;
+        // The unit panel (with its 3D view's camera) stays closed until a unit's info opens it.
+        manager.reference.FullUnitInfo.gameObject.SetActive(false);
         manager.reference.VictoryStamp.enabled = false;
         manager.reference.VictoryStamp.gameObject.SetActive(false);
-        manager.reference.Victory.gameObject.AddComponent<BoxCollider>();
+        // After the win a tap anywhere goes on.
+        manager.reference.Victory.gameObject.AddComponent<BoxCollider>().size = new Vector3(1920, 1080, 1);
+        manager.reference.Victory.transform.localPosition = new Vector3(0, 0, 10);
         manager.reference.Victory.gameObject.SetActive(false);
 
         var selection = Child(ui, "ActionSelection").AddComponent<CBUI_ActionSelection>();
         var bar = selection.m_cardBar = Child(ui, "CardBar").AddComponent<CBUI_CardBar>();
+        // The hand along the bottom of the screen (cards 180 apart from the set's place); a card
+        // taken above RegionY or past the sides is played.
         bar.CardCountPos = new Transform[10];
         for (int i = 0; i < bar.CardCountPos.Length; i++)
+        {
             bar.CardCountPos[i] = Child(bar.gameObject, "CardCount" + i).transform;
+            bar.CardCountPos[i].localPosition = new Vector3(-720, -420, 0);
+        }
         bar.CardSet = Child(bar.gameObject, "CardSet").transform;
         var card = Child(bar.CardSet.gameObject, "Card").AddComponent<CBUI_Card>();
         Serialize(card, "weaponViewPrefab", s_WeaponView);
-        card.gameObject.AddComponent<BoxCollider>();
+        card.gameObject.AddComponent<BoxCollider>().size = new Vector3(160, 220, 1);
         bar.m_cards.Add(Wire(card));
         Wire(bar);
+        bar.CardRegion.RegionY.localPosition = new Vector3(0, -280, 0);
+        bar.CardRegion.RegionX1.localPosition = new Vector3(-960, 0, 0);
+        bar.CardRegion.RegionX2.localPosition = new Vector3(960, 0, 0);
         selection.m_waitBtn = Child(ui, "WaitBtn").AddComponent<CBUI_WaitBtn>();
         selection.m_waitBtn.CostView = s_CostView;
         selection.bigThumbInfo = thumb;
         selection.reference.MoveConfirm = Child(ui, "MoveConfirm").AddComponent<CBUI_ActionSelection_MoveConfrim>();
         selection.reference.MoveConfirm.CostViewPrefab = s_CostView;
-        selection.reference.MoveConfirm.gameObject.AddComponent<BoxCollider>();
+        // The confirm panel takes a press anywhere on the screen, behind its button.
+        selection.reference.MoveConfirm.gameObject.AddComponent<BoxCollider>().size = new Vector3(1920, 1080, 1);
+        selection.reference.MoveConfirm.transform.localPosition = new Vector3(0, 0, 10);
         Wire(selection.m_waitBtn);
         Wire(selection.reference.MoveConfirm).gameObject.SetActive(false);
         Wire(selection);
 
         var move = Child(ui, "MoveBtn").AddComponent<CBUI_MoveBtn>();
         move.CostViewPrefab = s_CostView;
-        move.gameObject.AddComponent<BoxCollider>();
+        move.gameObject.AddComponent<BoxCollider>().size = new Vector3(160, 160, 1);
+        move.transform.localPosition = new Vector3(-860, -440, 0);
         var bin = Child(ui, "RubbishBin").AddComponent<CBUI_RubbishBin>();
         bin.CostViewPrefab = s_CostView;
-        bin.gameObject.AddComponent<BoxCollider>();
+        bin.gameObject.AddComponent<BoxCollider>().size = new Vector3(160, 160, 1);
+        bin.transform.localPosition = new Vector3(860, -440, 0);
+        // The turn queue along the top left, 140 apart.
         var queue = Child(ui, "UnitQueue").AddComponent<CBUI_UnitQueue>();
-        Serialize(queue, "UnitQueueElementTemplate", Prefab<CBUI_UnitQueueElement>("UnitQueueElement").gameObject);
+        queue.transform.localPosition = new Vector3(-880, 380, 0);
+        var element = Prefab<CBUI_UnitQueueElement>("UnitQueueElement").gameObject;
+        OnUILayer(element);
+        Serialize(queue, "UnitQueueElementTemplate", element);
         Wire(move);
         Wire(bin);
         Wire(queue);
@@ -364,6 +392,7 @@ public static partial class Scenes
         Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
         Child(ui, "Cache").AddComponent<CPerSceneCache>();
+        LayOut(ui);
         return manager;
     }
 

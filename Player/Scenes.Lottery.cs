@@ -33,11 +33,13 @@ public static partial class Scenes
 
     // What both reveal scenes hold besides the presentation: the camera (a CB_Camera that stays
     // put), the global manager, the per-scene cache, the graphics objects with the pause blur,
-    // and the result list's manager with its first cell (more are cloned from it).
+    // the UI camera, and the result list's manager with its first cell (more are cloned from it).
     static Camera LotteryScene(out CLotterySceneManager manager, out GameObject cell)
     {
         var camera = new GameObject("Main Camera").AddComponent<Camera>();
         camera.orthographic = true;
+        camera.transform.position = new Vector3(0, 0, -10);
+        camera.cullingMask = ~(1 << UILayer);
         var rig = camera.gameObject.AddComponent<CB_Camera>();
         rig.mainCamera = camera;
         rig.shouldUpdate = false;
@@ -47,10 +49,20 @@ public static partial class Scenes
         var blur = new GameObject("PauseBlur");
         blur.AddComponent<Camera>().enabled = false;
         blur.AddComponent<C4CameraPauseBlurRenderer>();
+        UICamera();
 
         manager = new GameObject("LotteryScene").AddComponent<CLotterySceneManager>();
         cell = Child(manager.gameObject, "Item");
         return camera;
+    }
+
+    // The reveal's click receiver takes a press anywhere on the screen, behind the rest; the early
+    // exit sits at the top.
+    static void Receiver(CUI_Button receiver, CUI_Button earlyExit)
+    {
+        receiver.GetComponent<BoxCollider>().size = new Vector3(20, 12, 1);
+        receiver.transform.localPosition = new Vector3(0, 0, 1);
+        earlyExit.transform.localPosition = new Vector3(0, 4, 0);
     }
 
     static void LotteryCharacterPage()
@@ -66,6 +78,7 @@ public static partial class Scenes
         item.UnitThumbViewPrefab = s_Thumb;
         item.UnitThumbViewTrs = cell.transform;
         character.UnitsItems.Add(item);
+        OnUILayer(manager.gameObject);
 
         var show = new GameObject("CharacterLottery").AddComponent<C4CharacterLotteryMasterController>();
         show.mainCamera = camera;
@@ -74,6 +87,7 @@ public static partial class Scenes
             "CVStartPos", "CVEndPos", "typeMachineSlider", "typeMachineSliderLeftPos", "typeMachineSliderRightPos", "typeMachineSliderOriginalPos",
             "CVToClickStartPos", "CVToClickStopPos", "charSpriteRenderer", "Rarity3Star", "Rarity4Star", "Rarity5Star", "charSpritePopOutAnimator",
             "charRarityPopOutAnimator", "newUnitNotice", "ClickNoticeGO", "clickCVNoticeGO", "machineStopParticle", "audioSourcePlayer");
+        Receiver(show.fullScreenClickReceiver, show.earlyExitButton);
         foreach (var go in new[] { show.onShowCharParticle_3Star, show.onShowCharParticle_4Star, show.onShowCharParticle_5Star, show.Rarity3Star.gameObject,
             show.Rarity4Star.gameObject, show.Rarity5Star.gameObject, show.ClickNoticeGO, show.clickCVNoticeGO })
             go.SetActive(false);
@@ -101,11 +115,13 @@ public static partial class Scenes
         item.WeaponViewPrefab = s_Card;
         item.WeaponViewTrs = cell.transform;
         weapon.UnitsItems.Add(item);
+        OnUILayer(manager.gameObject);
 
         var show = new GameObject("WeaponLottery").AddComponent<C4WeaponLotteryMasterController>();
         Fill(show, "fullScreenClickReceiver", "earlyExitButton", "ShockWaveCaller", "RadialBlurCaller", "BrightnessVignetteCaller", "CameraShackCaller",
             "darken2DLayer", "carSpawnPos", "carStopPos", "carExitPos", "hammerGameObject", "hammerOnHitParticle", "weaponSpawnPos",
             "onShowWeaponParticle_5Star", "onShowWeaponParticle_4Star", "onShowWeaponParticle_3Star");
+        Receiver(show.fullScreenClickReceiver, show.earlyExitButton);
         foreach (var go in new[] { show.onShowWeaponParticle_3Star, show.onShowWeaponParticle_4Star, show.onShowWeaponParticle_5Star })
             go.SetActive(false);
         show.carSpawnPos.position = new Vector3(10, 0, 0);

@@ -11,6 +11,7 @@ public static partial class Scenes
 
     public static void Register()
     {
+        s_Cells = 0;
         s_MessageBox = MessageBoxPrefab();
         EngineHost.RegisterScene("Title", Title);
         EngineHost.RegisterScene("InterScene", () => { });
@@ -25,6 +26,7 @@ public static partial class Scenes
         LotteryAssets();
         EngineHost.RegisterScene("LotteryCharacterPage", LotteryCharacterPage);
         EngineHost.RegisterScene("LotteryWeaponPage", LotteryWeaponPage);
+        s_PrefabCells = s_Cells;
     }
 
     // The first scene: the global manager with its managers, and the title.
@@ -43,6 +45,7 @@ public static partial class Scenes
     // the first to wake stays (DontDestroyOnLoad) and later copies destroy themselves.
     static CGlobalManager GlobalManager(CGlobalManager.Page page)
     {
+        s_Cells = s_PrefabCells;
         var global = new GameObject("GlobalManager");
         var manager = global.AddComponent<CGlobalManager>();
         manager.SaveManager = Child(global, "SaveManager").AddComponent<CSaveManager>();
@@ -97,7 +100,53 @@ public static partial class Scenes
         Serialize(box, "Ok", Label(prefab, "Ok", "OK").AddComponent<Button>());
         Serialize(box, "Yes", Label(prefab, "Yes", "YES").AddComponent<Button>());
         Serialize(box, "No", Label(prefab, "No", "NO").AddComponent<Button>());
+        LayOut(prefab);
         return prefab;
+    }
+
+    // The UI layer the UI cameras draw (and find the pointer's colliders on); the 3D cameras leave it.
+    const int UILayer = 5;
+
+    // The UI camera (CBUI_Camera): orthographic, a unit a pixel of the 1080-line screen, over the
+    // 3D camera, drawing the UI layer only; the UI sits around the origin in front of it.
+    static CBUI_Camera UICamera()
+    {
+        var ui = new GameObject("UICamera").AddComponent<CBUI_Camera>();
+        ui.mainCamera = ui.gameObject.AddComponent<Camera>();
+        ui.mainCamera.orthographic = true;
+        ui.mainCamera.orthographicSize = 540;
+        ui.mainCamera.depth = 1;
+        ui.mainCamera.clearFlags = CameraClearFlags.Depth;
+        ui.mainCamera.cullingMask = 1 << UILayer;
+        ui.transform.position = new Vector3(0, 0, -500);
+        return ui;
+    }
+
+    // Puts root and everything under it on the UI layer, and gives each part a pointer presses (a
+    // collider, a UI control) that no builder placed its own spot on the UI camera's screen, so
+    // that the pointer over it meets it alone: cells 20 pixels apart in the top left corner, above
+    // the 3D view's field and left of the list items the code places further right.
+    static void LayOut(GameObject root)
+    {
+        root.layer = UILayer;
+        if (root.transform.localPosition == Vector3.zero && (root.GetComponent<Collider>() != null || root.GetComponent<Selectable>() != null))
+        {
+            int cell = s_Cells++ % 160;
+            root.transform.position = new Vector3(-950 + 20 * (cell % 40), 520 - 20 * (cell / 40), 0);
+        }
+        foreach (Transform child in root.transform)
+            LayOut(child.gameObject);
+    }
+
+    // The next cell; the scenes' parts take theirs after the prefabs' ones.
+    static int s_Cells, s_PrefabCells;
+
+    // A prefab the UI instantiates: on the UI layer, its parts where they are.
+    static void OnUILayer(GameObject prefab)
+    {
+        prefab.layer = UILayer;
+        foreach (Transform child in prefab.transform)
+            OnUILayer(child.gameObject);
     }
 
     // A child object (parented before it gets components, as a prefab's children must be).

@@ -133,7 +133,7 @@ namespace UnityEngine
         // ---- matrices (column-major float[16], index = row + 4 * column, as Matrix4x4) ----
 
         // The viewport in pixels: rect scaled to the target texture, else to the screen.
-        private Rect PixelRect()
+        internal Rect PixelRect()
         {
             float w = m_TargetTexture != null ? m_TargetTexture.width : Screen.width;
             float h = m_TargetTexture != null ? m_TargetTexture.height : Screen.height;

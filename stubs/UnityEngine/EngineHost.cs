@@ -27,6 +27,7 @@ namespace UnityEngine
             Resources.Reset();
             Time.Reset();
             Input.Reset();
+            MouseEvents.Reset();
             PlayerPrefs.Reset();
             Exceptions.Clear();
             Application.persistentDataPath = persistentDataPath;
@@ -74,7 +75,7 @@ namespace UnityEngine
             return roots;
         }
 
-        // Runs input (an OnMouse* message, a UI click) in the next frame, before Update, where
+        // Runs input (a UI click) in the next frame, before Update, after the mouse messages, where
         // Unity sends them: the frame whose Input state the host has just set.
         public static void OnNextFrameInput(Action input)
         {

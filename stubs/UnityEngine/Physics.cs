@@ -1,4 +1,4 @@
-// Stands in for Unity physics as src uses it (colliders, Rigidbody, Collision, Physics.OverlapSphere): colliders keep their shapes; no simulation runs.
+// Stands in for Unity physics as src uses it (colliders, Rigidbody, Collision, Physics.OverlapSphere): colliders keep their shapes, and rays find them for the mouse messages; no simulation runs.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,6 +13,19 @@ namespace UnityEngine
 
         // Whether a world-space sphere touches this collider's shape.
         internal virtual bool Overlaps(Vector3 point, float radius) { return false; }
+
+        // Where a ray enters this collider's shape (none for a ray that starts inside it).
+        internal virtual bool Raycast(Ray ray, out float distance) { distance = 0f; return false; }
+
+        // Where a ray enters a world-space sphere.
+        internal static bool RaySphere(Ray ray, Vector3 centre, float radius, out float distance)
+        {
+            Vector3 d = ray.origin - centre;
+            float b = Vector3.Dot(d, ray.direction), c = Vector3.Dot(d, d) - radius * radius;
+            float disc = b * b - c;
+            distance = -b - Mathf.Sqrt(Mathf.Max(0f, disc));
+            return disc >= 0f && distance >= 0f;
+        }
 
         internal Matrix4x4 LocalToWorld()
         {
@@ -47,6 +60,30 @@ namespace UnityEngine
             }
             return (d - closest).magnitude <= radius;
         }
+
+        // The slabs of the box in its own space; t is the same along the world ray.
+        internal override bool Raycast(Ray ray, out float distance)
+        {
+            distance = 0f;
+            Matrix4x4 toLocal = LocalToWorld().inverse;
+            Vector3 lo = toLocal.MultiplyPoint(ray.origin) - m_Center, ld = toLocal.MultiplyVector(ray.direction);
+            float[] o = { lo.x, lo.y, lo.z }, dir = { ld.x, ld.y, ld.z }, size = { m_Size.x, m_Size.y, m_Size.z };
+            float near = float.MinValue, far = float.MaxValue;
+            for (int i = 0; i < 3; i++)
+            {
+                float half = Mathf.Abs(size[i]) * 0.5f;
+                if (Mathf.Abs(dir[i]) < 1e-9f)
+                {
+                    if (Mathf.Abs(o[i]) > half) return false;
+                    continue;
+                }
+                float t1 = (-half - o[i]) / dir[i], t2 = (half - o[i]) / dir[i];
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            distance = near;
+            return near <= far && near >= 0f;
+        }
     }
 
     public class SphereCollider : Collider
@@ -62,6 +99,12 @@ namespace UnityEngine
             Vector3 s = transform.lossyScale;
             float scaled = m_Radius * Largest(Largest(s.x, s.y), s.z);
             return Vector3.Distance(point, LocalToWorld().MultiplyPoint(m_Center)) <= scaled + radius;
+        }
+
+        internal override bool Raycast(Ray ray, out float distance)
+        {
+            Vector3 s = transform.lossyScale;
+            return RaySphere(ray, LocalToWorld().MultiplyPoint(m_Center), m_Radius * Largest(Largest(s.x, s.y), s.z), out distance);
         }
     }
 
@@ -84,6 +127,21 @@ namespace UnityEngine
             Vector3 up = m.MultiplyVector(new Vector3(0, 1, 0)).normalized;
             float along = Mathf.Clamp(Vector3.Dot(point - c, up), -halfLine, halfLine);
             return Vector3.Distance(point, c + up * along) <= scaledRadius + radius;
+        }
+
+        // Enters the sphere around the point of the axis nearest the ray.
+        internal override bool Raycast(Ray ray, out float distance)
+        {
+            Vector3 s = transform.lossyScale;
+            float scaledRadius = m_Radius * Largest(s.x, s.z);
+            float halfLine = Mathf.Max(0f, m_Height * 0.5f * Mathf.Abs(s.y) - scaledRadius);
+            Vector3 c = transform.position;
+            Vector3 up = LocalToWorld().MultiplyVector(new Vector3(0, 1, 0)).normalized;
+            Vector3 w = ray.origin - c;
+            float b = Vector3.Dot(ray.direction, up), denom = 1f - b * b;
+            float along = denom > 1e-9f ? (b * Vector3.Dot(ray.direction, w) - Vector3.Dot(up, w)) / -denom : 0f;
+            along = Mathf.Clamp(along, -halfLine, halfLine);
+            return RaySphere(ray, c + up * along, scaledRadius, out distance);
         }
     }
 

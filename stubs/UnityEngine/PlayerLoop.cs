@@ -496,6 +496,7 @@ namespace UnityEngine
                 RunCoroutines(co => co.m_Wait is WaitForFixedUpdate && co.m_WaitPhase < s_Phase);
             }
 
+            MouseEvents.Send();
             var events = s_InputEvents.ToArray();
             s_InputEvents.Clear();
             foreach (var input in events)

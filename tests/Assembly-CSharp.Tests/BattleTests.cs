@@ -71,10 +71,9 @@ public partial class BattleTests
     {
         Aim(unit.m_position, 0);
         EngineHost.MouseButton(0, true);
-        EngineHost.SendMessage(unit.unitView.gameObject, "OnMouseDown");
+        Game.Frames(1);
         Aim(to, 30);
         EngineHost.MouseButton(0, false);
-        EngineHost.SendMessage(unit.unitView.gameObject, "OnMouseUp");
         Game.Frames(2);
     }
 
@@ -202,13 +201,7 @@ public partial class BattleTests
 
         var card = Card("_Card_sw001v1");
         int id = card.actionContainer.m_id;
-        EngineHost.MouseButton(0, true);
-        EngineHost.SendMessage(card.gameObject, "OnMouseDown");
-        Game.Frames(1);
-        EngineHost.SendMessage(CBUI_RubbishBin.Instance.gameObject, "OnMouseEnter");
-        EngineHost.MouseButton(0, false);
-        Game.Frames(1);
-        EngineHost.SendMessage(CBUI_RubbishBin.Instance.gameObject, "OnMouseOver");
+        Game.Drag(card.gameObject, CBUI_RubbishBin.Instance.gameObject);
         Game.Frames(30);
         // Two classes in the team: a discard costs 3; the hand keeps 4 cards, the card replaced.
         Assert.Equal(9, Manager.m_currentTurnData.m_currentSP);

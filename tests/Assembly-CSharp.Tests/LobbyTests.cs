@@ -41,23 +41,17 @@ public class LobbyTests
         Assert.True(Game.Click(path), path);
     }
 
-    // A click on one of a list's clones.
+    // A click on one of a list's clones, once the list has slid into place.
     static void Click(Component item)
     {
+        Game.Frames(50);
         Game.Click(item.gameObject);
     }
 
     // A card dragged onto a deck slot: pressed, the pointer over the slot, released.
     static void Drag(Component card, Component slot)
     {
-        EngineHost.MouseButton(0, true);
-        EngineHost.SendMessage(card.gameObject, "OnMouseDown");
-        Game.Frames(1);
-        EngineHost.SendMessage(slot.gameObject, "OnMouseEnter");
-        EngineHost.MouseButton(0, false);
-        Game.Frames(1);
-        EngineHost.SendMessage(card.gameObject, "OnMouseUp");
-        Game.Frames(1);
+        Game.Drag(card.gameObject, slot.gameObject);
     }
 
     static void DismissBox()
@@ -296,8 +290,8 @@ public class LobbyTests
         Assert.Contains("\"" + units[1].InvId + "\"", File.ReadAllText(Save("s3f0001")));
         Assert.Equal("5", team.Units[2].lvText.m_text);
 
-        // The team renamed: the name field ends its edit.
-        Find<CL_TeamFormationPage>(Formation.TrimEnd('/')).TeamNameInput.onEndEdit.Invoke("Vanguard");
+        // The team renamed: the name typed into the field, its edit ended.
+        Assert.True(Game.Set(Formation + "TeamNameInput", "Vanguard"));
         Assert.Equal("Vanguard", Player.TeamFormation.GetTeam(0).TeamName);
         Assert.Contains("\"Vanguard\"", File.ReadAllText(Save("s3f0001")));
         Assert.Empty(EngineHost.Exceptions);

@@ -72,6 +72,8 @@ public class LotteryTests
         Assert.Contains("LotteryScene/Item/UnitThumb(Clone)/RarityBase4", screen);
         Assert.Contains("LotteryScene/Item(Clone)/UnitThumb(Clone)/RarityBase5", screen);
 
+        // The exit button grows in over half a second.
+        Game.Frames(30);
         Game.Click("LotteryScene/ExitButton");
         Until(() => SceneManager.GetActiveScene().name == "Lobby");
         Assert.Empty(EngineHost.Exceptions);
@@ -228,6 +230,7 @@ public class LotteryTests
         Assert.Contains("LotteryScene/Item/WeaponView(Clone)", screen);
         Assert.Contains("LotteryScene/Item(Clone)/WeaponView(Clone)", screen);
 
+        Game.Frames(30);
         Game.Click("LotteryScene/ExitButton");
         Until(() => SceneManager.GetActiveScene().name == "Lobby");
         Assert.Empty(EngineHost.Exceptions);
@@ -370,6 +373,7 @@ public class LotteryTests
         Game.Frames(40);
         Tap(Character);
         Until(() => Shows("LotteryScene/ExitButton"));
+        Game.Frames(30);
         Game.Click("LotteryScene/ExitButton");
         Until(() => SceneManager.GetActiveScene().name == "Lobby");
         Game.Frames(60);
