@@ -111,9 +111,9 @@ public static class Game
         Frames(1);
     }
 
-    // A drag from one active object to another (paths as Click takes them): button 0 down over
-    // the first, the pointer travelling to the second over half a second, button up there. False
-    // when either is missing.
+    // A drag from one active object to another (paths as Click takes them): the pointer over the
+    // first for a frame, button 0 down there, the pointer travelling to the second over half a
+    // second, button up there. False when either is missing.
     public static bool Drag(string from, string to)
     {
         GameObject a = Find(from), b = Find(to);
@@ -128,6 +128,7 @@ public static class Game
         const int steps = 30;
         Vector3 start = ScreenPoint(from);
         EngineHost.MousePosition = start;
+        Frames(1);
         EngineHost.MouseButton(0, true);
         Frames(1);
         for (int i = 1; i <= steps; i++)

@@ -53,9 +53,15 @@ public static partial class Scenes
         var hud = EngineHost.NewPrefab("_fi_FieldUnitRoot").AddComponent<CBFI_HUD>();
         hud.ClickCollider = hud.gameObject.AddComponent<CapsuleCollider>();
         Wire(hud);
-        // The unit-info buttons over the unit, clear of its collider.
-        ((Component)Serialized(hud, "ShowUnitInfoBtn")).transform.localPosition = new Vector3(0, 2, 0);
-        ((Component)Serialized(hud, "HideUnitInfoBtn")).transform.localPosition = new Vector3(0, 3, 0);
+        // The unit-info popup a tap on the unit shows, with its buttons, beside the unit on the UI
+        // camera's screen (where the HUD's overlay follows it).
+        var popup = ((GameObject)Serialized(hud, "ShowUnitInfo")).transform;
+        popup.SetParent(hud.OverlayHud, false);
+        popup.localPosition = new Vector3(60, 60, 0);
+        ((Component)Serialized(hud, "ShowUnitInfoBtn")).transform.SetParent(popup, false);
+        ((Component)Serialized(hud, "HideUnitInfoBtn")).transform.SetParent(popup, false);
+        ((Component)Serialized(hud, "HideUnitInfoBtn")).transform.localPosition = new Vector3(40, 0, 0);
+        OnUILayer(hud.OverlayHud.gameObject);
         hud.hudBase.gameObject.AddComponent<CGeo2D_Cricle>();
         hud.hudBaseF.gameObject.AddComponent<CGeo2D_Cricle>();
         EngineHost.RegisterAsset("_fi_FieldUnitRoot", hud.gameObject);
@@ -333,23 +339,21 @@ public static partial class Scenes
 
         var selection = Child(ui, "ActionSelection").AddComponent<CBUI_ActionSelection>();
         var bar = selection.m_cardBar = Child(ui, "CardBar").AddComponent<CBUI_CardBar>();
-        // The hand along the bottom of the screen (cards 180 apart from the set's place); a card
-        // taken above RegionY or past the sides is played.
+        // The hand along the bottom of the screen, centred 720 right of the bar (cards 180 apart);
+        // a card taken above RegionY or past the sides is played.
+        bar.transform.localPosition = new Vector3(-720, -420, 0);
         bar.CardCountPos = new Transform[10];
         for (int i = 0; i < bar.CardCountPos.Length; i++)
-        {
             bar.CardCountPos[i] = Child(bar.gameObject, "CardCount" + i).transform;
-            bar.CardCountPos[i].localPosition = new Vector3(-720, -420, 0);
-        }
         bar.CardSet = Child(bar.gameObject, "CardSet").transform;
         var card = Child(bar.CardSet.gameObject, "Card").AddComponent<CBUI_Card>();
         Serialize(card, "weaponViewPrefab", s_WeaponView);
         card.gameObject.AddComponent<BoxCollider>().size = new Vector3(160, 220, 1);
         bar.m_cards.Add(Wire(card));
         Wire(bar);
-        bar.CardRegion.RegionY.localPosition = new Vector3(0, -280, 0);
-        bar.CardRegion.RegionX1.localPosition = new Vector3(-960, 0, 0);
-        bar.CardRegion.RegionX2.localPosition = new Vector3(960, 0, 0);
+        bar.CardRegion.RegionY.localPosition = new Vector3(0, 140, 0);
+        bar.CardRegion.RegionX1.localPosition = new Vector3(-240, 0, 0);
+        bar.CardRegion.RegionX2.localPosition = new Vector3(1680, 0, 0);
         selection.m_waitBtn = Child(ui, "WaitBtn").AddComponent<CBUI_WaitBtn>();
         selection.m_waitBtn.CostView = s_CostView;
         selection.bigThumbInfo = thumb;
