@@ -35,13 +35,14 @@ public class C4FrameBufferWrapperRTManager : CSingleton<C4FrameBufferWrapperRTMa
     }
 
     void LateUpdate() {
-        // A texture is taken only when wrapping is on and none is held; the else branch also drops
-        // the reference whenever one is still held.
+        // A texture is taken only when wrapping is on and none is held; the else branch releases
+        // one still held (OnPostRender didn't run: the camera was off) and drops it.
         if(ShouldWrapFrameBuffer && !_wrapperRT) {
             _wrapperRT = RenderTexture.GetTemporary(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Default, WrapperRtMSAA);
             _wrapperRT.name = "FrameBufferWrapperRT";
         }else {
             //we must release it before script execution, because if execute after, then it can't be bit in last frame 
+            RenderTexture.ReleaseTemporary(_wrapperRT);
             _wrapperRT = null;
         }
     }

@@ -164,15 +164,19 @@ public class C4_GraphicsSettingForPlayer : CSingleton<C4_GraphicsSettingForPlaye
 
     /// <summary>
     /// The original screen size must be captured before the first load, because applying settings
-    /// calls Screen.SetResolution and Screen.width/height then return the scaled size. The cache
-    /// asset must also exist before loading writes into it.
+    /// calls Screen.SetResolution and Screen.width/height then return the scaled size. It is
+    /// captured once a session: every scene holds its own copy of this script, and a later copy
+    /// would see the size the first one set. The cache asset must also exist before loading
+    /// writes into it.
     /// </summary>
     void Awake() {
         UpdateRecommandedDefaultPreset();
 
-        originalScreenWidth = Screen.width;
-        originalScreenHeight = Screen.height;
-        originalScreenAspect = (float)originalScreenWidth / (float)originalScreenHeight;
+        if (originalScreenHeight == 0) {
+            originalScreenWidth = Screen.width;
+            originalScreenHeight = Screen.height;
+            originalScreenAspect = (float)originalScreenWidth / (float)originalScreenHeight;
+        }
         Debug.Log("Original Resolution = " + originalScreenWidth + "x" + originalScreenHeight);
 
         if (!_currentFullAbstractCustomSettingCache) {
@@ -536,10 +540,10 @@ public class C4_GraphicsSettingForPlayer : CSingleton<C4_GraphicsSettingForPlaye
     }
 
     /// <summary>
-    /// These are captured once in Awake. All resolution changes scale from them, so repeated
-    /// changes do not shrink the screen further each time.
+    /// These are captured once a session, in the first Awake. All resolution changes scale from
+    /// them, so repeated changes do not shrink the screen further each time.
     /// </summary>
-    int originalScreenWidth;
-    int originalScreenHeight;
-    float originalScreenAspect;
+    static int originalScreenWidth;
+    static int originalScreenHeight;
+    static float originalScreenAspect;
 }
