@@ -57,6 +57,14 @@ namespace UnityEngine
             return go;
         }
 
+        // A call set on an event in the inspector (a scene's or prefab's button, toggle, slider...):
+        // target's public method by name, given the arguments here, or else the event's own when it
+        // takes them, or none. Instantiate copies it, pointed at the copy of target.
+        public static void PersistentCall(Events.UnityEventBase e, Object target, string method, params object[] arguments)
+        {
+            e.m_PersistentCalls.Add(new Events.PersistentCall { m_Target = target, m_MethodName = method, m_Arguments = arguments.Length > 0 ? arguments : null });
+        }
+
         public static TextAsset NewTextAsset(string name, byte[] bytes)
         {
             return new TextAsset(name, bytes);
