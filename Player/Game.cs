@@ -72,6 +72,14 @@ public static class Game
         Frames(1);
     }
 
+    // A click at a screen point (pixels from the bottom left), as on a button the game draws
+    // itself (OnGUI): the mouse there, button 0 down and up over two frames.
+    public static void ClickAt(float x, float y)
+    {
+        EngineHost.MousePosition = new Vector3(x, y, 0);
+        Click();
+    }
+
     // A click on the active object at path ("Root/Child/...", as Screen prints it): the mouse over it, button 0 down
     // and up over two frames, OnMouseDown/Up/UpAsButton when it has a collider, and the UI Button
     // or Toggle on it or above it. False when there is no such object.

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    const string Help = "commands: click [<hierarchy path>], key <KeyCode>, frames <N>, screen, quit";
+    const string Help = "commands: click [<hierarchy path> | <x> <y>], key <KeyCode>, frames <N>, screen, quit";
 
     public static int Main(string[] args)
     {
@@ -28,11 +28,15 @@ public static class Program
             string arg = words.Length > 1 ? words[1].Trim() : null;
             KeyCode key;
             int n;
+            float x, y;
+            string[] point = (arg ?? "").Split(' ');
             switch (words[0])
             {
                 case "click":
                     if (arg == null)
                         Game.Click();
+                    else if (point.Length == 2 && float.TryParse(point[0], out x) && float.TryParse(point[1], out y))
+                        Game.ClickAt(x, y);
                     else if (!Game.Click(arg))
                         Console.WriteLine("no active object " + arg);
                     break;

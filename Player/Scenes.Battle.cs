@@ -364,6 +364,7 @@ public static partial class Scenes
         Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
         Child(ui, "Cache").AddComponent<CPerSceneCache>();
+        PauseMenu(ui);
         return manager;
     }
 

@@ -15,6 +15,7 @@ public static partial class Scenes
         EngineHost.RegisterScene("Title", Title);
         EngineHost.RegisterScene("InterScene", () => { });
         BattlePrefabs();
+        SettingsPrefabs();
         EngineHost.RegisterScene("Battle_c00", Battle);
         EngineHost.RegisterScene("Tutorial_c00", Tutorial);
         EngineHost.RegisterScene("BattleResult", BattleResult);

@@ -54,6 +54,12 @@ public class GraphicsTests
         Game.Frames(40);
     }
 
+    // The battle's opening camera move ends.
+    static void SettleBattle()
+    {
+        Game.Frames(200);
+    }
+
     // The player's own choice, as the graphics page's custom preset sends it.
     static void Custom(MSAA msaa, int misc = 3)
     {
@@ -62,13 +68,6 @@ public class GraphicsTests
         preset.miscQualityPreset = (C4_GraphicsSettingForPlayer.MiscQualityPreset)misc;
         preset.MSAA = msaa;
         Setting.SetAndSaveToTargetQualityPresetByUI(Preset.Custom, preset);
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
     }
 
     // What the main camera renders into once the post-process stack has set it up (OnPreCull),
@@ -108,66 +107,59 @@ public class GraphicsTests
 
     // ---- G1 ----
 
-    // The graphics page as its prefab holds it (one toggle per master preset, named as the
-    // presets), spawned by C4SpawnPrefab_GraphicsSettingForPlayer.
-    static void SettingPage(Camera camera)
+    // The first stage's battle as the editor plays it (on a fresh install unless told otherwise;
+    // before a fresh install, setup may set the device).
+    static void Battle(Action setup = null, bool fresh = true)
     {
-        var prefab = EngineHost.NewPrefab("GraphicsSettingUI");
-        var ui = prefab.AddComponent<C4GraphicsSettingUIForPlayer>();
-        var toggles = Enum.GetNames(typeof(Preset)).Select(n => Child(prefab, n).AddComponent<Toggle>()).ToArray();
-        ui.fastestPresetToggle = toggles[0];
-        ui.veryFastPresetToggle = toggles[1];
-        ui.fastPresetToggle = toggles[2];
-        ui.standardPresetToggle = toggles[3];
-        ui.highPresetToggle = toggles[4];
-        ui.veryHighPresetToggle = toggles[5];
-        ui.highestPresetToggle = toggles[6];
-        ui.realHighestPresetToggle = toggles[7];
-        ui.customPresetToggle = toggles[8];
-        ui.lockFPSToggle = Child(prefab, "LockFPS").AddComponent<Toggle>();
-        ui.resolutionPresetSlider = Child(prefab, "Resolution").AddComponent<Slider>();
-        ui.MSAAPresetSlider = Child(prefab, "MSAA").AddComponent<Slider>();
-        ui.miscQualityPresetSlider = Child(prefab, "Misc").AddComponent<Slider>();
-        ui.recommendTex = Child(prefab, "Recommended").AddComponent<Text>();
-        ui.customPresetAreablackBlock = Child(prefab, "CustomBlock").AddComponent<Image>();
-        ui.resetToDefaultButton = Child(prefab, "Reset").AddComponent<Button>();
-        new GameObject("SettingPage").AddComponent<C4SpawnPrefab_GraphicsSettingForPlayer>().targetPrefabToSpawn = prefab;
+        if (fresh && Directory.Exists(TestGame.DataFolder))
+            Directory.Delete(TestGame.DataFolder, true);
+        Game.Setup(TestGame.DataFolder);
+        if (setup != null)
+            setup();
+        SceneManager.LoadScene("Battle_c00");
+        Game.Frames(1);
+        Setting = C4_GraphicsSettingForPlayer.Instance;
     }
 
-    const string Page = "SettingPage/GraphicsSettingUI(Clone)/";
-
-    // The spawned page's toggle events, as the prefab's persistent calls give them (Instantiate
-    // copies no runtime listener): each preset toggle calls OnMasterPresetToggleTurnOn(index).
-    static void WireSettingPage()
+    // The battle's pause menu opened and its Graphics button pressed: the graphics debugger shows
+    // its first page, the player's settings page (spawned, started in the next frame).
+    static void OpenGraphics()
     {
-        var ui = UnityEngine.Object.FindObjectOfType<C4GraphicsSettingUIForPlayer>();
-        var names = Enum.GetNames(typeof(Preset));
-        for (int i = 0; i < names.Length; i++)
-        {
-            int index = i;
-            ui.transform.Find(names[i]).GetComponent<Toggle>().onValueChanged.AddListener(on => ui.OnMasterPresetToggleTurnOn(index));
-        }
+        Assert.True(Game.Click("BattleUI/PauseMenu/PauseBtn"));
+        Assert.True(Game.Click("BattleUI/PauseMenu/Wrap/Graphics"));
+        Game.Frames(1);
+    }
+
+    const string Page = "GraphicsSettingDebugger/Pages/SettingPage/GraphicsSettingUI(Clone)/";
+
+    static T OnPage<T>(string path) where T : Component
+    {
+        return GameObject.Find("/" + Page + path).GetComponent<T>();
     }
 
     static bool IsOn(string toggle)
     {
-        return GameObject.Find("/" + Page + toggle).GetComponent<Toggle>().isOn;
+        return OnPage<Toggle>(toggle).isOn;
     }
 
-    // G1
+    // G1: the recommended preset on a fresh install; VeryHigh picked on the battle's page in a
+    // later scene of the session (the screen then at Standard's 874 lines) gets its full size;
+    // the choice comes back in the next session.
     [Fact]
     public void FreshInstallAppliesTheRecommendedPresetAndThePlayersChoiceIsSavedAndReloaded()
     {
-        Play(SettingPage);
-        WireSettingPage();
-        Settle();
+        Battle();
+        SettleBattle();
         Assert.Equal(3, PlayerPrefs.GetInt("Graphics_MasterPreset"));
         Assert.Equal(new[] { 1553, 874 }, new[] { Screen.width, Screen.height });
         Assert.Equal(30, Application.targetFrameRate);
         Assert.Equal(0, QualitySettings.vSyncCount);
-        Assert.True(IsOn("Standard"));
-        Assert.False(GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().interactable);
 
+        SceneManager.LoadScene("Battle_c00");
+        Game.Frames(1);
+        OpenGraphics();
+        Assert.True(IsOn("Standard"));
+        Assert.False(OnPage<Slider>("MSAA").interactable);
         Assert.True(Game.Click(Page + "VeryHigh"));
         Assert.Equal(5, PlayerPrefs.GetInt("Graphics_MasterPreset"));
         Assert.Equal(new[] { 1736, 977 }, new[] { Screen.width, Screen.height });
@@ -175,11 +167,12 @@ public class GraphicsTests
         Assert.Equal(8, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
         Assert.True(Planar.allowRenderPlanarReflection);
 
-        Play(SettingPage, fresh: false); // the next session
+        Battle(fresh: false); // the next session
         Assert.Equal(Preset.VeryHigh, Setting.GetCurrent_MasterQualityPreset());
         Assert.Equal(new[] { 1736, 977 }, new[] { Screen.width, Screen.height });
         Assert.Equal(0.942857f, Framework.mainRTScale, 5);
         Assert.True(Planar.allowRenderPlanarReflection);
+        OpenGraphics();
         Assert.True(IsOn("VeryHigh"));
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -200,13 +193,10 @@ public class GraphicsTests
         };
         foreach (var d in devices)
         {
-            Play(camera =>
-            {
-                EngineHost.Device(d.type, "GPU", d.shader, d.mem, d.gfx);
-                SettingPage(camera);
-            });
+            Battle(() => EngineHost.Device(d.type, "GPU", d.shader, d.mem, d.gfx));
+            OpenGraphics();
             Assert.Equal(d.expected, (Preset)PlayerPrefs.GetInt("Graphics_MasterPreset"));
-            Assert.Equal(((int)d.expected - 3) * 85, GameObject.Find("/" + Page + "Recommended").transform.localPosition.x, 3);
+            Assert.Equal(((int)d.expected - 3) * 85, OnPage<Text>("Recommended").transform.localPosition.x, 3);
         }
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -216,85 +206,73 @@ public class GraphicsTests
     [Fact]
     public void CustomPresetCoercesMsaaAndComesBackInTheNextScene()
     {
-        Play(SettingPage);
-        WireSettingPage();
-        Settle();
+        Battle();
+        SettleBattle();
+        OpenGraphics();
         Assert.True(Game.Click(Page + "Custom"));
-        Assert.True(GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().interactable);
-        GameObject.Find("/" + Page + "MSAA").GetComponent<Slider>().value = 3;
+        Assert.True(OnPage<Slider>("MSAA").interactable);
+        OnPage<Slider>("MSAA").value = 3;
         Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
         Assert.Equal(4, PlayerPrefs.GetInt("Graphics_MSAA"));
         Assert.Equal(30, Application.targetFrameRate);
         Assert.True(Game.Click(Page + "LockFPS"));
         Assert.Equal(60, Application.targetFrameRate);
-        GameObject.Find("/" + Page + "Misc").GetComponent<Slider>().value = 6;
+        OnPage<Slider>("Misc").value = 6;
 
-        Reload();
-        Settle();
+        SceneManager.LoadScene("Battle_c00");
+        Game.Frames(1);
+        Setting = C4_GraphicsSettingForPlayer.Instance;
+        SettleBattle();
         Assert.Equal(Preset.Custom, Setting.GetCurrent_MasterQualityPreset());
         Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
         Assert.Equal(60, Application.targetFrameRate);
         Assert.Equal(8, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
 
-        Play(camera => EngineHost.Device(GraphicsDeviceType.Vulkan, "Mali-G72", 45, 4096, 1024));
-        Custom(MSAA.X2);
+        Battle(() => EngineHost.Device(GraphicsDeviceType.Vulkan, "Mali-G72", 45, 4096, 1024));
+        OpenGraphics();
+        Assert.True(Game.Click(Page + "Custom"));
+        OnPage<Slider>("MSAA").value = 1;
         Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
-        Custom(MSAA.Off);
+        OnPage<Slider>("MSAA").value = 0;
         Assert.Equal(MSAA.Off, C4_MSAA_Manager.Instance.MSAAQualitySetting);
         Assert.Empty(EngineHost.Exceptions);
     }
 
     // ---- G2 ----
 
-    // The developer panels as a debug canvas holds them (closed): the quality panel's dropdowns
-    // and slider call its handlers, as their inspector events do.
-    static void DeveloperPanels(Camera camera)
+    const string Panels = "GraphicsSettingDebugger/Pages/";
+
+    // The debugger's page switch (its own button, 400 px from the right edge, 30 to 80 px from
+    // the top): the next page, after the last the first.
+    static void SwitchPage()
     {
-        var panel = new GameObject("QualityPanel");
-        panel.SetActive(false);
-        var quality = panel.AddComponent<C4_SetUnityQualitySettingByUI>();
-        quality.textureQuality = Child(panel, "TextureQuality").AddComponent<Dropdown>();
-        quality.textureQuality.onValueChanged.AddListener(quality.SetTextureQuality);
-        quality.anisotropicFiltering = Child(panel, "Anisotropic").AddComponent<Dropdown>();
-        quality.anisotropicFiltering.onValueChanged.AddListener(quality.SetAnisotropicTexture);
-        quality.antiAliasing = Child(panel, "AntiAliasing").AddComponent<Dropdown>();
-        quality.antiAliasing.onValueChanged.AddListener(quality.SetAntiAliasing);
-        quality.blendWeights = Child(panel, "BlendWeights").AddComponent<Dropdown>();
-        quality.blendWeights.onValueChanged.AddListener(quality.SetBlendWeights);
-        quality.lodBias = Child(panel, "LodBias").AddComponent<Slider>();
-        quality.lodBias.onValueChanged.AddListener(quality.SetLodBias);
-        panel.AddComponent<C4_SetPostProcessByUI>();
-        panel.AddComponent<C4_SetVertexPointLightByUI>();
-        panel.AddComponent<C4_SetResolution>();
+        Game.ClickAt(Screen.width - 300, Screen.height - 50);
+        Game.Frames(1); // the panels' Start
     }
 
-    static GameObject OpenPanel()
+    static T Panel<T>(string path) where T : Component
     {
-        var panel = EngineHost.SceneRoots().First(go => go.name == "QualityPanel");
-        panel.SetActive(true);
-        Game.Frames(1);
-        return panel;
+        return GameObject.Find("/" + Panels + path).GetComponent<T>();
     }
 
-    static Dropdown Dropdown(string name)
-    {
-        return GameObject.Find("/QualityPanel/" + name).GetComponent<Dropdown>();
-    }
-
-    // G2
+    // G2: the developer panels, on the pages after the player's: they show the current settings,
+    // their controls change what they name; the counter button adds the FPS counter; the switch
+    // comes back to the player's page.
     [Fact]
     public void DeveloperPanelsShowTheCurrentSettingsAndChangeThem()
     {
-        Play(DeveloperPanels);
-        var panel = OpenPanel();
-        Assert.Equal(0, Dropdown("AntiAliasing").value);
-        Assert.Equal(0.3f, GameObject.Find("/QualityPanel/LodBias").GetComponent<Slider>().value, 5);
+        Battle();
+        OpenGraphics();
+        SwitchPage();
+        Assert.Null(GameObject.Find("/" + Panels + "SettingPage"));
+        Assert.Equal(0, Panel<Dropdown>("Quality/AntiAliasing").value);
+        Assert.Equal(0.3f, Panel<Slider>("Quality/LodBias").value, 5);
 
-        Dropdown("AntiAliasing").value = 2;
-        Dropdown("TextureQuality").value = 3;
-        panel.GetComponent<C4_SetPostProcessByUI>().SetPlanarReflectionBufferRTDownSample(2.9f);
-        panel.GetComponent<C4_SetVertexPointLightByUI>().SetVertexPointLightCount(5.7f);
-        panel.GetComponent<C4_SetResolution>().SetResolution(2);
+        Panel<Dropdown>("Quality/AntiAliasing").value = 2;
+        Panel<Dropdown>("Quality/TextureQuality").value = 3;
+        Panel<Slider>("PostProcess/SetPlanarReflectionBufferRTDownSample").value = 2.9f;
+        Panel<Slider>("VertexPointLight/Count").value = 5.7f;
+        Panel<Dropdown>("Resolution/Size").value = 2;
         Game.Frames(1);
         Assert.Equal(MSAA.X4, C4_MSAA_Manager.Instance.MSAAQualitySetting);
         Assert.Equal(4, Framework.MainRT.antiAliasing);
@@ -302,6 +280,15 @@ public class GraphicsTests
         Assert.Equal(2, Planar.planarReflectionDownSample);
         Assert.Equal(5, C4VertexPointLightManager.Instance.maximumVertexPointLightAllowed);
         Assert.Equal(new[] { 1278, 719 }, new[] { Screen.width, Screen.height });
+
+        SwitchPage();
+        Assert.True(C4_CharGraphicsManager.Instance.RenderOutline);
+        Assert.True(Game.Click(Panels + "Character/RenderOutline"));
+        Assert.False(C4_CharGraphicsManager.Instance.RenderOutline);
+        Assert.True(Game.Click(Panels + "FPS/AddCounter"));
+        Assert.NotNull(GameObject.Find("/Advanced FPS Counter"));
+        SwitchPage();
+        Assert.True(IsOn("Standard"));
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -311,19 +298,21 @@ public class GraphicsTests
     [Fact]
     public void OpeningTheQualityPanelKeepsTheSkinningBoneCount()
     {
-        Play(DeveloperPanels);
+        Battle();
         Assert.Equal(BlendWeights.OneBone, QualitySettings.blendWeights);
-        OpenPanel();
+        OpenGraphics();
+        SwitchPage();
         Assert.Equal(BlendWeights.OneBone, QualitySettings.blendWeights);
 
-        Play(DeveloperPanels);
+        Battle();
         Setting.ShouldForceHighestBoneCountForSkinninfBlendWeight = true;
         Custom(MSAA.Off);
         Assert.Equal(BlendWeights.FourBones, QualitySettings.blendWeights);
-        OpenPanel();
-        Assert.Equal(2, Dropdown("BlendWeights").value);
+        OpenGraphics();
+        SwitchPage();
+        Assert.Equal(2, Panel<Dropdown>("Quality/BlendWeights").value);
         Assert.Equal(BlendWeights.FourBones, QualitySettings.blendWeights);
-        Dropdown("BlendWeights").value = 1;
+        Panel<Dropdown>("Quality/BlendWeights").value = 1;
         Assert.Equal(BlendWeights.TwoBones, QualitySettings.blendWeights);
     }
 
@@ -604,25 +593,40 @@ public class GraphicsTests
 
     // ---- G7 ----
 
-    // G7
+    // G7: the player's custom MSAA x4 from the battle's page goes to the main RT, not the frame
+    // buffer; back in the lobby (the pause menu's restart), the unit detail's 3D view wraps the
+    // frame buffer in a 4x texture of the screen's size: one at most is alive, also while the
+    // page's blur keeps the camera off, and none once the page is left.
     [Fact]
     public void MsaaGoesToTheMainRTAndTheUnitDetailViewWrapsTheFrameBuffer()
     {
-        Play(AddProbe);
+        Battle();
         QualitySettings.antiAliasing = 8;
-        Custom(MSAA.X4);
+        OpenGraphics();
+        Assert.True(Game.Click(Page + "Custom"));
+        OnPage<Slider>("MSAA").value = 2;
         Game.Frames(1);
         Assert.Equal(C4GeneralPostProcessFramework.RTAA.x4, Framework.RenderTextureAntiAliasing);
-        Assert.Equal(4, Probe.Target.antiAliasing);
-        Assert.Equal(new[] { Probe.Target }, Probe.Live);
+        Assert.Equal(4, Framework.MainRT.antiAliasing);
         Assert.Equal(0, QualitySettings.antiAliasing);
 
-        // as the unit detail's 3D view asks when it opens
-        C4_MSAA_Manager.Instance.ShouldForceDefaultFrameBufferUseMsaaAlsoEvenUsingPostProcess = true;
-        C4_MSAA_Manager.Instance.ShouldForceAtLeast4XMSAA = true;
-        Game.Frames(1);
-        var wrapper = Probe.Live.Single(rt => rt.name == "FrameBufferWrapperRT");
-        Assert.Equal(new[] { 1553, 874, 4 }, new[] { wrapper.width, wrapper.height, wrapper.antiAliasing });
+        Assert.True(Game.Click("BattleUI/PauseMenu/PauseBtn"));
+        Assert.True(Game.Click("BattleUI/PauseMenu/Wrap/Restart"));
+        Game.Frames(120);
+        foreach (string button in new[] { "Lobby/BottomMenu/_tab/Contents0/_teamBtn", "Lobby/TeamPage/Main/CharListBtn",
+            "Lobby/TeamPage/UnitListPage/unitSelectTrs/UnitSelectPage/UnitItems0/Button", "Lobby/TeamPage/UnitListPage/UnitDetail/Show3D" })
+            Assert.True(Game.Click(button), button);
+        var wrappers = new RenderTexture[0];
+        for (int i = 0; i < 90; i++)
+        {
+            Game.Frames(1);
+            var live = EngineHost.TemporaryRenderTextures.Where(rt => rt.name == "FrameBufferWrapperRT").ToArray();
+            Assert.True(live.Length <= 1);
+            wrappers = wrappers.Concat(live).ToArray();
+        }
+        Assert.Equal(new[] { 1553, 874, 4 }, new[] { wrappers[0].width, wrappers[0].height, wrappers[0].antiAliasing });
+        Assert.True(Game.Click("Lobby/TopMenu/_homeBtn"));
+        Game.Frames(60);
         Assert.Empty(EngineHost.TemporaryRenderTextures);
         Assert.Empty(EngineHost.Exceptions);
     }

@@ -634,25 +634,14 @@ public class GraphicsTests2
         Assert.True(drawn.SetEquals(new[] { a, b }));
     }
 
-    // A click at a screen point (y from the bottom): button 0 down in one frame, up in the next.
-    static void ClickAt(float x, float y)
-    {
-        EngineHost.MousePosition = new Vector3(x, y, 0);
-        EngineHost.MouseButton(0, true);
-        EngineHost.Step();
-        EngineHost.MouseButton(0, false);
-        EngineHost.Step();
-    }
-
     // G21: the demo camera's bloom weights, the UV rotation matrix, the orbiting camera after one
-    // second, and the debug page switch wrapping back to the first page.
+    // second.
     [Fact]
-    public void DebugToolsComputeWeightsMatrixOrbitAndPage()
+    public void DebugToolsComputeWeightsMatrixAndOrbit()
     {
         MinimumFxPro fx = null;
         CamRotate orbit = null;
         Renderer quad = null;
-        GameObject[] pages = null;
         Play(() =>
         {
             fx = new GameObject("Main Camera").AddComponent<MinimumFxPro>();
@@ -665,9 +654,6 @@ public class GraphicsTests2
             quad = new GameObject("Quad").AddComponent<MeshRenderer>();
             quad.material = new Material(Shader.Find("UV"));
             quad.gameObject.AddComponent<UVRotationLearn>().rotationInDegree = 90;
-            pages = new[] { new GameObject("Page0"), new GameObject("Page1") };
-            new GameObject("Pages").AddComponent<C4GraphicsDebugger_SwithcPage>().pages = Array.ConvertAll(pages,
-                page => new C4GraphicsDebugger_SwithcPage.Page { pageContents = new[] { page } });
         });
         EngineHost.Step(59);
 
@@ -683,14 +669,6 @@ public class GraphicsTests2
         // 60 frames at 90 degrees a second: a quarter turn about the target, still facing it.
         Assert.True(orbit.transform.position == new Vector3(-10, 0, 0));
         Assert.True(orbit.transform.forward == new Vector3(1, 0, 0));
-
-        // The switch button sits 400 px from the right edge, 30 to 80 px from the top.
-        ClickAt(Screen.width - 300, Screen.height - 50);
-        Assert.False(pages[0].activeSelf);
-        Assert.True(pages[1].activeSelf);
-        ClickAt(Screen.width - 300, Screen.height - 50);
-        Assert.True(pages[0].activeSelf);
-        Assert.False(pages[1].activeSelf);
         Assert.Empty(EngineHost.Exceptions);
     }
 }
