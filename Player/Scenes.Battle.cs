@@ -33,6 +33,7 @@ public static partial class Scenes
             package.m_object = asset;
             EngineHost.RegisterAsset(asset.name, package);
             EngineHost.RegisterAsset(asset.FullImageAssetId, Named(new Sprite(), asset.FullImageAssetId));
+            NameSprites(asset.UnitNameSprite, id);
         }
         foreach (string card in s_Cards)
             EngineHost.RegisterAsset("_icon" + card, Named(new Sprite(), "_icon" + card));
@@ -152,7 +153,7 @@ public static partial class Scenes
         item.gameObject.AddComponent<CUI_SpriteMaskHelper>();
         reward.ItemViewPerfab = item.gameObject;
         result.RewardItems = new List<CBR_RewardItem> { Wire(reward) };
-        result.QuitButton = Label(result.gameObject, "QuitButton", "QUIT").AddComponent<Button>();
+        result.QuitButton = Localized(result.gameObject, "QuitButton", "BattleResult", "Quit").AddComponent<Button>();
         Wire(result);
     }
 
@@ -202,6 +203,13 @@ public static partial class Scenes
         }
         state.Actions = actions.ToArray();
         return state;
+    }
+
+    // A unit's name sprite (blank), one entry per shipped language.
+    static void NameSprites(CLocalizationSprite sprite, string unit)
+    {
+        foreach (string language in new[] { CLocalizationSprite.EN, CLocalizationSprite.ZHTW })
+            sprite.Sprites.Add(new CLocalizationSprite.SpriteData { Language = language, Sprite = Named(new Sprite(), "_name_" + unit + "_" + language) });
     }
 
     // A unit model: the view references, the animation helper and its animator, the bone
@@ -303,14 +311,14 @@ public static partial class Scenes
         var pager = Child(ui, "Tutorial").AddComponent<CBUI_Tutorial>();
         pager.gameObject.SetActive(false);
         pager.stageId = "_Stage_c00s00t";
-        pager.Pages = new[] { Label(pager.gameObject, "Page0", "Drag a unit to move it."), Label(pager.gameObject, "Page1", "Play cards on the enemies."),
-            Label(pager.gameObject, "Page2", "End the turn with the wait button.") };
+        pager.Pages = new[] { Localized(pager.gameObject, "Page0", "TutorialPager", "Page0"), Localized(pager.gameObject, "Page1", "TutorialPager", "Page1"),
+            Localized(pager.gameObject, "Page2", "TutorialPager", "Page2") };
         pager.PagesDot = new List<Image> { Child(Child(pager.gameObject, "Dots"), "Dot").AddComponent<Image>() };
         pager.DotOn = Named(new Sprite(), "DotOn");
         pager.DotOff = Named(new Sprite(), "DotOff");
         pager.Left = Label(pager.gameObject, "Left", "<").AddComponent<Button>();
         pager.Right = Label(pager.gameObject, "Right", ">").AddComponent<Button>();
-        pager.Exit = Label(pager.gameObject, "Exit", "OK").AddComponent<Button>();
+        pager.Exit = Localized(pager.gameObject, "Exit", "TutorialPager", "Exit").AddComponent<Button>();
         manager.tutorial = new[] { pager };
         Wire(manager);
         manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;

@@ -16,6 +16,7 @@ public static partial class Scenes
             asset.SoundBoard = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
             asset.FullImageAssetId = "_full_" + unit;
             EngineHost.RegisterAsset(asset.FullImageAssetId, new Sprite());
+            NameSprites(asset.UnitNameSprite, unit);
             // Packaged, as the thumbnail's asynchronous load asks for a package.
             var package = ScriptableObject.CreateInstance<CAssetPackage>();
             package.m_object = asset;

@@ -34,8 +34,8 @@ public static partial class Scenes
         GlobalManager(CGlobalManager.Page.Menu);
 
         var title = new GameObject("Title").AddComponent<CTitleManager>();
-        title.start = Label(title.gameObject, "start", "TOUCH TO START");
-        title.connecting = Label(title.gameObject, "connecting", "CONNECTING...");
+        title.start = Localized(title.gameObject, "start", "Title", "Start");
+        title.connecting = Localized(title.gameObject, "connecting", "Title", "Connecting");
         title.connecting.SetActive(false);
     }
 
@@ -94,9 +94,9 @@ public static partial class Scenes
         var box = prefab.AddComponent<CUI_MessageBox>();
         Serialize(box, "anim", prefab.AddComponent<Animator>());
         Serialize(box, "Message", Child(prefab, "Message").AddComponent<Text>());
-        Serialize(box, "Ok", Label(prefab, "Ok", "OK").AddComponent<Button>());
-        Serialize(box, "Yes", Label(prefab, "Yes", "YES").AddComponent<Button>());
-        Serialize(box, "No", Label(prefab, "No", "NO").AddComponent<Button>());
+        Serialize(box, "Ok", Localized(prefab, "Ok", "MessageBox", "Ok").AddComponent<Button>());
+        Serialize(box, "Yes", Localized(prefab, "Yes", "MessageBox", "Yes").AddComponent<Button>());
+        Serialize(box, "No", Localized(prefab, "No", "MessageBox", "No").AddComponent<Button>());
         return prefab;
     }
 
@@ -112,6 +112,17 @@ public static partial class Scenes
     {
         var go = Child(parent, name);
         go.AddComponent<Text>().text = text;
+        return go;
+    }
+
+    // A label whose text the localization data gives by its key path (CLocalization_UIText), in
+    // the player's language when it is enabled and on LanguageChanged.
+    static GameObject Localized(GameObject parent, string name, params string[] key)
+    {
+        var go = Child(parent, name);
+        var label = go.AddComponent<CLocalization_UIText>();
+        label.text = go.AddComponent<Text>();
+        label.stringId = key;
         return go;
     }
 

@@ -118,21 +118,27 @@ public partial class BattleTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // F1: from the lobby, CBattleScene.load fades out, passes InterScene, loads the level's scene
-    // and builds the battle system; the lobby's global manager stays, the scene's copy goes.
+    // F1: from the lobby's stage select (chapter 2, "Gate", team 1), CBattleScene.load fades out,
+    // passes InterScene, loads the level's scene and builds the battle system; the lobby's global
+    // manager stays, the scene's copy goes; the team picked in the lobby is the one that spawns.
     [Fact]
     public void TheLobbyStartsTheBattleByLevelId()
     {
         TestGame.Play("Lobby");
         Game.Frames(120);
         var global = CGlobalManager.Instance;
-        CGlobalManager.Battle.load("_Stage_c00s01n");
+        foreach (string path in new[] { "Lobby/BottomMenu/_tab/Contents0/_missionBtn", "Lobby/StageSelectPage/Map/_Chapter_c01/Btn",
+            "Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem1", "Lobby/StageSelectPage/Panel/StageDetail/StageEnterBtn" })
+            Assert.True(Game.Click(path), path);
         Until(() => SceneManager.GetActiveScene().name == "Battle_c00");
         TurnOf("_Unit_c0001");
+        Assert.Equal("_Stage_c01s01n", CGlobalManager.Battle.BattleParam.levelId);
         Assert.Same(global, CGlobalManager.Instance);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<CGlobalManager>());
         Assert.Single(UnityEngine.Object.FindObjectsOfType<CB_Manager>());
-        Assert.Equal(2, Enemies().Length);
+        var team = Player1.m_units.Select(id => Manager.TrueWorldData.GetUnitObject(id)).ToArray();
+        Assert.Equal(new[] { "_Unit_c0001", "_Unit_c0004" }, team.Select(u => u.unitData.m_id));
+        Assert.Single(Enemies());
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -350,7 +356,8 @@ public partial class BattleTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // F10: the menu's speed button sets the game speed (saved), give up goes to the lobby.
+    // F10: the menu's speed button sets the game speed (saved), give up goes to the lobby; it shows
+    // the level's chapter. M11: its language buttons: zh-tw, jp (no package: zh-tw's strings), en.
     [Fact]
     public void TheMenuSetsTheSpeedAndGivesUp()
     {
@@ -359,12 +366,25 @@ public partial class BattleTests
         TurnOf("_Unit_c0001");
         Assert.DoesNotContain("BattleUI/Menu/", Game.Screen());
         Assert.True(Game.Click("BattleUI/MenuToggle"));
+        Assert.Contains("BattleUI/Menu/ChapterName \"Chapter 1\"", Game.Screen());
         Assert.True(Game.Click("BattleUI/Menu/Speed1Btn"));
         Assert.Equal(1.5f, Time.timeScale);
         Assert.Equal(1.5f, PlayerPrefs.GetFloat("GameSetting_GameSpeedF"));
         Assert.Contains("BattleUI/Menu/Speed2Btn", Game.Screen());
+        foreach (string language in new[] { "ZhTw", "Jp" })
+        {
+            Assert.True(Game.Click("BattleUI/Menu/" + language));
+            Assert.True(Game.Click("BattleUI/Menu/GiveupBtn"));
+            Until(() => Game.Screen().Contains(Box + "/Message \"要放棄這場戰鬥嗎？\""));
+            Assert.Contains(Box + "/Yes \"是\"", Game.Screen());
+            Game.Frames(20);
+            Assert.True(Game.Click(Box + "/No"));
+            Game.Frames(70);
+        }
+        Assert.True(Game.Click("BattleUI/Menu/En"));
         Assert.True(Game.Click("BattleUI/Menu/GiveupBtn"));
         Until(() => Game.Screen().Contains(Box + "/Message \"Give up this battle?\""));
+        Assert.Contains(Box + "/Yes \"YES\"", Game.Screen());
         Game.Frames(20);
         Assert.True(Game.Click(Box + "/Yes"));
         Until(() => SceneManager.GetActiveScene().name == "Lobby");

@@ -111,7 +111,7 @@ public class LobbyTests
         Assert.Equal(C4CameraPauseBlurRenderer.State.BlurFinBlit, C4CameraPauseBlurRenderer.Instance.ProcessState);
         Click("Lobby/StageSelectPage/Map/_Chapter_c00/Btn");
         Click("Lobby/StageSelectPage/Map/_Chapter_c00/Btn");
-        Click("Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem0");
+        Click("Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem1");
         Assert.Equal(new[] { "Lobby/StageSelect", "Lobby/StageSelect/StagePanel", "Lobby/StageSelect/StagePanel/StageDetail" },
             CGlobalManager.Lobby.UrlHistory.Urls.Select(u => u.url));
 
@@ -174,8 +174,8 @@ public class LobbyTests
         Play();
         Click("Lobby/BottomMenu/_tab/Contents0/_missionBtn");
         Click("Lobby/StageSelectPage/Map/_Chapter_c00/Btn");
-        Assert.Contains("StageListItem0/StageName \"First Steps\"", Game.Screen());
-        Click("Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem0");
+        Assert.Contains("StageListItem1/StageName \"First Steps\"", Game.Screen());
+        Click("Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem1");
         string screen = Game.Screen();
         foreach (string shown in new[] { "ChapterNumber \"Chapter 1\"", "ChapterName \"The Store\"", "StageName \"First Steps\"", "SuggestedLevel \"1\"",
             "Wave \"2\"", "WinWay0 \"Clear every wave\"", "ExtraTarget1 \"No teammate falls\"", "Team/TeamName \"Team 1\"", "Team/Units1/levelText \"5\"" })
@@ -252,7 +252,7 @@ public class LobbyTests
 
         Click("Lobby/BottomMenu/_tab/Contents0/_missionBtn");
         Click("Lobby/StageSelectPage/Map/_Chapter_c00/Btn");
-        Click("Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem0");
+        Click("Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem1");
         Click(Detail + "LeftTeam");
         Assert.Contains(Detail + "Team/TeamName \"Team 4\"", Game.Screen());
         Assert.Equal(3, PlayerPrefs.GetInt("StageDetail_TeamIndex"));
