@@ -20,6 +20,9 @@ namespace UnityEngine
         // Exceptions thrown by messages and coroutines (Unity logs them and goes on).
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
+        // The clips audio sources have played (Play and PlayOneShot), in order: what a listener heard.
+        public static readonly List<AudioClip> Played = new List<AudioClip>();
+
         // Drops every scene, object, registered scene and asset, coroutine, time and input.
         public static void Reset(string persistentDataPath)
         {
@@ -29,6 +32,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Reset();
             Exceptions.Clear();
+            Played.Clear();
             Application.persistentDataPath = persistentDataPath;
             Application.systemLanguage = SystemLanguage.English;
             Application.targetFrameRate = -1;

@@ -151,6 +151,9 @@ namespace UnityEngine
 
         internal static void Refresh(Component c)
         {
+            var source = c as AudioSource;
+            if (source != null)
+                source.Refresh(!source.m_Destroyed && source.m_Enabled && IsLive(source.m_GameObject));
             var mb = c as MonoBehaviour;
             if (mb == null || mb.m_Destroyed)
                 return;
