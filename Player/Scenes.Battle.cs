@@ -28,6 +28,7 @@ public static partial class Scenes
             asset.UnitNameSprite = ScriptableObject.CreateInstance<CLocalizationSprite>();
             asset.SoundBoard = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
             asset.FullImageAssetId = "_full_" + id;
+            Sounds(asset.SoundBoard);
             // Packaged, as the thumbnails' asynchronous load asks for a package.
             var package = ScriptableObject.CreateInstance<CAssetPackage>();
             package.m_object = asset;
@@ -60,7 +61,11 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_anv_line", Prefab<CB_ANV_Line>("_anv_line").gameObject);
         EngineHost.RegisterAsset("_anv_single", Prefab<CB_ANV_Single>("_anv_single").gameObject);
         EngineHost.RegisterAsset("_effect_HitEffect", Prefab<CBUI_HitDamageEffect>("_effect_HitEffect").gameObject);
-        EngineHost.RegisterAsset("_sprite_BuffIcon", Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon"));
+        // A blank icon per buff icon the data names (_db_buff's Icon).
+        var buffIcons = Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon");
+        foreach (string icon in new[] { "ArmorBreak" })
+            buffIcons.SpriteBoard.Add(new CSpriteBoard.SpriteboardData { Id = icon, Sprite = Named(new Sprite(), "_buff_" + icon) });
+        EngineHost.RegisterAsset(buffIcons.name, buffIcons);
         EngineHost.RegisterAsset("_ai_simple", AiSimple());
         var setting = Named(ScriptableObject.CreateInstance<CGameSetting>(), "_db_gamesetting");
         var constants = new YamlStream();
@@ -74,6 +79,24 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_st_battle", Named(ScriptableObject.CreateInstance<CB_Setting>(), "_st_battle"));
         TutorialView();
         ActionAnimationAssets();
+    }
+
+    // A blank clip per voice and sound a unit's board is asked for: the voice buff's lines, the
+    // hit, the result's victory line.
+    static void Sounds(CB_UnitSoundboard board)
+    {
+        foreach (string id in new[] { "Turn Start", "Char Ultimate", "Attack", "Heal", "Damage", "Target Dead", "Dead", "Hit", "Victory" })
+            board.Soundboard.Add(new CB_UnitSoundboard.SoundboardData { Id = id, Audio = Named(new AudioClip(), "_sound_" + id) });
+    }
+
+    // The music on the BGM control's own object (as its Reset takes it), looping.
+    static void Music(GameObject go, string clip, bool playOnAwake)
+    {
+        var source = go.AddComponent<AudioSource>();
+        source.clip = Named(new AudioClip(), clip);
+        source.loop = true;
+        source.playOnAwake = playOnAwake;
+        source.gameObject.AddComponent<CB_BGMControl>().BGMAudioSource = source;
     }
 
     // The tutorial's field-buff view (the tutorial level names it): the hint animator on its root
@@ -163,7 +186,7 @@ public static partial class Scenes
         var rig = CameraRig();
         Graphics(rig.mainCamera);
         AdditionalRenders(rig.gameObject);
-        Wire(new GameObject("BGM").AddComponent<CB_BGMControl>());
+        Music(new GameObject("BGM"), "_bgm_victory", false);
         new GameObject("_VictoryPose");
     }
 
@@ -249,7 +272,8 @@ public static partial class Scenes
             battle.BattleParam.teamData[0].teamData.m_unit.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + id, m_level = 5 });
 
         var rig = CameraRig();
-        rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(-10, -10, 20, 20);
+        // x, y the centre, as the view control and the gizmo read it: the field's centre, 10 each way.
+        rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(0, 0, 20, 20);
         Graphics(rig.mainCamera);
         AdditionalRenders(rig.gameObject);
         var blur = new GameObject("PauseBlur");
@@ -360,7 +384,8 @@ public static partial class Scenes
         Wire(Child(ui, "ErrorMessage").AddComponent<CBUI_ErrorMessage>());
         Wire(Child(ui, "ViewControl").AddComponent<CBUI_ViewControl>());
         Wire(Child(ui, "EnemyMovingPanel").AddComponent<CBUI_EnemyMovingPanel>());
-        Wire(Child(ui, "BGM").AddComponent<CB_BGMControl>());
+        // Nothing in the code starts the battle's music: it plays on awake.
+        Music(Child(ui, "BGM"), "_bgm_battle", true);
         Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
         Child(ui, "Cache").AddComponent<CPerSceneCache>();

@@ -19,6 +19,7 @@ public static partial class Scenes
         rig.m_cameraPos0 = new Vector3(0, 6, -8);
         rig.m_cameraPosUp = new Vector3(0, 10, -12);
         rig.m_cameraPosDown = new Vector3(0, 3, -5);
+        rig.m_cameraRotLimit = 45;
         return rig;
     }
 

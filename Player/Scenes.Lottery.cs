@@ -15,6 +15,7 @@ public static partial class Scenes
             asset.UnitNameSprite = ScriptableObject.CreateInstance<CLocalizationSprite>();
             asset.SoundBoard = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
             asset.FullImageAssetId = "_full_" + unit;
+            Sounds(asset.SoundBoard);
             EngineHost.RegisterAsset(asset.FullImageAssetId, new Sprite());
             // Packaged, as the thumbnail's asynchronous load asks for a package.
             var package = ScriptableObject.CreateInstance<CAssetPackage>();
@@ -97,6 +98,10 @@ public static partial class Scenes
         weapon.ExitButton = Part<CUI_Button>(manager.gameObject, "ExitButton");
         weapon.ExitButton.gameObject.AddComponent<BoxCollider>();
         weapon.Header = Child(manager.gameObject, "Header").transform;
+        // Holding a cell shows the weapon's description (the lobby's and battle's panel).
+        weapon.WeaponDiscPrefab = s_WeaponDiscription;
+        weapon.WeaponDiscTrs = Child(manager.gameObject, "WeaponDiscTrs").transform;
+        cell.AddComponent<BoxCollider>();
         var item = cell.AddComponent<CLotteryScene_WeaponItem>();
         item.WeaponViewPrefab = s_Card;
         item.WeaponViewTrs = cell.transform;

@@ -113,8 +113,18 @@ public partial class BattleTests
         Assert.Equal(12, Manager.m_currentTurnData.m_currentSP);
         Assert.Equal("Wave 1 / 2", CBUI_Menu.Instance.WaveNumber.text);
         Assert.Contains(unit.m_id + " _Unit_c0001/hpNum \"159\"", Game.Screen());
-        // F12: the camera has come to the unit whose turn it is.
+        // F12: after the wave's entrance (a look at each new enemy) the camera has come to the
+        // unit whose turn it is; Q and E turn the rig up to its limit (45) either way.
+        Game.Frames(60);
         Assert.True((CB_Camera.Instance.transform.position - unit.unitView.transform.position).magnitude < 0.2f);
+        for (int i = 0; i < 10; i++)
+            Game.Key(KeyCode.Q);
+        Game.Frames(60);
+        Assert.Equal(15f, CB_Camera.Instance.transform.eulerAngles.y, 0);
+        for (int i = 0; i < 20; i++)
+            Game.Key(KeyCode.E);
+        Game.Frames(60);
+        Assert.Equal(345f, CB_Camera.Instance.transform.eulerAngles.y, 0);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -152,6 +162,8 @@ public partial class BattleTests
         Assert.Equal(2, sword.m_delay.m_delay);
         Assert.All(Enemies(), e => Assert.Equal(3, e.m_delay.m_delay));
         Assert.Equal(new[] { bow.m_id, sword.m_id }, Manager.TrueWorldData.m_unitQueueId.Take(2));
+        // F12: the camera stays on the bow (within the battle's camera bound).
+        Assert.True((CB_Camera.Instance.transform.position - bow.unitView.transform.position).magnitude < 0.2f);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -243,9 +255,13 @@ public partial class BattleTests
         // 5 + 1.0 * 26 (Str at level 5) - 2 (Def at level 1)
         Assert.Equal(31, target.m_hp);
         Assert.Equal(60, other.m_hp);
-        // F13: the target's HUD shows the HP left.
+        // F13: the target's HUD shows the HP left; the battle's music plays, the bow's attack line
+        // and the target's pain line have played.
         Game.Frames(30);
         Assert.Contains(target.m_id + " _Unit_e0001/hpNum \"31\"", Game.Screen());
+        Assert.True(CB_BGMControl.Instance.BGMAudioSource.isPlaying);
+        Assert.Contains(bow.unitView.GetVoiceById("Attack"), EngineHost.Played);
+        Assert.Contains(target.unitView.GetVoiceById("Damage"), EngineHost.Played);
         Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
 
         // The sword waits for an enemy to come within a move and a strike, walks up and strikes
@@ -292,6 +308,12 @@ public partial class BattleTests
         Assert.Equal(31, target.m_hp);
         Assert.Equal(0, target.GetStatus("Def").Int);
         Assert.Contains(target.m_buff, b => b.m_buffClassName == "StatChange");
+        // Its HUD shows the buff's icon (_db_buff's ArmorBreak on the buff icon board) and turns.
+        Game.Frames(30);
+        var icon = target.unitView.hud.buffs[0];
+        Assert.NotNull(icon.icon.sprite);
+        Assert.Same(CAssetLoader.GetAsset<CSpriteBoard>("_sprite_BuffIcon").GetASpriteById("ArmorBreak"), icon.icon.sprite);
+        Assert.Equal("2", icon.TurnText.text);
         PlayCard("_Card_bw001v1", target.m_position);
         // 5 + 26 - 0: the second arrow kills.
         Assert.Equal(0, target.m_hp);

@@ -227,6 +227,11 @@ public class LotteryTests
         string screen = Game.Screen();
         Assert.Contains("LotteryScene/Item/WeaponView(Clone)", screen);
         Assert.Contains("LotteryScene/Item(Clone)/WeaponView(Clone)", screen);
+        // Pressing a cell shows the weapon's description (BaseStat 10), releasing hides it.
+        Assert.True(Game.Click("LotteryScene/Item"));
+        var panel = CLotterySceneManager.Instance.Weapon.WeaponDiscTrs.Find("WeaponDiscription(Clone)");
+        Assert.Equal("10", panel.Find("Damage").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.False(panel.gameObject.activeSelf);
 
         Game.Click("LotteryScene/ExitButton");
         Until(() => SceneManager.GetActiveScene().name == "Lobby");
