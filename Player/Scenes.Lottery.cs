@@ -17,6 +17,7 @@ public static partial class Scenes
             asset.FullImageAssetId = "_full_" + unit;
             Sounds(asset.SoundBoard);
             EngineHost.RegisterAsset(asset.FullImageAssetId, new Sprite());
+            NameSprites(asset.UnitNameSprite, unit);
             // Packaged, as the thumbnail's asynchronous load asks for a package.
             var package = ScriptableObject.CreateInstance<CAssetPackage>();
             package.m_object = asset;
