@@ -15,11 +15,13 @@ public static partial class Scenes
     static readonly string[] s_Cards = { "_Card_sw001v1", "_Card_bw001v1", "_Card_bk001v1", "_Card_wd001v1", "_Card_en001v1" };
     static readonly string[] s_Classes = { "Sword", "Bow", "Book", "Wand" };
     static GameObject s_CostView, s_WeaponView, s_WeaponDiscription, s_ClassShield, s_UnitThumb;
+    static RuntimeAnimatorController s_UnitController;
 
     // The battle's prefabs and assets: unit prefabs and unit assets, card icons, the battle system,
     // the field unit root, the action node views, the hit effect, the buff icons and the settings.
     static void BattlePrefabs()
     {
+        s_UnitController = UnitController();
         foreach (string id in s_Units)
         {
             EngineHost.RegisterAsset("_unit_" + id, UnitPrefab("_unit_" + id));
@@ -77,12 +79,18 @@ public static partial class Scenes
     }
 
     // The tutorial's field-buff view (the tutorial level names it): the hint animator on its root
-    // (its clips' events call StopAnimation and EndedAnimation), the wrap with a continue button,
+    // (a state a hint, from an empty default one; each hint's clip stops for the continue button at
+    // 0.5 s and ends the hint at 1 s with its events StopAnimation and EndedAnimation), the wrap with a continue button,
     // a spot for the "next" button and a chapter title, the hints, the bow card's weapon view.
     static void TutorialView()
     {
         var view = EngineHost.NewPrefab("_fbv_Tutorial").AddComponent<CB_FieldBuffView_Tutorial>();
         view.Animator = view.gameObject.AddComponent<Animator>();
+        view.Animator.runtimeAnimatorController = EngineHost.NewAnimatorController("_ac_tutorial");
+        EngineHost.AddAnimatorState(view.Animator.runtimeAnimatorController, "Empty", null);
+        foreach (string hint in new[] { "Tutorial_Control", "Tutorial_ControlCard", "Tutorial_EnemyChannel", "Tutorial_Base" })
+            EngineHost.AddAnimatorState(view.Animator.runtimeAnimatorController, hint, EngineHost.NewAnimationClip("_anim_" + hint, 1,
+                new AnimationEvent { time = 0.5f, functionName = "StopAnimation" }, new AnimationEvent { time = 1, functionName = "EndedAnimation" }));
         view.Wrap = Child(view.gameObject, "Wrap");
         var next = Child(view.Wrap, "ContinueBtn");
         next.AddComponent<BoxCollider>();
@@ -96,9 +104,10 @@ public static partial class Scenes
     }
 
     // The action animations' prefabs (F14). The book spell's sequences: the cast on the caster
-    // (its clip; HIT_TARGET at 0.25 s, the damage shown then, END at 0.5 s), the burst at the
-    // action point and a spark on each target at HIT_TARGET. The throw with its clip, flask and
-    // splash (0.3 s); the projectile flight with the enemy's spit.
+    // (its 0.5 s clip; HIT_TARGET at 0.25 s, the damage shown then, END at 0.5 s), the burst at the
+    // action point and a spark on each target at HIT_TARGET. The throw with its clip (0.6 s, the
+    // flask let go by its "Throw" event at 0.3 s), flask and splash (0.3 s); the projectile flight
+    // with the enemy's spit.
     static void ActionAnimationAssets()
     {
         ProjectileAssets();
@@ -107,7 +116,7 @@ public static partial class Scenes
         cast.m_DamageTiming = new[] { new CAA_DamageTiming { Time = 0.25f, ShowDamageNumber = true } };
         var clip = cast.gameObject.AddComponent<CB_AnimationSequence_AnimationClip>();
         clip.m_seqence = cast;
-        clip.m_animationClip = Named(new AnimationClip(), "_clip_cast");
+        clip.m_animationClip = EngineHost.NewAnimationClip("_clip_cast", 0.5f);
         var burst = Sequence("_seq_burst", "HIT_TARGET", EAA_Position.ACTION_POSITION);
         burst.gameObject.AddComponent<CB_AnimationSequence_Delete>().m_seqence = burst;
         var spark = Sequence("_seq_spark", "HIT_TARGET", EAA_Position.ALL_TARGETS).gameObject.AddComponent<CB_AnimationSequence_Effect>();
@@ -117,7 +126,8 @@ public static partial class Scenes
         spark.m_LifeTime = 1;
 
         EngineHost.RegisterAsset("_aa_throw", EngineHost.NewPrefab("_aa_throw").AddComponent<CB_AA_Throw>().gameObject);
-        EngineHost.RegisterAsset("_clip_throw", Named(new AnimationClip(), "_clip_throw"));
+        EngineHost.RegisterAsset("_clip_throw", EngineHost.NewAnimationClip("_clip_throw", 0.6f,
+            new AnimationEvent { time = 0.3f, functionName = "CallAnimationEvent", stringParameter = "Throw" }));
         EngineHost.RegisterAsset("_weapon_flask", EngineHost.NewPrefab("_weapon_flask"));
         var splash = EngineHost.NewPrefab("_fx_splash").AddComponent<CB_AA_General_Helper>();
         splash.Length = 0.3f;
@@ -204,12 +214,35 @@ public static partial class Scenes
         return state;
     }
 
+    // The units' animator controller: Idle (the default) and ActionIdle, which the ActionIdle bool
+    // switches between; Move, Action, Damage and Idle on their triggers from any state; Action and
+    // Damage back to Idle when their clips end; Dead, played by name, stays. Action (its clips the
+    // ones SetAction overrides), Damage and Dead tell the helper when they end.
+    static RuntimeAnimatorController UnitController()
+    {
+        var controller = EngineHost.NewAnimatorController("_ac_unit");
+        var end = ScriptableObject.CreateInstance<CB_AnimationHelper_StateEndHelper>();
+        EngineHost.AddAnimatorState(controller, "Idle", EngineHost.NewAnimationClip("_anim_idle", 1));
+        EngineHost.AddAnimatorState(controller, "ActionIdle", EngineHost.NewAnimationClip(CB_AnimationHelper.ACTION_IDLE_BASE_CLIP, 1));
+        EngineHost.AddAnimatorState(controller, "Move", EngineHost.NewAnimationClip("_anim_move", 1));
+        EngineHost.AddAnimatorState(controller, "Action", EngineHost.NewAnimationClip(CB_AnimationHelper.ACTION_BASE_CLIP, 1), end);
+        EngineHost.AddAnimatorState(controller, "Damage", EngineHost.NewAnimationClip("_anim_damage", 0.5f), end);
+        EngineHost.AddAnimatorState(controller, "Dead", EngineHost.NewAnimationClip("_anim_dead", 1), end);
+        foreach (string trigger in new[] { "Move", "Action", "Damage", "Idle" })
+            EngineHost.AddAnimatorTransition(controller, null, trigger, trigger);
+        EngineHost.AddAnimatorTransition(controller, "Idle", "ActionIdle", "ActionIdle");
+        EngineHost.AddAnimatorTransition(controller, "ActionIdle", "Idle", "!ActionIdle");
+        EngineHost.AddAnimatorTransition(controller, "Action", "Idle", null);
+        EngineHost.AddAnimatorTransition(controller, "Damage", "Idle", null);
+        return controller;
+    }
+
     // A unit model: the view references, the animation helper and its animator, the bone
     // hierarchy the hierarchy helper looks parts up in, and a renderer.
     static GameObject UnitPrefab(string id)
     {
         var prefab = EngineHost.NewPrefab(id);
-        prefab.AddComponent<Animator>();
+        prefab.AddComponent<Animator>().runtimeAnimatorController = s_UnitController;
         prefab.AddComponent<CB_AnimationHelper>().animator = prefab.GetComponent<Animator>();
         prefab.AddComponent<C4_CharGraphicsController>();
         prefab.AddComponent<CB_HierarchyHelper>();

@@ -6,7 +6,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public static class EngineHost
+    public static partial class EngineHost
     {
         // Seconds each frame advances Time by (before timeScale).
         public static float FrameDelta = 1f / 60f;

@@ -505,6 +505,7 @@ namespace UnityEngine
             SendToAll("Update");
             s_Phase++;
             RunCoroutines(ReadyAfterUpdate);
+            Animator.UpdateAll();
             s_Phase++;
             SendToAll("LateUpdate");
             ProcessDestroys();

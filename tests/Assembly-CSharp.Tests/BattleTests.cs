@@ -243,8 +243,8 @@ public partial class BattleTests
         // 5 + 1.0 * 26 (Str at level 5) - 2 (Def at level 1)
         Assert.Equal(31, target.m_hp);
         Assert.Equal(60, other.m_hp);
-        // F13: the target's HUD shows the HP left.
-        Game.Frames(30);
+        // F13: the target's HUD shows the HP left once the hit's animation (0.5 s) is over.
+        Game.Frames(40);
         Assert.Contains(target.m_id + " _Unit_e0001/hpNum \"31\"", Game.Screen());
         Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
 

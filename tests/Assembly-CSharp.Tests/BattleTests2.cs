@@ -41,9 +41,18 @@ public partial class BattleTests
         return Tutorial.Animator.GetCurrentAnimatorStateInfo(0).IsName(state);
     }
 
+    // The playing hint's clip stops for the continue button (its StopAnimation event); pressed,
+    // it runs to its end (its EndedAnimation event), which hides the hint.
+    static void EndHint()
+    {
+        Until(() => Tutorial.Animator.speed == 0);
+        Assert.True(Game.Click(View + "/Wrap/ContinueBtn"));
+        Until(() => !Shown(View + "/Wrap"));
+    }
+
     // F11: the tutorial starts with the card bar, wait button, bin and menu toggle hidden and its
     // pager on the first page; the first wave plays the control hint and the enemy speaks its
-    // line; the hint's end (its clip's event) hides it.
+    // line; the hint's end (its clip's event, after the continue button) hides it.
     [Fact]
     public void TheTutorialHidesTheControlsAndPlaysTheControlHint()
     {
@@ -56,7 +65,7 @@ public partial class BattleTests
         Assert.False(Shown(View + "/Wrap/Chapter"));
         Assert.True(Shown("BattleUI/DialogManager/Dialogs0/dialog \"Who goes there?\""));
 
-        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        EndHint();
         Assert.False(Shown(View + "/Wrap"));
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -69,7 +78,7 @@ public partial class BattleTests
     public void TutorialMovesMustEndNearAnEnemyUntilTheCardStep()
     {
         var unit = PlayTutorial();
-        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        EndHint();
         Move(unit, new CGridVector(-10, -2));
         Assert.True(Shown("BattleUI/ErrorMessage/Message \"Move next to the enemy first.\""));
         Assert.Equal(new CGridVector(-6, -2), unit.m_position);
@@ -97,15 +106,15 @@ public partial class BattleTests
     // F11: each event plays its step once: the unit's first card (TutorialUnitAction) the base
     // hint, whose end shows the end-turn hint until the turn ends (TutorialUnitEndedTurn); the
     // enemy's first turn (TutorialEnemyChannel) the channel hint, which then follows the enemy's
-    // queue icon (x and y, its own depth kept). A clip's StopAnimation event pauses the hint until
+    // queue icon (x and y, its own depth kept). The clip's StopAnimation event pauses the hint until
     // the continue button is pressed.
     [Fact]
     public void EachTutorialEventPlaysItsStepOnce()
     {
         var unit = PlayTutorial();
-        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        EndHint();
         Move(unit, CGridVector.NearestGrid(unit.m_position, Enemy.m_position + (unit.m_position - Enemy.m_position).normalized * 2.4f));
-        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        EndHint();
         Assert.False(Shown(View + "/EndTurnTutorial"));
 
         Aim(Enemy.m_position, 0);
@@ -115,11 +124,12 @@ public partial class BattleTests
         Game.Frames(60);
         Assert.True(Enemy.m_hp < 60);
         Assert.True(Playing("Tutorial_Base"));
-        EngineHost.SendMessage(Tutorial.gameObject, "StopAnimation");
-        Assert.Equal(0, Tutorial.Animator.speed);
+        Until(() => Tutorial.Animator.speed == 0);
+        Game.Frames(120);
+        Assert.True(Shown(View + "/Wrap"));
         Assert.True(Game.Click(View + "/Wrap/ContinueBtn"));
         Assert.Equal(1, Tutorial.Animator.speed);
-        EngineHost.SendMessage(Tutorial.gameObject, "EndedAnimation");
+        Until(() => !Shown(View + "/Wrap"));
         Assert.True(Shown(View + "/EndTurnTutorial"));
 
         Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
@@ -280,8 +290,7 @@ public partial class BattleTests
     }
 
     // F14: the wand's throw: the target turns to the thrower, the flask waits in the thrower's
-    // left hand for the clip's "Throw" event (which the engine would raise; raised here through
-    // the helper), then flies from the hand to 0.5 above the target over the arc raised 0.4 at
+    // left hand for the clip's "Throw" event (0.3 s into the clip), then flies from the hand to 0.5 above the target over the arc raised 0.4 at
     // the middle, for distance / 6 s; then the splash comes at the action point and 0.3 s later
     // (its length) the animation ends and the hit shows.
     [Fact]
@@ -293,11 +302,13 @@ public partial class BattleTests
         var wand = TurnOf("_Unit_c0004");
         var target = Enemies().OrderBy(e => (e.m_position - wand.m_position).magnitude.unit).First();
         PlayCard("_Card_wd002v1", target.m_position);
-        // With no event the flask stays in the hand.
-        Game.Frames(120);
+        // Until the event the flask stays in the hand.
+        var animator = wand.unitView.reference.animationHelper.animator;
+        Until(() => animator.GetCurrentAnimatorStateInfo(0).IsName("Action"));
+        float start = Time.time;
         var flask = Find("_weapon_flask(Clone)").transform;
         Assert.Equal("Wrist_L", flask.parent.parent.name);
-        Assert.Equal("_clip_throw", ((AnimatorOverrideController)wand.unitView.reference.animationHelper.animator.runtimeAnimatorController)["_anim_action_base"].name);
+        Assert.Equal("_clip_throw", ((AnimatorOverrideController)animator.runtimeAnimatorController)["_anim_action_base"].name);
         Transform model = target.unitView.reference.transform;
         Vector3 toThrower = wand.unitView.transform.position - model.position;
         Assert.True(Vector3.Distance(new Vector3(toThrower.x, 0, toThrower.z).normalized, model.forward) < 1e-3f);
@@ -306,10 +317,9 @@ public partial class BattleTests
         Vector3 from = flask.position, to = target.unitView.transform.position + new Vector3(0, 0.5f, 0);
         Vector3 top = (from + to) / 2 + new Vector3(0, 0.4f, 0);
         float flight = Vector3.Distance(from, to) / 6;
-        wand.unitView.reference.animationHelper.CallAnimationEvent("Throw");
-        Game.Frames(1);
-        Assert.Null(flask.parent);
+        Until(() => flask.parent == null);
         float release = Time.time;
+        Assert.InRange(release - start, 0.3f - 1.5f / 60, 0.3f + 1.5f / 60);
         float closest = float.MaxValue;
         while (flask != null)
         {
