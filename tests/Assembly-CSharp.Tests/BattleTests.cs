@@ -227,7 +227,8 @@ public partial class BattleTests
     }
 
     // F5: the bow's line and the sword's circle hit by area; damage is BaseStat + StrMul * Str
-    // minus Def; a unit at 0 HP dies and leaves the world.
+    // minus Def; a unit at 0 HP dies and leaves the world, and its model the field 1.7 s after
+    // its Dead state begins.
     [Fact]
     public void LineAndCircleHitsDealDamageAndKill()
     {
@@ -275,6 +276,11 @@ public partial class BattleTests
         var dead = new[] { target, other }.Where(e => e.m_hp == 0).ToArray();
         Assert.All(dead, e => Assert.Equal("Dead", e.GetStatus("Health").String));
         Assert.All(dead, e => Assert.DoesNotContain(e, Manager.TrueWorldData.m_activeTargetableUnits));
+        var view = Assert.Single(dead).unitView;
+        Until(() => view.reference.animationHelper.animator.GetCurrentAnimatorStateInfo(0).IsName("Dead"));
+        float died = Time.time;
+        Until(() => !view.gameObject.activeSelf);
+        Assert.Equal(1.7f, Time.time - died, 1);
         Assert.Empty(EngineHost.Exceptions);
     }
 
