@@ -80,9 +80,10 @@ public static partial class Scenes
     }
 
     // The tutorial's field-buff view (the tutorial level names it): the hint animator on its root
-    // (a state a hint, from an empty default one; each hint's clip stops for the continue button at
-    // 0.5 s and ends the hint at 1 s with its events StopAnimation and EndedAnimation), the wrap with a continue button,
-    // a spot for the "next" button and a chapter title, the hints, the bow card's weapon view.
+    // (a state a hint, from an empty default one; each hint's clip stops for the continue button
+    // at 0.5 s and ends the hint at 1 s with its events StopAnimation and EndedAnimation), the
+    // wrap with a continue button, a spot for the "next" button and a chapter title, the hints,
+    // the bow card's weapon view.
     static void TutorialView()
     {
         var view = EngineHost.NewPrefab("_fbv_Tutorial").AddComponent<CB_FieldBuffView_Tutorial>();
