@@ -245,7 +245,8 @@ public partial class BattleTests
     }
 
     // F5: the bow's line and the sword's circle hit by area; damage is BaseStat + StrMul * Str
-    // minus Def; a unit at 0 HP dies and leaves the world.
+    // minus Def; a unit at 0 HP dies and leaves the world, and its model the field 1.7 s after
+    // its Dead state begins.
     [Fact]
     public void LineAndCircleHitsDealDamageAndKill()
     {
@@ -261,9 +262,9 @@ public partial class BattleTests
         // 5 + 1.0 * 26 (Str at level 5) - 2 (Def at level 1)
         Assert.Equal(31, target.m_hp);
         Assert.Equal(60, other.m_hp);
-        // F13: the target's HUD shows the HP left; the battle's music plays, the bow's attack line
-        // and the target's pain line have played.
-        Game.Frames(30);
+        // F13: the target's HUD shows the HP left once the hit's animation (0.5 s) is over; the
+        // battle's music plays, the bow's attack line and the target's pain line have played.
+        Game.Frames(40);
         Assert.Contains(target.m_id + " _Unit_e0001/hpNum \"31\"", Game.Screen());
         Assert.True(CB_BGMControl.Instance.BGMAudioSource.isPlaying);
         Assert.Contains(bow.unitView.GetVoiceById("Attack"), EngineHost.Played);
@@ -297,6 +298,11 @@ public partial class BattleTests
         var dead = new[] { target, other }.Where(e => e.m_hp == 0).ToArray();
         Assert.All(dead, e => Assert.Equal("Dead", e.GetStatus("Health").String));
         Assert.All(dead, e => Assert.DoesNotContain(e, Manager.TrueWorldData.m_activeTargetableUnits));
+        var view = Assert.Single(dead).unitView;
+        Until(() => view.reference.animationHelper.animator.GetCurrentAnimatorStateInfo(0).IsName("Dead"));
+        float died = Time.time;
+        Until(() => !view.gameObject.activeSelf);
+        Assert.Equal(1.7f, Time.time - died, 1);
         Assert.Empty(EngineHost.Exceptions);
     }
 
