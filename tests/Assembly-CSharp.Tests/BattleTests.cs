@@ -320,7 +320,8 @@ public partial class BattleTests
         Assert.Equal(31, target.m_hp);
         Assert.Equal(0, target.GetStatus("Def").Int);
         Assert.Contains(target.m_buff, b => b.m_buffClassName == "StatChange");
-        // Its HUD shows the buff's icon (_db_buff's ArmorBreak on the buff icon board) and turns, once the hit's animation (0.5 s) is over.
+        // Its HUD shows the buff's icon (_db_buff's ArmorBreak on the buff icon board) and turns,
+        // once the hit's animation (0.5 s) is over.
         Game.Frames(40);
         var icon = target.unitView.hud.buffs[0];
         Assert.NotNull(icon.icon.sprite);
