@@ -161,7 +161,7 @@ public static partial class Scenes
     static void Victory()
     {
         var rig = CameraRig();
-        Graphics(rig.mainCamera);
+        Graphics(rig.mainCamera, SceneSetting("_ss_Victory_c00", new Color(0.2f, 0.2f, 0.3f), 25, new Color(1, 0.9f, 0.6f), true, false, 1, 1));
         AdditionalRenders(rig.gameObject);
         Wire(new GameObject("BGM").AddComponent<CB_BGMControl>());
         new GameObject("_VictoryPose");
@@ -205,7 +205,7 @@ public static partial class Scenes
     }
 
     // A unit model: the view references, the animation helper and its animator, the bone
-    // hierarchy the hierarchy helper looks parts up in, and a renderer.
+    // hierarchy the hierarchy helper looks parts up in, a renderer, the shadow and spring bones.
     static GameObject UnitPrefab(string id)
     {
         var prefab = EngineHost.NewPrefab(id);
@@ -220,7 +220,7 @@ public static partial class Scenes
         var mesh = Child(prefab, "Mesh");
         mesh.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
         mesh.AddComponent<C4Experiment_RendererLOD>();
-        Child(prefab, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>().shadowXZCenter = prefab.transform;
+        UnitGraphics(prefab, root);
         Child(prefab, "Sequences").AddComponent<C4_CharAnimationSequenceManager>();
         prefab.AddComponent<CB_UnitViewRef>();
         return prefab;
@@ -250,8 +250,16 @@ public static partial class Scenes
 
         var rig = CameraRig();
         rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(-10, -10, 20, 20);
-        Graphics(rig.mainCamera);
+        // The field's setting carries a warm surface LUT (G18).
+        var setting = SceneSetting("_ss_c00", new Color(0.55f, 0.6f, 0.65f), 20, Color.white, false, false, 1, 1);
+        setting.surfaceLutTexture = WarmLut();
+        Graphics(rig.mainCamera, setting);
         AdditionalRenders(rig.gameObject);
+        // The field's 3D UI (HUD, cursor) on the 3DUI layer, which the developer panel can hide.
+        var mask = rig.mainCamera.gameObject.AddComponent<C4CameraCullingMaskManager>();
+        mask.mainCamera = rig.mainCamera;
+        mask.mainCameraNormal = ~0;
+        mask.mainCameraExclude3DUI = ~(1 << LayerMask.NameToLayer("3DUI"));
         var blur = new GameObject("PauseBlur");
         blur.AddComponent<Camera>().enabled = false;
         blur.AddComponent<C4CameraPauseBlurRenderer>();
@@ -277,6 +285,10 @@ public static partial class Scenes
             formation.m_unitMarkers.Add(marker);
         }
         field.formation.Add(formation);
+        // The field's light sources: two torches and a flickering campfire (G10).
+        PointLight(field.gameObject, "Torch0", new Vector3(-3, 1.5f, -2), new Color(1, 0.8f, 0.5f), 2, 2);
+        PointLight(field.gameObject, "Torch1", new Vector3(2, 1.5f, 3), new Color(1, 0.8f, 0.5f), 2, 2);
+        Flicker(PointLight(field.gameObject, "Campfire", new Vector3(0, 0.5f, 0), new Color(1, 0.5f, 0.2f), 1, 3));
 
         return BattleUI();
     }

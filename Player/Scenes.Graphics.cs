@@ -1,4 +1,4 @@
-// The graphics objects the 3D scenes hold (Lobby, battles, lottery pages, BattleResult): the camera rig, the post-process stack on the main camera, the graphics managers and the player's graphics setting with its presets.
+// The graphics objects the 3D scenes hold (Lobby, battles, lottery pages, BattleResult): the camera rig, the post-process stack on the main camera, the shared graphics resources with the prefabs every 3D scene holds (the graphics managers with the player's graphics setting and its presets; the per-scene setting), per-scene settings, point lights, the units' shadow and spring bones.
 using System.Collections.Generic;
 using CALDAREX;
 using UnityEngine;
@@ -22,10 +22,12 @@ public static partial class Scenes
         return rig;
     }
 
-    // The post-process stack on the scene's main camera (the scene also holds a CB_Camera), the
-    // graphics managers, and last the player's graphics setting, whose Awake applies the saved
-    // (or recommended) preset to all of them.
-    public static C4_GraphicsSettingForPlayer Graphics(Camera mainCamera)
+    // The post-process stack on the scene's main camera (the scene also holds a CB_Camera), its
+    // clear colour following the fog, and the prefabs every 3D scene holds (the shared resources'
+    // list): the graphics managers, whose player's graphics setting applies the saved (or
+    // recommended) preset to all of them at Awake, and the per-scene setting with this scene's
+    // values (G4).
+    public static C4_GraphicsSettingForPlayer Graphics(Camera mainCamera, C4PerSceneSettingScriptableObject setting = null)
     {
         GameObject go = mainCamera.gameObject;
         var material = go.AddComponent<C4WSPostProcessMaterialControl>();
@@ -54,21 +56,127 @@ public static partial class Scenes
         manager.miscParticleTriggerEffectManager = go.AddComponent<C4MiscParticleTriggerEffectManager>();
         // After the framework: its OnPostRender copies what the framework drew to the screen.
         go.AddComponent<C4FrameBufferWrapperRTManager>();
+        go.AddComponent<C4_SetMainCameraClearColorToFogColor>().mainCamera = mainCamera;
 
-        var graphics = new GameObject("Graphics");
+        C4MustExistInScenePrefabList list = C4_GeneralSharedGraphicsResources.ResorucesLoadSelf().mustExistInScenePrefabList;
+        GameObject graphics = Place(list.mustExistInScenePrefabs_NoPerSceneSetting[0]);
+        graphics.GetComponent<C4DynamicResolutionManager>().cameras = new List<Camera> { mainCamera };
+        Place(list.mustExistInScenePrefabs_HavePerSceneSetting[0]).GetComponent<C4PerSceneSettingManager>().sceneSetting = setting;
+        return graphics.GetComponentInChildren<C4_GraphicsSettingForPlayer>();
+    }
+
+    // The shared graphics resources (G20), the one asset of its type: the prefabs every 3D scene
+    // holds (without a per-scene setting: the graphics managers; with one: the per-scene setting
+    // manager, each scene giving it its own setting), the units' circular shadow and the weapon
+    // switch's particles. The graphics setting debugger is left to the settings builders.
+    static void SharedGraphicsResources()
+    {
+        var resources = Named(ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>(), "GeneralSharedGraphicsResources");
+        resources.SceneGraphicsSettingPrefab = EngineHost.NewPrefab("SceneGraphicsSetting");
+        resources.SceneGraphicsSettingPrefab.AddComponent<C4PerSceneSettingManager>();
+        var list = resources.mustExistInScenePrefabList = Named(ScriptableObject.CreateInstance<C4MustExistInScenePrefabList>(), "SceneMustExistPrefabList");
+        list.mustExistInScenePrefabs_NoPerSceneSetting = new[] { GraphicsPrefab() };
+        list.mustExistInScenePrefabs_HavePerSceneSetting = new[] { resources.SceneGraphicsSettingPrefab };
+        var shadow = EngineHost.NewPrefab("CircularVertexShadow").AddComponent<C4_CharCircularAlphaPlaneShadow>();
+        shadow.gameObject.AddComponent<MeshFilter>();
+        shadow.meshRenderer = shadow.gameObject.AddComponent<MeshRenderer>();
+        resources.CircularVertexShadowPrefab = shadow.gameObject;
+        resources.spawnWeaponParticleEffect = EngineHost.NewPrefab("SpawnWeaponParticle");
+        resources.spawnWeaponParticleEffect.AddComponent<ParticleSystem>();
+        EngineHost.RegisterAsset(resources.name, resources);
+    }
+
+    // The graphics managers' prefab ("Graphics"); the scene points the dynamic resolution at its
+    // main camera.
+    static GameObject GraphicsPrefab()
+    {
+        var graphics = EngineHost.NewPrefab("Graphics");
         graphics.AddComponent<C4_MSAA_Manager>();
-        graphics.AddComponent<C4DynamicResolutionManager>().cameras = new List<Camera> { mainCamera };
+        graphics.AddComponent<C4DynamicResolutionManager>();
         graphics.AddComponent<C4BloomDepthMainRTCopy_CullingManager>();
         graphics.AddComponent<C4VertexPointLightManager>();
         graphics.AddComponent<C4DepthBlockRenderCommandBufferCaller>();
         graphics.AddComponent<C4_EnviromentGraphicsManager>();
         graphics.AddComponent<C4_CharGraphicsManager>();
+        graphics.AddComponent<C4_EdgeThicknessPerDeviceAutoAdjustment>().autoAdjustEdgeThickness = true;
         IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
         graphics.AddComponent<C4_Force60FpsWhenNeeded>();
         var mask = Child(graphics, "ScreenSpaceSpriteMask");
         mask.AddComponent<SpriteRenderer>();
         mask.AddComponent<C4ScreebSpaceSpriteMaskController>();
-        return GraphicsSettingForPlayer(graphics);
+        GraphicsSettingForPlayer(graphics);
+        return graphics;
+    }
+
+    // A prefab put in the scene being built, named as the editor names its instance.
+    static GameObject Place(GameObject prefab, Transform parent = null)
+    {
+        GameObject go = Object.Instantiate(prefab, parent);
+        go.name = prefab.name;
+        return go;
+    }
+
+    // A scene's per-scene setting (G4): fog colour and end, the bloom's tint and whether it
+    // extracts from the main RT, whether the floor needs planar reflection, the point-light and
+    // dynamic-resolution multipliers; the rest keep the asset's defaults.
+    static C4PerSceneSettingScriptableObject SceneSetting(string name, Color fog, float fogEnd, Color bloomTint, bool extractBloom, bool planar, float pointLights, float resolution)
+    {
+        var setting = Named(ScriptableObject.CreateInstance<C4PerSceneSettingScriptableObject>(), name);
+        setting.fogColor = fog;
+        setting.fogEnd = fogEnd;
+        setting.UE4_upsampleAddFactorTintColorFromLessBlurrySource = setting.UE4_upsampleAddFactorTintColorFromMoreBlurrySource = bloomTint;
+        setting.needThersholdExtractionFromMainRT = extractBloom;
+        setting.alwaysNeedPlanarReflection = planar;
+        setting.globalPointLightIntensityMultiplier = pointLights;
+        setting.dynamicResolutionFinalMultiplierX = setting.dynamicResolutionFinalMultiplierY = resolution;
+        return setting;
+    }
+
+    // A vertex point light (G10) at one of a scene's light sources.
+    static C4VertexPointLight PointLight(GameObject parent, string name, Vector3 position, Color color, float radius, float falloff)
+    {
+        var light = Child(parent, name).AddComponent<C4VertexPointLight>();
+        light.transform.localPosition = position;
+        light.color = color;
+        light.fullIntensityRadius = radius;
+        light.fallOffRange = falloff;
+        return light;
+    }
+
+    // A flame's light: it fades in, then pulses (C4PointLightLoopAnimator's default curves).
+    static void Flicker(C4VertexPointLight light)
+    {
+        var loop = light.gameObject.AddComponent<C4PointLightLoopAnimator>();
+        loop.pointLight = light;
+        loop.startColorGradientMultiply = loop.loopColorGradientMultiply = new Gradient();
+    }
+
+    // A graded surface LUT strip laid out as the identity (256x16): warmer, red raised and blue
+    // lowered.
+    static Texture2D WarmLut()
+    {
+        var strip = Named(new Texture2D(256, 16), "_lut_warm");
+        var pixels = new Color[256 * 16];
+        for (int i = 0; i < pixels.Length; i++)
+            pixels[i] = new Color(0.1f + 0.9f * (i % 16 / 15f), (15 - i / 256) / 15f, 0.9f * (i % 256 / 16 / 15f));
+        strip.SetPixels(pixels);
+        return strip;
+    }
+
+    // A unit's circular plane shadow (the shared resources' prefab) under its root, and its
+    // spring bones: a hair bone on the rig's root, with its tip, that the graphics setting
+    // switches on and off.
+    static void UnitGraphics(GameObject unit, GameObject root)
+    {
+        var shadow = Place(C4_GeneralSharedGraphicsResources.ResorucesLoadSelf().CircularVertexShadowPrefab, unit.transform);
+        shadow.name = "Shadow";
+        shadow.GetComponent<C4_CharCircularAlphaPlaneShadow>().shadowXZCenter = unit.transform;
+        var hair = Child(root, "Hair");
+        hair.transform.localPosition = new Vector3(0, 1.5f, 0);
+        Child(hair, "HairEnd").transform.localPosition = new Vector3(0, -0.3f, -0.1f);
+        var spring = unit.AddComponent<IxriTro.SpringManager>();
+        spring.springBones = new[] { hair.transform };
+        unit.AddComponent<C4_SpringManagerAutoOnOff>().springManager = spring;
     }
 
     // A camera the code renders by hand (disabled, so the frame does not render it).

@@ -32,9 +32,10 @@ public static partial class Scenes
     }
 
     // What both reveal scenes hold besides the presentation: the camera (a CB_Camera that stays
-    // put), the global manager, the per-scene cache, the graphics objects with the pause blur,
-    // and the result list's manager with its first cell (more are cloned from it).
-    static Camera LotteryScene(out CLotterySceneManager manager, out GameObject cell)
+    // put), the global manager, the per-scene cache, the graphics objects (with the page's own
+    // setting) and the pause blur, and the result list's manager with its first cell (more are
+    // cloned from it).
+    static Camera LotteryScene(C4PerSceneSettingScriptableObject setting, out CLotterySceneManager manager, out GameObject cell)
     {
         var camera = new GameObject("Main Camera").AddComponent<Camera>();
         camera.orthographic = true;
@@ -43,7 +44,7 @@ public static partial class Scenes
         rig.shouldUpdate = false;
         GlobalManager(CGlobalManager.Page.Menu);
         new GameObject("PerSceneCache").AddComponent<CPerSceneCache>();
-        Graphics(camera);
+        Graphics(camera, setting);
         var blur = new GameObject("PauseBlur");
         blur.AddComponent<Camera>().enabled = false;
         blur.AddComponent<C4CameraPauseBlurRenderer>();
@@ -57,7 +58,7 @@ public static partial class Scenes
     {
         CLotterySceneManager manager;
         GameObject cell;
-        Camera camera = LotteryScene(out manager, out cell);
+        Camera camera = LotteryScene(SceneSetting("_ss_LotteryCharacter", Color.black, 40, new Color(0.9f, 0.9f, 1), true, false, 1, 0.9f), out manager, out cell);
         var character = manager.Character;
         character.ExitButton = Part<CUI_Button>(manager.gameObject, "ExitButton");
         character.ExitButton.gameObject.AddComponent<BoxCollider>();
@@ -92,7 +93,7 @@ public static partial class Scenes
     {
         CLotterySceneManager manager;
         GameObject cell;
-        LotteryScene(out manager, out cell);
+        LotteryScene(SceneSetting("_ss_LotteryWeapon", new Color(0.1f, 0.08f, 0.06f), 40, new Color(1, 0.8f, 0.6f), true, false, 1, 0.9f), out manager, out cell);
         var weapon = manager.Weapon;
         weapon.ExitButton = Part<CUI_Button>(manager.gameObject, "ExitButton");
         weapon.ExitButton.gameObject.AddComponent<BoxCollider>();
@@ -108,6 +109,12 @@ public static partial class Scenes
             "onShowWeaponParticle_5Star", "onShowWeaponParticle_4Star", "onShowWeaponParticle_3Star");
         foreach (var go in new[] { show.onShowWeaponParticle_3Star, show.onShowWeaponParticle_4Star, show.onShowWeaponParticle_5Star })
             go.SetActive(false);
+        // Each hammer hit flashes a light (its particles start it: G10).
+        var flash = show.hammerOnHitParticle.gameObject.AddComponent<C4PointLightAnimator>();
+        flash.colorAnimation = new Gradient();
+        flash.color = new Color(1, 0.7f, 0.4f);
+        flash.fullIntensityRadius = 2;
+        flash.duration = 0.3f;
         show.carSpawnPos.position = new Vector3(10, 0, 0);
         show.carExitPos.position = new Vector3(-10, 0, 0);
         show.hammerAnimation = show.hammerGameObject.AddComponent<Animation>();

@@ -11,6 +11,7 @@ public static partial class Scenes
 
     public static void Register()
     {
+        SharedGraphicsResources();
         s_MessageBox = MessageBoxPrefab();
         EngineHost.RegisterScene("Title", Title);
         EngineHost.RegisterScene("InterScene", () => { });
@@ -27,11 +28,13 @@ public static partial class Scenes
         EngineHost.RegisterScene("LotteryWeaponPage", LotteryWeaponPage);
     }
 
-    // The first scene: the global manager with its managers, and the title.
+    // The first scene: the global manager with its managers, the title, and the device report
+    // sent at the start (G19).
     static void Title()
     {
         new GameObject("Main Camera").AddComponent<Camera>();
         GlobalManager(CGlobalManager.Page.Menu);
+        new GameObject("HardwareInfo").AddComponent<C4CollectHardwareInfoOnAppStart>();
 
         var title = new GameObject("Title").AddComponent<CTitleManager>();
         title.start = Label(title.gameObject, "start", "TOUCH TO START");
