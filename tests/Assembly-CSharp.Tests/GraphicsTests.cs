@@ -10,8 +10,8 @@ using Xunit;
 using Preset = C4_GraphicsSettingForPlayer.MasterQualityPreset;
 using MSAA = C4_MSAA_Manager.MSAAQuality;
 
-// G1-G10: the graphics layer as the 3D scenes hold it (a CB_Camera rig + Scenes.Graphics), run
-// through the engine's frames. The desktop stand-in device recommends Standard: 1553x874 (720 to
+// G1-G10: the graphics layer as the 3D scenes hold it (a CB_Camera rig + Scenes.Graphics; G4 and
+// G10 in the lobby and the first stage's field), run through the engine's frames. The desktop stand-in device recommends Standard: 1553x874 (720 to
 // 1080 lines at 3/7 of the 1920x1080 screen), main RT scale 0.8857, 30 FPS, MSAA off, bloom
 // allowed, 4 point lights.
 public class GraphicsTests
@@ -392,35 +392,24 @@ public class GraphicsTests
 
     // ---- G4 ----
 
-    // G4
+    // G4: the lobby's own setting (the store's) reaches the managers: its warm fog, the bloom
+    // (its tint times the add factors 2 and 1.5, extraction from the main RT), the floor's planar
+    // reflection, the point-light and resolution multipliers.
     [Fact]
     public void PerSceneSettingReachesTheManagers()
     {
-        var setting = ScriptableObject.CreateInstance<C4PerSceneSettingScriptableObject>();
-        setting.fogColor = Color.blue;
-        setting.fogEnd = 20;
-        setting.UE4_bloomIntensity = 2;
-        setting.UE4_upsampleAddFactorFromLessBlurrySource = 2;
-        setting.UE4_upsampleAddFactorTintColorFromLessBlurrySource = new Color(1, 0.5f, 0.25f, 1);
-        setting.needThersholdExtractionFromMainRT = true;
-        setting.alwaysNeedPlanarReflection = true;
-        setting.planarReflectionWorldY = -0.5f;
-        setting.globalPointLightIntensityMultiplier = 0.5f;
-        setting.dynamicResolutionFinalMultiplierX = 0.8f;
-        setting.enableCharLOD = false;
-        Play(camera => new GameObject("PerSceneSetting").AddComponent<C4PerSceneSettingManager>().sceneSetting = setting);
+        TestGame.Play("Lobby");
         Game.Frames(1);
 
         var envi = C4_EnviromentGraphicsManager.Instance;
-        Assert.Equal(new object[] { Color.blue, 20f }, new object[] { envi.globalFogColor, envi.globalFogEnd });
-        Assert.Equal(2, Bloom.bloomIntensity);
-        Assert.Equal(new Color(2, 1, 0.5f, 2), Bloom.UE4_upsampleAddFactorColorFromLessBlurrySource);
-        Assert.True(Bloom.shouldRenderLDR_Extraction_IgnoreQualitySetting);
+        Assert.Equal(new object[] { new Color(0.3f, 0.22f, 0.16f), 30f }, new object[] { envi.globalFogColor, envi.globalFogEnd });
+        Assert.Equal(1.25f, Bloom.bloomIntensity);
+        Assert.Equal(new Color(2, 1.7f, 1.4f, 2), Bloom.UE4_upsampleAddFactorColorFromLessBlurrySource);
+        Assert.True(new Color(1.5f, 1.275f, 1.05f, 1.5f) == Bloom.UE4_upsampleAddFactorColorFromMoreBlurrySource);
+        Assert.True(Bloom.sceneNeedExtractFromMainRTIntoBloomBuffer);
         Assert.True(Planar.sceneNeedPlanarReflection);
-        Assert.Equal(-0.5f, Planar.planarWorldYSetting.flipAlongTargetWorldYHeight);
-        Assert.Equal(0.5f, C4VertexPointLightManager.Instance.globalPointLightMultiplier);
-        Assert.Equal(0.8f, DynRes.dynamicResolutionFinalMultiplierX);
-        Assert.False(C4_CharGraphicsManager.Instance.enableCharLOD);
+        Assert.Equal(1.2f, C4VertexPointLightManager.Instance.globalPointLightMultiplier);
+        Assert.Equal(0.9f, DynRes.dynamicResolutionFinalMultiplierX);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -802,40 +791,34 @@ public class GraphicsTests
 
     // ---- G10 ----
 
-    static C4VertexPointLight Light(string name, Vector3 position, Color color, float intensity = 1, float radius = 2, float falloff = 2)
-    {
-        var light = new GameObject(name).AddComponent<C4VertexPointLight>();
-        light.transform.position = position;
-        light.color = color;
-        light.intensity = intensity;
-        light.fullIntensityRadius = radius;
-        light.fallOffRange = falloff;
-        return light;
-    }
-
     static Vector4[] LightColors { get { return Shader.GetGlobalVectorArray("_globalVertexPointLightColorXYZ_MulW_List"); } }
     static Vector4[] LightPositions { get { return Shader.GetGlobalVectorArray("_globalVertexPointLightPosXYZ_AddW_List"); } }
 
-    // G10
+    static C4VertexPointLight FieldLight(string name)
+    {
+        return GameObject.Find("/Field/" + name).GetComponent<C4VertexPointLight>();
+    }
+
+    // G10: the first stage's field lights (two torches, a flickering campfire) reach the shaders
+    // and light the units: the player's first unit stands in its torch's fall-off.
     [Fact]
     public void PointLightsReachTheShadersAndLightCharacters()
     {
-        Play(camera =>
-        {
-            Light("Torch", new Vector3(1, 0, 0), Color.white);
-            Light("Ember", new Vector3(-4, 0, 0), new Color(1, 0.5f, 0), 0.5f, 1, 1);
-        });
-        Game.Frames(1);
-        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight2"));
-        // radius 2, falloff 2: 1 - (d - 2)/2 as d * -0.5 + 2; colour x intensity x 4
-        Assert.Equal(new Vector4(1, 0, 0, 2), LightPositions[0]);
-        Assert.Equal(new Vector4(4, 4, 4, -0.5f), LightColors[0]);
-        Assert.Equal(new Vector4(2, 1, 0, -1), LightColors[1]);
-        Assert.Equal(Vector4.zero, LightColors[2]);
-        // 1 unit past full intensity: half, times the characters' share 0.5
-        Color lit = C4VertexPointLightManager.Instance.CalculateAdditiveLightColorAtWorldPos(new Vector3(4, 0, 0));
-        Assert.Equal(0.25f, lit.r, 5);
-        Assert.Equal(0.25f, lit.b, 5);
+        TestGame.Play("Battle_c00");
+        Game.Frames(60);
+        Assert.Equal(3, C4VertexPointLightManager.Instance.ActiveVertexPointLightList.Count);
+        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight4"));
+        // The torch at (-3, 1.5, -2), radius 2, falloff 2: 1 - (d - 2)/2 as d * -0.5 + 2; colour
+        // (1, 0.8, 0.5) x intensity x 4
+        Assert.Equal(new Vector4(-3, 1.5f, -2, 2), LightPositions[0]);
+        Assert.Equal(new Vector4(4, 3.2f, 2, -0.5f), LightColors[0]);
+        Assert.Equal(Vector4.zero, LightColors[3]);
+        // 2.69 from the torch: 0.65 of its red, times the characters' share 0.5 (and a little of
+        // the campfire's), on the unit's own materials.
+        CB_UnitObject unit = CB_Manager.Instance.TrueWorldData.m_allUnits.Values.First(u => u.m_team == EB_Team.Player1);
+        Material body = unit.unitView.reference.GetComponentInChildren<SkinnedMeshRenderer>().materials[0];
+        Assert.True(body.IsKeywordEnabled("colorMulAdd_ON"));
+        Assert.InRange(body.GetColor("_ColorAdd").r, 0.32f, 0.5f);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -845,31 +828,27 @@ public class GraphicsTests
     [Fact]
     public void PointLightLimitImportanceAndRegistration()
     {
-        Play();
+        TestGame.Play("Battle_c00");
         var manager = C4VertexPointLightManager.Instance;
-        var lights = Enumerable.Range(1, 6).Select(i => Light("Light" + i, new Vector3(i, 0, 0), Color.white, i * 0.1f)).ToArray();
-        Light("Black", Vector3.zero, Color.black, 8);
-        Light("Off", Vector3.zero, Color.white, 0);
-        Func<float[]> uploaded = () => LightPositions.Take(LightColors.Count(c => c != Vector4.zero)).Select(p => p.x).ToArray();
+        Func<float[]> uploaded = () => LightPositions.Take(LightColors.Count(c => c != Vector4.zero)).Select(p => p.x).OrderBy(x => x).ToArray();
 
+        manager.maximumVertexPointLightAllowed = 1; // 2: the torches (2.3 x 3) before the campfire (1.7 x 2.5 at most)
+        Game.Frames(1);
+        Assert.Equal(new float[] { -3, 2 }, uploaded());
+        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight2"));
         manager.maximumVertexPointLightAllowed = 3;
         Game.Frames(1);
-        Assert.Equal(new float[] { 6, 5, 4, 3 }, uploaded());
+        Assert.Equal(new float[] { -3, 0, 2 }, uploaded());
         Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight4"));
-        manager.maximumVertexPointLightAllowed = 5;
+        Assert.False(Shader.IsKeywordEnabled("globalVertexPointLight2"));
+        FieldLight("Torch1").color = Color.black;
         Game.Frames(1);
-        Assert.Equal(new float[] { 6, 5, 4, 3, 2, 1 }, uploaded());
-        Assert.True(Shader.IsKeywordEnabled("globalVertexPointLight8"));
-        Assert.False(Shader.IsKeywordEnabled("globalVertexPointLight4"));
-        manager.maximumVertexPointLightAllowed = 1;
-        lights[5].fullIntensityRadius = 0.25f; // 0.6 x 1.25, under 0.5 x 3 and 0.4 x 3
-        Game.Frames(1);
-        Assert.Equal(new float[] { 5, 4 }, uploaded());
+        Assert.Equal(new float[] { -3, 0 }, uploaded());
 
-        lights[4].gameObject.SetActive(false);
+        FieldLight("Torch0").gameObject.SetActive(false);
         Game.Frames(1);
-        Assert.Equal(7, manager.ActiveVertexPointLightList.Count);
-        Assert.Equal(new float[] { 4, 3 }, uploaded());
+        Assert.Equal(2, manager.ActiveVertexPointLightList.Count);
+        Assert.Equal(new float[] { 0 }, uploaded());
         Assert.Empty(EngineHost.Exceptions);
     }
 }

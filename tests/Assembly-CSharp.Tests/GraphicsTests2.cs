@@ -31,44 +31,35 @@ public class GraphicsTests2
         return target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
     }
 
-    // The environment and character shading managers, as the 3D scenes hold them.
-    static void ShadingManagers(GameObject graphics)
+    // The first stage's battle after its start, and the player's first unit's model.
+    static GameObject FieldUnit()
     {
-        graphics.AddComponent<C4_EnviromentGraphicsManager>();
-        graphics.AddComponent<C4_CharGraphicsManager>();
+        TestGame.Play("Battle_c00");
+        Game.Frames(300);
+        return CB_Manager.Instance.TrueWorldData.m_allUnits.Values.First(u => u.m_team == EB_Team.Player1).unitView.reference.gameObject;
     }
 
-    // G11: the shading managers' globals each frame, as a scene with the camera rig holds them:
-    // shader LODs by option, the character shadow's plane, fog (the end pushed by the zoom), the
-    // camera's clear colour, the edge thickness, the tint keyword.
+    // G11: the shading managers' globals each frame, as the first stage's field holds them:
+    // shader LODs by option, the unit's circular shadow on the floor under it, fog (the field's
+    // end pushed by the zoom), the camera's clear colour from the fog, the edge thickness, the
+    // tint keyword.
     [Fact]
     public void ShadingGlobalsFollowTheManagersEachFrame()
     {
-        MeshRenderer shadow = null;
-        Camera camera = null;
-        Play(() =>
-        {
-            camera = Scenes.CameraRig().mainCamera;
-            camera.gameObject.AddComponent<C4_SetMainCameraClearColorToFogColor>().mainCamera = camera;
-            ShadingManagers(new GameObject("Graphics"));
-            var unit = new GameObject("Unit");
-            unit.transform.position = new Vector3(2, 1, 3);
-            var plane = Child(unit, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>();
-            plane.shadowXZCenter = unit.transform;
-            shadow = plane.meshRenderer = plane.gameObject.AddComponent<MeshRenderer>();
-            shadow.enabled = false;
-            new GameObject("Edge").AddComponent<C4_EdgeThicknessPerDeviceAutoAdjustment>().autoAdjustEdgeThickness = true;
-        });
-        EngineHost.Step();
+        GameObject unit = FieldUnit();
+        var shadow = unit.transform.Find("Shadow").GetComponent<MeshRenderer>();
 
         // Normal shading with outline; circular plane shadow with outline.
         Assert.Equal(500, Shader.Find("IxriTro/_WeaponStoreCore/Enviroment/Standard").maximumLOD);
         Assert.Equal(300, Shader.Find("IxriTro/_WeaponStoreCore/Character/Standard(+Outline+Shadow)").maximumLOD);
         Assert.True(shadow.enabled);
-        Assert.Equal(new Vector3(2, 0, 3), shadow.transform.position);
-        // Zoom 0.3 pushes the fog end from 11 by 0.3 of 20: 1 / (7 - 17).
-        Assert.Equal(-0.1f, Shader.GetGlobalFloat("_GlobalFogParamFinalMul"), 5);
-        Assert.Equal(Color.gray, camera.backgroundColor);
+        Vector3 under = unit.transform.position;
+        under.y = 0;
+        Assert.Equal(under, shadow.transform.position);
+        // Zoom 0.3 pushes the field's fog end from 20 by 0.3 of 20: 1 / (7 - 26).
+        Assert.Equal(0.3f, CB_Camera.Instance.m_cameraZoomLevel, 5);
+        Assert.Equal(-1 / 19f, Shader.GetGlobalFloat("_GlobalFogParamFinalMul"), 5);
+        Assert.Equal(new Color(0.55f, 0.6f, 0.65f), CB_Camera.Instance.mainCamera.backgroundColor);
         Assert.Equal(1f, Shader.GetGlobalFloat("_GlobalEdgeThicknessDPIMultiplier"));
         Assert.False(Shader.IsKeywordEnabled("globalTintColor_ON"));
 
@@ -86,40 +77,26 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G11: spring bones follow the developer toggle; the surface LUT set as the per-scene
-    // manager sets it (texture, then percentage) is applied and released.
+    // G11: the unit's spring bones follow the developer toggle; the field's surface LUT, set by
+    // its per-scene setting (environment in full, characters at half), is applied, and released
+    // when its percentage drops to 0.
     [Fact]
     public void SpringBonesAndSurfaceLutTakeTheValuesSet()
     {
-        IxriTro.SpringManager spring = null;
-        Play(() =>
-        {
-            Scenes.CameraRig();
-            var graphics = new GameObject("Graphics");
-            ShadingManagers(graphics);
-            Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
-            spring = new GameObject("Unit").AddComponent<IxriTro.SpringManager>();
-            spring.gameObject.AddComponent<C4_SpringManagerAutoOnOff>().springManager = spring;
-        });
+        var spring = FieldUnit().GetComponent<IxriTro.SpringManager>();
         var chars = CSingleton<C4_CharGraphicsManager>.Instance;
         chars.EnableSpringBones = false;
         Assert.False(spring.enabled);
         chars.EnableSpringBones = true;
         Assert.True(spring.enabled);
 
-        Texture2D lut = CSingleton<C4_3DLUTResources>.Instance.Identity3DLutTex;
-        var envi = CSingleton<C4_EnviromentGraphicsManager>.Instance;
-        envi.EnviShaderBaseColorLut = lut;
-        envi.EnviShaderBaseColorLutUsePercentage = 0.5f;
-        chars.CharShaderBaseColorLut = lut;
-        chars.CharShaderBaseColorLutUsePercentage = 1f;
         Assert.True(Shader.IsKeywordEnabled("globalEnviSurface3DLutColorCorrect_ON"));
         Assert.True(Shader.IsKeywordEnabled("globalCharSurface3DLutColorCorrect_ON"));
         Assert.Equal(16, Shader.GetGlobalTexture("_GlobalCharSurface3DLutTex").width);
         Assert.Equal(15f / 16, Shader.GetGlobalFloat("_GlobalEnviSurface3DLutTex_Scale"));
         Assert.Equal(1f / 32, Shader.GetGlobalFloat("_GlobalCharSurface3DLutTex_Offset"));
 
-        envi.EnviShaderBaseColorLutUsePercentage = 0f;
+        CSingleton<C4_EnviromentGraphicsManager>.Instance.EnviShaderBaseColorLutUsePercentage = 0f;
         Assert.False(Shader.IsKeywordEnabled("globalEnviSurface3DLutColorCorrect_ON"));
         Assert.True(Shader.IsKeywordEnabled("globalCharSurface3DLutColorCorrect_ON"));
         Assert.Empty(EngineHost.Exceptions);
@@ -198,23 +175,16 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G13: a pause as the lobby asks for it: the main camera's post-process hands one frame to
-    // the pause blur camera (a cache sized from the memory budget), which blurs it one pass a
-    // frame toward the tint; the restore fades it out and wakes the main camera; a pause asked
-    // for during the fade starts when the fade ends.
+    // G13: a pause in the lobby (its store camera and pause blur camera): the main camera's
+    // post-process hands one frame to the pause blur camera (a cache sized from the memory
+    // budget), which blurs it one pass a frame toward the tint; the restore fades it out and wakes
+    // the main camera; a pause asked for during the fade starts when the fade ends.
     [Fact]
     public void PauseBlurTakesTheFrameBlursAndFadesOut()
     {
-        Camera main = null;
-        C4CameraPauseBlurRenderer blur = null;
-        Play(() =>
-        {
-            main = Scenes.CameraRig().mainCamera;
-            Scenes.Graphics(main);
-            var go = new GameObject("PauseBlur");
-            go.AddComponent<Camera>().enabled = false;
-            blur = go.AddComponent<C4CameraPauseBlurRenderer>();
-        });
+        TestGame.Play("Lobby");
+        Camera main = CB_Camera.Instance.mainCamera;
+        var blur = GameObject.Find("/PauseBlur").GetComponent<C4CameraPauseBlurRenderer>();
         int blurred = 0, restored = 0;
         C4CameraPauseBlurManager.StartPauseCameraAndBlur(4, 0.25f, Color.gray).AddListener(() => blurred++);
         EngineHost.Step();
@@ -478,49 +448,37 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G18: a scene's inverting surface LUT (a 256x16 strip) at a quarter strength becomes a 16^3
-    // cube blended toward the identity: 0.75 x + 0.25 (1 - x) on each axis; a strip whose width is
-    // not the square of its height is refused.
+    // G18: the field's warm surface LUT (a 256x16 strip) at the characters' half strength becomes
+    // a 16^3 cube blended toward the identity: half of the strip's red 0.1 + 0.9 x and blue 0.9 x
+    // on each axis; a strip whose width is not the square of its height is refused.
     [Fact]
     public void SurfaceLutStripBecomesABlendedCube()
     {
-        Play(() =>
-        {
-            Scenes.CameraRig();
-            var graphics = new GameObject("Graphics");
-            ShadingManagers(graphics);
-            Scenes.IdentityLut(graphics.AddComponent<C4_3DLUTResources>());
-        });
-        Color[] identity = CSingleton<C4_3DLUTResources>.Instance.Identity3DLutTex.GetPixels();
-        var inverted = new Texture2D(256, 16);
-        inverted.SetPixels(Array.ConvertAll(identity, c => new Color(1 - c.r, 1 - c.g, 1 - c.b)));
-        var chars = CSingleton<C4_CharGraphicsManager>.Instance;
-        chars.CharShaderBaseColorLut = inverted;
-        chars.CharShaderBaseColorLutUsePercentage = 0.25f;
-
+        TestGame.Play("Battle_c00");
         var cube = (Texture3D)Shader.GetGlobalTexture("_GlobalCharSurface3DLutTex");
         Assert.Equal(16, cube.depth);
         Color c357 = cube.GetPixels()[3 + 5 * 16 + 7 * 256];
-        Assert.Equal(0.5f * 3 / 15 + 0.25f, c357.r, 5);
-        Assert.Equal(0.5f * 5 / 15 + 0.25f, c357.g, 5);
-        Assert.Equal(0.5f * 7 / 15 + 0.25f, c357.b, 5);
-        Assert.True(C4_3DLUTUtil.ValidDimensions(inverted));
+        Assert.Equal(0.5f * 3 / 15 + 0.5f * (0.1f + 0.9f * 3 / 15), c357.r, 5);
+        Assert.Equal(5 / 15f, c357.g, 5);
+        Assert.Equal(0.5f * 7 / 15 + 0.5f * 0.9f * 7 / 15, c357.b, 5);
+        var strip = UnityEngine.Object.FindObjectOfType<C4PerSceneSettingManager>().sceneSetting.surfaceLutTexture;
+        Assert.True(C4_3DLUTUtil.ValidDimensions(strip));
         Assert.False(C4_3DLUTUtil.ValidDimensions(new Texture2D(256, 15)));
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // A 3D scene after the title (whose global manager holds the databases): the graphics stack
-    // with the player's setting, and the telemetry recorder. Frames of the given length.
+    // The title (which reports the device at its start, and whose global manager holds the
+    // databases), then a 3D scene: the graphics stack with the player's setting, and the telemetry
+    // recorder. Frames of the given length.
     static C4CollectPlayDataFromUser Telemetry(StringWriter log, float frame)
     {
-        TestGame.Play("Title");
         EngineHost.Log = log;
+        TestGame.Play("Title");
         EngineHost.FrameDelta = frame;
         EngineHost.RegisterScene("Telemetry", () =>
         {
             Scenes.Graphics(Scenes.CameraRig().mainCamera);
             new GameObject("PlayData").AddComponent<C4CollectPlayDataFromUser>();
-            new GameObject("HardwareInfo").AddComponent<C4CollectHardwareInfoOnAppStart>();
         });
         SceneManager.LoadScene("Telemetry");
         EngineHost.Step();
@@ -529,7 +487,7 @@ public class GraphicsTests2
 
     // G19: at 15 frames a second against the 30 target every second-long window reaches half of
     // it, reported as 15; the battle record counts the team's classes; the device is reported
-    // when the scene starts.
+    // when the title starts.
     [Fact]
     public void TelemetryReportsFrameRateWindowsAndTheTeam()
     {
@@ -607,15 +565,16 @@ public class GraphicsTests2
         Assert.False(C4_AnimAssetNamingFormat.isAnimationFileNameCorrect("Sword_attack", "Sword"));
     }
 
-    // G20: the shared graphics resources must be one asset; the layer helper gives an index; a
-    // sprite board picks among the entries of an id.
+    // G20: the program's shared graphics resources are one asset, whose must-exist prefabs the
+    // 3D scenes hold, and a second copy breaks them; the layer helper gives an index; a sprite
+    // board picks among the entries of an id.
     [Fact]
     public void SharedResourcesLayersAndSpriteBoards()
     {
-        Play(() => { });
-        var resources = ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>();
-        resources.SceneGraphicsSettingPrefab = EngineHost.NewPrefab("SceneGraphicsSetting");
-        EngineHost.RegisterAsset("GraphicsResources", resources);
+        TestGame.Play("Battle_c00");
+        C4MustExistInScenePrefabList list = C4_GeneralSharedGraphicsResources.ResorucesLoadSelf().mustExistInScenePrefabList;
+        foreach (GameObject prefab in list.mustExistInScenePrefabs_NoPerSceneSetting.Concat(list.mustExistInScenePrefabs_HavePerSceneSetting))
+            Assert.NotNull(GameObject.Find("/" + prefab.name));
         Assert.Equal("SceneGraphicsSetting(Clone)", C4_AddPerSceneGraphicsSettingPrefabToScene.Add().name);
         EngineHost.RegisterAsset("Graphics/Copy", ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>());
         Assert.Throws<Exception>(() => C4_GeneralSharedGraphicsResources.ResorucesLoadSelf());
