@@ -69,7 +69,7 @@ public static partial class Scenes
     // The shared graphics resources (G20), the one asset of its type: the prefabs every 3D scene
     // holds (without a per-scene setting: the graphics managers; with one: the per-scene setting
     // manager, each scene giving it its own setting), the units' circular shadow and the weapon
-    // switch's particles. The graphics setting debugger is left to the settings builders.
+    // switch's particles. The settings builders add the graphics setting debugger.
     static void SharedGraphicsResources()
     {
         var resources = Named(ScriptableObject.CreateInstance<C4_GeneralSharedGraphicsResources>(), "GeneralSharedGraphicsResources");

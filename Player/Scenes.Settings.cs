@@ -5,8 +5,6 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    static GameObject s_GraphicsSettingDebugger;
-
     static readonly string[] s_PostProcessToggles = { "SetPostProcess", "SetColorCorrection", "SetCopyMainRT", "SetGlow", "SetDynamicResolution",
         "renderFinalBlitApplyBloom", "BloomAdditionalRender", "SetVertexShockWave", "SetPlanarReflection", "SetPlanarReflectionAllowAdditionalRender",
         "SetPlanarReflectionLimitedBySceneSelection", "SetDistortionRenderAfterFinalBlitIgnoreDepth", "SetRTDiscardDepthWhenFinished",
@@ -14,11 +12,12 @@ public static partial class Scenes
 
     static void SettingsPrefabs()
     {
-        s_GraphicsSettingDebugger = GraphicsSettingDebugger(GraphicsSettingPage());
+        C4_GeneralSharedGraphicsResources.ResorucesLoadSelf().GraphicsSettingDebugger = GraphicsSettingDebugger(GraphicsSettingPage());
     }
 
     // The pause menu in the battle UI: its button shows the wrap (resume, restart, graphics);
-    // graphics opens the scene's debugger (an instance of its prefab, off until then).
+    // graphics opens the scene's debugger (added from the shared graphics resources, off until
+    // then).
     static void PauseMenu(GameObject ui)
     {
         var menu = Child(ui, "PauseMenu").AddComponent<CBUI_PauseMenu>();
@@ -28,8 +27,8 @@ public static partial class Scenes
         Control<Button>(menu.Wrap, "Restart", menu, "Restart", 0);
         Control<Button>(menu.Wrap, "Graphics", menu, "Graphics");
         menu.Wrap.SetActive(false);
-        var debugger = Object.Instantiate(s_GraphicsSettingDebugger);
-        debugger.name = s_GraphicsSettingDebugger.name;
+        var debugger = C4_AddGraphicsSettingDebuggerToScene.InstantiateGraphicsSettingDebugger();
+        debugger.name = "GraphicsSettingDebugger";
         debugger.SetActive(false);
         menu.graphic = debugger.GetComponent<C4_GraphicsSettingDebugger>();
     }
