@@ -74,6 +74,14 @@ public static class Game
         Frames(1);
     }
 
+    // A click at a screen point (pixels from the bottom left), as on a button the game draws
+    // itself (OnGUI): the mouse there, button 0 down and up over two frames.
+    public static void ClickAt(float x, float y)
+    {
+        EngineHost.MousePosition = new Vector3(x, y, 0);
+        Click();
+    }
+
     // A click on the active object at path ("Root/Child/...", as Screen prints it; "%20" for a
     // space): the pointer over it, button 0 down and up over two frames (the engine sends the
     // collider there its OnMouse* messages), and the UI Button or Toggle on it or above it. False

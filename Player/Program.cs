@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    const string Help = "commands: click [<hierarchy path>], drag <path> <path>, set <path> <value>, key <KeyCode>, frames <N>, screen, quit"
+    const string Help = "commands: click [<hierarchy path> | <x> <y>], drag <path> <path>, set <path> <value>, key <KeyCode>, frames <N>, screen, quit"
         + " (\"%20\" for a space in a path)";
 
     public static int Main(string[] args)
@@ -30,11 +30,15 @@ public static class Program
             KeyCode key;
             int n;
             string[] two;
+            float x, y;
+            string[] point = (arg ?? "").Split(' ');
             switch (words[0])
             {
                 case "click":
                     if (arg == null)
                         Game.Click();
+                    else if (point.Length == 2 && float.TryParse(point[0], out x) && float.TryParse(point[1], out y))
+                        Game.ClickAt(x, y);
                     else if (!Game.Click(arg))
                         Console.WriteLine("no active object " + arg);
                     break;

@@ -112,26 +112,42 @@ public partial class BattleTests
         Assert.Equal(12, Manager.m_currentTurnData.m_currentSP);
         Assert.Equal("Wave 1 / 2", CBUI_Menu.Instance.WaveNumber.text);
         Assert.Contains(unit.m_id + " _Unit_c0001/hpNum \"159\"", Game.Screen());
-        // F12: the camera has come to the unit whose turn it is.
+        // F12: after the wave's entrance (a look at each new enemy) the camera has come to the
+        // unit whose turn it is; Q and E turn the rig up to its limit (45) either way.
+        Game.Frames(60);
         Assert.True((CB_Camera.Instance.transform.position - unit.unitView.transform.position).magnitude < 0.2f);
+        for (int i = 0; i < 10; i++)
+            Game.Key(KeyCode.Q);
+        Game.Frames(60);
+        Assert.Equal(15f, CB_Camera.Instance.transform.eulerAngles.y, 0);
+        for (int i = 0; i < 20; i++)
+            Game.Key(KeyCode.E);
+        Game.Frames(60);
+        Assert.Equal(345f, CB_Camera.Instance.transform.eulerAngles.y, 0);
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // F1: from the lobby, CBattleScene.load fades out, passes InterScene, loads the level's scene
-    // and builds the battle system; the lobby's global manager stays, the scene's copy goes.
+    // F1: from the lobby's stage select (chapter 2, "Gate", team 1), CBattleScene.load fades out,
+    // passes InterScene, loads the level's scene and builds the battle system; the lobby's global
+    // manager stays, the scene's copy goes; the team picked in the lobby is the one that spawns.
     [Fact]
     public void TheLobbyStartsTheBattleByLevelId()
     {
         TestGame.Play("Lobby");
         Game.Frames(120);
         var global = CGlobalManager.Instance;
-        CGlobalManager.Battle.load("_Stage_c00s01n");
+        foreach (string path in new[] { "Lobby/BottomMenu/_tab/Contents0/_missionBtn", "Lobby/StageSelectPage/Map/_Chapter_c01/Btn",
+            "Lobby/StageSelectPage/Panel/ScrollViewContent/StageListItem1", "Lobby/StageSelectPage/Panel/StageDetail/StageEnterBtn" })
+            Assert.True(Game.Click(path), path);
         Until(() => SceneManager.GetActiveScene().name == "Battle_c00");
         TurnOf("_Unit_c0001");
+        Assert.Equal("_Stage_c01s01n", CGlobalManager.Battle.BattleParam.levelId);
         Assert.Same(global, CGlobalManager.Instance);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<CGlobalManager>());
         Assert.Single(UnityEngine.Object.FindObjectsOfType<CB_Manager>());
-        Assert.Equal(2, Enemies().Length);
+        var team = Player1.m_units.Select(id => Manager.TrueWorldData.GetUnitObject(id)).ToArray();
+        Assert.Equal(new[] { "_Unit_c0001", "_Unit_c0004" }, team.Select(u => u.unitData.m_id));
+        Assert.Single(Enemies());
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -151,6 +167,8 @@ public partial class BattleTests
         Assert.Equal(2, sword.m_delay.m_delay);
         Assert.All(Enemies(), e => Assert.Equal(3, e.m_delay.m_delay));
         Assert.Equal(new[] { bow.m_id, sword.m_id }, Manager.TrueWorldData.m_unitQueueId.Take(2));
+        // F12: the camera stays on the bow (within the battle's camera bound).
+        Assert.True((CB_Camera.Instance.transform.position - bow.unitView.transform.position).magnitude < 0.2f);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -220,7 +238,8 @@ public partial class BattleTests
     }
 
     // F5: the bow's line and the sword's circle hit by area; damage is BaseStat + StrMul * Str
-    // minus Def; a unit at 0 HP dies and leaves the world.
+    // minus Def; a unit at 0 HP dies and leaves the world, and its model the field 1.7 s after
+    // its Dead state begins.
     [Fact]
     public void LineAndCircleHitsDealDamageAndKill()
     {
@@ -236,9 +255,13 @@ public partial class BattleTests
         // 5 + 1.0 * 26 (Str at level 5) - 2 (Def at level 1)
         Assert.Equal(31, target.m_hp);
         Assert.Equal(60, other.m_hp);
-        // F13: the target's HUD shows the HP left.
-        Game.Frames(30);
+        // F13: the target's HUD shows the HP left once the hit's animation (0.5 s) is over; the
+        // battle's music plays, the bow's attack line and the target's pain line have played.
+        Game.Frames(40);
         Assert.Contains(target.m_id + " _Unit_e0001/hpNum \"31\"", Game.Screen());
+        Assert.True(CB_BGMControl.Instance.BGMAudioSource.isPlaying);
+        Assert.Contains(bow.unitView.GetVoiceById("Attack"), EngineHost.Played);
+        Assert.Contains(target.unitView.GetVoiceById("Damage"), EngineHost.Played);
         Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
 
         // The sword waits for an enemy to come within a move and a strike, walks up and strikes
@@ -268,6 +291,11 @@ public partial class BattleTests
         var dead = new[] { target, other }.Where(e => e.m_hp == 0).ToArray();
         Assert.All(dead, e => Assert.Equal("Dead", e.GetStatus("Health").String));
         Assert.All(dead, e => Assert.DoesNotContain(e, Manager.TrueWorldData.m_activeTargetableUnits));
+        var view = Assert.Single(dead).unitView;
+        Until(() => view.reference.animationHelper.animator.GetCurrentAnimatorStateInfo(0).IsName("Dead"));
+        float died = Time.time;
+        Until(() => !view.gameObject.activeSelf);
+        Assert.Equal(1.7f, Time.time - died, 1);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -285,6 +313,13 @@ public partial class BattleTests
         Assert.Equal(31, target.m_hp);
         Assert.Equal(0, target.GetStatus("Def").Int);
         Assert.Contains(target.m_buff, b => b.m_buffClassName == "StatChange");
+        // Its HUD shows the buff's icon (_db_buff's ArmorBreak on the buff icon board) and turns,
+        // once the hit's animation (0.5 s) is over.
+        Game.Frames(40);
+        var icon = target.unitView.hud.buffs[0];
+        Assert.NotNull(icon.icon.sprite);
+        Assert.Same(CAssetLoader.GetAsset<CSpriteBoard>("_sprite_BuffIcon").GetASpriteById("ArmorBreak"), icon.icon.sprite);
+        Assert.Equal("2", icon.TurnText.text);
         PlayCard("_Card_bw001v1", target.m_position);
         // 5 + 26 - 0: the second arrow kills.
         Assert.Equal(0, target.m_hp);
@@ -343,7 +378,8 @@ public partial class BattleTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // F10: the menu's speed button sets the game speed (saved), give up goes to the lobby.
+    // F10: the menu's speed button sets the game speed (saved), give up goes to the lobby; it shows
+    // the level's chapter. M11: its language buttons: zh-tw, jp (no package: zh-tw's strings), en.
     [Fact]
     public void TheMenuSetsTheSpeedAndGivesUp()
     {
@@ -352,12 +388,25 @@ public partial class BattleTests
         TurnOf("_Unit_c0001");
         Assert.DoesNotContain("BattleUI/Menu/", Game.Screen());
         Assert.True(Game.Click("BattleUI/MenuToggle"));
+        Assert.Contains("BattleUI/Menu/ChapterName \"Chapter 1\"", Game.Screen());
         Assert.True(Game.Click("BattleUI/Menu/Speed1Btn"));
         Assert.Equal(1.5f, Time.timeScale);
         Assert.Equal(1.5f, PlayerPrefs.GetFloat("GameSetting_GameSpeedF"));
         Assert.Contains("BattleUI/Menu/Speed2Btn", Game.Screen());
+        foreach (string language in new[] { "ZhTw", "Jp" })
+        {
+            Assert.True(Game.Click("BattleUI/Menu/" + language));
+            Assert.True(Game.Click("BattleUI/Menu/GiveupBtn"));
+            Until(() => Game.Screen().Contains(Box + "/Message \"要放棄這場戰鬥嗎？\""));
+            Assert.Contains(Box + "/Yes \"是\"", Game.Screen());
+            Game.Frames(20);
+            Assert.True(Game.Click(Box + "/No"));
+            Game.Frames(70);
+        }
+        Assert.True(Game.Click("BattleUI/Menu/En"));
         Assert.True(Game.Click("BattleUI/Menu/GiveupBtn"));
         Until(() => Game.Screen().Contains(Box + "/Message \"Give up this battle?\""));
+        Assert.Contains(Box + "/Yes \"YES\"", Game.Screen());
         Game.Frames(20);
         Assert.True(Game.Click(Box + "/Yes"));
         Until(() => SceneManager.GetActiveScene().name == "Lobby");
