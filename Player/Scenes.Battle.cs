@@ -59,7 +59,7 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_anv_circle", Prefab<CB_ANV_Circle>("_anv_circle").gameObject);
         EngineHost.RegisterAsset("_anv_line", Prefab<CB_ANV_Line>("_anv_line").gameObject);
         EngineHost.RegisterAsset("_anv_single", Prefab<CB_ANV_Single>("_anv_single").gameObject);
-        EngineHost.RegisterAsset("_effect_HitEffect", Prefab<CBUI_HitDamageEffect>("_effect_HitEffect").gameObject);
+        EngineHost.RegisterAsset("_effect_HitEffect", HitEffectGlow(Prefab<CBUI_HitDamageEffect>("_effect_HitEffect")));
         EngineHost.RegisterAsset("_sprite_BuffIcon", Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon"));
         EngineHost.RegisterAsset("_ai_simple", AiSimple());
         var setting = Named(ScriptableObject.CreateInstance<CGameSetting>(), "_db_gamesetting");
@@ -102,6 +102,7 @@ public static partial class Scenes
     static void ActionAnimationAssets()
     {
         ProjectileAssets();
+        CardEffectAssets();
         var cast = Sequence("_seq_cast", "START", EAA_Position.SELF);
         cast.m_TimeSequence = new[] { new CAA_TimePhaseSequence { Time = 0.25f, TimePhase = "HIT_TARGET" }, new CAA_TimePhaseSequence { Time = 0.5f, TimePhase = "END" } };
         cast.m_DamageTiming = new[] { new CAA_DamageTiming { Time = 0.25f, ShowDamageNumber = true } };
@@ -317,6 +318,7 @@ public static partial class Scenes
         manager.reference.VictoryStamp.enabled = false;
         manager.reference.VictoryStamp.gameObject.SetActive(false);
         manager.reference.Victory.gameObject.AddComponent<BoxCollider>();
+        VictoryEffect(manager.reference.Victory.gameObject);
         manager.reference.Victory.gameObject.SetActive(false);
 
         var selection = Child(ui, "ActionSelection").AddComponent<CBUI_ActionSelection>();

@@ -82,7 +82,8 @@ public static partial class Scenes
     // Eight presets per list, in enum order (Fastest .. RealHighest), rising in quality: master
     // preset i picks resolution i and misc preset i, MSAA off; resolution i goes from 720 to
     // 1080 lines and a main RT of 0.8 to 1; misc i allows 2, 4 or 8 point lights, bloom and the
-    // screen copy effects sample from Standard, planar reflection from VeryHigh.
+    // screen copy effects sample from Standard, planar reflection from VeryHigh; the depth block
+    // draws the characters from Standard, the weapons too from VeryHigh.
     static C4_GraphicsSettingForPlayer GraphicsSettingForPlayer(GameObject parent)
     {
         var setting = Child(parent, "GraphicsSettingForPlayer").AddComponent<C4_GraphicsSettingForPlayer>();
@@ -109,6 +110,7 @@ public static partial class Scenes
             misc.bloomQualityPreset = i >= 3 ? bloom : null;
             misc.allowRelyMainRTRender = i >= 3;
             misc.planarReflectionQualityPreset = i >= 5 ? planar : null;
+            misc.depthBlockRenderOption = (C4DepthBlockRenderCommandBufferCaller.DepthBlockRenderOption)(i < 3 ? 0 : i < 5 ? 1 : 2);
             setting.overallGraphicsQualityPresetList.Add(misc);
         }
         return setting;

@@ -23,20 +23,34 @@ public static partial class Scenes
         return resources;
     }
 
-    // The projectile action animation (G16): "_aa_simple" plays the Sequence of the action that
-    // names it; "_seq_projectile", spawned on the caster when the action starts, shoots a straight
-    // projectile (10 units a second) from its right hand. A card uses them with the param
-    // Animation: {AssetId: !a _aa_simple, Sequence: [!a _seq_projectile]}.
+    // The projectile action animations (G16): "_aa_simple" plays the Sequence of the action that
+    // names it; each projectile sequence, spawned on the caster when the action starts, shoots its
+    // projectile from the caster's right hand. "_seq_projectile" flies straight (10 units a
+    // second; the wand's bolt, _Card_wd001v1); "_seq_curveshot" is lobbed on an arc (8 a second;
+    // the book's orb, _Card_bk001v1); "_seq_teleport" flies straight (12 a second), then the
+    // caster slides after it to where it moves (the book's blink, _Card_bk020v1); "_seq_ropepull"
+    // shoots a hook on a rope (10 a second) that pulls the target in (the wand's hook,
+    // _Card_wd020v1).
     public static void ProjectileAssets()
     {
         var simple = EngineHost.NewPrefab("_aa_simple");
         simple.AddComponent<CB_AA_Simple>();
         EngineHost.RegisterAsset(simple.name, simple);
-        var projectile = EngineHost.NewPrefab("Projectile").AddComponent<C4_BasicStraightLineMovementProjectile>();
-        projectile.projectileTravelSpeed = 10;
-        var sequence = EngineHost.NewPrefab("_seq_projectile");
+        ProjectileSequence("_seq_projectile", EngineHost.NewPrefab("Projectile").AddComponent<C4_BasicStraightLineMovementProjectile>(), 10);
+        ProjectileSequence("_seq_curveshot", EngineHost.NewPrefab("CurveShot").AddComponent<C4_CurveShootMovementProjectile>(), 8);
+        ProjectileSequence("_seq_teleport", EngineHost.NewPrefab("Teleport").AddComponent<C4_TeleportStraightLineMovementProjectile>(), 12);
+        var rope = EngineHost.NewPrefab("RopePull").AddComponent<C4_RopePullStraightLineMovementProjectile>();
+        rope.lineRenererMaterial = new Material(Shader.Find("IxriTro/_WeaponStoreCore/Effect/AlphaBlend"));
+        rope.lineRenererWidth = 0.05f;
+        ProjectileSequence("_seq_ropepull", rope, 10);
+    }
+
+    static void ProjectileSequence(string id, C4_TravelDurationScaleWithDistanceProjectile projectile, float speed)
+    {
+        projectile.projectileTravelSpeed = speed;
+        var sequence = EngineHost.NewPrefab(id);
         sequence.AddComponent<CB_AnimationSequence>();
         sequence.AddComponent<C4_SpawnEffectProjectile>().projectileToSpawn = projectile;
-        EngineHost.RegisterAsset(sequence.name, sequence);
+        EngineHost.RegisterAsset(id, sequence);
     }
 }

@@ -21,12 +21,14 @@ public static partial class Scenes
             package.m_object = asset;
             EngineHost.RegisterAsset("_ua_" + unit, package);
         }
-        // Each model one unit tall (the reveal scales it to fit).
+        // Each model one unit tall (the reveal scales it to fit), with its graphics controller (the
+        // team's units hold them in battle, the unit detail and the result too).
         foreach (string weapon in new[] { "sword", "bow", "book", "wand" })
         {
             var model = EngineHost.NewPrefab("_wp_" + weapon);
             model.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up } };
             model.AddComponent<MeshRenderer>();
+            WeaponGraphics(model);
             EngineHost.RegisterAsset(model.name, model);
         }
     }
@@ -84,6 +86,7 @@ public static partial class Scenes
         show.gameObject.AddComponent<C4CharacterLotteryAspectControl>().topRightGroup = show.earlyExitButton.transform;
         var keys = Part<C4CharacterLotteryTypingButtonManager>(show.gameObject, "TypingKeys");
         Part<C4CharacterLotteryTypingButton>(keys.gameObject, "Key");
+        CharacterLotteryEffects(show, keys);
         // The darken fade also tints the car through the weapon presentation's effect controller.
         new GameObject("GraphicsEffect").AddComponent<C4WeaponLotteryGraphicsEffectController>();
     }
@@ -114,6 +117,7 @@ public static partial class Scenes
         foreach (string clip in new[] { "WeaponLotteryHammerFirstPrepareLoop", "WeaponLotteryHammerFirstSwing" })
             show.hammerAnimation.AddClip(new AnimationClip(), clip);
         show.hammer_3_4_5_hitSfxArray = new AudioClip[3];
+        WeaponLotteryEffects(show);
 
         // The car with its rock (one sprite per state: whole, cracked, broken) and a wheel.
         show.carPrefab = EngineHost.NewPrefab("Car");

@@ -91,6 +91,20 @@ namespace UnityEngine
             m_ReplacementTag = null;
         }
 
+        // The command buffers added, each with the camera event it runs at, in the order added;
+        // Unity runs them each time the camera renders (here nothing is drawn).
+        [System.NonSerialized] private List<KeyValuePair<CameraEvent, CommandBuffer>> m_CommandBuffers = new List<KeyValuePair<CameraEvent, CommandBuffer>>();
+
+        public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
+        {
+            m_CommandBuffers.Add(new KeyValuePair<CameraEvent, CommandBuffer>(evt, buffer));
+        }
+
+        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
+        {
+            m_CommandBuffers.Remove(new KeyValuePair<CameraEvent, CommandBuffer>(evt, buffer));
+        }
+
         public void CopyFrom(Camera other)
         {
             m_ClearFlags = other.m_ClearFlags;

@@ -54,6 +54,10 @@ namespace UnityEngine
         // really destroyed.
         internal virtual void OnAttached() { }
 
+        // Hook for engine stand-ins built on Component: whenever its object may have come alive
+        // in a scene or left it (added, loaded, activated, deactivated, destroyed).
+        internal virtual void OnRefresh() { }
+
         internal virtual void OnDestroyed() { }
     }
 

@@ -1,8 +1,9 @@
-// Stands in for UnityEngine.ParticleSystem: play state and module values are kept (the module structs write through to their system), no particle is made.
+// Stands in for UnityEngine.ParticleSystem: play state (play on awake, duration, looping, the stop action) and module values are kept (the module structs write through to their system), no particle is made.
 namespace UnityEngine
 {
     public enum ParticleSystemShapeType { Cone = 4, MeshRenderer = 13, SkinnedMeshRenderer = 14 }
     public enum ParticleSystemMeshShapeType { Vertex = 0 }
+    public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2 }
 
     public sealed class ParticleSystem : Component
     {
@@ -15,18 +16,76 @@ namespace UnityEngine
         [SerializeField] private ParticleSystemMeshShapeType m_MeshShapeType;
         [SerializeField] private MeshRenderer m_MeshRenderer;
         [SerializeField] private SkinnedMeshRenderer m_SkinnedMeshRenderer;
+        // As Unity's main module: the system plays by itself when its object comes alive; one
+        // that does not loop plays for its duration and its particles' lifetime.
+        [SerializeField] private bool m_PlayOnAwake = true;
+        [SerializeField] private bool m_Looping = true;
+        [SerializeField] private float m_Duration = 5f;
+        // What the engine does with the system's object when it has played out (main.stopAction).
+        [SerializeField] private ParticleSystemStopAction m_StopAction;
         [System.NonSerialized] private bool m_Playing;
+        [System.NonSerialized] private float m_PlayTime;
+        [System.NonSerialized] private bool m_Live;
 
-        public bool isPlaying { get { return m_Playing; } }
+        public bool isPlaying
+        {
+            get { return m_Playing && (m_Looping || Time.time - m_PlayTime < m_Duration + m_StartLifetime); }
+        }
 
         public void Play() { Play(true); }
 
         public void Play(bool withChildren)
         {
-            m_Playing = true;
+            Begin();
             if (withChildren)
                 foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>())
-                    child.m_Playing = true;
+                    child.Begin();
+        }
+
+        // A system still playing goes on; one stopped or run out starts again.
+        private void Begin()
+        {
+            if (isPlaying)
+                return;
+            m_Playing = true;
+            m_PlayTime = Time.time;
+            if (m_StopAction != ParticleSystemStopAction.None && !s_WithStopAction.Contains(this))
+                s_WithStopAction.Add(this);
+        }
+
+        // Playing systems with a stop action, checked each frame after LateUpdate.
+        internal static readonly System.Collections.Generic.List<ParticleSystem> s_WithStopAction = new System.Collections.Generic.List<ParticleSystem>();
+
+        internal static void RunStopActions()
+        {
+            foreach (ParticleSystem system in s_WithStopAction.ToArray())
+            {
+                if (system.m_Destroyed || !system.m_Playing)
+                {
+                    s_WithStopAction.Remove(system);
+                    continue;
+                }
+                if (system.isPlaying)
+                    continue;
+                s_WithStopAction.Remove(system);
+                if (system.m_StopAction == ParticleSystemStopAction.Destroy)
+                    Destroy(system.gameObject);
+                else
+                    system.gameObject.SetActive(false);
+            }
+        }
+
+        // Deactivated, it stops (and plays again when it comes back, if it plays on awake).
+        internal override void OnRefresh()
+        {
+            bool live = PlayerLoop.IsLive(gameObject) && !m_Destroyed;
+            if (live == m_Live)
+                return;
+            m_Live = live;
+            if (!live)
+                m_Playing = false;
+            else if (m_PlayOnAwake)
+                Begin();
         }
 
         public void Stop()

@@ -152,6 +152,8 @@ namespace UnityEngine
         internal static void Refresh(Component c)
         {
             var mb = c as MonoBehaviour;
+            if (mb == null)
+                c.OnRefresh();
             if (mb == null || mb.m_Destroyed)
                 return;
             if (!mb.m_Awoken && IsLive(mb.m_GameObject))
@@ -507,6 +509,7 @@ namespace UnityEngine
             RunCoroutines(ReadyAfterUpdate);
             s_Phase++;
             SendToAll("LateUpdate");
+            ParticleSystem.RunStopActions();
             ProcessDestroys();
 
             Render();

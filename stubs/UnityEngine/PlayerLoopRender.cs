@@ -27,6 +27,7 @@ namespace UnityEngine
             Screen.ResetState();
             SystemInfo.ResetState();
             RenderTexture.s_Temporary.Clear();
+            ParticleSystem.s_WithStopAction.Clear();
             RenderTexture.active = null;
             GUI.color = Color.white;
             Gizmos.color = Color.white;

@@ -32,6 +32,11 @@ namespace UnityEngine
             set { sharedMaterial = value; }
         }
 
+        public Material[] sharedMaterials
+        {
+            get { return (Material[])m_Materials.Clone(); }
+        }
+
         public Material[] materials
         {
             get

@@ -1,12 +1,45 @@
-// Stands in for Unity's rendering assets (Shader, Material, Texture, Texture2D, Texture3D, RenderTexture, Mesh, Sprite) and their enums: values kept, nothing drawn.
+// Stands in for Unity's rendering assets (Shader, Material, Texture, Texture2D, Texture3D, RenderTexture, Mesh, Sprite), command buffers and their enums: values kept, nothing drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode { Off = 0, On = 1 }
     public enum OpaqueSortMode { Default, FrontToBack, NoDistanceSort }
-    public enum CameraEvent { AfterImageEffectsOpaque = 13 }
+    public enum CameraEvent { BeforeForwardOpaque = 10, AfterImageEffectsOpaque = 13 }
     public enum GraphicsDeviceType { Direct3D9 = 1, Direct3D11 = 2, OpenGLES2 = 8, Metal = 16, Direct3D12 = 18, Vulkan = 21 }
+
+    // A list of rendering commands a camera runs at one of its events: the draws recorded are
+    // kept (renderer, material, sub-mesh), nothing is drawn.
+    public class CommandBuffer
+    {
+        public struct Draw
+        {
+            public Renderer renderer;
+            public Material material;
+            public int submeshIndex;
+
+            public override string ToString()
+            {
+                return (renderer != null ? renderer.name : "null") + " with " + (material != null ? material.name : "null") + " #" + submeshIndex;
+            }
+        }
+
+        private readonly List<Draw> m_Draws = new List<Draw>();
+
+        public string name { get; set; }
+
+        public void Clear() { m_Draws.Clear(); }
+
+        public void DrawRenderer(Renderer renderer, Material material, int submeshIndex)
+        {
+            m_Draws.Add(new Draw { renderer = renderer, material = material, submeshIndex = submeshIndex });
+        }
+
+        public override string ToString()
+        {
+            return name + " [" + string.Join(", ", m_Draws) + "]";
+        }
+    }
 }
 
 namespace UnityEngine

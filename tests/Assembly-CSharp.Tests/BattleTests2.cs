@@ -250,7 +250,8 @@ public partial class BattleTests
         var enemies = Enemies();
         PlayCard("_Card_bk002v1", enemies[0].m_position);
         var animator = book.unitView.reference.animationHelper.animator;
-        Until(() => animator.runtimeAnimatorController is AnimatorOverrideController);
+        // The book in the caster's hand has its animator overridden already; the cast sets its clip.
+        Until(() => animator.runtimeAnimatorController is AnimatorOverrideController && ((AnimatorOverrideController)animator.runtimeAnimatorController)["_anim_action_base"] != null);
         float start = Time.time;
         Assert.Equal("_clip_cast", ((AnimatorOverrideController)animator.runtimeAnimatorController)["_anim_action_base"].name);
         Assert.Null(Find("_seq_burst(Clone)"));

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using CALDAREX;
 using UnityEngine;
+using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -126,14 +127,18 @@ public class GraphicsTests2
     }
 
     // G12: a unit as its prefab holds it, near a point light. Selecting it adds the outline draw
-    // once, deselecting removes it; the glow and the tint reach the unit's own materials.
+    // once, which the battle camera's command buffer draws after the opaque image effects (the
+    // outline material on the unit's first sub-mesh); deselecting removes it; the glow and the
+    // tint reach the unit's own materials.
     [Fact]
     public void UnitOutlineIsAddedOnceAndGlowAndTintReachItsMaterials()
     {
         CB_UnitViewRef unit = null;
         Renderer body = null;
+        Camera camera = null;
         Play(() =>
         {
+            camera = Scenes.CameraRig().mainCamera;
             var graphics = new GameObject("Graphics");
             Scenes.AdditionalRenders(graphics);
             Child(graphics, "VertexPointLightManager").AddComponent<C4VertexPointLightManager>();
@@ -155,9 +160,17 @@ public class GraphicsTests2
         var outline = (C4CommandBufferAdditionalRender.AdditionalRender)Assert.Single(draws);
         Assert.Same(body, outline.renderer);
         Assert.Equal(6f, outline.material.GetFloat("_HighLightEdgeThickness"));
+        var buffer = Assert.Single((System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<CameraEvent, CommandBuffer>>)Private(camera, "m_CommandBuffers"));
+        Assert.Equal(CameraEvent.AfterImageEffectsOpaque, buffer.Key);
+        var drawn = (System.Collections.Generic.List<CommandBuffer.Draw>)Private(buffer.Value, "m_Draws");
+        CommandBuffer.Draw draw = Assert.Single(drawn);
+        Assert.Same(body, draw.renderer);
+        Assert.Same(outline.material, draw.material);
+        Assert.Equal(0, draw.submeshIndex);
         unit.Select(false);
         EngineHost.Step(2);
         Assert.Empty(draws);
+        Assert.Empty(drawn);
 
         // 1.5 from the light: half way down its fall-off, times the half it gives characters.
         Material[] materials = body.materials;
@@ -171,27 +184,26 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G12: a weapon's switch effect is emitted from the weapon's mesh, one at a time, and goes
-    // with the weapon.
+    // G12: the sword unit's weapon (its unit's WeaponR, on the first battle's field) sent its
+    // switch effect off its mesh as it was put in the unit's hand; a switch replaces the effect,
+    // and the effect goes with the weapon.
     [Fact]
     public void WeaponSwitchEffectIsReplacedAndLeavesWithTheWeapon()
     {
-        C4_WeaponGraphicsController weapon = null;
-        MeshRenderer mesh = null;
-        Play(() =>
-        {
-            weapon = new GameObject("Weapon").AddComponent<C4_WeaponGraphicsController>();
-            mesh = Child(weapon.gameObject, "Mesh").AddComponent<MeshRenderer>();
-            weapon.spawnWeaponParticle = EngineHost.NewPrefab("SwitchEffect");
-            weapon.spawnWeaponParticle.AddComponent<ParticleSystem>();
-        });
-        weapon.PlaySwitchWeaponVfxOnce();
+        TestGame.Play("Battle_c00");
+        Turn("_Unit_c0001");
+        CB_UnitViewRef unit = CB_Manager.Instance.m_currentUnit.unitView.reference;
+        var weapon = unit.animationHelper.GetAttachment(CB_HierarchyHelper.Part.Weapon_R).GetComponent<C4_WeaponGraphicsController>();
+        Assert.Equal("_wp_sword(Clone)", weapon.name);
+        Assert.Same(unit.hierarchyHelper.getParts(CB_HierarchyHelper.Part.Weapon_R), weapon.transform.parent);
+        ParticleSystem first = Assert.Single(weapon.GetComponentsInChildren<ParticleSystem>());
         weapon.PlaySwitchWeaponVfxOnce();
         EngineHost.Step();
-        ParticleSystem effect = Assert.Single(UnityEngine.Object.FindObjectsOfType<ParticleSystem>());
+        Assert.True(first == null);
+        ParticleSystem effect = Assert.Single(weapon.GetComponentsInChildren<ParticleSystem>());
         Assert.Same(weapon.transform, effect.transform.parent);
         Assert.Equal(ParticleSystemShapeType.MeshRenderer, effect.shape.shapeType);
-        Assert.Same(mesh, effect.shape.meshRenderer);
+        Assert.Same(weapon.GetComponent<MeshRenderer>(), effect.shape.meshRenderer);
         weapon.gameObject.SetActive(false);
         EngineHost.Step();
         Assert.True(effect == null);
@@ -295,186 +307,178 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // The first battle after its start, with the projectile assets: the caster (the player's
-    // first unit) gets the right hand its rig has (1 above its root).
-    static CB_UnitObject ProjectileBattle(out Transform hand)
+    // The animated stage from the lobby, as the stage select starts it, at the turn of the unit
+    // (the book unit first, then the wand unit: the book unit waits for it).
+    internal static CB_UnitObject AnimatedStageTurn(string unitId)
     {
-        TestGame.Play("Battle_c00");
+        TestGame.Play("Lobby");
+        Game.Frames(120);
+        EngineHost.RandomSeed(1);
+        CGlobalManager.Battle.load("_Stage_c00s02n");
+        Turn("_Unit_c0003");
+        if (unitId == "_Unit_c0003")
+            return CB_Manager.Instance.m_currentUnit;
+        Assert.True(Game.Click("BattleUI/WaitBtn/Button"));
+        Turn(unitId);
+        return CB_Manager.Instance.m_currentUnit;
+    }
+
+    static void Turn(string unitId)
+    {
+        for (int i = 0; i < 3600 && !(CB_Manager.Instance != null && CBUI_ActionSelection.Instance.InSelection && CB_Manager.Instance.m_currentUnit.unitData.m_id == unitId); i++)
+            Game.Frames(1);
         Game.Frames(60);
-        Scenes.ProjectileAssets();
-        CB_UnitObject caster = CB_Manager.Instance.TrueWorldData.m_allUnits.Values.First(u => u.m_team == EB_Team.Player1);
-        GameObject rig = caster.unitView.reference.gameObject;
-        foreach (string bone in new[] { "Group", "Main", "DeformationSystem", "Root_M", "Wrist_R" })
-            rig = Child(rig, bone);
-        hand = rig.transform;
-        hand.localPosition = new Vector3(0, 1, 0);
-        return caster;
+        Assert.Equal(unitId, CB_Manager.Instance.m_currentUnit.unitData.m_id);
     }
 
-    // The caster's card aimed at the target, its param naming the projectile animation.
-    static CB_ActionNode ProjectileAction(string card, CB_UnitObject caster, CB_UnitObject target)
+    // Plays the card in hand on the unit: a click on it, the card's key, a click on it again.
+    internal static void PlayCard(string card, CB_UnitObject target)
     {
-        var yaml = new YamlDotNet.RepresentationModel.YamlStream();
-        yaml.Load(new StringReader("{AssetId: !a _aa_simple, Sequence: [!a _seq_projectile]}"));
-        CB_ActionNode node = CB_ActionNode.Build(card, caster);
-        node.actionContainer.m_actionData.m_param.SetObject("Animation", CSON.LoadCSONByYaml(yaml.Documents[0].RootNode));
-        node.m_actionPosition = target.m_position;
-        return node;
+        GameObject model = target.unitView.reference.gameObject;
+        Game.Click(model);
+        Game.Key(CBUI_CardBar.Instance.m_cards.First(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK
+            && c.actionContainer.m_actionData.m_desc.m_id == card).keybind);
+        Game.Frames(10);
+        Game.Click(model);
     }
 
-    static CB_UnitObject[] Enemies()
+    internal static CB_UnitObject[] Enemies()
     {
         return CB_Manager.Instance.TrueWorldData.m_allUnits.Values.Where(u => u.m_team == EB_Team.Enemy).ToArray();
     }
 
-    // Plays the action's animation as the action does (its AssetId's DoAnimation).
-    static CB_ActionAnimation Animate(CB_ActionNode node, CB_UnitObject caster, params CB_UnitObject[] targets)
+    static Transform RightHand(CB_UnitObject unit)
     {
-        var animation = UnityEngine.Object.Instantiate(CAssetLoader.GetAsset<GameObject>("_aa_simple")).GetComponent<CB_ActionAnimation>();
-        CB_TurnData turn = CB_Manager.Instance.m_currentTurnData;
-        CB_Coroutine.StartNewCoroutine(animation.DoAnimation(caster.m_id, targets.Select(t => t.m_id).ToList(),
-            new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<CB_DamageInfo>>(), node, turn, turn));
-        return animation;
+        return unit.unitView.reference.hierarchyHelper.getParts(CB_HierarchyHelper.Part.Hand_Right);
     }
 
-    // G16: the Wand card (single target) with the projectile: it leaves the caster's hand, flies
-    // to the target's point at the hand's height in distance / speed, and at the hit the action's
-    // animation ends; the projectile goes its wait (here 1 s) later.
+    // G16: the wand's bolt (its card's action animation): it leaves the caster's right hand,
+    // flies to its single target's point at the hand's height in distance / speed, and at the hit
+    // the action's animation ends; the bolt goes its wait (5 s) later.
     [Fact]
     public void ProjectileFliesFromTheHandToTheTargetAndEndsTheAction()
     {
-        Transform hand;
-        CB_UnitObject caster = ProjectileBattle(out hand);
+        CB_UnitObject caster = AnimatedStageTurn("_Unit_c0004");
         CB_UnitObject target = Enemies()[0];
-        CB_ActionNode node = ProjectileAction("_Card_wd001v1", caster, target);
-        Vector3 end = target.m_position.ToVector3();
-        end.y = hand.position.y;
-        float flight = Vector3.Distance(hand.position, end) / 10;
-
-        CAssetLoader.GetAsset<GameObject>("_seq_projectile").GetComponent<C4_SpawnEffectProjectile>().projectileToSpawn.selfDestroyWaitTimeAfterHit = 1;
-        CB_ActionAnimation animation = Animate(node, caster, target);
-        EngineHost.Step(2);
-        GameObject projectile = GameObject.Find("Spawned - _seq_projectile(Clone)");
-        Assert.Same(target.unitView.gameObject, Assert.Single((GameObject[])Private(projectile.GetComponent<C4_EffectProjectileBase>(), "allTargetGOs")));
-        float start = Time.time - 1 / 60f;
-        while (projectile.transform.position != end && Time.time - start < 2)
-            EngineHost.Step();
-        Assert.InRange(Time.time - start, flight, flight + 1 / 60f);
-        EngineHost.Step(2);
-        Assert.True(animation == null);
-        EngineHost.Step(60);
+        PlayCard("_Card_wd001v1", target);
+        GameObject projectile = null;
+        for (int i = 0; i < 60 && projectile == null; i++, Game.Frames(1))
+            projectile = GameObject.Find("Spawned - _seq_projectile(Clone)");
+        var bolt = projectile.GetComponent<C4_EffectProjectileBase>();
+        Vector3 start = (Vector3)Private(bolt, "startPos"), end = target.m_position.ToVector3();
+        Assert.Equal(RightHand(caster).position, start);
+        end.y = start.y;
+        Assert.Same(target.unitView.gameObject, Assert.Single((GameObject[])Private(bolt, "allTargetGOs")));
+        float flight = Vector3.Distance(start, end) / 10, launch = Time.time - 1 / 60f;
+        while (projectile.transform.position != end && Time.time - launch < 2)
+            Game.Frames(1);
+        Assert.InRange(Time.time - launch, flight, flight + 1 / 60f);
+        Game.Frames(2);
+        Assert.Null(GameObject.Find("_aa_simple(Clone)"));
+        Game.Frames(240);
+        Assert.True(projectile != null);
+        Game.Frames(120);
         Assert.True(projectile == null);
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G16: the projectile's targets follow the card's area: a circle (the Book card) hands it
-    // every target, a single-target card (Wand) only the first; a line (Bow) is not handled. The
-    // curve projectile rises on a Bezier arc whose height grows with the distance.
+    // G16: the book's orb (its card's action animation) rises on a Bezier arc whose height grows
+    // with the distance, and takes every target of the circle.
     [Fact]
-    public void ProjectileTargetsByAreaAndTheCurveArc()
+    public void CurveShotRisesOnItsArc()
     {
-        Transform hand;
-        CB_UnitObject caster = ProjectileBattle(out hand);
-        CB_UnitObject[] enemies = Enemies();
-        var projectiles = new System.Collections.Generic.List<C4_EffectProjectileBase>();
-        foreach (string card in new[] { "_Card_bk001v1", "_Card_wd001v1", "_Card_bw001v1" })
-        {
-            Animate(ProjectileAction(card, caster, enemies[0]), caster, enemies);
-            EngineHost.Step(2);
-            projectiles.Add(UnityEngine.Object.FindObjectsOfType<C4_EffectProjectileBase>().Except(projectiles).Single());
-        }
-        Assert.Equal(enemies.Select(e => e.unitView.gameObject), (GameObject[])Private(projectiles[0], "allTargetGOs"));
-        Assert.Equal(new[] { enemies[0].unitView.gameObject, null }, (GameObject[])Private(projectiles[1], "allTargetGOs"));
-        Assert.Null(Private(projectiles[2], "allTargetGOs"));
-        Assert.IsType<NotImplementedException>(Assert.Single(EngineHost.Exceptions).GetBaseException());
+        CB_UnitObject caster = AnimatedStageTurn("_Unit_c0003");
+        CB_UnitObject target = Enemies()[0];
+        PlayCard("_Card_bk001v1", target);
+        C4_CurveShootMovementProjectile arc = null;
+        for (int i = 0; i < 60 && arc == null; i++, Game.Frames(1))
+            arc = UnityEngine.Object.FindObjectsOfType<C4_CurveShootMovementProjectile>().FirstOrDefault(c => c.name.StartsWith("Spawned"));
+        CB_ActionNode node = CB_Manager.Instance.m_currentTurnData.m_actions.Last();
+        // Both enemies stand in the circle at the first one.
+        Assert.Equal(Enemies().Select(e => e.unitView.gameObject), (GameObject[])Private(arc, "allTargetGOs"));
 
         // The arc: end handles toward the midpoint raised by tan(52 degrees) times the distance,
         // 3 (start) and 1 (end) long but no longer than that height.
-        var curve = EngineHost.NewPrefab("Curve").AddComponent<C4_CurveShootMovementProjectile>();
-        curve.projectileTravelSpeed = 10;
-        CAssetLoader.GetAsset<GameObject>("_seq_projectile").GetComponent<C4_SpawnEffectProjectile>().projectileToSpawn = curve;
-        Animate(ProjectileAction("_Card_wd001v1", caster, enemies[1]), caster, enemies[1]);
-        EngineHost.Step(2);
-        var arc = UnityEngine.Object.FindObjectsOfType<C4_CurveShootMovementProjectile>().Single(c => c.name.StartsWith("Spawned"));
-        Vector3 start = hand.position, end = enemies[1].m_position.ToVector3();
+        Vector3 start = RightHand(caster).position, end = node.m_actionPosition.ToVector3();
         end.y = start.y;
         float distance = Vector3.Distance(start, end), height = Mathf.Tan(52 * Mathf.Deg2Rad) * distance;
         Vector3 top = (start + end) / 2 + new Vector3(0, height, 0);
         Vector3 startHandle = start + (top - start).normalized * Mathf.Min(3, height);
         Vector3 endHandle = end + (top - end).normalized * Mathf.Min(1, height);
-        int frames = Mathf.RoundToInt(distance / 10 * 30);
-        EngineHost.Step(frames - 1);
-        Vector3 expected = C4SplineUtility.EvaluateSingleSpline(start, startHandle, end, endHandle, frames / 60f / (distance / 10)).position;
+        float launch = Time.time - 1 / 60f;
+        Game.Frames(10);
+        Vector3 expected = C4SplineUtility.EvaluateSingleSpline(start, startHandle, end, endHandle, (Time.time - launch) / (distance / 8)).position;
         Assert.True(Vector3.Distance(expected, arc.transform.position) < 1e-3f);
         Assert.True(arc.transform.position.y > start.y + 1);
-    }
-    // G17: a ribbon along a straight Bezier (evenly spaced handles, so position = 3t along x),
-    // startT 1 and endT 0 spanning t 0..3/4 over 3 segments; the follower sits on the curve.
-    [Fact]
-    public void SplineRibbonHasItsVerticesUvsAndTriangles()
-    {
-        C4SplineTester ribbon = null;
-        Play(() =>
-        {
-            ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
-            Transform[] points = new Transform[4];
-            for (int i = 0; i < 4; i++)
-            {
-                points[i] = Child(ribbon.gameObject, "Point" + i).transform;
-                points[i].localPosition = new Vector3(i, 0, 0);
-            }
-            ribbon.startPoint = points[0];
-            ribbon.startPointHandle = points[1];
-            ribbon.endPointHandle = points[2];
-            ribbon.endPoint = points[3];
-            ribbon.colorCurve = new Gradient();
-            ribbon.color = Color.white;
-            ribbon.segmentCount = 3;
-            ribbon.startT = 1;
-            ribbon.endT = 0;
-            ribbon.additionalGOFollow = new GameObject("Follower");
-            ribbon.additionalGOFollowT01 = 0.5f;
-        });
-        Mesh mesh = ribbon.GetComponent<MeshFilter>().sharedMesh;
-
-        // Layer i at t = i/4: x = 3t, half-width 1 - t (the width curve) along the binormal z.
-        Vector3[] vertices = mesh.vertices;
-        Assert.Equal(8, vertices.Length);
-        Assert.Equal(new Vector3(0.75f, 0, 0.75f), vertices[2]);
-        Assert.Equal(new Vector3(2.25f, 0, -0.25f), vertices[7]);
-        // Along the ribbon the UV follows arc length: here t itself.
-        Assert.Equal(new Vector2(1, 0.5f), mesh.uv[5]);
-        Assert.Equal(new[] { 2, 1, 0, 2, 3, 1, 4, 3, 2, 4, 5, 3, 6, 5, 4, 6, 7, 5 }, mesh.triangles);
-        Assert.Equal(new Vector3(1.5f, 0, 0), ribbon.additionalGOFollow.transform.position);
-        Assert.True(ribbon.additionalGOFollow.transform.forward == new Vector3(1, 0, 0));
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G17: the sword trail replays its cycle (wait 0.2 s, sweep 0.5 s) on the ribbon it drives:
-    // half way through a sweep the ribbon is half way along its curves.
-    [Fact]
-    public void SwordTrailSweepsItsRibbonCycleAfterCycle()
+    // The sword card played by the first unit on the first enemy (the first battle), until its
+    // slash (the card's action animation) comes: its trail ribbon and sword animator.
+    static C4SwordEffectAnimator Slash()
     {
-        C4SwordEffectAnimator sword = null;
-        Play(() =>
+        TestGame.Play("Battle_c00");
+        EngineHost.RandomSeed(1);
+        Turn("_Unit_c0001");
+        PlayCard("_Card_sw001v1", Enemies()[0]);
+        GameObject slash = null;
+        for (int i = 0; i < 60 && slash == null; i++, Game.Frames(1))
+            slash = GameObject.Find("_seq_slash(Clone)");
+        return slash.GetComponent<C4SwordEffectAnimator>();
+    }
+
+    // G17: the slash's ribbon half way through its sweep: a layer of two vertices per segment
+    // end, each pair about its point on the arc (the Bezier of its points, at the span the sweep
+    // has reached) across the binormal, as wide as the width curve there; the triangles; the tip
+    // on the arc in the world.
+    [Fact]
+    public void SplineRibbonHasItsVerticesUvsAndTriangles()
+    {
+        C4SplineTester ribbon = Slash().target;
+        Game.Frames(12 + 15);
+        // The ribbon builds its mesh before the animator moves it on: from the last frame's values.
+        float startT = ribbon.startT, endT = ribbon.endT, width = ribbon.width, tipT = ribbon.additionalGOFollowT01;
+        Assert.InRange(endT, 0.3f, 0.7f);
+        Game.Frames(1);
+        Mesh mesh = ribbon.GetComponent<MeshFilter>().sharedMesh;
+        Vector3[] vertices = mesh.vertices;
+        int n = ribbon.segmentCount + 1;
+        Assert.Equal(2 * n, vertices.Length);
+        for (int i = 0; i < n; i++)
         {
-            var ribbon = new GameObject("Ribbon").AddComponent<C4SplineTester>();
-            ribbon.startPoint = ribbon.startPointHandle = ribbon.endPoint = ribbon.endPointHandle = ribbon.transform;
-            ribbon.colorCurve = new Gradient();
-            ribbon.additionalGOFollow = Child(ribbon.gameObject, "Tip");
-            sword = new GameObject("Sword").AddComponent<C4SwordEffectAnimator>();
-            sword.target = ribbon;
-            sword.color = new Gradient();
-            sword.startT = sword.endT = sword.widthCurve = sword.additionalGOFollowCurve = AnimationCurve.Linear(0, 0, 1, 1);
-        });
-        for (int cycle = 0; cycle < 2; cycle++)
-        {
-            EngineHost.Step(12 + 14);
-            Assert.Equal(0.5f, sword.target.startT, 3);
-            Assert.True(sword.target.additionalGOFollow.activeSelf);
-            EngineHost.Step(16);
-            Assert.False(sword.target.additionalGOFollow.activeSelf);
+            float t = (float)i / n * Mathf.Abs(startT - endT) + 1 - startT;
+            var point = C4SplineUtility.EvaluateSingleSpline(ribbon.startPoint.localPosition, ribbon.startPointHandle.localPosition,
+                ribbon.endPoint.localPosition, ribbon.endPointHandle.localPosition, t);
+            Vector3 offset = C4SplineUtility.CalculateBinormal(point.direction, Vector3.up) * ribbon.widthCurve.Evaluate((float)i / n) * width;
+            Assert.True(Vector3.Distance(point.position + offset, vertices[2 * i]) < 1e-4f);
+            Assert.True(Vector3.Distance(point.position - offset, vertices[2 * i + 1]) < 1e-4f);
         }
+        Assert.Equal(new Vector2(1, 0), mesh.uv[1]);
+        Assert.Equal(new[] { 2, 1, 0, 2, 3, 1, 4, 3, 2 }, mesh.triangles.Take(9));
+        var tip = C4SplineUtility.EvaluateSingleSpline(ribbon.startPoint.position, ribbon.startPointHandle.position,
+            ribbon.endPoint.position, ribbon.endPointHandle.position, tipT);
+        Assert.True(Vector3.Distance(tip.position, ribbon.additionalGOFollow.transform.position) < 1e-4f);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // G17: the sword trail sweeps its ribbon once (wait 0.2 s, sweep 0.5 s): half way through the
+    // sweep the ribbon reaches half way along the arc, its tip shown; at the end the whole arc, its
+    // tip hidden; the card's animation ends with the sweep, and the slash goes.
+    [Fact]
+    public void SwordTrailSweepsItsRibbonOnce()
+    {
+        C4SwordEffectAnimator sword = Slash();
+        Game.Frames(12 + 14);
+        Assert.Equal(0.5f, sword.target.endT, 1);
+        Assert.Equal(0.3f, sword.target.width, 1);
+        Assert.True(sword.target.additionalGOFollow.activeSelf);
+        Game.Frames(16);
+        Assert.Equal(0f, sword.target.endT);
+        Assert.Equal(0.4f, sword.target.width, 5);
+        Assert.False(sword.target.additionalGOFollow.activeSelf);
+        Game.Frames(4);
+        Assert.Null(GameObject.Find("_aa_simple(Clone)"));
+        Assert.True(sword == null);
         Assert.Empty(EngineHost.Exceptions);
     }
 
