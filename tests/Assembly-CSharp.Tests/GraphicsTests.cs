@@ -97,15 +97,6 @@ public class GraphicsTests
         camera.gameObject.AddComponent<RenderProbe>();
     }
 
-    // An effect on the bloom camera's bloom-only layer (a glow that comes and goes).
-    static GameObject Glow()
-    {
-        var glow = new GameObject("Glow");
-        glow.layer = Scenes.BloomOnlyLayer;
-        glow.AddComponent<MeshRenderer>();
-        return glow;
-    }
-
     // ---- G1 ----
 
     // The graphics page as its prefab holds it (one toggle per master preset, named as the
@@ -426,66 +417,66 @@ public class GraphicsTests
 
     // ---- G5 ----
 
-    // An effect whose particle system starts a radial blur (quality x7, 1 s) at the camera's
-    // target, as the battle's effects do.
-    static ParticleSystem RadialBlurEffect()
-    {
-        var effect = new GameObject("RadialBlurEffect");
-        var particles = effect.AddComponent<ParticleSystem>();
-        effect.AddComponent<C4RadialBlurCaller>();
-        return particles;
-    }
-
-    // G5
+    // G5: the wand's bolt strikes (the animated stage, its card's action animation): its impact's
+    // particles start a radial blur at the target (x7 capped to the preset's x2), a shock wave and
+    // a short slow motion; the post process draws into the main RT while they run, back to the
+    // screen's target once they (and the hit's glowing number) are gone.
     [Fact]
-    public void RadialBlurEffectTurnsThePostProcessOnForItsDuration()
+    public void WandImpactTurnsThePostProcessOnForItsEffects()
     {
-        Play(AddProbe);
-        var effect = RadialBlurEffect();
-        Settle();
-        Assert.Null(Probe.Target);
-        Assert.Empty(Probe.Live);
+        GraphicsTests2.AnimatedStageTurn("_Unit_c0004");
+        Cam = CB_Camera.Instance.mainCamera;
+        AddProbe(Cam);
+        Game.Frames(1);
+        Assert.Equal("FrameBufferWrapperRT", Probe.Target.name);
 
-        effect.Play();
-        Game.Frames(10);
+        GraphicsTests2.PlayCard("_Card_wd001v1", GraphicsTests2.Enemies()[0]);
+        for (int i = 0; i < 120 && !PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2"); i++)
+            Game.Frames(1);
+        Game.Frames(1);
         RenderTexture mainRT = Probe.Target;
         Assert.Equal(new[] { 1375, 774 }, new[] { mainRT.width, mainRT.height });
         Assert.Equal(RenderTextureFormat.RGB565, mainRT.format);
         Assert.Equal(FilterMode.Bilinear, mainRT.filterMode);
-        Assert.Equal(new[] { mainRT }, Probe.Live);
         Assert.True(PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2")); // x7 capped to the preset's x2
-        Vector4 param = PostMaterial.Mat.GetVector("_RadialBlurParam");
-        Assert.Equal(0.25f, param.x, 3); // the screen centre, times the dynamic resolution floor 0.5
-        Assert.Equal(0.25f, param.y, 3);
-        Assert.Equal(1553f / 874f, param.w, 4);
-        Assert.False(Framework.shouldZPrePass2DUIArea);
+        Assert.True(PostMaterial.Mat.IsKeywordEnabled("_VertexShockWaveDistortion"));
+        Assert.Equal(1553f / 874f, PostMaterial.Mat.GetVector("_RadialBlurParam").w, 4);
+        Assert.Equal(0.5f, Time.timeScale);
         Assert.Empty(EngineHost.TemporaryRenderTextures);
 
-        Game.Frames(60);
+        Game.Frames(180);
         Assert.False(PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2"));
-        Assert.True(Framework.shouldZPrePass2DUIArea);
-        Assert.Null(Probe.Target);
+        Assert.False(PostMaterial.Mat.IsKeywordEnabled("_VertexShockWaveDistortion"));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal("FrameBufferWrapperRT", Probe.Target.name);
         Assert.Empty(EngineHost.TemporaryRenderTextures);
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G5: every temporary render texture of a frame is released by its end: the bloom buffers
-    // also when the post process is switched off, and the main RT copy an effect samples, in both
-    // its fast and slow paths.
+    // G5: every temporary render texture of a frame is released by its end, with the battle's
+    // victory shown: the bloom buffers its burst glows into also while the post process is
+    // switched off, and the main RT copy its shimmer samples, in both its fast and slow paths;
+    // while no copy exists the shimmer draws plain on its own layer, with one it samples it on the
+    // NeedScreenRenderTexture layer.
     [Fact]
     public void TemporaryRenderTexturesAreReleasedEachFrame()
     {
-        Play(AddProbe);
-        Glow();
+        TestGame.Play("Battle_c00");
+        GraphicsTests2.Turn("_Unit_c0001");
+        Cam = CB_Camera.Instance.mainCamera;
+        AddProbe(Cam);
         C4_PostProcessManager.Instance.ToggleWholePostProcess(false);
+        // The banner shown as the win shows it first.
+        CBUI_Manager.Instance.reference.Victory.gameObject.SetActive(true);
         Game.Frames(3);
-        Assert.Null(Probe.Target);
+        Assert.True(C4BloomDepthMainRTCopy_CullingManager.Instance.ReallyNeed_renderAnyActualBloomObject);
+        Assert.Equal("FrameBufferWrapperRT", Probe.Target.name);
         Assert.Empty(EngineHost.TemporaryRenderTextures);
+        var shimmer = CBUI_Manager.Instance.reference.Victory.transform.Find("Shimmer").GetComponent<MeshRenderer>();
+        Assert.Equal(0, shimmer.gameObject.layer);
+        Assert.Equal("IxriTro/_WeaponStoreCore/Effect/AlphaBlend", shimmer.material.shader.name);
 
         C4_PostProcessManager.Instance.ToggleWholePostProcess(true);
-        var effect = new GameObject("Distortion");
-        effect.AddComponent<MeshRenderer>();
-        effect.AddComponent<C4RelyPreDataRenderer>();
         Game.Frames(1);
         Assert.True(Shader.IsKeywordEnabled("MainRTCopyExist"));
         var copy = (RenderTexture)Shader.GetGlobalTexture("_C4ScreenTexture");
@@ -495,10 +486,13 @@ public class GraphicsTests
         Game.Frames(1);
         Assert.Equal(Probe.Target, Framework.relyMainRTCopyCamera.targetTexture);
         Assert.Empty(EngineHost.TemporaryRenderTextures);
+        Assert.Equal(8, shimmer.gameObject.layer);
+        Assert.Equal("IxriTro/_WeaponStoreCore/Effect/HeatDistortion", shimmer.material.shader.name);
 
-        UnityEngine.Object.Destroy(effect);
-        Game.Frames(1);
+        C4_PostProcessManager.Instance.ToggleWholePostProcess(false);
+        Game.Frames(2);
         Assert.False(Shader.IsKeywordEnabled("MainRTCopyExist"));
+        Assert.Equal(0, shimmer.gameObject.layer);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -541,14 +535,36 @@ public class GraphicsTests
 
     // ---- G6 ----
 
-    // G6
+    // The character reveal of one drawn unit, as the lobby's draw leaves it (from the title's
+    // scene, with a fresh install), until the slip waits for its tap.
+    static C4CharacterLotteryMasterController Reveal(string unit)
+    {
+        TestGame.Play("Title");
+        var param = CGlobalManager.Lottery.param;
+        param.LotteryType = CGlobalManager.CLotteryScene.Param.ELotteryType.CHARACTER;
+        param.Items.Clear();
+        param.Items.Add(new CGlobalManager.CLotteryScene.Param.LotteryItem { ItemId = unit });
+        SceneManager.LoadScene("LotteryCharacterPage");
+        Game.Frames(1);
+        Setting = C4_GraphicsSettingForPlayer.Instance;
+        Cam = Camera.main;
+        AddProbe(Cam);
+        Assert.True(Game.Click("CharacterLottery/fullScreenClickReceiver"));
+        for (int i = 0; i < 600 && !Game.Screen().Contains("CharacterLottery/clickCVNoticeGO"); i++)
+            Game.Frames(1);
+        return C4CharacterLotteryMasterController.Instance;
+    }
+
+    // G6: the reveal's effect glows (its particles on the bloom-only layer): the bloom renders its
+    // buffers while it shows.
     [Fact]
     public void GlowingEffectRendersTheBloomBuffers()
     {
-        Play(AddProbe);
-        Settle();
-        Glow();
-        Game.Frames(2);
+        Reveal("_Unit_c0007");
+        Assert.False(Bloom.final_isAnyBloomPartNeeded());
+        Assert.True(Game.Click("CharacterLottery/fullScreenClickReceiver"));
+        Game.Frames(6);
+        Assert.True(Bloom.final_isAnyBloomPartNeeded());
         RenderTexture raw = Bloom.RawBloomBufferRT; // (1280 x 1553/874 / (16/9), 720) >> 2
         Assert.Equal(new[] { 319, 180, 16 }, new[] { raw.width, raw.height, raw.depth });
         Assert.Equal(RenderTextureFormat.ARGB4444, raw.format);
@@ -556,34 +572,33 @@ public class GraphicsTests
         var glow = PostMaterial.Mat.GetTexture("_BlurryGlowTex"); // 160x90 halved 4 times, doubled 3
         Assert.Equal(new[] { 80, 48 }, new[] { glow.width, glow.height });
         Assert.NotNull(Probe.Target);
-        Assert.Equal(0.88f, DynRes.XScale, 5);
+        // The reveal keeps the full resolution (no dynamic resolution, so no bloom factor).
+        Assert.Equal(1f, DynRes.XScale, 5);
         Assert.Empty(EngineHost.TemporaryRenderTextures);
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G6: what needs bloom: a glow tagged on a scene object only when the preset allows bloom for
-    // those alone, an occluder never; the scene's extraction from the main RT when the preset
-    // allows it or the scene forces it; nothing in a preset without bloom. A material with a
-    // bloom fallback uses it while nothing glows.
+    // G6: what needs bloom, at the top rarity's reveal with the effect behind it switched off:
+    // its stars (a glow tag, with a bloom fallback) count only when the preset allows bloom for
+    // such objects alone, as an occluder never; the scene's extraction from the main RT when the
+    // preset allows it or the scene forces it; nothing in a preset without bloom. The stars use
+    // their fallback while nothing glows.
     [Fact]
     public void BloomFollowsWhatNeedsIt()
     {
-        Play();
-        var glow = new GameObject("Lamp");
-        glow.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Lamp"));
-        var tag = glow.AddComponent<C4Bloom_AdditionalRenderToBloomBuffer>();
-        tag.type = C4Bloom_AdditionalRenderToBloomBuffer.Type.OpauqeGlow;
-        var fallback = glow.AddComponent<C4_BloomMatFallback>();
-        fallback.fallbackShader = Shader.Find("LampNoGlow");
+        var show = Reveal("_Unit_c0029");
+        show.ShouldShowEffectBehindCharSprite = false;
+        Assert.True(Game.Click("CharacterLottery/fullScreenClickReceiver"));
         Game.Frames(2);
+        var stars = show.Rarity5Star.GetComponent<C4Bloom_AdditionalRenderToBloomBuffer>();
         Assert.False(Bloom.final_isAnyBloomPartNeeded());
-        Assert.Equal("LampNoGlow", glow.GetComponent<MeshRenderer>().material.shader.name);
+        Assert.Equal("IxriTro/_WeaponStoreCore/Effect/Sprite", show.Rarity5Star.material.shader.name);
 
         Bloom.allowBloomRenderEvenOnlyUnlimitedTimeBloomObjectExist = true;
         Game.Frames(2);
         Assert.True(Bloom.final_isBloomNeededToOutputWhenFinalBlit());
-        Assert.Equal("Lamp", glow.GetComponent<MeshRenderer>().material.shader.name);
-        tag.type = C4Bloom_AdditionalRenderToBloomBuffer.Type.TransparentOcculder;
+        Assert.Equal("IxriTro/_WeaponStoreCore/Effect/SpriteGlow", show.Rarity5Star.material.shader.name);
+        stars.type = C4Bloom_AdditionalRenderToBloomBuffer.Type.TransparentOcculder;
         Game.Frames(1);
         Assert.False(Bloom.final_isAnyBloomPartNeeded());
 

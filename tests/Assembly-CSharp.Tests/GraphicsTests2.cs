@@ -210,6 +210,35 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    // G12: the depth block, recorded each frame into the battle camera's buffer before the opaque
+    // pass, with the framework's depth-only shader: the units' meshes in the Standard preset, their
+    // weapons too from VeryHigh; a preset without it takes the buffer off the camera.
+    [Fact]
+    public void DepthBlockDrawsTheUnitsBeforeTheOpaquePass()
+    {
+        TestGame.Play("Battle_c00");
+        Turn("_Unit_c0001");
+        var buffers = (System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<CameraEvent, CommandBuffer>>)Private(CB_Camera.Instance.mainCamera, "m_CommandBuffers");
+        Func<System.Collections.Generic.List<CommandBuffer.Draw>> drawn = () => (System.Collections.Generic.List<CommandBuffer.Draw>)Private(
+            buffers.Single(b => b.Key == CameraEvent.BeforeForwardOpaque).Value, "m_Draws");
+        Renderer[] units = CB_Manager.Instance.TrueWorldData.m_activeTargetableUnits.Select(u => u.unitView.reference.rendererComponent).ToArray();
+        Assert.Equal(4, drawn().Count);
+        Assert.True(drawn().Select(d => d.renderer).ToHashSet().SetEquals(units));
+        Assert.All(drawn(), d => Assert.Equal("ZPrePassDepthOnly", d.material.shader.name));
+
+        C4_GraphicsSettingForPlayer.Instance.SetAndSaveToTargetQualityPresetByUI(C4_GraphicsSettingForPlayer.MasterQualityPreset.VeryHigh, null);
+        Game.Frames(1);
+        Renderer[] weapons = UnityEngine.Object.FindObjectsOfType<C4_WeaponGraphicsController>().Select(w => (Renderer)w.GetComponent<MeshRenderer>()).ToArray();
+        Assert.Equal(2, weapons.Length);
+        Assert.Equal(6, drawn().Count);
+        Assert.True(drawn().Select(d => d.renderer).ToHashSet().SetEquals(units.Concat(weapons)));
+
+        C4_GraphicsSettingForPlayer.Instance.SetAndSaveToTargetQualityPresetByUI(C4_GraphicsSettingForPlayer.MasterQualityPreset.Fast, null);
+        Game.Frames(1);
+        Assert.DoesNotContain(buffers, b => b.Key == CameraEvent.BeforeForwardOpaque);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     // G13: a pause as the lobby asks for it: the main camera's post-process hands one frame to
     // the pause blur camera (a cache sized from the memory budget), which blurs it one pass a
     // frame toward the tint; the restore fades it out and wakes the main camera; a pause asked
@@ -323,7 +352,7 @@ public class GraphicsTests2
         return CB_Manager.Instance.m_currentUnit;
     }
 
-    static void Turn(string unitId)
+    internal static void Turn(string unitId)
     {
         for (int i = 0; i < 3600 && !(CB_Manager.Instance != null && CBUI_ActionSelection.Instance.InSelection && CB_Manager.Instance.m_currentUnit.unitData.m_id == unitId); i++)
             Game.Frames(1);

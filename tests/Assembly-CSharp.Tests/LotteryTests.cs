@@ -77,10 +77,10 @@ public class LotteryTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G14: nothing moves before the first tap; the slips are ejected one at a time in draw
-    // order, each with its rarity's slip (db rarity 3..5), then revealed in the same order; the
-    // darken layer goes to 0.85 over 0.05 s on a reveal (the car tint to 0.15) and back to 0 when
-    // it closes; the finish comes after the last reveal.
+    // G14: nothing moves before the first tap; the camera pushes up as the slips are ejected one
+    // at a time in draw order, each with its rarity's slip (db rarity 3..5), then revealed in the
+    // same order; the darken layer goes to 0.85 over 0.05 s on a reveal (the car tint to 0.15)
+    // and back to 0 when it closes; the finish comes after the last reveal.
     [Fact]
     public void CharacterRevealRunsItsStepsInOrder()
     {
@@ -91,6 +91,10 @@ public class LotteryTests
 
         Tap(Character);
         Assert.True(C4CharacterLotteryTypingButtonManager.Instance.shouldType);
+        // The camera pushes up 1 and in by 1 over a third of a second (its eased curves).
+        Game.Frames(10);
+        Assert.InRange(Camera.main.transform.position.y, 0.3f, 0.7f);
+        Assert.InRange(Camera.main.orthographicSize, 4.3f, 4.7f);
         var slips = new List<string>();
         Until(() =>
         {
@@ -251,6 +255,7 @@ public class LotteryTests
         Tap(Weapon);
         Game.Frames(1);
         Assert.Equal(1f, blur.radialBlurCurrentIntensity, 1);
+        Assert.True(blur.isShockWaveAffectingRenderingNow());
         Tap(Weapon);
         Assert.Equal(2.1f, blur.radialBlurCurrentIntensity, 1);
         Assert.True(Shows("GraphicsEffect/Sparks"));
