@@ -106,13 +106,17 @@ public static partial class Scenes
         fallback.fallbackShader = Shader.Find("IxriTro/_WeaponStoreCore/Effect/Sprite");
     }
 
-    // The weapon reveal (G15): its screen effects' curves, the hammer's glowing sparks (each hit
-    // plays them once) and the rarity effects.
+    // The weapon reveal (G15): its screen effects' curves, the hammer's sparks (each hit plays
+    // them once, for 0.3 s) and the rarity effects.
     static void WeaponLotteryEffects(C4WeaponLotteryMasterController show)
     {
         ShockWave(show.ShockWaveCaller);
         Shake(show.CameraShackCaller, 0.3f, 0.2f);
-        Serialize(GlowEffect(show.hammerOnHitParticle.gameObject, 0.3f), "m_PlayOnAwake", false);
+        Serialize(show.hammerOnHitParticle, "m_PlayOnAwake", false);
+        Serialize(show.hammerOnHitParticle, "m_Looping", false);
+        Serialize(show.hammerOnHitParticle, "m_Duration", 0.3f);
+        var main = show.hammerOnHitParticle.main;
+        main.startLifetime = 0.3f;
         RevealEffect(show.onShowWeaponParticle_3Star, 0);
         RevealEffect(show.onShowWeaponParticle_4Star, 1);
         RevealEffect(show.onShowWeaponParticle_5Star, 2);
