@@ -20,7 +20,8 @@ namespace UnityEngine.Rendering
 
             public override string ToString()
             {
-                return (renderer != null ? renderer.name : "null") + " with " + (material != null ? material.name : "null") + " #" + submeshIndex;
+                string drawn = renderer == null ? "null" : renderer.transform.parent != null ? renderer.transform.parent.name + "/" + renderer.name : renderer.name;
+                return drawn + " with " + (material != null ? material.name : "null") + " #" + submeshIndex;
             }
         }
 
