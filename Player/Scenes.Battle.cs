@@ -15,11 +15,13 @@ public static partial class Scenes
     static readonly string[] s_Cards = { "_Card_sw001v1", "_Card_bw001v1", "_Card_bk001v1", "_Card_wd001v1", "_Card_en001v1" };
     static readonly string[] s_Classes = { "Sword", "Bow", "Book", "Wand" };
     static GameObject s_CostView, s_WeaponView, s_WeaponDiscription, s_ClassShield, s_UnitThumb;
+    static RuntimeAnimatorController s_UnitController;
 
     // The battle's prefabs and assets: unit prefabs and unit assets, card icons, the battle system,
     // the field unit root, the action node views, the hit effect, the buff icons and the settings.
     static void BattlePrefabs()
     {
+        s_UnitController = UnitController();
         foreach (string id in s_Units)
         {
             EngineHost.RegisterAsset("_unit_" + id, UnitPrefab("_unit_" + id));
@@ -28,11 +30,13 @@ public static partial class Scenes
             asset.UnitNameSprite = ScriptableObject.CreateInstance<CLocalizationSprite>();
             asset.SoundBoard = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
             asset.FullImageAssetId = "_full_" + id;
+            Sounds(asset.SoundBoard);
             // Packaged, as the thumbnails' asynchronous load asks for a package.
             var package = ScriptableObject.CreateInstance<CAssetPackage>();
             package.m_object = asset;
             EngineHost.RegisterAsset(asset.name, package);
             EngineHost.RegisterAsset(asset.FullImageAssetId, Named(new Sprite(), asset.FullImageAssetId));
+            NameSprites(asset.UnitNameSprite, id);
         }
         foreach (string card in s_Cards)
             EngineHost.RegisterAsset("_icon" + card, Named(new Sprite(), "_icon" + card));
@@ -60,7 +64,11 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_anv_line", Prefab<CB_ANV_Line>("_anv_line").gameObject);
         EngineHost.RegisterAsset("_anv_single", Prefab<CB_ANV_Single>("_anv_single").gameObject);
         EngineHost.RegisterAsset("_effect_HitEffect", HitEffectGlow(Prefab<CBUI_HitDamageEffect>("_effect_HitEffect")));
-        EngineHost.RegisterAsset("_sprite_BuffIcon", Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon"));
+        // A blank icon per buff icon the data names (_db_buff's Icon).
+        var buffIcons = Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon");
+        foreach (string icon in new[] { "ArmorBreak" })
+            buffIcons.SpriteBoard.Add(new CSpriteBoard.SpriteboardData { Id = icon, Sprite = Named(new Sprite(), "_buff_" + icon) });
+        EngineHost.RegisterAsset(buffIcons.name, buffIcons);
         EngineHost.RegisterAsset("_ai_simple", AiSimple());
         var setting = Named(ScriptableObject.CreateInstance<CGameSetting>(), "_db_gamesetting");
         var constants = new YamlStream();
@@ -76,13 +84,38 @@ public static partial class Scenes
         ActionAnimationAssets();
     }
 
+    // A blank clip per voice and sound a unit's board is asked for: the voice buff's lines, the
+    // hit, the result's victory line.
+    static void Sounds(CB_UnitSoundboard board)
+    {
+        foreach (string id in new[] { "Turn Start", "Char Ultimate", "Attack", "Heal", "Damage", "Target Dead", "Dead", "Hit", "Victory" })
+            board.Soundboard.Add(new CB_UnitSoundboard.SoundboardData { Id = id, Audio = Named(new AudioClip(), "_sound_" + id) });
+    }
+
+    // The music on the BGM control's own object (as its Reset takes it), looping.
+    static void Music(GameObject go, string clip, bool playOnAwake)
+    {
+        var source = go.AddComponent<AudioSource>();
+        source.clip = Named(new AudioClip(), clip);
+        source.loop = true;
+        source.playOnAwake = playOnAwake;
+        source.gameObject.AddComponent<CB_BGMControl>().BGMAudioSource = source;
+    }
+
     // The tutorial's field-buff view (the tutorial level names it): the hint animator on its root
-    // (its clips' events call StopAnimation and EndedAnimation), the wrap with a continue button,
-    // a spot for the "next" button and a chapter title, the hints, the bow card's weapon view.
+    // (a state a hint, from an empty default one; each hint's clip stops for the continue button
+    // at 0.5 s and ends the hint at 1 s with its events StopAnimation and EndedAnimation), the
+    // wrap with a continue button, a spot for the "next" button and a chapter title, the hints,
+    // the bow card's weapon view.
     static void TutorialView()
     {
         var view = EngineHost.NewPrefab("_fbv_Tutorial").AddComponent<CB_FieldBuffView_Tutorial>();
         view.Animator = view.gameObject.AddComponent<Animator>();
+        view.Animator.runtimeAnimatorController = EngineHost.NewAnimatorController("_ac_tutorial");
+        EngineHost.AddAnimatorState(view.Animator.runtimeAnimatorController, "Empty", null);
+        foreach (string hint in new[] { "Tutorial_Control", "Tutorial_ControlCard", "Tutorial_EnemyChannel", "Tutorial_Base" })
+            EngineHost.AddAnimatorState(view.Animator.runtimeAnimatorController, hint, EngineHost.NewAnimationClip("_anim_" + hint, 1,
+                new AnimationEvent { time = 0.5f, functionName = "StopAnimation" }, new AnimationEvent { time = 1, functionName = "EndedAnimation" }));
         view.Wrap = Child(view.gameObject, "Wrap");
         var next = Child(view.Wrap, "ContinueBtn");
         next.AddComponent<BoxCollider>();
@@ -96,9 +129,10 @@ public static partial class Scenes
     }
 
     // The action animations' prefabs (F14). The book spell's sequences: the cast on the caster
-    // (its clip; HIT_TARGET at 0.25 s, the damage shown then, END at 0.5 s), the burst at the
-    // action point and a spark on each target at HIT_TARGET. The throw with its clip, flask and
-    // splash (0.3 s); the projectile flight with the enemy's spit.
+    // (its 0.5 s clip; HIT_TARGET at 0.25 s, the damage shown then, END at 0.5 s), the burst at the
+    // action point and a spark on each target at HIT_TARGET. The throw with its clip (0.6 s, the
+    // flask let go by its "Throw" event at 0.3 s), flask and splash (0.3 s); the projectile flight
+    // with the enemy's spit.
     static void ActionAnimationAssets()
     {
         ProjectileAssets();
@@ -108,7 +142,7 @@ public static partial class Scenes
         cast.m_DamageTiming = new[] { new CAA_DamageTiming { Time = 0.25f, ShowDamageNumber = true } };
         var clip = cast.gameObject.AddComponent<CB_AnimationSequence_AnimationClip>();
         clip.m_seqence = cast;
-        clip.m_animationClip = Named(new AnimationClip(), "_clip_cast");
+        clip.m_animationClip = EngineHost.NewAnimationClip("_clip_cast", 0.5f);
         var burst = Sequence("_seq_burst", "HIT_TARGET", EAA_Position.ACTION_POSITION);
         burst.gameObject.AddComponent<CB_AnimationSequence_Delete>().m_seqence = burst;
         var spark = Sequence("_seq_spark", "HIT_TARGET", EAA_Position.ALL_TARGETS).gameObject.AddComponent<CB_AnimationSequence_Effect>();
@@ -118,7 +152,8 @@ public static partial class Scenes
         spark.m_LifeTime = 1;
 
         EngineHost.RegisterAsset("_aa_throw", EngineHost.NewPrefab("_aa_throw").AddComponent<CB_AA_Throw>().gameObject);
-        EngineHost.RegisterAsset("_clip_throw", Named(new AnimationClip(), "_clip_throw"));
+        EngineHost.RegisterAsset("_clip_throw", EngineHost.NewAnimationClip("_clip_throw", 0.6f,
+            new AnimationEvent { time = 0.3f, functionName = "CallAnimationEvent", stringParameter = "Throw" }));
         EngineHost.RegisterAsset("_weapon_flask", EngineHost.NewPrefab("_weapon_flask"));
         var splash = EngineHost.NewPrefab("_fx_splash").AddComponent<CB_AA_General_Helper>();
         splash.Length = 0.3f;
@@ -153,7 +188,7 @@ public static partial class Scenes
         item.gameObject.AddComponent<CUI_SpriteMaskHelper>();
         reward.ItemViewPerfab = item.gameObject;
         result.RewardItems = new List<CBR_RewardItem> { Wire(reward) };
-        result.QuitButton = Label(result.gameObject, "QuitButton", "QUIT").AddComponent<Button>();
+        result.QuitButton = Localized(result.gameObject, "QuitButton", "BattleResult", "Quit").AddComponent<Button>();
         Wire(result);
     }
 
@@ -162,9 +197,9 @@ public static partial class Scenes
     static void Victory()
     {
         var rig = CameraRig();
-        Graphics(rig.mainCamera);
+        Graphics(rig.mainCamera, SceneSetting("_ss_Victory_c00", new Color(0.2f, 0.2f, 0.3f), 25, new Color(1, 0.9f, 0.6f), true, false, 1, 1));
         AdditionalRenders(rig.gameObject);
-        Wire(new GameObject("BGM").AddComponent<CB_BGMControl>());
+        Music(new GameObject("BGM"), "_bgm_victory", false);
         new GameObject("_VictoryPose");
     }
 
@@ -205,12 +240,42 @@ public static partial class Scenes
         return state;
     }
 
+    // The units' animator controller: Idle (the default) and ActionIdle, which the ActionIdle bool
+    // switches between; Move, Action, Damage and Idle on their triggers from any state; Action and
+    // Damage back to Idle when their clips end; Dead, played by name, stays. Action (its clips the
+    // ones SetAction overrides), Damage and Dead tell the helper when they end.
+    static RuntimeAnimatorController UnitController()
+    {
+        var controller = EngineHost.NewAnimatorController("_ac_unit");
+        var end = ScriptableObject.CreateInstance<CB_AnimationHelper_StateEndHelper>();
+        EngineHost.AddAnimatorState(controller, "Idle", EngineHost.NewAnimationClip("_anim_idle", 1));
+        EngineHost.AddAnimatorState(controller, "ActionIdle", EngineHost.NewAnimationClip(CB_AnimationHelper.ACTION_IDLE_BASE_CLIP, 1));
+        EngineHost.AddAnimatorState(controller, "Move", EngineHost.NewAnimationClip("_anim_move", 1));
+        EngineHost.AddAnimatorState(controller, "Action", EngineHost.NewAnimationClip(CB_AnimationHelper.ACTION_BASE_CLIP, 1), end);
+        EngineHost.AddAnimatorState(controller, "Damage", EngineHost.NewAnimationClip("_anim_damage", 0.5f), end);
+        EngineHost.AddAnimatorState(controller, "Dead", EngineHost.NewAnimationClip("_anim_dead", 1), end);
+        foreach (string trigger in new[] { "Move", "Action", "Damage", "Idle" })
+            EngineHost.AddAnimatorTransition(controller, null, trigger, trigger);
+        EngineHost.AddAnimatorTransition(controller, "Idle", "ActionIdle", "ActionIdle");
+        EngineHost.AddAnimatorTransition(controller, "ActionIdle", "Idle", "!ActionIdle");
+        EngineHost.AddAnimatorTransition(controller, "Action", "Idle", null);
+        EngineHost.AddAnimatorTransition(controller, "Damage", "Idle", null);
+        return controller;
+    }
+
+    // A unit's name sprite (blank), one entry per shipped language.
+    static void NameSprites(CLocalizationSprite sprite, string unit)
+    {
+        foreach (string language in new[] { CLocalizationSprite.EN, CLocalizationSprite.ZHTW })
+            sprite.Sprites.Add(new CLocalizationSprite.SpriteData { Language = language, Sprite = Named(new Sprite(), "_name_" + unit + "_" + language) });
+    }
+
     // A unit model: the view references, the animation helper and its animator, the bone
-    // hierarchy the hierarchy helper looks parts up in, and a renderer.
+    // hierarchy the hierarchy helper looks parts up in, a renderer, the shadow and spring bones.
     static GameObject UnitPrefab(string id)
     {
         var prefab = EngineHost.NewPrefab(id);
-        prefab.AddComponent<Animator>();
+        prefab.AddComponent<Animator>().runtimeAnimatorController = s_UnitController;
         prefab.AddComponent<CB_AnimationHelper>().animator = prefab.GetComponent<Animator>();
         prefab.AddComponent<C4_CharGraphicsController>();
         prefab.AddComponent<CB_HierarchyHelper>();
@@ -221,7 +286,7 @@ public static partial class Scenes
         var mesh = Child(prefab, "Mesh");
         mesh.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
         mesh.AddComponent<C4Experiment_RendererLOD>();
-        Child(prefab, "Shadow").AddComponent<C4_CharCircularAlphaPlaneShadow>().shadowXZCenter = prefab.transform;
+        UnitGraphics(prefab, root);
         Child(prefab, "Sequences").AddComponent<C4_CharAnimationSequenceManager>();
         prefab.AddComponent<CB_UnitViewRef>();
         return prefab;
@@ -250,9 +315,18 @@ public static partial class Scenes
             battle.BattleParam.teamData[0].teamData.m_unit.Add(new CB_TeamUnitData { m_unitId = "_Unit_" + id, m_level = 5 });
 
         var rig = CameraRig();
-        rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(-10, -10, 20, 20);
-        Graphics(rig.mainCamera);
+        // x, y the centre, as the view control and the gizmo read it: the field's centre, 10 each way.
+        rig.gameObject.AddComponent<CB_CameraBound>().CameraBound = new Rect(0, 0, 20, 20);
+        // The field's setting carries a warm surface LUT (G18).
+        var setting = SceneSetting("_ss_c00", new Color(0.55f, 0.6f, 0.65f), 20, Color.white, false, false, 1, 1);
+        setting.surfaceLutTexture = WarmLut();
+        Graphics(rig.mainCamera, setting);
         AdditionalRenders(rig.gameObject);
+        // The field's 3D UI (HUD, cursor) on the 3DUI layer, which the developer panel can hide.
+        var mask = rig.mainCamera.gameObject.AddComponent<C4CameraCullingMaskManager>();
+        mask.mainCamera = rig.mainCamera;
+        mask.mainCameraNormal = ~0;
+        mask.mainCameraExclude3DUI = ~(1 << LayerMask.NameToLayer("3DUI"));
         var blur = new GameObject("PauseBlur");
         blur.AddComponent<Camera>().enabled = false;
         blur.AddComponent<C4CameraPauseBlurRenderer>();
@@ -278,6 +352,10 @@ public static partial class Scenes
             formation.m_unitMarkers.Add(marker);
         }
         field.formation.Add(formation);
+        // The field's light sources: two torches and a flickering campfire (G10).
+        PointLight(field.gameObject, "Torch0", new Vector3(-3, 1.5f, -2), new Color(1, 0.8f, 0.5f), 2, 2);
+        PointLight(field.gameObject, "Torch1", new Vector3(2, 1.5f, 3), new Color(1, 0.8f, 0.5f), 2, 2);
+        Flicker(PointLight(field.gameObject, "Campfire", new Vector3(0, 0.5f, 0), new Color(1, 0.5f, 0.2f), 1, 3));
 
         return BattleUI();
     }
@@ -304,14 +382,14 @@ public static partial class Scenes
         var pager = Child(ui, "Tutorial").AddComponent<CBUI_Tutorial>();
         pager.gameObject.SetActive(false);
         pager.stageId = "_Stage_c00s00t";
-        pager.Pages = new[] { Label(pager.gameObject, "Page0", "Drag a unit to move it."), Label(pager.gameObject, "Page1", "Play cards on the enemies."),
-            Label(pager.gameObject, "Page2", "End the turn with the wait button.") };
+        pager.Pages = new[] { Localized(pager.gameObject, "Page0", "TutorialPager", "Page0"), Localized(pager.gameObject, "Page1", "TutorialPager", "Page1"),
+            Localized(pager.gameObject, "Page2", "TutorialPager", "Page2") };
         pager.PagesDot = new List<Image> { Child(Child(pager.gameObject, "Dots"), "Dot").AddComponent<Image>() };
         pager.DotOn = Named(new Sprite(), "DotOn");
         pager.DotOff = Named(new Sprite(), "DotOff");
         pager.Left = Label(pager.gameObject, "Left", "<").AddComponent<Button>();
         pager.Right = Label(pager.gameObject, "Right", ">").AddComponent<Button>();
-        pager.Exit = Label(pager.gameObject, "Exit", "OK").AddComponent<Button>();
+        pager.Exit = Localized(pager.gameObject, "Exit", "TutorialPager", "Exit").AddComponent<Button>();
         manager.tutorial = new[] { pager };
         Wire(manager);
         manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;
@@ -362,10 +440,12 @@ public static partial class Scenes
         Wire(Child(ui, "ErrorMessage").AddComponent<CBUI_ErrorMessage>());
         Wire(Child(ui, "ViewControl").AddComponent<CBUI_ViewControl>());
         Wire(Child(ui, "EnemyMovingPanel").AddComponent<CBUI_EnemyMovingPanel>());
-        Wire(Child(ui, "BGM").AddComponent<CB_BGMControl>());
+        // Nothing in the code starts the battle's music: it plays on awake.
+        Music(Child(ui, "BGM"), "_bgm_battle", true);
         Wire(Child(ui, "DialogManager").AddComponent<CB_DialogManager>());
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
         Child(ui, "Cache").AddComponent<CPerSceneCache>();
+        PauseMenu(ui);
         return manager;
     }
 

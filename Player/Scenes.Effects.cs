@@ -3,8 +3,6 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    static GameObject s_WeaponSwitchEffect;
-
     // A particle effect that glows: its particles are drawn on the bloom-only layer, so while it
     // plays the bloom renders. It plays as its object shows (play on awake), for the seconds given
     // (with as long a particle life), or looping when 0.
@@ -134,24 +132,12 @@ public static partial class Scenes
         tint.duration = 1;
         burst.AddComponent<C4EnviTintOverTimeCalller>().colorOverTime = new Gradient();
         burst.AddComponent<C4BloomParamCaller>();
-        burst.AddComponent<C43DLUTColorCorrectionCaller>().colorCorrection3DLUTTex = GoldLut();
+        burst.AddComponent<C43DLUTColorCorrectionCaller>().colorCorrection3DLUTTex = WarmLut();
         var shimmer = Child(victory, "Shimmer");
         shimmer.AddComponent<MeshFilter>();
         shimmer.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("IxriTro/_WeaponStoreCore/Effect/HeatDistortion"));
         shimmer.AddComponent<C4RelyPreDataRenderer>();
         shimmer.AddComponent<C4_EffectEnableDisableNeedRTCopy>().fallbackShader = Shader.Find("IxriTro/_WeaponStoreCore/Effect/AlphaBlend");
-    }
-
-    // A colour-grading strip laid out as the identity LUT (256x16): warmer, red raised and blue
-    // lowered.
-    static Texture2D GoldLut()
-    {
-        var strip = Named(new Texture2D(256, 16), "_lut_gold");
-        var pixels = new Color[256 * 16];
-        for (int i = 0; i < pixels.Length; i++)
-            pixels[i] = new Color(0.15f + 0.85f * (i % 16 / 15f), (15 - i / 256) / 15f, 0.85f * (i % 256 / 16 / 15f));
-        strip.SetPixels(pixels);
-        return strip;
     }
 
     // The damage number's backing glows (G6) while it floats, in the glow's own shader while the
@@ -173,25 +159,21 @@ public static partial class Scenes
     }
 
     // A weapon model's graphics controller (G12): its tint, glow and outline, and the particles it
-    // sends off its mesh when it is put in a hand.
+    // sends off its mesh when it is put in a hand (the shared graphics resources' switch effect).
     static void WeaponGraphics(GameObject model)
     {
-        if (s_WeaponSwitchEffect == null)
-        {
-            s_WeaponSwitchEffect = EngineHost.NewPrefab("SpawnWeaponParticle");
-            s_WeaponSwitchEffect.AddComponent<ParticleSystem>();
-        }
         model.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
         var controller = model.AddComponent<C4_WeaponGraphicsController>();
         Serialize(controller, "selectionOutlineShader", Shader.Find("Hidden/IxriTro/ScriptingUse/SelectionEdge"));
-        controller.spawnWeaponParticle = s_WeaponSwitchEffect;
+        controller.spawnWeaponParticle = C4_GeneralSharedGraphicsResources.ResorucesLoadSelf().spawnWeaponParticleEffect;
     }
 
     // The cards' own sequences (G5, G17). The wand's impact on its target at the hit: a glowing
-    // flash, a radial blur, a short slow motion and a shock wave. The sword's slash on the caster:
-    // a glowing trail ribbon in an arc before it (a Bezier, 1 up, from its left to its right) that
-    // the sword animator sweeps once after 0.2 s over 0.5 s (the ribbon grows from the arc's start
-    // to its end, its tip leading); the hit at the sweep's middle, the end with it.
+    // flash, a radial blur, a short slow motion and a shock wave. The sword's slash on the caster,
+    // beside the hit's cast: a glowing trail ribbon in an arc before it (a Bezier, 1 up, from its
+    // left to its right) that the sword animator sweeps once over the cast's 0.5 s (the ribbon
+    // grows from the arc's start to its end, its tip leading), so the hit (0.25 s) comes at the
+    // sweep's middle; the slash goes just after.
     static void CardEffectAssets()
     {
         var impact = EngineHost.NewPrefab("Impact");
@@ -214,10 +196,8 @@ public static partial class Scenes
         effect.m_LifeTime = 1;
 
         var slash = Sequence("_seq_slash", "START", EAA_Position.SELF);
-        slash.m_TimeSequence = new[] { new CAA_TimePhaseSequence { Time = 0.45f, TimePhase = "HIT_TARGET" }, new CAA_TimePhaseSequence { Time = 0.7f, TimePhase = "END" } };
-        slash.m_DamageTiming = new[] { new CAA_DamageTiming { Time = 0.45f, ShowDamageNumber = true } };
         slash.gameObject.AddComponent<CB_AnimationSequence_Delete>().m_seqence = slash;
-        slash.GetComponent<CB_AnimationSequence_Delete>().delayTime = 0.75f;
+        slash.GetComponent<CB_AnimationSequence_Delete>().delayTime = 0.55f;
         var ribbon = Child(slash.gameObject, "Trail").AddComponent<C4SplineTester>();
         Transform[] points = new Transform[4];
         Vector3[] at = { new Vector3(-1, 1, 0.5f), new Vector3(-1, 1, 1.5f), new Vector3(1, 1, 1.5f), new Vector3(1, 1, 0.5f) };
@@ -240,6 +220,7 @@ public static partial class Scenes
         var sword = slash.gameObject.AddComponent<C4SwordEffectAnimator>();
         sword.target = ribbon;
         sword.debugLoop = false;
+        sword.waitPerCycle = 0;
         sword.color = new Gradient();
         sword.width = 0.4f;
         sword.startT = AnimationCurve.Linear(0, 1, 1, 1);

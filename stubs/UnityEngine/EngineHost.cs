@@ -6,7 +6,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public static class EngineHost
+    public static partial class EngineHost
     {
         // Seconds each frame advances Time by (before timeScale).
         public static float FrameDelta = 1f / 60f;
@@ -20,6 +20,9 @@ namespace UnityEngine
         // Exceptions thrown by messages and coroutines (Unity logs them and goes on).
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
+        // The clips audio sources have played (Play and PlayOneShot), in order: what a listener heard.
+        public static readonly List<AudioClip> Played = new List<AudioClip>();
+
         // Drops every scene, object, registered scene and asset, coroutine, time and input.
         public static void Reset(string persistentDataPath)
         {
@@ -29,6 +32,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Reset();
             Exceptions.Clear();
+            Played.Clear();
             Application.persistentDataPath = persistentDataPath;
             Application.systemLanguage = SystemLanguage.English;
             Application.targetFrameRate = -1;
@@ -55,6 +59,14 @@ namespace UnityEngine
             var go = new GameObject(name);
             go.m_Scene = null;
             return go;
+        }
+
+        // A call set on an event in the inspector (a scene's or prefab's button, toggle, slider...):
+        // target's public method by name, given the arguments here, or else the event's own when it
+        // takes them, or none. Instantiate copies it, pointed at the copy of target.
+        public static void PersistentCall(Events.UnityEventBase e, Object target, string method, params object[] arguments)
+        {
+            e.m_PersistentCalls.Add(new Events.PersistentCall { m_Target = target, m_MethodName = method, m_Arguments = arguments.Length > 0 ? arguments : null });
         }
 
         public static TextAsset NewTextAsset(string name, byte[] bytes)

@@ -75,10 +75,10 @@ namespace UnityEngine
             }
         }
 
-        // Deactivated, it stops (and plays again when it comes back, if it plays on awake).
-        internal override void OnRefresh()
+        // Whether its object is alive in a scene: deactivated, it stops (and plays again when it
+        // comes back, if it plays on awake).
+        internal void Refresh(bool live)
         {
-            bool live = PlayerLoop.IsLive(gameObject) && !m_Destroyed;
             if (live == m_Live)
                 return;
             m_Live = live;

@@ -151,9 +151,13 @@ namespace UnityEngine
 
         internal static void Refresh(Component c)
         {
+            var source = c as AudioSource;
+            if (source != null)
+                source.Refresh(!source.m_Destroyed && source.m_Enabled && IsLive(source.m_GameObject));
+            var particles = c as ParticleSystem;
+            if (particles != null)
+                particles.Refresh(!particles.m_Destroyed && IsLive(particles.m_GameObject));
             var mb = c as MonoBehaviour;
-            if (mb == null)
-                c.OnRefresh();
             if (mb == null || mb.m_Destroyed)
                 return;
             if (!mb.m_Awoken && IsLive(mb.m_GameObject))
@@ -507,6 +511,7 @@ namespace UnityEngine
             SendToAll("Update");
             s_Phase++;
             RunCoroutines(ReadyAfterUpdate);
+            Animator.UpdateAll();
             s_Phase++;
             SendToAll("LateUpdate");
             ParticleSystem.RunStopActions();
