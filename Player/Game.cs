@@ -182,7 +182,7 @@ public static class Game
     {
         foreach (Camera camera in Camera.allCameras.OrderByDescending(c => c.depth))
         {
-            if (camera.targetTexture == null && (camera.cullingMask & (1 << go.layer)) != 0)
+            if ((camera.cullingMask & (1 << go.layer)) != 0)
             {
                 Vector3 point = camera.WorldToScreenPoint(go.transform.position);
                 return new Vector3(point.x, point.y, 0f);

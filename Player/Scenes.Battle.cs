@@ -72,7 +72,7 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_anv_circle", Prefab<CB_ANV_Circle>("_anv_circle").gameObject);
         EngineHost.RegisterAsset("_anv_line", Prefab<CB_ANV_Line>("_anv_line").gameObject);
         EngineHost.RegisterAsset("_anv_single", Prefab<CB_ANV_Single>("_anv_single").gameObject);
-        EngineHost.RegisterAsset("_effect_HitEffect", Prefab<CBUI_HitDamageEffect>("_effect_HitEffect").gameObject);
+        EngineHost.RegisterAsset("_effect_HitEffect", HitEffectGlow(Prefab<CBUI_HitDamageEffect>("_effect_HitEffect")));
         // A blank icon per buff icon the data names (_db_buff's Icon).
         var buffIcons = Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon");
         foreach (string icon in new[] { "ArmorBreak" })
@@ -146,6 +146,7 @@ public static partial class Scenes
     static void ActionAnimationAssets()
     {
         ProjectileAssets();
+        CardEffectAssets();
         var cast = Sequence("_seq_cast", "START", EAA_Position.SELF);
         cast.m_TimeSequence = new[] { new CAA_TimePhaseSequence { Time = 0.25f, TimePhase = "HIT_TARGET" }, new CAA_TimePhaseSequence { Time = 0.5f, TimePhase = "END" } };
         cast.m_DamageTiming = new[] { new CAA_DamageTiming { Time = 0.25f, ShowDamageNumber = true } };
@@ -405,13 +406,16 @@ public static partial class Scenes
         manager.tutorial = new[] { pager };
         Wire(manager);
         manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;
-        // The unit panel (with its 3D view's camera) stays closed until a unit's info opens it.
-        manager.reference.FullUnitInfo.gameObject.SetActive(false);
+        // The unit panel's 3D view draws the unit's own layer (as the lobby's).
+        var view = manager.reference.FullUnitInfo.Unit3DController;
+        view.targetLayer = 1 << 8;
+        view.renderCamera.cullingMask = view.targetLayer;
         manager.reference.VictoryStamp.enabled = false;
         manager.reference.VictoryStamp.gameObject.SetActive(false);
         // After the win a tap anywhere goes on.
         manager.reference.Victory.gameObject.AddComponent<BoxCollider>().size = new Vector3(1920, 1080, 1);
         manager.reference.Victory.transform.localPosition = new Vector3(0, 0, 10);
+        VictoryEffect(manager.reference.Victory.gameObject);
         manager.reference.Victory.gameObject.SetActive(false);
 
         var selection = Child(ui, "ActionSelection").AddComponent<CBUI_ActionSelection>();

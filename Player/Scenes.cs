@@ -126,13 +126,13 @@ public static partial class Scenes
         return ui;
     }
 
-    // Puts root and everything under it on the UI layer, and gives each part a pointer presses (a
-    // collider, a UI control) that no builder placed its own spot on the UI camera's screen, so
-    // that the pointer over it meets it alone: cells 20 pixels apart in the top left corner, above
-    // the 3D view's field and left of the list items the code places further right.
+    // Puts the parts under root a pointer presses (a collider, a UI control) on the UI layer, and
+    // gives each that no builder placed its own spot on the UI camera's screen, so that the
+    // pointer over it meets it alone: cells 20 pixels apart in the top left corner, above the 3D
+    // view's field and left of the list items the code places further right.
     static void LayOut(GameObject root)
     {
-        root.layer = UILayer;
+        OnUILayer(root, false);
         if (root.transform.localPosition == Vector3.zero && (root.GetComponent<Collider>() != null || root.GetComponent<Selectable>() != null))
         {
             int cell = s_Cells++ % 160;
@@ -145,12 +145,15 @@ public static partial class Scenes
     // The next cell; the scenes' parts take theirs after the prefabs' ones.
     static int s_Cells, s_PrefabCells;
 
-    // A prefab the UI instantiates: on the UI layer, its parts where they are.
-    static void OnUILayer(GameObject prefab)
+    // The parts a pointer presses (a collider, a UI control) of a part of the UI or a prefab it
+    // instantiates on the UI layer, where the UI camera finds them; the drawn parts keep theirs.
+    static void OnUILayer(GameObject part, bool children = true)
     {
-        prefab.layer = UILayer;
-        foreach (Transform child in prefab.transform)
-            OnUILayer(child.gameObject);
+        if (part.GetComponent<Collider>() != null || part.GetComponent<Selectable>() != null)
+            part.layer = UILayer;
+        if (children)
+            foreach (Transform child in part.transform)
+                OnUILayer(child.gameObject);
     }
 
     // A child object (parented before it gets components, as a prefab's children must be).

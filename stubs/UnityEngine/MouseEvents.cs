@@ -2,6 +2,7 @@
 // collider is under the pointer gets OnMouseEnter, OnMouseOver and OnMouseExit, and button 0
 // sends OnMouseDown there, then OnMouseDrag while held and OnMouseUp (OnMouseUpAsButton when
 // still over it) to the object that got the down.
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -50,32 +51,36 @@ namespace UnityEngine
                 EngineHost.SendMessage(go, message);
         }
 
-        // The nearest collider under the pointer, through the cameras that draw on the screen there
-        // (one drawing into a texture shows its picture elsewhere), the highest depth first: the
-        // first camera whose ray meets a collider on its culling mask.
+        // The nearest collider under the pointer, through the cameras whose view holds it, the
+        // highest depth first: the first camera whose ray meets a collider on its culling mask.
         static GameObject Hit(Vector3 pointer)
         {
+            var colliders = new List<Collider>();
+            foreach (GameObject go in PlayerLoop.SceneObjects())
+            {
+                if (go.layer == IgnoreRaycastLayer || !PlayerLoop.IsLive(go))
+                    continue;
+                foreach (Component c in go.m_Components)
+                {
+                    var collider = c as Collider;
+                    if (collider != null && collider.enabled)
+                        colliders.Add(collider);
+                }
+            }
             // Stable, so cameras of one depth keep the order they were made in.
             foreach (Camera camera in Camera.allCameras.OrderByDescending(c => c.depth))
             {
-                if (camera.targetTexture != null || !camera.PixelRect().Contains(pointer))
+                if (!camera.PixelRect().Contains(pointer))
                     continue;
                 Ray ray = camera.ScreenPointToRay(pointer);
-                float nearest = camera.farClipPlane - camera.nearClipPlane;
+                float nearest = camera.farClipPlane - camera.nearClipPlane, distance;
                 Collider found = null;
-                foreach (GameObject go in PlayerLoop.SceneObjects())
+                foreach (Collider collider in colliders)
                 {
-                    if (go.layer == IgnoreRaycastLayer || (camera.cullingMask & (1 << go.layer)) == 0 || !PlayerLoop.IsLive(go))
-                        continue;
-                    foreach (Component c in go.m_Components)
+                    if ((camera.cullingMask & (1 << collider.gameObject.layer)) != 0 && collider.Raycast(ray, out distance) && distance < nearest)
                     {
-                        var collider = c as Collider;
-                        float distance;
-                        if (collider != null && collider.enabled && collider.Raycast(ray, out distance) && distance < nearest)
-                        {
-                            nearest = distance;
-                            found = collider;
-                        }
+                        nearest = distance;
+                        found = collider;
                     }
                 }
                 if (found != null)

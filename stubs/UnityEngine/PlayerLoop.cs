@@ -154,6 +154,9 @@ namespace UnityEngine
             var source = c as AudioSource;
             if (source != null)
                 source.Refresh(!source.m_Destroyed && source.m_Enabled && IsLive(source.m_GameObject));
+            var particles = c as ParticleSystem;
+            if (particles != null)
+                particles.Refresh(!particles.m_Destroyed && IsLive(particles.m_GameObject));
             var mb = c as MonoBehaviour;
             if (mb == null || mb.m_Destroyed)
                 return;
@@ -512,6 +515,7 @@ namespace UnityEngine
             Animator.UpdateAll();
             s_Phase++;
             SendToAll("LateUpdate");
+            ParticleSystem.RunStopActions();
             ProcessDestroys();
 
             Render();
