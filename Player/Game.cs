@@ -65,7 +65,7 @@ public static class Game
         }
     }
 
-    // A click on empty space: button 0 down in one frame, up in the next.
+    // A click where the pointer is: button 0 down in one frame, up in the next.
     public static void Click()
     {
         EngineHost.MouseButton(0, true);
