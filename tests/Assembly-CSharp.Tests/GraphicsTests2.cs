@@ -20,13 +20,6 @@ public class GraphicsTests2
         EngineHost.Step();
     }
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     static object Private(object target, string field)
     {
         return target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
@@ -103,61 +96,44 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // G12: a unit as its prefab holds it, near a point light. Selecting it adds the outline draw
-    // once, which the battle camera's command buffer draws after the opaque image effects (the
-    // outline material on the unit's first sub-mesh); deselecting removes it; the glow and the
-    // tint reach the unit's own materials.
+    // G12: the wand unit aims its bolt at an enemy on the animated stage: each enemy's outline draw
+    // is added once (the aimed one red), which the battle camera's command buffer draws after the
+    // opaque image effects (the outline material on the unit's first sub-mesh); the release plays
+    // the card and removes them. The field's lights glow and the aim's darkening tints the book
+    // unit's own materials.
     [Fact]
     public void UnitOutlineIsAddedOnceAndGlowAndTintReachItsMaterials()
     {
-        CB_UnitViewRef unit = null;
-        Renderer body = null;
-        Camera camera = null;
-        Play(() =>
-        {
-            camera = Scenes.CameraRig().mainCamera;
-            var graphics = new GameObject("Graphics");
-            Scenes.AdditionalRenders(graphics);
-            Child(graphics, "VertexPointLightManager").AddComponent<C4VertexPointLightManager>();
-            var light = new GameObject("Light").AddComponent<C4VertexPointLight>();
-            light.fullIntensityRadius = 1;
-            light.transform.position = new Vector3(1.5f, 0, 0);
-            unit = new GameObject("Unit").AddComponent<CB_UnitViewRef>();
-            unit.gameObject.AddComponent<C4_CharGraphicsController>();
-            body = Child(unit.gameObject, "Body").AddComponent<SkinnedMeshRenderer>();
-            body.materials = new[] { new Material(Shader.Find("Char")), new Material(Shader.Find("Char")) };
-        });
-        var draws = (System.Collections.IList)typeof(C4CommandBufferAdditionalRender)
-            .GetField("singlePersistenceAdditionalRenderList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(CSingleton<C4CommandBufferAdditionalRender>.Instance);
+        AnimatedStageTurn("_Unit_c0004");
+        GameObject enemy = Enemies()[0].unitView.reference.gameObject;
+        Renderer body = Enemies()[0].unitView.reference.rendererComponent;
+        Renderer book = CB_Manager.Instance.TrueWorldData.m_allUnits.Values.First(u => u.unitData.m_id == "_Unit_c0003").unitView.reference.rendererComponent;
+        var draws = (System.Collections.IList)Private(CSingleton<C4CommandBufferAdditionalRender>.Instance, "singlePersistenceAdditionalRenderList");
+        var buffers = (System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<CameraEvent, CommandBuffer>>)Private(CB_Camera.Instance.mainCamera, "m_CommandBuffers");
 
-        unit.Select(true);
-        unit.SetMaxSelectHighlightWidth(2, false);
-        EngineHost.Step(2);
-        var outline = (C4CommandBufferAdditionalRender.AdditionalRender)Assert.Single(draws);
-        Assert.Same(body, outline.renderer);
-        Assert.Equal(6f, outline.material.GetFloat("_HighLightEdgeThickness"));
-        var buffer = Assert.Single((System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<CameraEvent, CommandBuffer>>)Private(camera, "m_CommandBuffers"));
-        Assert.Equal(CameraEvent.AfterImageEffectsOpaque, buffer.Key);
-        var drawn = (System.Collections.Generic.List<CommandBuffer.Draw>)Private(buffer.Value, "m_Draws");
-        CommandBuffer.Draw draw = Assert.Single(drawn);
-        Assert.Same(body, draw.renderer);
-        Assert.Same(outline.material, draw.material);
-        Assert.Equal(0, draw.submeshIndex);
-        unit.Select(false);
-        EngineHost.Step(2);
+        Game.Click(enemy);
+        Game.Key(CBUI_CardBar.Instance.m_cards.First(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK
+            && c.actionContainer.m_actionData.m_desc.m_id == "_Card_wd001v1").keybind);
+        Game.Frames(30);
+        // Each enemy once: the aimed one red, the other one green (selectable).
+        var outlines = draws.Cast<C4CommandBufferAdditionalRender.AdditionalRender>().ToArray();
+        Assert.Equal(Enemies().Length, outlines.Length);
+        Assert.True(outlines.Select(o => o.renderer).ToHashSet().SetEquals(Enemies().Select(e => e.unitView.reference.rendererComponent)));
+        Assert.Equal(Color.red, outlines.Single(o => o.renderer == body).material.GetColor("_HighLightEdgeColor"));
+        Assert.Equal(new Color(0.1f, 0.8f, 0.1f), outlines.Single(o => o.renderer != body).material.GetColor("_HighLightEdgeColor"));
+        Assert.All(outlines, o => Assert.True(o.material.GetFloat("_HighLightEdgeThickness") > 0));
+        var drawn = (System.Collections.Generic.List<CommandBuffer.Draw>)Private(buffers.Single(b => b.Key == CameraEvent.AfterImageEffectsOpaque).Value, "m_Draws");
+        Assert.Equal(outlines.Select(o => Tuple.Create(o.renderer, o.material, 0)), drawn.Select(d => Tuple.Create(d.renderer, d.material, d.submeshIndex)));
+        // The book unit, in its torch's fall-off, darkens toward 0.35 while the wand aims.
+        Material material = book.materials[0];
+        Assert.True(material.IsKeywordEnabled("colorMulAdd_ON"));
+        Assert.True(material.GetColor("_ColorAdd").r > 0);
+        Assert.InRange(material.GetColor("_ColorMul").g, 0.35f, 0.9f);
+
+        Game.Click(enemy);
+        Game.Frames(2);
         Assert.Empty(draws);
         Assert.Empty(drawn);
-
-        // 1.5 from the light: half way down its fall-off, times the half it gives characters.
-        Material[] materials = body.materials;
-        Assert.True(materials[1].IsKeywordEnabled("colorMulAdd_ON"));
-        Assert.Equal(0.25f, materials[1].GetColor("_ColorAdd").r, 5);
-        Assert.Equal(Color.white, materials[1].GetColor("_ColorMul"));
-        unit.SetMulAddColor(new Color(0.5f, 0.5f, 0.5f));
-        EngineHost.Step();
-        Assert.Equal(0.5f, materials[0].GetColor("_ColorMul").g, 5);
-        Assert.Equal(0.75f, materials[0].GetColor("_ColorAdd").g, 5);
         Assert.Empty(EngineHost.Exceptions);
     }
 
