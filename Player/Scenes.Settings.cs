@@ -33,16 +33,20 @@ public static partial class Scenes
         menu.graphic = debugger.GetComponent<C4_GraphicsSettingDebugger>();
     }
 
-    // The player's graphics page: a toggle per master preset (named as the presets, Custom last)
-    // calling OnMasterPresetToggleTurnOn with its index, the custom controls, the reset button
+    // The player's graphics page: a toggle per master preset (named as the presets, Custom last,
+    // one group) calling OnMasterPresetToggleTurnOn with its index, the custom controls, the reset button
     // and the recommendation label (their listeners are the page's own).
     static GameObject GraphicsSettingPage()
     {
         var page = EngineHost.NewPrefab("GraphicsSettingUI");
         var ui = page.AddComponent<C4GraphicsSettingUIForPlayer>();
         var toggles = new Toggle[9];
+        var group = page.AddComponent<ToggleGroup>();
         for (int i = 0; i < toggles.Length; i++)
+        {
             toggles[i] = Control<Toggle>(page, ((C4_GraphicsSettingForPlayer.MasterQualityPreset)i).ToString(), ui, "OnMasterPresetToggleTurnOn", i);
+            toggles[i].group = group;
+        }
         ui.fastestPresetToggle = toggles[0];
         ui.veryFastPresetToggle = toggles[1];
         ui.fastPresetToggle = toggles[2];

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI (Graphic, Text, Image, Button, Toggle, Slider, Dropdown, InputField) plus Canvas and RectTransform: values kept, nothing drawn.
+// Stands in for UnityEngine.UI (Graphic, Text, Image, Button, Toggle, ToggleGroup, Slider, Dropdown, InputField) plus Canvas and RectTransform: values kept, nothing drawn.
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -108,19 +108,34 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
+        public ToggleGroup group { get { return m_Group; } set { m_Group = value; } }
+
+        // In a live group the one toggle on can't be turned off, and turning one on turns the
+        // group's others off first.
         public bool isOn
         {
             get { return m_IsOn; }
             set
             {
                 if (m_IsOn == value) return;
+                Toggle[] others = m_Group != null && m_Group.isActiveAndEnabled
+                    ? System.Array.FindAll(Object.FindObjectsOfType<Toggle>(), t => t != this && t.m_Group == m_Group)
+                    : null;
+                if (!value && others != null && !System.Array.Exists(others, t => t.m_IsOn)) return;
                 m_IsOn = value;
+                if (value && others != null)
+                    foreach (var other in others)
+                        other.isOn = false;
                 onValueChanged.Invoke(m_IsOn);
             }
         }
     }
+
+    // Makes its toggles exclusive (see Toggle.isOn); a prefab sets it on them as the inspector does.
+    public class ToggleGroup : MonoBehaviour { }
 
     public class Slider : Selectable
     {

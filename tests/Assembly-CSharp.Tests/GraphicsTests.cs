@@ -152,6 +152,7 @@ public class GraphicsTests
         Assert.True(IsOn("Standard"));
         Assert.False(OnPage<Slider>("MSAA").interactable);
         Assert.True(Game.Click(Page + "VeryHigh"));
+        Assert.False(IsOn("Standard")); // the presets' toggles are one group
         Assert.Equal(5, PlayerPrefs.GetInt("Graphics_MasterPreset"));
         Assert.Equal(new[] { 1736, 977 }, new[] { Screen.width, Screen.height });
         Assert.Equal(0.942857f, Framework.mainRTScale, 5);
