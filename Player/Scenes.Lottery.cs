@@ -41,9 +41,10 @@ public static partial class Scenes
     // cell (more are cloned from it).
     static Camera LotteryScene(C4PerSceneSettingScriptableObject setting, out CLotterySceneManager manager, out GameObject cell)
     {
-        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        // At local zero under its root, where the camera shakes leave it.
+        var camera = Child(new GameObject("CameraRoot"), "Main Camera").AddComponent<Camera>();
         camera.orthographic = true;
-        camera.transform.position = new Vector3(0, 0, -10);
+        camera.transform.parent.position = new Vector3(0, 0, -10);
         camera.cullingMask = ~(1 << UILayer);
         var rig = camera.gameObject.AddComponent<CB_Camera>();
         rig.mainCamera = camera;
