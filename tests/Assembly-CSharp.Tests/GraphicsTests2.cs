@@ -476,21 +476,14 @@ public class GraphicsTests2
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    // The title (which reports the device at its start, and whose global manager holds the
-    // databases), then a 3D scene: the graphics stack with the player's setting, and the telemetry
-    // recorder. Frames of the given length.
+    // The title (which reports the device at its start), then the first stage's battle with its
+    // telemetry recorder. Frames of the given length.
     static C4CollectPlayDataFromUser Telemetry(StringWriter log, float frame)
     {
         EngineHost.Log = log;
         TestGame.Play("Title");
+        TestGame.Play("Battle_c00");
         EngineHost.FrameDelta = frame;
-        EngineHost.RegisterScene("Telemetry", () =>
-        {
-            Scenes.Graphics(Scenes.CameraRig().mainCamera);
-            new GameObject("PlayData").AddComponent<C4CollectPlayDataFromUser>();
-        });
-        SceneManager.LoadScene("Telemetry");
-        EngineHost.Step();
         return CSingleton<C4CollectPlayDataFromUser>.Instance;
     }
 
