@@ -291,9 +291,9 @@ public partial class BattleTests
     }
 
     // F14: the wand's throw: the target turns to the thrower, the flask waits in the thrower's
-    // left hand for the clip's "Throw" event (0.3 s into the clip), then flies from the hand to 0.5 above the target over the arc raised 0.4 at
-    // the middle, for distance / 6 s; then the splash comes at the action point and 0.3 s later
-    // (its length) the animation ends and the hit shows.
+    // left hand for the clip's "Throw" event (0.3 s into the clip), then flies from the hand to 0.5
+    // above the target over the arc raised 0.4 at the middle, for distance / 6 s; then the splash
+    // comes at the action point and 0.3 s later (its length) the animation ends and the hit shows.
     [Fact]
     public void TheThrowWaitsForItsEventAndFliesToTheTarget()
     {
