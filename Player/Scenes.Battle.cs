@@ -53,7 +53,6 @@ public static partial class Scenes
         discription.WeaponViewPrefab = s_WeaponView;
         s_WeaponDiscription = Wire(discription).gameObject;
 
-        EngineHost.RegisterAsset("_BattleSystem", Prefab<CB_Manager>("_BattleSystem").gameObject);
         var hud = EngineHost.NewPrefab("_fi_FieldUnitRoot").AddComponent<CBFI_HUD>();
         hud.ClickCollider = hud.gameObject.AddComponent<CapsuleCollider>();
         Wire(hud);
@@ -276,11 +275,12 @@ public static partial class Scenes
         return controller;
     }
 
-    // A unit's name sprite (blank), one entry per shipped language.
-    static void NameSprites(CLocalizationSprite sprite, string unit)
+    // A unit's name sprite (or another kind of sprite in the player's language; blank), one entry
+    // per shipped language.
+    static void NameSprites(CLocalizationSprite sprite, string unit, string kind = "_name_")
     {
         foreach (string language in new[] { CLocalizationSprite.EN, CLocalizationSprite.ZHTW })
-            sprite.Sprites.Add(new CLocalizationSprite.SpriteData { Language = language, Sprite = Named(new Sprite(), "_name_" + unit + "_" + language) });
+            sprite.Sprites.Add(new CLocalizationSprite.SpriteData { Language = language, Sprite = Named(new Sprite(), kind + unit + "_" + language) });
     }
 
     // A unit model: the view references, the animation helper and its animator, the bone
@@ -310,15 +310,15 @@ public static partial class Scenes
         Battle("_Stage_c00s01n");
     }
 
-    // The tutorial stage's scene: the first stage's field and UI, its tutorial pager shown.
+    // The tutorial stage's scene: the first stage's field (the battle UI shows the stage's pager).
     static void Tutorial()
     {
-        Battle("_Stage_c00s00t").tutorial[0].gameObject.SetActive(true);
+        Battle("_Stage_c00s00t");
     }
 
     // The battle scene of a level: the global manager holding the player team (as the editor
-    // plays it), the cameras, the field with its formation and wave areas, and the battle UI.
-    static CBUI_Manager Battle(string levelId)
+    // plays it), the cameras, the field with its formation and wave areas.
+    static void Battle(string levelId)
     {
         var global = GlobalManager(CGlobalManager.Page.Battle);
         var battle = (CGlobalManager.CBattleScene)Serialized(global, "battle");
@@ -367,14 +367,14 @@ public static partial class Scenes
         PointLight(field.gameObject, "Torch0", new Vector3(-3, 1.5f, -2), new Color(1, 0.8f, 0.5f), 2, 2);
         PointLight(field.gameObject, "Torch1", new Vector3(2, 1.5f, 3), new Color(1, 0.8f, 0.5f), 2, 2);
         Flicker(PointLight(field.gameObject, "Campfire", new Vector3(0, 0.5f, 0), new Color(1, 0.5f, 0.2f), 1, 3));
-
-        return BattleUI();
     }
 
-    // The battle UI singletons with their serialized parts.
-    static CBUI_Manager BattleUI()
+    // The battle system (CB_Manager) that the global manager instantiates, holding the battle UI
+    // singletons with their serialized parts, where the menu's LanguageChanged reaches them.
+    static GameObject BattleSystem()
     {
-        var ui = new GameObject("BattleUI");
+        var system = Prefab<CB_Manager>("_BattleSystem").gameObject;
+        var ui = Child(system, "BattleUI");
         var manager = Child(ui, "Manager").AddComponent<CBUI_Manager>();
         manager.m_SceneControlArea = manager.m_ViewControlArea = new Rect(-10000, -10000, 20000, 20000);
         // The turn notice in a bar of its own, which the win slides away.
@@ -406,6 +406,11 @@ public static partial class Scenes
         manager.tutorial = new[] { pager };
         Wire(manager);
         manager.reference.FullWeaponInfo.WeaponDiscriptionPrefab = s_WeaponDiscription;
+        // The wave notice's logo in the player's language.
+        var logo = manager.reference.Wave.logo.gameObject.AddComponent<CLocalization_SpriteRenderer>();
+        logo.spriteRenderer = manager.reference.Wave.logo;
+        logo.sprite = ScriptableObject.CreateInstance<CLocalizationSprite>();
+        NameSprites(logo.sprite, "wave", "_logo_");
         // The unit panel's 3D view draws the unit's own layer (as the lobby's).
         var view = manager.reference.FullUnitInfo.Unit3DController;
         view.targetLayer = 1 << 8;
@@ -471,6 +476,8 @@ public static partial class Scenes
         menu.MenuToogleBtn = Child(ui, "MenuToggle").AddComponent<CUI_Button>();
         menu.MenuToogleBtn.gameObject.AddComponent<BoxCollider>();
         Wire(menu);
+        Localized(menu.GiveupBtn.gameObject, "Label", "BattleMenu", "Giveup");
+        Localized(menu.QuitBtn.gameObject, "Label", "BattleMenu", "Close");
         Wire(Child(ui, "ErrorMessage").AddComponent<CBUI_ErrorMessage>());
         Wire(Child(ui, "ViewControl").AddComponent<CBUI_ViewControl>());
         Wire(Child(ui, "EnemyMovingPanel").AddComponent<CBUI_EnemyMovingPanel>());
@@ -481,7 +488,7 @@ public static partial class Scenes
         Child(ui, "Cache").AddComponent<CPerSceneCache>();
         PauseMenu(ui);
         LayOut(ui);
-        return manager;
+        return system;
     }
 
     // A prefab holding T, its serialized parts filled.

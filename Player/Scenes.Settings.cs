@@ -16,8 +16,7 @@ public static partial class Scenes
     }
 
     // The pause menu in the battle UI: its button shows the wrap (resume, restart, graphics);
-    // graphics opens the scene's debugger (added from the shared graphics resources, off until
-    // then).
+    // graphics opens its debugger (added from the shared graphics resources, off until then).
     static void PauseMenu(GameObject ui)
     {
         var menu = Child(ui, "PauseMenu").AddComponent<CBUI_PauseMenu>();
@@ -29,6 +28,7 @@ public static partial class Scenes
         menu.Wrap.SetActive(false);
         var debugger = C4_AddGraphicsSettingDebuggerToScene.InstantiateGraphicsSettingDebugger();
         debugger.name = "GraphicsSettingDebugger";
+        debugger.transform.SetParent(menu.transform, false);
         debugger.SetActive(false);
         menu.graphic = debugger.GetComponent<C4_GraphicsSettingDebugger>();
     }

@@ -18,6 +18,7 @@ public static partial class Scenes
         EngineHost.RegisterScene("InterScene", () => { });
         BattlePrefabs();
         SettingsPrefabs();
+        EngineHost.RegisterAsset("_BattleSystem", BattleSystem());
         EngineHost.RegisterScene("Battle_c00", Battle);
         EngineHost.RegisterScene("Tutorial_c00", Tutorial);
         EngineHost.RegisterScene("BattleResult", BattleResult);

@@ -213,6 +213,7 @@ public class CBUI_Manager : CSingleton<CBUI_Manager>
 				CSingleton<CB_Camera>.Instance.FocusCenterPoint(CSingleton<CB_Manager>.Instance.m_currentUnit.unitView.transform.position);
 			}
 		};
+		ShowTutorial();
 	}
 	
 
