@@ -84,8 +84,8 @@ public static class Game
 
     // A click on the active object at path ("Root/Child/...", as Screen prints it; "%20" for a
     // space): the pointer over it, button 0 down and up over two frames (the engine sends the
-    // collider there its OnMouse* messages), and the UI Button or Toggle on it or above it. False
-    // when there is no such object.
+    // collider there its OnMouse* messages), and the UI Button or Toggle the tap reaches (Pressed).
+    // False when there is no such object.
     public static bool Click(string path)
     {
         GameObject go = Find(path);
@@ -103,19 +103,49 @@ public static class Game
         EngineHost.MouseButton(0, false);
         EngineHost.OnNextFrameInput(() =>
         {
-            for (Transform t = go.transform; t != null; t = t.parent)
-            {
-                var button = t.GetComponent<Button>();
-                var toggle = t.GetComponent<Toggle>();
-                if (button == null && toggle == null)
-                    continue;
-                if (button != null && button.isActiveAndEnabled && button.interactable)
-                    button.onClick.Invoke();
-                else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable)
-                    toggle.isOn = !toggle.isOn;
-                break;
-            }
+            Selectable pressed = Pressed(go);
+            var button = pressed as Button;
+            var toggle = pressed as Toggle;
+            if (button != null && button.isActiveAndEnabled && button.interactable)
+                button.onClick.Invoke();
+            else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable)
+                toggle.isOn = !toggle.isOn;
         });
+        Frames(1);
+    }
+
+    // The UI Button or Toggle a tap on go reaches: the topmost (the last drawn) active one among
+    // go and its children at go's spot, such as an overlay drawn over it, else the first on go or
+    // above it.
+    static Selectable Pressed(GameObject go)
+    {
+        Selectable pressed = null;
+        foreach (var control in go.GetComponentsInChildren<Selectable>())
+        {
+            if ((control is Button || control is Toggle) && ScreenPoint(control.gameObject) == ScreenPoint(go))
+                pressed = control;
+        }
+        for (Transform t = go.transform; pressed == null && t != null; t = t.parent)
+            pressed = (Selectable)t.GetComponent<Button>() ?? t.GetComponent<Toggle>();
+        return pressed;
+    }
+
+    // A press held on the active object at path (as Click takes it): the pointer over it, button 0
+    // down, a frame; Release lets it go. False when there is no such object.
+    public static bool Press(string path)
+    {
+        GameObject go = Find(path);
+        if (go == null)
+            return false;
+        EngineHost.MousePosition = ScreenPoint(go);
+        EngineHost.MouseButton(0, true);
+        Frames(1);
+        return true;
+    }
+
+    public static void Release()
+    {
+        EngineHost.MouseButton(0, false);
         Frames(1);
     }
 

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    const string Help = "commands: click [<hierarchy path> | <x> <y>], drag <path> <path>, set <path> <value>, key <KeyCode>, frames <N>, screen, quit"
+    const string Help = "commands: click [<hierarchy path> | <x> <y>], press <path>, release, drag <path> <path>, set <path> <value>, key <KeyCode>, frames <N>, screen, quit"
         + " (\"%20\" for a space in a path)";
 
     public static int Main(string[] args)
@@ -41,6 +41,15 @@ public static class Program
                         Game.ClickAt(x, y);
                     else if (!Game.Click(arg))
                         Console.WriteLine("no active object " + arg);
+                    break;
+                case "press":
+                    if (arg == null)
+                        Console.WriteLine(Help);
+                    else if (!Game.Press(arg))
+                        Console.WriteLine("no active object " + arg);
+                    break;
+                case "release":
+                    Game.Release();
                     break;
                 case "drag":
                     if ((two = Two(arg)) == null)

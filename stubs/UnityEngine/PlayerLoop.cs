@@ -506,7 +506,17 @@ namespace UnityEngine
             var events = s_InputEvents.ToArray();
             s_InputEvents.Clear();
             foreach (var input in events)
-                input();
+            {
+                // An exception from a UI handler is logged, as the event system does, and the frame goes on.
+                try
+                {
+                    input();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
 
             s_Phase++;
             SendToAll("Update");
