@@ -403,9 +403,9 @@ public class GraphicsTests2
     }
 
     // G17: the slash's ribbon half way through its sweep: a layer of two vertices per segment
-    // end, each pair about its point on the arc (the Bezier of its points, at the span the sweep
-    // has reached) across the binormal, as wide as the width curve there; the triangles; the tip
-    // on the arc in the world.
+    // end, each pair about its point on the arc (the cubic Bezier of its points, at the span the
+    // sweep has reached, worked out here) across the binormal (the tangent crossed with up), as
+    // wide as the width curve there; the triangles; the tip on the arc in the world.
     [Fact]
     public void SplineRibbonHasItsVerticesUvsAndTriangles()
     {
@@ -419,20 +419,23 @@ public class GraphicsTests2
         Vector3[] vertices = mesh.vertices;
         int n = ribbon.segmentCount + 1;
         Assert.Equal(2 * n, vertices.Length);
+        Vector3 p0 = ribbon.startPoint.localPosition, p1 = ribbon.startPointHandle.localPosition;
+        Vector3 p2 = ribbon.endPointHandle.localPosition, p3 = ribbon.endPoint.localPosition;
         for (int i = 0; i < n; i++)
         {
-            float t = (float)i / n * Mathf.Abs(startT - endT) + 1 - startT;
-            var point = C4SplineUtility.EvaluateSingleSpline(ribbon.startPoint.localPosition, ribbon.startPointHandle.localPosition,
-                ribbon.endPoint.localPosition, ribbon.endPointHandle.localPosition, t);
-            Vector3 offset = C4SplineUtility.CalculateBinormal(point.direction, Vector3.up) * ribbon.widthCurve.Evaluate((float)i / n) * width;
-            Assert.True(Vector3.Distance(point.position + offset, vertices[2 * i]) < 1e-4f);
-            Assert.True(Vector3.Distance(point.position - offset, vertices[2 * i + 1]) < 1e-4f);
+            float t = (float)i / n * Mathf.Abs(startT - endT) + 1 - startT, u = 1 - t;
+            Vector3 point = u * u * u * p0 + 3 * u * u * t * p1 + 3 * u * t * t * p2 + t * t * t * p3;
+            Vector3 tangent = u * u * (p1 - p0) + 2 * u * t * (p2 - p1) + t * t * (p3 - p2);
+            Vector3 offset = Vector3.Cross(tangent.normalized, Vector3.up) * ribbon.widthCurve.Evaluate((float)i / n) * width;
+            Assert.True(Vector3.Distance(point + offset, vertices[2 * i]) < 1e-4f);
+            Assert.True(Vector3.Distance(point - offset, vertices[2 * i + 1]) < 1e-4f);
         }
         Assert.Equal(new Vector2(1, 0), mesh.uv[1]);
         Assert.Equal(new[] { 2, 1, 0, 2, 3, 1, 4, 3, 2 }, mesh.triangles.Take(9));
-        var tip = C4SplineUtility.EvaluateSingleSpline(ribbon.startPoint.position, ribbon.startPointHandle.position,
-            ribbon.endPoint.position, ribbon.endPointHandle.position, tipT);
-        Assert.True(Vector3.Distance(tip.position, ribbon.additionalGOFollow.transform.position) < 1e-4f);
+        Vector3 w0 = ribbon.startPoint.position, w1 = ribbon.startPointHandle.position, w2 = ribbon.endPointHandle.position, w3 = ribbon.endPoint.position;
+        float v = 1 - tipT;
+        Vector3 tip = v * v * v * w0 + 3 * v * v * tipT * w1 + 3 * v * tipT * tipT * w2 + tipT * tipT * tipT * w3;
+        Assert.True(Vector3.Distance(tip, ribbon.additionalGOFollow.transform.position) < 1e-4f);
         Assert.Empty(EngineHost.Exceptions);
     }
 
