@@ -113,7 +113,7 @@ public static partial class Scenes
     {
         CLotterySceneManager manager;
         GameObject cell;
-        LotteryScene(SceneSetting("_ss_LotteryWeapon", new Color(0.1f, 0.08f, 0.06f), 40, new Color(1, 0.8f, 0.6f), true, false, 1, 0.9f), out manager, out cell);
+        Camera camera = LotteryScene(SceneSetting("_ss_LotteryWeapon", new Color(0.1f, 0.08f, 0.06f), 40, new Color(1, 0.8f, 0.6f), true, false, 1, 0.9f), out manager, out cell);
         var weapon = manager.Weapon;
         weapon.ExitButton = Part<CUI_Button>(manager.gameObject, "ExitButton");
         weapon.ExitButton.gameObject.AddComponent<BoxCollider>();
@@ -156,6 +156,7 @@ public static partial class Scenes
         rock.rock = Part<SpriteRenderer>(show.carPrefab, "Rock");
         rock.allRockState.AddRange(new[] { new Sprite(), new Sprite(), new Sprite() });
         Part<C4WeaponLottery_WheelRotator>(show.carPrefab, "Wheel");
+        CarDust(show.carPrefab);
 
         // The effect controller and what follows its tension level.
         var effects = new GameObject("GraphicsEffect");
@@ -163,5 +164,6 @@ public static partial class Scenes
         var environment = Part<SpriteRenderer>(effects, "Environment");
         environment.gameObject.AddComponent<C4WeapomLottery_EnviDarkenByTensionLevel>();
         Part<C4WeaponLottery_EnableAfterTensionThreshold>(effects, "Sparks");
+        WeaponLotteryFollowers(show, camera, environment.gameObject);
     }
 }
