@@ -227,5 +227,6 @@ public static partial class Scenes
         sword.endT = AnimationCurve.Linear(0, 1, 1, 0);
         sword.widthCurve = AnimationCurve.Linear(0, 0.5f, 1, 1);
         sword.additionalGOFollowCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        SlashShout(slash);
     }
 }

@@ -37,6 +37,7 @@ public static partial class Scenes
         var framework = go.AddComponent<C4GeneralPostProcessFramework>();
         framework.camera2DUIClone = ManualCamera(go, "2DUIClone");
         framework.relyMainRTCopyCamera = ManualCamera(go, "RelyMainRTCopy");
+        RelyMainRTCopyCamera(framework.relyMainRTCopyCamera);
         framework.ZPrePass_DepthOnly_ReplacementShader = Shader.Find("ZPrePassDepthOnly");
         var bloom = go.AddComponent<C4BloomDepthRTRenderer>();
         bloom.bloomCamera = ManualCamera(go, "Bloom");

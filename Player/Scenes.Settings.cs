@@ -73,6 +73,7 @@ public static partial class Scenes
     {
         var prefab = EngineHost.NewPrefab("GraphicsSettingDebugger");
         var debugger = prefab.AddComponent<C4_GraphicsSettingDebugger>();
+        CullingDebugger(prefab);
         var pages = Child(prefab, "Pages");
         debugger.enableList = new[] { pages };
         pages.SetActive(false);
