@@ -415,7 +415,6 @@ public static partial class Scenes
         var view = manager.reference.FullUnitInfo.Unit3DController;
         view.targetLayer = 1 << 8;
         view.renderCamera.cullingMask = view.targetLayer;
-        DrawIntoFrameBufferWrapper(view.renderCamera);
         manager.reference.VictoryStamp.enabled = false;
         manager.reference.VictoryStamp.gameObject.SetActive(false);
         // After the win a tap anywhere goes on.
