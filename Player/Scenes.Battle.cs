@@ -302,6 +302,7 @@ public static partial class Scenes
         UnitGraphics(prefab, root);
         Child(prefab, "Sequences").AddComponent<C4_CharAnimationSequenceManager>();
         prefab.AddComponent<CB_UnitViewRef>();
+        UnitParts(prefab, root, mesh);
         return prefab;
     }
 

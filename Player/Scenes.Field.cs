@@ -1,0 +1,24 @@
+// The battle's field parts on the battle system, the unit and weapon models, the action node views and the result, for the scene builders.
+using UnityEngine;
+
+public static partial class Scenes
+{
+    // A unit model's face on its mesh (the hit swaps in the view asset's "Damaged" face, blank,
+    // until the hit motion ends), a head the hair's spring keeps out of (a ball below the hair's
+    // root, which it touches), and the helper that spawns the part the unit's row names
+    // ("GeneratePrefabId": the enemy's, blank) on the model's root.
+    static void UnitParts(GameObject prefab, GameObject root, GameObject mesh)
+    {
+        mesh.AddComponent<C4_CharFaceAnimationController>();
+        var reference = prefab.GetComponent<CB_UnitViewRef>();
+        reference.UnitViewAsset = Named(ScriptableObject.CreateInstance<CB_UnitViewAsset>(), "_uva" + prefab.name.Substring(5));
+        reference.UnitViewAsset.Faces.Add(new CB_UnitViewAsset.FaceData { FaceName = CB_UnitViewAsset.FaceData.FACE_DAMAGED, Texture = Named(new Texture2D(1, 1), "_face" + prefab.name.Substring(5) + "_Damaged") });
+        var head = Child(root, "Head").AddComponent<IxriTro.SpringCollider>();
+        head.transform.localPosition = new Vector3(0, 1.3f, 0);
+        head.radius = 0.2f;
+        prefab.GetComponent<IxriTro.SpringManager>().colliders = new[] { head };
+        prefab.AddComponent<CB_UnitView_EmptyHelper>().UnitViewRef = reference;
+        if (prefab.name == "_unit_e0001")
+            EngineHost.RegisterAsset("_gen_e0001", EngineHost.NewPrefab("_gen_e0001"));
+    }
+}
