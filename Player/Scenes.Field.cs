@@ -21,4 +21,13 @@ public static partial class Scenes
         if (prefab.name == "_unit_e0001")
             EngineHost.RegisterAsset("_gen_e0001", EngineHost.NewPrefab("_gen_e0001"));
     }
+
+    // A weapon model's mesh (CB_Weapon), which the move's ghost of its holder takes in its own
+    // colour; the bow's root part (CB_WeaponAttachment) leaves it for the bone that holds it.
+    static void WeaponParts(GameObject model)
+    {
+        model.AddComponent<CB_Weapon>().MeshRenderer = model.GetComponent<MeshRenderer>();
+        if (model.name == "_wp_bow")
+            model.AddComponent<CB_WeaponAttachment>().moveToRoot = Child(model, "Root");
+    }
 }

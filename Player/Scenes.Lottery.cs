@@ -31,6 +31,7 @@ public static partial class Scenes
             model.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up } };
             model.AddComponent<MeshRenderer>();
             WeaponGraphics(model);
+            WeaponParts(model);
             EngineHost.RegisterAsset(model.name, model);
         }
     }
