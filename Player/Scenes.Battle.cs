@@ -70,7 +70,7 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_fi_FieldUnitRoot", hud.gameObject);
         EngineHost.RegisterAsset("_anv_circle", Prefab<CB_ANV_Circle>("_anv_circle").gameObject);
         EngineHost.RegisterAsset("_anv_line", Prefab<CB_ANV_Line>("_anv_line").gameObject);
-        EngineHost.RegisterAsset("_anv_single", Prefab<CB_ANV_Single>("_anv_single").gameObject);
+        EngineHost.RegisterAsset("_anv_single", Arrows(Prefab<CB_ANV_Single>("_anv_single")).gameObject);
         EngineHost.RegisterAsset("_effect_HitEffect", HitEffectGlow(Prefab<CBUI_HitDamageEffect>("_effect_HitEffect")));
         // A blank icon per buff icon the data names (_db_buff's Icon).
         var buffIcons = Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon");
@@ -199,6 +199,7 @@ public static partial class Scenes
         result.RewardItems = new List<CBR_RewardItem> { Wire(reward) };
         result.QuitButton = Localized(result.gameObject, "QuitButton", "BattleResult", "Quit").AddComponent<Button>();
         Wire(result);
+        WeaponViews(result);
         UICamera();
         LayOut(result.gameObject);
     }
@@ -375,6 +376,7 @@ public static partial class Scenes
     static GameObject BattleSystem()
     {
         var system = Prefab<CB_Manager>("_BattleSystem").gameObject;
+        Preloader(system);
         var ui = Child(system, "BattleUI");
         var manager = Child(ui, "Manager").AddComponent<CBUI_Manager>();
         manager.m_SceneControlArea = manager.m_ViewControlArea = new Rect(-10000, -10000, 20000, 20000);

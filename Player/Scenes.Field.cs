@@ -3,6 +3,13 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+    // The battle system's preloader (CAssetPreloader), which the battle runs before its setup and
+    // clears on the way to the result: the field's prefabs, each made and dropped once.
+    static void Preloader(GameObject system)
+    {
+        system.AddComponent<CAssetPreloader>().ids = new[] { "_fi_FieldUnitRoot", "_anv_circle", "_anv_line", "_anv_single", "_effect_HitEffect" };
+    }
+
     // A unit model's face on its mesh (the hit swaps in the view asset's "Damaged" face, blank,
     // until the hit motion ends), a head the hair's spring keeps out of (a ball below the hair's
     // root, which it touches), and the helper that spawns the part the unit's row names
@@ -29,5 +36,22 @@ public static partial class Scenes
         model.AddComponent<CB_Weapon>().MeshRenderer = model.GetComponent<MeshRenderer>();
         if (model.name == "_wp_bow")
             model.AddComponent<CB_WeaponAttachment>().moveToRoot = Child(model, "Root");
+    }
+
+    // The single-target view's arrows at the ends of its lines, which bob along their pointers.
+    static CB_ANV_Single Arrows(CB_ANV_Single view)
+    {
+        foreach (var line in new[] { view.m_actionLineNormal, view.m_actionLineError })
+            Child(line.m_pointer.gameObject, "Arrow").AddComponent<CB_ANVComponent_ActionLineSet_Arrow>();
+        return view;
+    }
+
+    // The result's weapon card (drawn on the UI canvas) in its right panel, which pops in from
+    // nothing.
+    static void WeaponViews(CBR_Manager result)
+    {
+        var view = Wire(Child(result.RightPanel.gameObject, "WeaponView").AddComponent<CB_WeaponView_Canvas>());
+        view.transform.localScale = Vector3.zero;
+        result.weaponViews.Add(view);
     }
 }
