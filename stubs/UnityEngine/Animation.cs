@@ -1,4 +1,4 @@
-// Stands in for Unity's animation types (Animator, its state and clip info, Animation, AnimationClip, controllers, StateMachineBehaviour, AnimationEvent): an Animator plays the states of its controller's layer, takes its transitions and sends its clips' events; Animation records what is played.
+// Stands in for Unity's animation types (Animator, its state and clip info, Animation, AnimationClip, controllers, StateMachineBehaviour, AnimationEvent): an Animator plays the states of its controller's layer, takes its transitions, sends its clips' events and moves its object by their root motion; Animation records what is played.
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -12,6 +12,9 @@ namespace UnityEngine
         // blank clips last 0 s and have none.
         public float length { get; internal set; }
         internal AnimationEvent[] m_Events = new AnimationEvent[0];
+        // The root's travel a second, in the object's own axes (EngineHost.SetRootMotion); none
+        // unless given.
+        internal Vector3 m_RootMotion;
     }
 
     // At time (seconds into the clip) functionName is sent to the animator's object, with the
@@ -47,7 +50,8 @@ namespace UnityEngine
     }
 
     // From a state (null: any state) to another when the condition holds: a trigger or bool
-    // parameter that is set ("!name": a bool that is not); with none, when the state's clip ends.
+    // parameter that is set ("!name": a bool that is not; "name<value": a float below the value);
+    // with none, when the state's clip ends.
     internal sealed class AnimatorGraphTransition
     {
         internal AnimatorGraphState from, to;
@@ -281,6 +285,7 @@ namespace UnityEngine
                 float from = m_Time, to = from + dt, length = Length(s);
                 bool ends = exit != null && to >= length;
                 m_Time = ends ? length : to;
+                RootMotion(s, m_Time - from);
                 SendEvents(s, from, m_Time);
                 if (m_State != s)
                     return;
@@ -295,9 +300,20 @@ namespace UnityEngine
             }
         }
 
+        // The state's clip moves the object (root motion) for the seconds it played.
+        void RootMotion(AnimatorGraphState s, float seconds)
+        {
+            AnimationClip clip = Motion(s);
+            if (clip != null && clip.m_RootMotion != Vector3.zero)
+                transform.localPosition += transform.localRotation * (clip.m_RootMotion * seconds);
+        }
+
         bool Holds(string condition)
         {
             bool value;
+            int below = condition.IndexOf('<');
+            if (below > 0)
+                return GetFloat(condition.Substring(0, below)) < float.Parse(condition.Substring(below + 1), System.Globalization.CultureInfo.InvariantCulture);
             if (condition.StartsWith("!"))
                 return !m_Bools.TryGetValue(StringToHash(condition.Substring(1)), out value) || !value;
             int id = StringToHash(condition);
@@ -428,6 +444,12 @@ namespace UnityEngine
             return new AnimationClip { name = name, length = length, m_Events = events };
         }
 
+        // The clip's root motion: its root's travel a second, in the animated object's own axes.
+        public static void SetRootMotion(AnimationClip clip, Vector3 perSecond)
+        {
+            clip.m_RootMotion = perSecond;
+        }
+
         // A controller with no states yet; the first state added is its default.
         public static RuntimeAnimatorController NewAnimatorController(string name)
         {
@@ -441,7 +463,8 @@ namespace UnityEngine
         }
 
         // From a state (null: any state) to another on a condition: a trigger or bool parameter
-        // ("!name": a bool that is not set), or none: when the state's clip ends.
+        // ("!name": a bool that is not set; "name<value": a float below the value), or none: when
+        // the state's clip ends.
         public static void AddAnimatorTransition(RuntimeAnimatorController controller, string from, string to, string condition)
         {
             controller.m_Transitions.Add(new AnimatorGraphTransition { from = from == null ? null : controller.m_States.Find(s => s.name == from),
