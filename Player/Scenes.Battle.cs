@@ -147,6 +147,7 @@ public static partial class Scenes
     {
         ProjectileAssets();
         CardEffectAssets();
+        SequenceAssets();
         var cast = Sequence("_seq_cast", "START", EAA_Position.SELF);
         cast.m_TimeSequence = new[] { new CAA_TimePhaseSequence { Time = 0.25f, TimePhase = "HIT_TARGET" }, new CAA_TimePhaseSequence { Time = 0.5f, TimePhase = "END" } };
         cast.m_DamageTiming = new[] { new CAA_DamageTiming { Time = 0.25f, ShowDamageNumber = true } };
@@ -255,15 +256,16 @@ public static partial class Scenes
 
     // The units' animator controller: Idle (the default) and ActionIdle, which the ActionIdle bool
     // switches between; Move, Action, Damage and Idle on their triggers from any state; Action and
-    // Damage back to Idle when their clips end; Dead, played by name, stays. Action (its clips the
-    // ones SetAction overrides), Damage and Dead tell the helper when they end.
+    // Damage back to Idle when their clips end, Move (the walk) once its TargetDistance is under
+    // 0.1; Dead, played by name, stays. Action (its clips the ones SetAction overrides), Damage
+    // and Dead tell the helper when they end.
     static RuntimeAnimatorController UnitController()
     {
         var controller = EngineHost.NewAnimatorController("_ac_unit");
         var end = ScriptableObject.CreateInstance<CB_AnimationHelper_StateEndHelper>();
         EngineHost.AddAnimatorState(controller, "Idle", EngineHost.NewAnimationClip("_anim_idle", 1));
         EngineHost.AddAnimatorState(controller, "ActionIdle", EngineHost.NewAnimationClip(CB_AnimationHelper.ACTION_IDLE_BASE_CLIP, 1));
-        EngineHost.AddAnimatorState(controller, "Move", EngineHost.NewAnimationClip("_anim_move", 1));
+        EngineHost.AddAnimatorState(controller, "Move", WalkClip());
         EngineHost.AddAnimatorState(controller, "Action", EngineHost.NewAnimationClip(CB_AnimationHelper.ACTION_BASE_CLIP, 1), end);
         EngineHost.AddAnimatorState(controller, "Damage", EngineHost.NewAnimationClip("_anim_damage", 0.5f), end);
         EngineHost.AddAnimatorState(controller, "Dead", EngineHost.NewAnimationClip("_anim_dead", 1), end);
@@ -273,6 +275,7 @@ public static partial class Scenes
         EngineHost.AddAnimatorTransition(controller, "ActionIdle", "Idle", "!ActionIdle");
         EngineHost.AddAnimatorTransition(controller, "Action", "Idle", null);
         EngineHost.AddAnimatorTransition(controller, "Damage", "Idle", null);
+        EngineHost.AddAnimatorTransition(controller, "Move", "Idle", "TargetDistance<0.1");
         return controller;
     }
 
