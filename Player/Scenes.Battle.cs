@@ -147,6 +147,8 @@ public static partial class Scenes
     {
         ProjectileAssets();
         CardEffectAssets();
+        ArmorBreakAssets();
+        AfterImageAssets();
         var cast = Sequence("_seq_cast", "START", EAA_Position.SELF);
         cast.m_TimeSequence = new[] { new CAA_TimePhaseSequence { Time = 0.25f, TimePhase = "HIT_TARGET" }, new CAA_TimePhaseSequence { Time = 0.5f, TimePhase = "END" } };
         cast.m_DamageTiming = new[] { new CAA_DamageTiming { Time = 0.25f, ShowDamageNumber = true } };
@@ -164,7 +166,7 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_aa_throw", EngineHost.NewPrefab("_aa_throw").AddComponent<CB_AA_Throw>().gameObject);
         EngineHost.RegisterAsset("_clip_throw", EngineHost.NewAnimationClip("_clip_throw", 0.6f,
             new AnimationEvent { time = 0.3f, functionName = "CallAnimationEvent", stringParameter = "Throw" }));
-        EngineHost.RegisterAsset("_weapon_flask", EngineHost.NewPrefab("_weapon_flask"));
+        EngineHost.RegisterAsset("_weapon_flask", Flask());
         var splash = EngineHost.NewPrefab("_fx_splash").AddComponent<CB_AA_General_Helper>();
         splash.Length = 0.3f;
         EngineHost.RegisterAsset(splash.name, splash.gameObject);
@@ -298,6 +300,8 @@ public static partial class Scenes
         Child(root, "Wrist_R").transform.localPosition = Vector3.up;
         var mesh = Child(prefab, "Mesh");
         mesh.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+        // A blank mesh, which effects emit from (the armour break's shards).
+        mesh.GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh();
         mesh.AddComponent<C4Experiment_RendererLOD>();
         UnitGraphics(prefab, root);
         Child(prefab, "Sequences").AddComponent<C4_CharAnimationSequenceManager>();
