@@ -61,6 +61,7 @@ public static partial class Scenes
         audio.audioSource_Voice = Child(audio.gameObject, "Voice").AddComponent<AudioSource>();
         audio.audioMixer = new AudioMixer();
         audio.DefaultSound = ScriptableObject.CreateInstance<CB_UnitSoundboard>();
+        DefaultSounds(audio.DefaultSound);
         manager.AudioManager = audio;
 
         // Off until a scene change fades it in.
