@@ -487,6 +487,7 @@ public static partial class Scenes
         Wire(Child(ui, "PlayData").AddComponent<C4CollectPlayDataFromUser>());
         Child(ui, "Cache").AddComponent<CPerSceneCache>();
         PauseMenu(ui);
+        ButtonSounds(ui);
         LayOut(ui);
         return system;
     }

@@ -70,6 +70,8 @@ public static partial class Scenes
         manager.Loading = loading.AddComponent<CLoadingScreen>();
         manager.Loading.BlackScreen = Child(loading, "BlackScreen").AddComponent<SpriteRenderer>();
         manager.Loading.BlackScreen.color = new Color(0, 0, 0, 0);
+        // The loading screen's cock along its bottom, the further right the wider the screen (to 16:9).
+        Child(loading, "Cock").AddComponent<CLoadingScreen_Cock>();
 
         var overlay = Child(global, "UIOverlay");
         manager.UIOverlay = overlay.AddComponent<CUI_OverlayManager>();
@@ -106,6 +108,7 @@ public static partial class Scenes
         Serialize(box, "Ok", Localized(prefab, "Ok", "MessageBox", "Ok").AddComponent<Button>());
         Serialize(box, "Yes", Localized(prefab, "Yes", "MessageBox", "Yes").AddComponent<Button>());
         Serialize(box, "No", Localized(prefab, "No", "MessageBox", "No").AddComponent<Button>());
+        ButtonSounds(prefab);
         LayOut(prefab);
         return prefab;
     }
@@ -125,6 +128,7 @@ public static partial class Scenes
         ui.mainCamera.clearFlags = CameraClearFlags.Depth;
         ui.mainCamera.cullingMask = 1 << UILayer;
         ui.transform.position = new Vector3(0, 0, -500);
+        TapEffect(ui.mainCamera);
         return ui;
     }
 
