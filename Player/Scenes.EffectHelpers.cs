@@ -14,13 +14,10 @@ public static partial class Scenes
     // Idle) as the shards start, bobs 0.1 up and back each second and scrolls its texture up.
     static void ArmorBreakAssets()
     {
-        var attach = Sequence("_seq_armorbreak", CB_AnimationSequence.TimePhase.ON_BUFF_ATTACH, EAA_Position.SELF);
-        attach.m_ParentPosition = true;
-        attach.m_TimeSequence = new[] { new CAA_TimePhaseSequence { Time = 0, TimePhase = "END" } };
-        var detach = attach.gameObject.AddComponent<CB_AnimationSequence>();
-        detach.m_TimePhase = CB_AnimationSequence.TimePhase.ON_BUFF_DETACH;
-        detach.m_mode = CB_AnimationSequence.Mode.CallbackOnPhase;
-        detach.m_TimeSequence = new[] { new CAA_TimePhaseSequence { Time = 0, TimePhase = "END" } };
+        var armorBreak = EngineHost.NewPrefab("_seq_armorbreak");
+        EngineHost.RegisterAsset(armorBreak.name, armorBreak);
+        var attach = BuffSequence(armorBreak, "ON_BUFF_ATTACH");
+        var detach = BuffSequence(armorBreak, "ON_BUFF_DETACH");
         var overlay = attach.gameObject.AddComponent<CB_AnimationSequence_CharBuffCommandBufferAdditionalRender>();
         overlay.commandBufferMaterial = new Material(Shader.Find("IxriTro/_WeaponStoreCore/Effect/AlphaBlendGlow"));
         overlay.onAttachSeq = attach;
@@ -59,11 +56,7 @@ public static partial class Scenes
         play.targetAnimator = animator;
         play.StateName = "Break";
 
-        var effect = attach.gameObject.AddComponent<CB_AnimationSequence_Effect>();
-        effect.m_seqence = attach;
-        effect.effectShowMethod = CB_AnimationSequence_Effect.EffectShowMethod.InstaniateGO;
-        effect.m_effectGameObject = shards;
-        effect.m_LifeTime = 0;
+        Effect<CB_AnimationSequence_Effect>(attach, shards).m_LifeTime = 0;
         attach.gameObject.AddComponent<CB_AnimationSequence_SendSequenceToSpawnedGO>();
         Serialize(attach.gameObject.AddComponent<CB_AnimationSequence_MaterialColorOverrider>(), "allOverrideRequests", new[]
         {

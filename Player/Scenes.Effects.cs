@@ -140,17 +140,25 @@ public static partial class Scenes
         shimmer.AddComponent<C4_EffectEnableDisableNeedRTCopy>().fallbackShader = Shader.Find("IxriTro/_WeaponStoreCore/Effect/AlphaBlend");
     }
 
+    // A particle system that plays once for the seconds given (with as long a particle life),
+    // then destroys its object.
+    static ParticleSystem OneShot(GameObject go, float seconds)
+    {
+        var particles = go.AddComponent<ParticleSystem>();
+        Serialize(particles, "m_Looping", false);
+        Serialize(particles, "m_Duration", seconds);
+        Serialize(particles, "m_StopAction", ParticleSystemStopAction.Destroy);
+        var main = particles.main;
+        main.startLifetime = seconds;
+        return particles;
+    }
+
     // The damage number's backing glows (G6) while it floats, in the glow's own shader while the
     // bloom renders, in a plain one otherwise; the number goes when its particles have played out
     // (2 s: its rise and fade).
     static GameObject HitEffectGlow(CBUI_HitDamageEffect hit)
     {
-        var particles = hit.gameObject.AddComponent<ParticleSystem>();
-        Serialize(particles, "m_Looping", false);
-        Serialize(particles, "m_Duration", 1f);
-        Serialize(particles, "m_StopAction", ParticleSystemStopAction.Destroy);
-        var main = particles.main;
-        main.startLifetime = 1;
+        OneShot(hit.gameObject, 1);
         SpriteRenderer glow = hit.spriteRendererBG;
         glow.gameObject.layer = BloomOnlyLayer;
         glow.sharedMaterial = new Material(Shader.Find("IxriTro/_WeaponStoreCore/Effect/SpriteGlow"));

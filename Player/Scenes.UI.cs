@@ -81,12 +81,7 @@ public static partial class Scenes
         var tap = camera.gameObject.AddComponent<C4Spawn2DParticleOnClick>();
         tap.onScreenParticlePrefab = Child(camera.gameObject, "TapBurst");
         tap.onScreenParticlePrefab.layer = UILayer;
-        var burst = tap.onScreenParticlePrefab.AddComponent<ParticleSystem>();
-        Serialize(burst, "m_Looping", false);
-        Serialize(burst, "m_Duration", 0.5f);
-        Serialize(burst, "m_StopAction", ParticleSystemStopAction.Destroy);
-        var main = burst.main;
-        main.startLifetime = 0.5f;
+        OneShot(tap.onScreenParticlePrefab, 0.5f);
         tap.onHoldParticle = Child(camera.gameObject, "TapTrail").AddComponent<ParticleSystem>();
         tap.onHoldParticle.gameObject.layer = UILayer;
     }
