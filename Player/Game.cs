@@ -97,9 +97,7 @@ public static class Game
 
     public static void Click(GameObject go)
     {
-        EngineHost.MousePosition = ScreenPoint(go);
-        EngineHost.MouseButton(0, true);
-        Frames(1);
+        Press(go);
         EngineHost.MouseButton(0, false);
         EngineHost.OnNextFrameInput(() =>
         {
@@ -137,10 +135,15 @@ public static class Game
         GameObject go = Find(path);
         if (go == null)
             return false;
+        Press(go);
+        return true;
+    }
+
+    static void Press(GameObject go)
+    {
         EngineHost.MousePosition = ScreenPoint(go);
         EngineHost.MouseButton(0, true);
         Frames(1);
-        return true;
     }
 
     public static void Release()

@@ -18,7 +18,8 @@ public static partial class Scenes
     static RuntimeAnimatorController s_UnitController;
 
     // The battle's prefabs and assets: unit prefabs and unit assets, card icons, the battle system,
-    // the field unit root, the action node views, the hit effect, the buff icons and the settings.
+    // the field unit root, the action node views, the hit effect, the enemy's generated part, the
+    // buff icons and the settings.
     static void BattlePrefabs()
     {
         s_UnitController = UnitController();
@@ -72,6 +73,8 @@ public static partial class Scenes
         EngineHost.RegisterAsset("_anv_line", Prefab<CB_ANV_Line>("_anv_line").gameObject);
         EngineHost.RegisterAsset("_anv_single", Arrows(Prefab<CB_ANV_Single>("_anv_single")).gameObject);
         EngineHost.RegisterAsset("_effect_HitEffect", HitEffectGlow(Prefab<CBUI_HitDamageEffect>("_effect_HitEffect")));
+        // The part the enemy's row names (GeneratePrefabId), blank.
+        EngineHost.RegisterAsset("_gen_e0001", EngineHost.NewPrefab("_gen_e0001"));
         // A blank icon per buff icon the data names (_db_buff's Icon).
         var buffIcons = Named(ScriptableObject.CreateInstance<CSpriteBoard>(), "_sprite_BuffIcon");
         foreach (string icon in new[] { "ArmorBreak" })
@@ -285,7 +288,7 @@ public static partial class Scenes
     // per shipped language.
     static void NameSprites(CLocalizationSprite sprite, string unit, string kind = "_name_")
     {
-        foreach (string language in new[] { CLocalizationSprite.EN, CLocalizationSprite.ZHTW })
+        foreach (string language in new[] { CLocalizationSprite.EN, CLocalizationSprite.ZHTW, CLocalizationSprite.JP })
             sprite.Sprites.Add(new CLocalizationSprite.SpriteData { Language = language, Sprite = Named(new Sprite(), kind + unit + "_" + language) });
     }
 
@@ -303,9 +306,10 @@ public static partial class Scenes
         Child(root, "Wrist_L").transform.localPosition = Vector3.up;
         Child(root, "Wrist_R").transform.localPosition = Vector3.up;
         var mesh = Child(prefab, "Mesh");
-        mesh.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material((Shader)null);
+        var renderer = mesh.AddComponent<SkinnedMeshRenderer>();
+        renderer.sharedMaterial = new Material((Shader)null);
         // A blank mesh, which effects emit from (the armour break's shards).
-        mesh.GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh();
+        renderer.sharedMesh = new Mesh();
         mesh.AddComponent<C4Experiment_RendererLOD>();
         UnitGraphics(prefab, root);
         Child(prefab, "Sequences").AddComponent<C4_CharAnimationSequenceManager>();

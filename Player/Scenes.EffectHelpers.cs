@@ -1,9 +1,28 @@
-// The effect helpers the action and buff animations use (F6, F14): the bow's armour break on the unit it holds (its overlay draw, the shards off the unit's mesh recoloured for it, their sound, the mark that breaks, bobs and scrolls), the book's blink leaving an after-image, the wand's flask showing itself as it comes into the hand.
+// The effect helpers the action and buff animations use (F6, F14): the bow's armour break on the unit it holds (its shell and crack, its overlay draw, the shards off the unit's mesh recoloured for it, their sound, the mark that breaks, bobs and scrolls), the book's blink leaving an after-image, the wand's flask showing itself as it comes into the hand.
 using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
 {
+    // The armour break (_Buff_ArmorBreak, its row _aa_armorbreak), on the unit it weakens: a
+    // shell that grows in as the buff attaches and swells and goes as it detaches, and a crack
+    // that stays until it detaches. Each sets END at once, so the buff's effects go on.
+    static void ArmorBreakSequences()
+    {
+        var shell = EngineHost.NewPrefab("_seq_shell").AddComponent<CB_AnimationSequence_MagicShield>();
+        shell.OnAttach = BuffSequence(shell.gameObject, "ON_BUFF_ATTACH");
+        shell.OnDetach = BuffSequence(shell.gameObject, "ON_BUFF_DETACH");
+        shell.rawEffectToSpawn = EngineHost.NewPrefab("Shell");
+        EngineHost.RegisterAsset(shell.name, shell.gameObject);
+
+        var crack = EngineHost.NewPrefab("_seq_crack");
+        var attach = BuffSequence(crack, "ON_BUFF_ATTACH");
+        var detach = BuffSequence(crack, "ON_BUFF_DETACH");
+        var effect = Effect<CB_AnimationSequence_Effect_DestroySelfOnBuffDetach>(attach, EngineHost.NewPrefab("Crack"));
+        effect.OnBuffDetachSeq = detach;
+        EngineHost.RegisterAsset(crack.name, crack);
+    }
+
     // The armour break (_db_buff's _Buff_ArmorBreak names "_seq_armorbreak"), on the unit under its
     // sequences while the buff holds. As it attaches, the unit is drawn once more in a glowing
     // material (the battle camera's additional-render buffer) that fades in over 0.5 s, and out

@@ -25,8 +25,6 @@ public static partial class Scenes
         head.radius = 0.2f;
         prefab.GetComponent<IxriTro.SpringManager>().colliders = new[] { head };
         prefab.AddComponent<CB_UnitView_EmptyHelper>().UnitViewRef = reference;
-        if (prefab.name == "_unit_e0001")
-            EngineHost.RegisterAsset("_gen_e0001", EngineHost.NewPrefab("_gen_e0001"));
     }
 
     // A weapon model's mesh (CB_Weapon), which the move's ghost of its holder takes in its own

@@ -26,17 +26,19 @@ public static partial class Scenes
     // The projectile action animations (G16): "_aa_simple" plays the Sequence of the action that
     // names it; each projectile sequence, spawned on the caster when the action starts, shoots its
     // projectile from the caster's right hand. "_seq_projectile" flies straight (10 units a
-    // second; the wand's bolt, _Card_wd001v1); "_seq_curveshot" is lobbed on an arc (8 a second;
-    // the book's orb, _Card_bk001v1); "_seq_teleport" flies straight (12 a second), then the
-    // caster slides after it to where it moves (the book's blink, _Card_bk020v1); "_seq_ropepull"
-    // shoots a hook on a rope (10 a second) that pulls the target in (the wand's hook,
-    // _Card_wd020v1).
+    // second; the wand's bolt with its trail, _Card_wd001v1); "_seq_curveshot" is lobbed on an arc
+    // (8 a second; the book's orb, _Card_bk001v1); "_seq_teleport" flies straight (12 a second),
+    // then the caster slides after it to where it moves (the book's blink, _Card_bk020v1);
+    // "_seq_ropepull" shoots a hook on a rope (10 a second) that pulls the target in (the wand's
+    // hook, _Card_wd020v1).
     public static void ProjectileAssets()
     {
         var simple = EngineHost.NewPrefab("_aa_simple");
         simple.AddComponent<CB_AA_Simple>();
         EngineHost.RegisterAsset(simple.name, simple);
-        ProjectileSequence("_seq_projectile", EngineHost.NewPrefab("Projectile").AddComponent<C4_BasicStraightLineMovementProjectile>(), 10);
+        var bolt = EngineHost.NewPrefab("Projectile").AddComponent<C4_BasicStraightLineMovementProjectile>();
+        bolt.projectileVisual = BoltTrail();
+        ProjectileSequence("_seq_projectile", bolt, 10);
         ProjectileSequence("_seq_curveshot", EngineHost.NewPrefab("CurveShot").AddComponent<C4_CurveShootMovementProjectile>(), 8);
         ProjectileSequence("_seq_teleport", EngineHost.NewPrefab("Teleport").AddComponent<C4_TeleportStraightLineMovementProjectile>(), 12);
         var rope = EngineHost.NewPrefab("RopePull").AddComponent<C4_RopePullStraightLineMovementProjectile>();

@@ -1,4 +1,5 @@
 // Graphics parts the scene builders add (G5, G6, G7, G21) and a sequence's timed voice: the main RT copy camera's pinned settings, the unit view's draw into the frame-buffer wrapper, the store forge's glow placed by its atlas, the culling debugger, the sword slash's shout.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
@@ -46,6 +47,6 @@ public static partial class Scenes
     {
         var shout = slash.gameObject.AddComponent<C4PlayCharCVOnTargetTiming>();
         Serialize(shout, "animationSequenceScript", slash);
-        shout.list = new System.Collections.Generic.List<CharCVPlayTiming> { new CharCVPlayTiming { CVId = "Hit" } };
+        shout.list = new List<CharCVPlayTiming> { new CharCVPlayTiming { CVId = "Hit" } };
     }
 }

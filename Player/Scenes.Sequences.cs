@@ -1,18 +1,16 @@
-// The steps of the action animations' sequences (F14, F6): the move's walk, the blink's dash, vanish and return, the hook's slow motion, chance flare and grip, the armour break's shell and crack, the bolt's trail.
+// The steps of the action animations' sequences (F14, F6): the move's walk, the blink's dash, vanish and return, the hook's slow motion, chance flare and grip, the bolt's trail.
 using UnityEngine;
 using UnityEngine.Events;
 
 public static partial class Scenes
 {
-    // The sequences the shipped moves, cards and buff name (_db_actionanimation), and the bolt's
-    // trail.
+    // The sequences the shipped moves, cards and buff name (_db_actionanimation).
     static void SequenceAssets()
     {
         MoveSequences();
         BlinkSequences();
         HookSequences();
-        ArmourBreakSequences();
-        BoltTrail();
+        ArmorBreakSequences();
     }
 
     // A unit's walk (its Move state): its root goes forward 10 a second.
@@ -85,25 +83,6 @@ public static partial class Scenes
         grip.gameObject.AddComponent<CB_AnimationSequence_SendSequenceToSpawnedGO>();
     }
 
-    // The armour break (_Buff_ArmorBreak, its row _aa_armorbreak), on the unit it weakens: a
-    // shell that grows in as the buff attaches and swells and goes as it detaches, and a crack
-    // that stays until it detaches. Each sets END at once, so the buff's effects go on.
-    static void ArmourBreakSequences()
-    {
-        var shell = EngineHost.NewPrefab("_seq_shell").AddComponent<CB_AnimationSequence_MagicShield>();
-        shell.OnAttach = BuffSequence(shell.gameObject, "ON_BUFF_ATTACH");
-        shell.OnDetach = BuffSequence(shell.gameObject, "ON_BUFF_DETACH");
-        shell.rawEffectToSpawn = EngineHost.NewPrefab("Shell");
-        EngineHost.RegisterAsset(shell.name, shell.gameObject);
-
-        var crack = EngineHost.NewPrefab("_seq_crack");
-        var attach = BuffSequence(crack, "ON_BUFF_ATTACH");
-        var detach = BuffSequence(crack, "ON_BUFF_DETACH");
-        var effect = Effect<CB_AnimationSequence_Effect_DestroySelfOnBuffDetach>(attach, EngineHost.NewPrefab("Crack"));
-        effect.OnBuffDetachSeq = detach;
-        EngineHost.RegisterAsset(crack.name, crack);
-    }
-
     // A buff's sequence on the unit, following it; the detach one waits on the attached copy (a
     // callback).
     static CB_AnimationSequence BuffSequence(GameObject go, string phase)
@@ -129,9 +108,9 @@ public static partial class Scenes
         return effect;
     }
 
-    // The wand's bolt (_seq_projectile) carries its trail: its particles stop as the bolt
+    // The wand's bolt's trail (_seq_projectile's visual): its particles stop as the bolt
     // strikes, and the trail goes 0.5 s later, with its last particles.
-    static void BoltTrail()
+    static GameObject BoltTrail()
     {
         var trail = EngineHost.NewPrefab("Trail");
         var particles = trail.AddComponent<ParticleSystem>();
@@ -146,6 +125,6 @@ public static partial class Scenes
         };
         EngineHost.PersistentCall(events.allDelayThenTriggerActionsDefine[0].OnShouldStopEmission, particles, "Stop");
         EngineHost.PersistentCall(events.allDelayThenTriggerActionsDefine[1].OnShouldStopEmission, destroy, "DestroySelfGameObject");
-        Resources.Load<GameObject>("_seq_projectile").GetComponent<C4_SpawnEffectProjectile>().projectileToSpawn.projectileVisual = trail;
+        return trail;
     }
 }

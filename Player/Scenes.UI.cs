@@ -14,12 +14,9 @@ public static partial class Scenes
     }
 
     // A sound on each button under root, of the kind written for it: CUI_ButtonSound on a
-    // CUI_Button (down, click, up), CUI_UGUIButtonSound on a UI Button (its click). The graphics
-    // settings debugger, the graphics layer's own panels, keeps none.
+    // CUI_Button (down, click, up), CUI_UGUIButtonSound on a UI Button (its click).
     static void ButtonSounds(GameObject root)
     {
-        if (root.GetComponent<C4_GraphicsSettingDebugger>() != null)
-            return;
         var button = root.GetComponent<CUI_Button>();
         if (button != null)
             root.AddComponent<CUI_ButtonSound>().button = button;
@@ -74,8 +71,9 @@ public static partial class Scenes
     }
 
     // A UI camera's tap effect (C4Spawn2DParticleOnClick): a press spawns a copy of the burst at
-    // the pointer (it plays for 0.5 s and goes), and the trail follows the pointer while the
-    // button is held. Both on the UI layer the camera draws.
+    // the pointer (it plays for 0.5 s and goes with its last particles, about a second in all),
+    // and the trail follows the pointer while the button is held. Both on the UI layer the camera
+    // draws.
     static void TapEffect(Camera camera)
     {
         var tap = camera.gameObject.AddComponent<C4Spawn2DParticleOnClick>();

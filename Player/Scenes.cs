@@ -70,7 +70,8 @@ public static partial class Scenes
         manager.Loading = loading.AddComponent<CLoadingScreen>();
         manager.Loading.BlackScreen = Child(loading, "BlackScreen").AddComponent<SpriteRenderer>();
         manager.Loading.BlackScreen.color = new Color(0, 0, 0, 0);
-        // The loading screen's cock along its bottom, the further right the wider the screen (to 16:9).
+        // The loading screen's cock along its bottom, the further right the wider the screen (to
+        // 16:9).
         Child(loading, "Cock").AddComponent<CLoadingScreen_Cock>();
 
         var overlay = Child(global, "UIOverlay");

@@ -507,7 +507,8 @@ namespace UnityEngine
             s_InputEvents.Clear();
             foreach (var input in events)
             {
-                // An exception from a UI handler is logged, as the event system does, and the frame goes on.
+                // An exception from a UI handler is logged, as the event system does, and the frame
+                // goes on.
                 try
                 {
                     input();

@@ -158,7 +158,7 @@ public partial class BattleTests
         Play();
         var sword = TurnOf("_Unit_c0001");
         Assert.Equal(0, Manager.m_currentTurnData.m_turnNumber);
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
 
         var bow = TurnOf("_Unit_c0002");
         // Base delays 10, 11, 14, 14: eleven ticks; the sword unit's wait put it at 3, now 2.
@@ -180,8 +180,8 @@ public partial class BattleTests
         Play();
         var sword = TurnOf("_Unit_c0001");
         DragUnit(sword, new CGridVector(-2, -2));
-        Assert.Contains("_BattleSystem(Clone)/BattleUI/MoveConfirm", Game.Screen());
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/MoveConfirm/confrimBtn"));
+        Assert.Contains(TestGame.BattleUI + "MoveConfirm", Game.Screen());
+        Assert.True(Game.Click(TestGame.BattleUI + "MoveConfirm/confrimBtn"));
         Game.Frames(30);
         Assert.Equal(new CGridVector(-2, -2), sword.m_position);
         Assert.Equal(10, Manager.m_currentTurnData.m_currentSP);
@@ -196,7 +196,7 @@ public partial class BattleTests
         Assert.Equal(6, Manager.m_currentTurnData.m_currentSP);
         Assert.Equal(60, far.m_hp);
         Assert.DoesNotContain(sword1, Player1.m_cardInHand);
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
 
         var bow = TurnOf("_Unit_c0002");
         var near = Enemies().OrderBy(e => (e.m_position - bow.m_position).magnitude.unit).First();
@@ -225,7 +225,7 @@ public partial class BattleTests
         Assert.Equal(9, Manager.m_currentTurnData.m_currentSP);
         Assert.Equal(4, Player1.m_cardInHand.Count);
         Assert.DoesNotContain(id, Player1.m_cardInHand);
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
 
         // The turn's end and the next turn's start add 100 each: the hand reaches its cap of
         // 7 - 4 + 2 classes = 5, every card shown once.
@@ -245,7 +245,7 @@ public partial class BattleTests
     {
         Play();
         TurnOf("_Unit_c0001");
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         var bow = TurnOf("_Unit_c0002");
         var target = Enemies().OrderBy(e => (e.m_position - bow.m_position).magnitude.unit).First();
         var other = Enemies().First(e => e != target);
@@ -262,7 +262,7 @@ public partial class BattleTests
         Assert.True(CB_BGMControl.Instance.BGMAudioSource.isPlaying);
         Assert.Contains(bow.unitView.GetVoiceById("Attack"), EngineHost.Played);
         Assert.Contains(target.unitView.GetVoiceById("Damage"), EngineHost.Played);
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
 
         // The sword waits for an enemy to come within a move and a strike, walks up and strikes
         // it with its circle of 1.5 at the action point: 10 + 1.0 * 28 - 2.
@@ -275,14 +275,14 @@ public partial class BattleTests
             struck = Enemies().OrderBy(e => (e.m_position - sword.m_position).magnitude.unit).First();
             if (sword.unitData.m_id == "_Unit_c0001" && (struck.m_position - sword.m_position).magnitude.unit < 7f)
                 break;
-            Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+            Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         }
         int hp = struck.m_hp;
         var stand = CGridVector.NearestGrid(sword.m_position, struck.m_position + (sword.m_position - struck.m_position).normalized * 2.4f);
         if ((stand - sword.m_position).magnitude.unit >= 1f)
         {
             DragUnit(sword, stand);
-            Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/MoveConfirm/confrimBtn"));
+            Assert.True(Game.Click(TestGame.BattleUI + "MoveConfirm/confrimBtn"));
             Game.Frames(30);
         }
         PlayCard("_Card_sw001v1", struck.m_position);
@@ -306,7 +306,7 @@ public partial class BattleTests
     {
         Play();
         TurnOf("_Unit_c0001");
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         var bow = TurnOf("_Unit_c0002");
         var target = Enemies().OrderBy(e => (e.m_position - bow.m_position).magnitude.unit).First();
         PlayCard("_Card_bw001v1", target.m_position);
@@ -345,7 +345,7 @@ public partial class BattleTests
         while (Manager.TrueWorldData.TimeTick <= 14)
         {
             Until(() => CBUI_ActionSelection.Instance.InSelection);
-            Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+            Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
             Game.Frames(2);
         }
         for (int i = 0; i < enemies.Length; i++)
@@ -371,7 +371,7 @@ public partial class BattleTests
         while (Manager.TrueWorldData.TimeTick <= tick)
         {
             Until(() => CBUI_ActionSelection.Instance.InSelection);
-            Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+            Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
             Game.Frames(2);
         }
         Assert.True(team.Min(u => (u.m_position - ai.m_position).magnitude.unit) < gap || team.Sum(u => u.m_hp) < hp);
@@ -386,25 +386,25 @@ public partial class BattleTests
         const string Box = "GlobalManager/UIOverlay/Items/MessageBox(Clone)";
         Play();
         TurnOf("_Unit_c0001");
-        Assert.DoesNotContain("_BattleSystem(Clone)/BattleUI/Menu/", Game.Screen());
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/MenuToggle"));
-        Assert.Contains("_BattleSystem(Clone)/BattleUI/Menu/ChapterName \"Chapter 1\"", Game.Screen());
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/Menu/Speed1Btn"));
+        Assert.DoesNotContain(TestGame.BattleUI + "Menu/", Game.Screen());
+        Assert.True(Game.Click(TestGame.BattleUI + "MenuToggle"));
+        Assert.Contains(TestGame.BattleUI + "Menu/ChapterName \"Chapter 1\"", Game.Screen());
+        Assert.True(Game.Click(TestGame.BattleUI + "Menu/Speed1Btn"));
         Assert.Equal(1.5f, Time.timeScale);
         Assert.Equal(1.5f, PlayerPrefs.GetFloat("GameSetting_GameSpeedF"));
-        Assert.Contains("_BattleSystem(Clone)/BattleUI/Menu/Speed2Btn", Game.Screen());
+        Assert.Contains(TestGame.BattleUI + "Menu/Speed2Btn", Game.Screen());
         foreach (string language in new[] { "ZhTw", "Jp" })
         {
-            Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/Menu/" + language));
-            Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/Menu/GiveupBtn"));
+            Assert.True(Game.Click(TestGame.BattleUI + "Menu/" + language));
+            Assert.True(Game.Click(TestGame.BattleUI + "Menu/GiveupBtn"));
             Until(() => Game.Screen().Contains(Box + "/Message \"要放棄這場戰鬥嗎？\""));
             Assert.Contains(Box + "/Yes \"是\"", Game.Screen());
             Game.Frames(20);
             Assert.True(Game.Click(Box + "/No"));
             Game.Frames(70);
         }
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/Menu/En"));
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/Menu/GiveupBtn"));
+        Assert.True(Game.Click(TestGame.BattleUI + "Menu/En"));
+        Assert.True(Game.Click(TestGame.BattleUI + "Menu/GiveupBtn"));
         Until(() => Game.Screen().Contains(Box + "/Message \"Give up this battle?\""));
         Assert.Contains(Box + "/Yes \"YES\"", Game.Screen());
         Game.Frames(20);
@@ -433,7 +433,7 @@ public partial class BattleTests
 
         wave2.Kill();
         Until(() => Manager.gamePhase == CB_Manager.EGamePhase.ENDED);
-        Until(() => Screen("_BattleSystem(Clone)/BattleUI/Manager/Victory").Length > 0);
+        Until(() => Screen(TestGame.BattleUI + "Manager/Victory").Length > 0);
         Assert.True(Manager.ExtraTarget.ExtraTargets.All(t => t.Status));
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -461,7 +461,7 @@ public partial class BattleTests
         Enemies()[0].Kill();
         Until(() => Manager.gamePhase == CB_Manager.EGamePhase.ENDED);
         Game.Frames(120);
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/Manager/Victory"));
+        Assert.True(Game.Click(TestGame.BattleUI + "Manager/Victory"));
         Until(() => SceneManager.GetActiveScene().name == "BattleResult");
         Until(() => GameObject.Find("VictoryPose(Clone)") != null && GameObject.Find("_VictoryPose") != null);
         Game.Frames(300);

@@ -9,7 +9,7 @@ using Xunit;
 // animated stage (_Stage_c00s02n: the book's spell, the wand's thrown flask, the enemies' spit).
 public partial class BattleTests
 {
-    const string View = "_BattleSystem(Clone)/BattleUI/Manager/_fbv_Tutorial(Clone)";
+    const string View = TestGame.BattleUI + "Manager/_fbv_Tutorial(Clone)";
 
     static CB_FieldBuffView_Tutorial Tutorial { get { return UnityEngine.Object.FindObjectOfType<CB_FieldBuffView_Tutorial>(); } }
 
@@ -27,7 +27,7 @@ public partial class BattleTests
     static void Move(CB_UnitObject unit, CGridVector to)
     {
         DragUnit(unit, to);
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/MoveConfirm/confrimBtn"));
+        Assert.True(Game.Click(TestGame.BattleUI + "MoveConfirm/confrimBtn"));
         Game.Frames(30);
     }
 
@@ -57,13 +57,13 @@ public partial class BattleTests
     public void TheTutorialHidesTheControlsAndPlaysTheControlHint()
     {
         PlayTutorial();
-        Assert.True(Shown("_BattleSystem(Clone)/BattleUI/Tutorial/Page0 \"Drag a unit to move it.\""));
-        foreach (string hidden in new[] { "_BattleSystem(Clone)/BattleUI/CardBar", "_BattleSystem(Clone)/BattleUI/WaitBtn", "_BattleSystem(Clone)/BattleUI/RubbishBin", "_BattleSystem(Clone)/BattleUI/MenuToggle" })
+        Assert.True(Shown(TestGame.BattleUI + "Tutorial/Page0 \"Drag a unit to move it.\""));
+        foreach (string hidden in new[] { TestGame.BattleUI + "CardBar", TestGame.BattleUI + "WaitBtn", TestGame.BattleUI + "RubbishBin", TestGame.BattleUI + "MenuToggle" })
             Assert.False(Shown(hidden));
         Assert.True(Shown(View + "/Wrap"));
         Assert.True(Playing("Tutorial_Control"));
         Assert.False(Shown(View + "/Wrap/Chapter"));
-        Assert.True(Shown("_BattleSystem(Clone)/BattleUI/DialogManager/Dialogs0/dialog \"Who goes there?\""));
+        Assert.True(Shown(TestGame.BattleUI + "DialogManager/Dialogs0/dialog \"Who goes there?\""));
 
         EndHint();
         Assert.False(Shown(View + "/Wrap"));
@@ -80,10 +80,10 @@ public partial class BattleTests
         var unit = PlayTutorial();
         EndHint();
         Move(unit, new CGridVector(-10, -2));
-        Assert.True(Shown("_BattleSystem(Clone)/BattleUI/ErrorMessage/Message \"Move next to the enemy first.\""));
+        Assert.True(Shown(TestGame.BattleUI + "ErrorMessage/Message \"Move next to the enemy first.\""));
         Assert.Equal(new CGridVector(-6, -2), unit.m_position);
         Assert.Equal(12, Manager.m_currentTurnData.m_currentSP);
-        Assert.False(Shown("_BattleSystem(Clone)/BattleUI/CardBar"));
+        Assert.False(Shown(TestGame.BattleUI + "CardBar"));
 
         var near = new CGridVector(-3, -1);
         Assert.InRange((Enemy.m_position - near).magnitude.unit, 0, 5.2f);
@@ -91,12 +91,12 @@ public partial class BattleTests
         Assert.Equal(near, unit.m_position);
         Assert.True(Playing("Tutorial_ControlCard"));
         Assert.True(Shown(View + "/Wrap"));
-        foreach (string shown in new[] { "_BattleSystem(Clone)/BattleUI/CardBar", "_BattleSystem(Clone)/BattleUI/WaitBtn", "_BattleSystem(Clone)/BattleUI/RubbishBin" })
+        foreach (string shown in new[] { TestGame.BattleUI + "CardBar", TestGame.BattleUI + "WaitBtn", TestGame.BattleUI + "RubbishBin" })
             Assert.True(Shown(shown));
-        Assert.False(Shown("_BattleSystem(Clone)/BattleUI/MenuToggle"));
+        Assert.False(Shown(TestGame.BattleUI + "MenuToggle"));
 
         // The next turn a move away passes.
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         TurnOf("_Unit_c0001t");
         Move(unit, new CGridVector(-7, -1));
         Assert.Equal(new CGridVector(-7, -1), unit.m_position);
@@ -132,7 +132,7 @@ public partial class BattleTests
         Until(() => !Shown(View + "/Wrap"));
         Assert.True(Shown(View + "/EndTurnTutorial"));
 
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         Until(() => Manager.m_currentUnit == Enemy);
         Assert.False(Shown(View + "/EndTurnTutorial"));
         Until(() => Playing("Tutorial_EnemyChannel"));
@@ -157,7 +157,7 @@ public partial class BattleTests
     [Fact]
     public void TheTutorialPagerStepsThroughItsPages()
     {
-        const string Pager = "_BattleSystem(Clone)/BattleUI/Tutorial";
+        const string Pager = TestGame.BattleUI + "Tutorial";
         TestGame.Play("Tutorial_c00");
         var pager = UnityEngine.Object.FindObjectOfType<CBUI_Tutorial>();
         Assert.Equal(new[] { -50f, 0, 50 }, pager.PagesDot.Select(d => d.transform.localPosition.x));
@@ -299,7 +299,7 @@ public partial class BattleTests
     {
         PlayAnimatedStage();
         TurnOf("_Unit_c0003");
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         var wand = TurnOf("_Unit_c0004");
         var target = Enemies().OrderBy(e => (e.m_position - wand.m_position).magnitude.unit).First();
         PlayCard("_Card_wd002v1", target.m_position);
@@ -346,9 +346,9 @@ public partial class BattleTests
     {
         PlayAnimatedStage();
         TurnOf("_Unit_c0003");
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         TurnOf("_Unit_c0004");
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         Until(() => Find("_fx_spit(Clone)") != null);
         var spit = Find("_fx_spit(Clone)").transform;
         CB_ActionNode node = Manager.m_currentTurnData.m_actions.Last();

@@ -116,12 +116,12 @@ public class GraphicsTests
     // its first page, the player's settings page (spawned, started in the next frame).
     static void OpenGraphics()
     {
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/PauseMenu/PauseBtn"));
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/PauseMenu/Wrap/Graphics"));
+        Assert.True(Game.Click(TestGame.BattleUI + "PauseMenu/PauseBtn"));
+        Assert.True(Game.Click(TestGame.BattleUI + "PauseMenu/Wrap/Graphics"));
         Game.Frames(1);
     }
 
-    const string Page = "_BattleSystem(Clone)/BattleUI/PauseMenu/GraphicsSettingDebugger/Pages/SettingPage/GraphicsSettingUI(Clone)/";
+    const string Page = TestGame.BattleUI + "PauseMenu/GraphicsSettingDebugger/Pages/SettingPage/GraphicsSettingUI(Clone)/";
 
     static T OnPage<T>(string path) where T : Component
     {
@@ -232,7 +232,7 @@ public class GraphicsTests
 
     // ---- G2 ----
 
-    const string Panels = "_BattleSystem(Clone)/BattleUI/PauseMenu/GraphicsSettingDebugger/Pages/";
+    const string Panels = TestGame.BattleUI + "PauseMenu/GraphicsSettingDebugger/Pages/";
 
     // The debugger's page switch (its own button, 400 px from the right edge, 30 to 80 px from
     // the top): the next page, after the last the first.
@@ -615,8 +615,8 @@ public class GraphicsTests
         Assert.Equal(4, Framework.MainRT.antiAliasing);
         Assert.Equal(0, QualitySettings.antiAliasing);
 
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/PauseMenu/PauseBtn"));
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/PauseMenu/Wrap/Restart"));
+        Assert.True(Game.Click(TestGame.BattleUI + "PauseMenu/PauseBtn"));
+        Assert.True(Game.Click(TestGame.BattleUI + "PauseMenu/Wrap/Restart"));
         Game.Frames(120);
         foreach (string button in new[] { "Lobby/BottomMenu/_tab/Contents0/_teamBtn", "Lobby/TeamPage/Main/CharListBtn",
             "Lobby/TeamPage/UnitListPage/unitSelectTrs/UnitSelectPage/UnitItems0/Button", "Lobby/TeamPage/UnitListPage/UnitDetail/Show3D" })

@@ -293,7 +293,7 @@ public class GraphicsTests2
         Turn("_Unit_c0003");
         if (unitId == "_Unit_c0003")
             return CB_Manager.Instance.m_currentUnit;
-        Assert.True(Game.Click("_BattleSystem(Clone)/BattleUI/WaitBtn/Button"));
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         Turn(unitId);
         return CB_Manager.Instance.m_currentUnit;
     }

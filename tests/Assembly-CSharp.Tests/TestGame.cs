@@ -6,6 +6,8 @@ using UnityEngine.SceneManagement;
 // its statics, as one Unity session would.
 static class TestGame
 {
+    // Where a battle's UI sits: in the battle system the global manager instantiates.
+    public const string BattleUI = "_BattleSystem(Clone)/BattleUI/";
     public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "assembly-csharp-tests-" + System.Environment.ProcessId);
 
     public static void Play(string scene)
