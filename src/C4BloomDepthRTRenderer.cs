@@ -165,6 +165,7 @@ public class C4BloomDepthRTRenderer : CSingleton<C4BloomDepthRTRenderer>
             {
                 //force clear here
                 GL.Clear(true, true, bloomB);
+                bloomCamera.clearFlags = CameraClearFlags.Nothing;
             }
 
 
