@@ -58,7 +58,7 @@ public class C4Bloom_AdditionalRenderToBloomBuffer : MonoBehaviour
                     {
                         // Inverts the atlas placement, e.g. scale 0.5 becomes tiling 2, so the
                         // glow texture lines up across the whole atlas.
-                        mat.SetTextureOffset("_AlphaBlendGlowTex", -atlaInfo.offsetInAtla);
+                        mat.SetTextureOffset("_AlphaBlendGlowTex", new Vector2(-atlaInfo.offsetInAtla.x / atlaInfo.scaleInAtla.x, -atlaInfo.offsetInAtla.y / atlaInfo.scaleInAtla.y));
                         mat.SetTextureScale("_AlphaBlendGlowTex",new Vector2(1/atlaInfo.scaleInAtla.x, 1 / atlaInfo.scaleInAtla.y));
                     }
                     
