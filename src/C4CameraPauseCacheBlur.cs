@@ -274,8 +274,11 @@ public class C4CameraPauseCacheBlur : MonoBehaviour
   {
     ReleaseAllRT();
 
-    Cam.cullingMask = (int)originalLayerMask;
-    Cam.clearFlags = originalClearFlags;
+    if (ProcessState != State.Disable)
+    {
+      Cam.cullingMask = (int)originalLayerMask;
+      Cam.clearFlags = originalClearFlags;
+    }
 
     for (int i = 0; i < earlyCamList.Count; i++)
     {
