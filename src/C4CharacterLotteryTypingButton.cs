@@ -33,6 +33,11 @@ public class C4CharacterLotteryTypingButton : MonoBehaviour {
             t01 += Time.deltaTime / duration;
             yield return null;
         }
+        transform.localPosition = new Vector3(
+            transform.localPosition.x,
+            originalLocalPosY,
+            transform.localPosition.z
+        );
         // If the object is disabled mid-press, this flag stays true and the key never types again.
         typing = false;
     }
