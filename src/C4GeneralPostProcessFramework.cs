@@ -312,8 +312,8 @@ public class C4GeneralPostProcessFramework : MonoBehaviour
             }
 
             RenderTexture finalDestinationRT = CSingleton<C4FrameBufferWrapperRTManager>.Instance.CorrectFrameBufferRT;
-            // A pause renders into a half-size temporary target that becomes the frame handed to
-            // the blur renderer.
+            // A pause or the half-resolution option renders into a half-size temporary target; a
+            // pause hands it to the blur renderer.
             if (drawPostProcessInHalfResBufferFirst || shouldPauseSelfCameraAfterOnPostRender)
             {
                 finalDestinationRT = GetTempRT(mainRT.width / 2, mainRT.height / 2, 0);
@@ -439,7 +439,7 @@ public class C4GeneralPostProcessFramework : MonoBehaviour
         }
         Graphics.DrawMeshNow(usingMesh, Vector3.zero, Quaternion.identity);
 
-        if (shouldPauseSelfCameraAfterOnPostRender)
+        if (shouldPauseSelfCameraAfterOnPostRender || drawPostProcessInHalfResBufferFirst)
         {
             // These APIs use a top-left origin for render textures, so the copy to the frame
             // buffer is flipped.
@@ -454,13 +454,16 @@ public class C4GeneralPostProcessFramework : MonoBehaviour
             RenderTexture.active = CSingleton<C4FrameBufferWrapperRTManager>.Instance.CorrectFrameBufferRT;
             C4GraphicsUtil.Blit(postProcessDest, CSingleton<C4FrameBufferWrapperRTManager>.Instance.CorrectFrameBufferRT, useReverseBlit);
 
-            //tell result to blur
-            CSingleton<C4CameraPauseBlurRenderer>.Instance.CallStartBlurNowFromFrameworkInput(postProcessDest);
+            if (shouldPauseSelfCameraAfterOnPostRender)
+            {
+                //tell result to blur
+                CSingleton<C4CameraPauseBlurRenderer>.Instance.CallStartBlurNowFromFrameworkInput(postProcessDest);
 
-            // The camera stops rendering until EndPause turns it back on; the blur renderer shows
-            // the captured frame meanwhile.
-            this.Cam.enabled = false;
-            is3DRenderingPausing = true;
+                // The camera stops rendering until EndPause turns it back on; the blur renderer shows
+                // the captured frame meanwhile.
+                this.Cam.enabled = false;
+                is3DRenderingPausing = true;
+            }
 
         }
 
