@@ -91,9 +91,8 @@ public class C4PlayCharCVOnTargetTiming : MonoBehaviour
 
             for (int i = 0; i < list.Count; i++)
             {
-                // Every entry past its time is checked again each frame, and a voice chance is
-                // rolled each time.
-                if (currentTime - timeStart > list[i].time)
+                // Each entry past its time that has not been played yet rolls a voice chance once.
+                if (!list[i].GetAlreadyPlayed() && currentTime - timeStart > list[i].time)
                 {
                     if (Random.value <= playChance)
                     {
