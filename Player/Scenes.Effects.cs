@@ -220,7 +220,7 @@ public static partial class Scenes
         ribbon.endPoint = points[3];
         ribbon.gameObject.layer = BloomOnlyLayer;
         ribbon.segmentCount = 8;
-        ribbon.startT = ribbon.endT = 1;
+        ribbon.startT = ribbon.endT = 0;
         ribbon.colorCurve = new Gradient();
         ribbon.material = new Material(Shader.Find("IxriTro/_WeaponStoreCore/Effect/AlphaBlendGlow"));
         ribbon.additionalGOFollow = Child(ribbon.gameObject, "Tip");
@@ -231,8 +231,8 @@ public static partial class Scenes
         sword.waitPerCycle = 0;
         sword.color = new Gradient();
         sword.width = 0.4f;
-        sword.startT = AnimationCurve.Linear(0, 1, 1, 1);
-        sword.endT = AnimationCurve.Linear(0, 1, 1, 0);
+        sword.startT = AnimationCurve.Linear(0, 0, 1, 0);
+        sword.endT = AnimationCurve.Linear(0, 0, 1, 1);
         sword.widthCurve = AnimationCurve.Linear(0, 0.5f, 1, 1);
         sword.additionalGOFollowCurve = AnimationCurve.Linear(0, 0, 1, 1);
         SlashShout(slash);

@@ -111,11 +111,11 @@ public class C4SplineTester : MonoBehaviour
 
         for (int eachLayerIndex = 0; eachLayerIndex < rawSplineOutputs.Length; eachLayerIndex++)
         {
-            // Layer t runs from 0 up to n/(n+1), not to 1. It is then scaled by the span between
-            // startT and endT and shifted by 1 - startT.
-            float t01 = (float)eachLayerIndex / (float)numOfVerticesPerLayer;
+            // Layer t runs from 0 up to 1. It is then scaled by the span between
+            // startT and endT and shifted by startT.
+            float t01 = (float)eachLayerIndex / (float)Mathf.Max(segmentCount, 1);
             t01 *= Mathf.Abs(startT-endT);
-            t01 += 1f-startT;
+            t01 += startT;
             // These use local positions, so the mesh stays relative to this object.
             rawSplineOutputs[eachLayerIndex] = C4SplineUtility.EvaluateSingleSpline(
 				startPoint.localPosition, startPointHandle.localPosition,
@@ -170,7 +170,7 @@ public class C4SplineTester : MonoBehaviour
         splineMesh.Clear();
 		for (int eachLayerIndex = 0; eachLayerIndex < numOfVerticesPerLayer; eachLayerIndex ++)
         {
-            float t01 = (float)eachLayerIndex / (float)numOfVerticesPerLayer;
+            float t01 = (float)eachLayerIndex / (float)Mathf.Max(segmentCount, 1);
 
 			Vector3 upVector = Vector3.up;
 

@@ -423,10 +423,10 @@ public class GraphicsTests2
         Vector3 p2 = ribbon.endPointHandle.localPosition, p3 = ribbon.endPoint.localPosition;
         for (int i = 0; i < n; i++)
         {
-            float t = (float)i / n * Mathf.Abs(startT - endT) + 1 - startT, u = 1 - t;
+            float t = (float)i / ribbon.segmentCount * Mathf.Abs(startT - endT) + startT, u = 1 - t;
             Vector3 point = u * u * u * p0 + 3 * u * u * t * p1 + 3 * u * t * t * p2 + t * t * t * p3;
             Vector3 tangent = u * u * (p1 - p0) + 2 * u * t * (p2 - p1) + t * t * (p3 - p2);
-            Vector3 offset = Vector3.Cross(tangent.normalized, Vector3.up) * ribbon.widthCurve.Evaluate((float)i / n) * width;
+            Vector3 offset = Vector3.Cross(tangent.normalized, Vector3.up) * ribbon.widthCurve.Evaluate((float)i / ribbon.segmentCount) * width;
             Assert.True(Vector3.Distance(point + offset, vertices[2 * i]) < 1e-4f);
             Assert.True(Vector3.Distance(point - offset, vertices[2 * i + 1]) < 1e-4f);
         }
@@ -451,7 +451,7 @@ public class GraphicsTests2
         Assert.Equal(0.3f, sword.target.width, 1);
         Assert.True(sword.target.additionalGOFollow.activeSelf);
         Game.Frames(17);
-        Assert.Equal(0f, sword.target.endT);
+        Assert.Equal(1f, sword.target.endT);
         Assert.Equal(0.4f, sword.target.width, 5);
         Assert.False(sword.target.additionalGOFollow.activeSelf);
         Game.Frames(4);
