@@ -42,6 +42,7 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
 
     //radial blur
     Coroutine runningRadialBlur = null;
+    bool radialBlurOriginalShouldZPrePass;
     [Header("Radial Blur")]
     public bool enableRadialBlur = true;
     public RadialBlurQuality maximumRadialBlurQuality = RadialBlurQuality.x4;
@@ -154,10 +155,14 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
                 Debug.Log("radial blur is still using, caller decided to abort. please wait until previous radial blur finish");
                 return;
             }
-            // Stopping skips the coroutine's tail, so blur keywords stay enabled and
-            // shouldZPrePass2DUIArea keeps the value set by the stopped run; the new run then
-            // records that value as its original.
+            // Stopping skips the coroutine's tail, so its keywords and the UI Z pre-pass are
+            // reset here before the new run records its original.
             StopCoroutine(runningRadialBlur);
+            Mat.DisableKeyword("_RadialBlur2");
+            Mat.DisableKeyword("_RadialBlur3");
+            Mat.DisableKeyword("_RadialBlur4");
+            Mat.DisableKeyword("_RadialBlur");
+            CSingleton<C4_PostProcessManager>.Instance.postprocesFrameworkScript.shouldZPrePass2DUIArea = radialBlurOriginalShouldZPrePass;
         }
         runningRadialBlur = StartCoroutine(goThoughOneRadialBlur(worldPos, radialBlurDataSet, radialBlurDataSet.quality));
     }
@@ -233,7 +238,7 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
             // Packs and uploads params for busy slots; the result is not used because
             // isShockWaveAffectingRenderingNow already did this.
             returnCheckNeeded_ThenSetShockWaveAllParamToGPU();
-            // A count of 3 matches no case and leaves the previous frame's keywords in place.
+            // A count of 3 uses the four-wave variant; the unused packed entry is zeroed.
             switch (shockWaveCountNeededInShader())
             {
                 case 1:
@@ -246,6 +251,7 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
                     Mat.DisableKeyword("_VertexShockWaveDistortion");
                     Mat.DisableKeyword("_VertexShockWaveDistortion4");
                     break;
+                case 3:
                 case 4:
                     Mat.EnableKeyword("_VertexShockWaveDistortion4");
                     Mat.DisableKeyword("_VertexShockWaveDistortion");
@@ -266,6 +272,8 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
         {
             Mat.DisableKeyword("_SpecialEffect3DLUTColorCorrection_ON");
             Mat.DisableKeyword("_SpecialEffect3DLUTColorCorrectionWithLerpRatio_ON");
+            Mat.DisableKeyword("_ConstScene3DLUTColorCorrection_ON");
+            Mat.DisableKeyword("_ConstScene3DLUTColorCorrectionWithLerpRatio_ON");
             return;
         }
 
@@ -325,16 +333,23 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
             // Fully blended (ratio 1) uses the cheaper non-lerp path.
             if (currentSpecialEffect3DLUTLerpRatio < 1f)
             {
+                Mat.DisableKeyword("_SpecialEffect3DLUTColorCorrection_ON");
                 Mat.EnableKeyword("_SpecialEffect3DLUTColorCorrectionWithLerpRatio_ON");
             }
             else
             {
                 Mat.DisableKeyword("_SpecialEffect3DLUTColorCorrectionWithLerpRatio_ON");
+                Mat.EnableKeyword("_SpecialEffect3DLUTColorCorrection_ON");
             }
             Mat.SetFloat("_SpecialEffect3DLUTScale", C4_3DLUTUtil.Calculate3DLutScale(convertedSpecialEffect3DLut));
             Mat.SetFloat("_SpecialEffect3DLUTOffset", C4_3DLUTUtil.Calculate3DLutOffset(convertedSpecialEffect3DLut));
             Mat.SetTexture("_SpecialEffect3DLUTClutTex", convertedSpecialEffect3DLut);
 
+        }
+        else
+        {
+            Mat.DisableKeyword("_SpecialEffect3DLUTColorCorrection_ON");
+            Mat.DisableKeyword("_SpecialEffect3DLUTColorCorrectionWithLerpRatio_ON");
         }
     }
 
@@ -387,6 +402,10 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
                     needChecking = true;
                 }
             }
+        }
+        for (int j = counter; j < 4; ++j)
+        {
+            finalDistortionParamsArrayToGPU[j] = Vector4.zero;
         }
         if (!needChecking)
         {
@@ -510,8 +529,9 @@ public class C4WSPostProcessMaterialControl : C4PostProcessMaterial
     {
         _isRadialBlurCoroutineUsing = true;
         bool originalShouldZPrePass = CSingleton<C4_PostProcessManager>.Instance.postprocesFrameworkScript.shouldZPrePass2DUIArea;
+        radialBlurOriginalShouldZPrePass = originalShouldZPrePass;
         // Z pre-pass of the UI area is turned off while blurring and restored at the end of a run
-        // that finishes normally.
+        // that finishes normally, or by CreateRadialBlur when a new run replaces it.
         CSingleton<C4_PostProcessManager>.Instance.postprocesFrameworkScript.shouldZPrePass2DUIArea = false;
         // Requested quality is capped to the configured maximum, e.g. x7 with max x4 uses x4.
         if (targetQuality > maximumRadialBlurQuality)

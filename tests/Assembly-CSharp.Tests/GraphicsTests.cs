@@ -399,7 +399,8 @@ public class GraphicsTests
     // G5: the wand's bolt strikes (the animated stage, its card's action animation): its impact's
     // particles start a radial blur at the target (x7 capped to the preset's x2), a shock wave and
     // a short slow motion; the post process draws into the main RT while they run, back to the
-    // screen's target once they (and the hit's glowing number) are gone.
+    // screen's target once they (and the hit's glowing number) are gone, also when another blur
+    // replaced the first.
     [Fact]
     public void WandImpactTurnsThePostProcessOnForItsEffects()
     {
@@ -422,8 +423,16 @@ public class GraphicsTests
         Assert.Equal(1553f / 874f, PostMaterial.Mat.GetVector("_RadialBlurParam").w, 4);
         Assert.Equal(0.5f, Time.timeScale);
         Assert.Empty(EngineHost.TemporaryRenderTextures);
+        // A new blur replaces the running one; the UI's Z pre-pass still comes back at the end.
+        PostMaterial.CreateRadialBlur(Vector3.zero, new C4WSPostProcessMaterialControl.RadialBlurDataSet
+        {
+            quality = C4WSPostProcessMaterialControl.RadialBlurQuality.x2,
+            intensityCurve = AnimationCurve.Linear(0, 1, 1, 1),
+            duration = 1,
+        });
 
         Game.Frames(180);
+        Assert.True(C4_PostProcessManager.Instance.postprocesFrameworkScript.shouldZPrePass2DUIArea);
         Assert.False(PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2"));
         Assert.False(PostMaterial.Mat.IsKeywordEnabled("_VertexShockWaveDistortion"));
         Assert.Equal(1f, Time.timeScale);
