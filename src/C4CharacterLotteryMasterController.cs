@@ -43,6 +43,7 @@ public class C4CharacterLotteryMasterController : CSingleton<C4CharacterLotteryM
 
     private bool isWaitingForUserClick;
     private bool isTargetButtonClicked;
+    private bool isFinishNoticed;
 
     public bool ShouldShowEffectBehindCharSprite = true;
 
@@ -378,11 +379,16 @@ public class C4CharacterLotteryMasterController : CSingleton<C4CharacterLotteryM
     }
 
     /// <summary>
-    /// Called both at the normal end and by early exit; it disables the click receiver, which then
-    /// blocks any click wait still running.
+    /// Called both at the normal end and by early exit, but runs only once; it disables the click
+    /// receiver, which then blocks any click wait still running.
     /// </summary>
     private void BlurAndNoticeFinish()
     {
+        if (isFinishNoticed)
+        {
+            return;
+        }
+        isFinishNoticed = true;
         fullScreenClickReceiver.enabled = false;
         C4CameraPauseBlurManager.StartPauseCameraAndBlur(60, 0.25f, Color.gray);
         //fire on finish event

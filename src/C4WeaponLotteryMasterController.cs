@@ -49,7 +49,7 @@ public class C4WeaponLotteryMasterController : CSingleton<C4WeaponLotteryMasterC
     /// of the sequence runs.
     /// </summary>
     public void StartAnimationNow(SingleLotteryResultInfo[] results) {
-        StartCoroutine(fullLotteryAnimation(results));
+        lotterySequenceCoroutine = StartCoroutine(fullLotteryAnimation(results));
         earlyExitButton.OnUp += EarlyExitButton_OnUp;
     }
 
@@ -57,6 +57,8 @@ public class C4WeaponLotteryMasterController : CSingleton<C4WeaponLotteryMasterC
     /// Lets only one waitForUserClick wait at a time.
     /// </summary>
     private bool isWaitingForUserClick = false;
+
+    private Coroutine lotterySequenceCoroutine;
     
     /// <summary>
     /// Dynamic resolution stays off and 60 FPS stays forced for every draw; neither flag is changed
@@ -75,6 +77,9 @@ public class C4WeaponLotteryMasterController : CSingleton<C4WeaponLotteryMasterC
 
     private void EarlyExitButton_OnUp(CUI_Button button)
     {
+        if (lotterySequenceCoroutine != null) {
+            StopCoroutine(lotterySequenceCoroutine);
+        }
         BlurAndNoticeFinish();
     }
 
