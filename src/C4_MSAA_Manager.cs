@@ -141,10 +141,9 @@ public class C4_MSAA_Manager : CSingleton<C4_MSAA_Manager>
         }
 
         postProcessFrameworkScript.RenderTextureAntiAliasing = rTAA_setToPostProcessFrameWork;
-        // The frame buffer wrapper follows the force flag rather than the post process state, so
-        // with post process off and the flag clear, targetMSAA is computed but not applied through
-        // the wrapper.
-        if (ShouldForceDefaultFrameBufferUseMsaaAlsoEvenUsingPostProcess)
+        // The frame buffer wrapper is on when the force flag is set or post process is off, so
+        // targetMSAA is always applied through the wrapper when the frame buffer carries the MSAA.
+        if (ShouldForceDefaultFrameBufferUseMsaaAlsoEvenUsingPostProcess || !postProcessFrameworkScript.shouldTogglePostProcess())
         {
             CSingleton<C4FrameBufferWrapperRTManager>.Instance.TurnOn(targetMSAA);//render frame buffer by x N msaa, and resolve to postprocess
         }
