@@ -12,6 +12,14 @@ public abstract class C4_ParticleSystemPlayEvent : MonoBehaviour
 
     protected abstract IEnumerator particleSystemStartEventOverrideCoroutine();
 
+    private void OnDisable()
+    {
+        // Disabling stops running coroutines and the particle system, so allow the event to
+        // trigger again and count the next play as a start.
+        isEventReadyToTrigger = true;
+        previousParticleSystemIsEmitting = false;
+    }
+
     private void Update()
     {
         if (!ps)
@@ -36,7 +44,7 @@ public abstract class C4_ParticleSystemPlayEvent : MonoBehaviour
     IEnumerator particleSystemStartEventCoroutine()
     {
         // Blocks new triggers until the subclass coroutine ends. If that coroutine is stopped
-        // early, the flag stays false.
+        // early while the object stays enabled, the flag stays false.
         isEventReadyToTrigger = false;
 
         yield return StartCoroutine(particleSystemStartEventOverrideCoroutine());
