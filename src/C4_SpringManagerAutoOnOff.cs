@@ -14,9 +14,15 @@ public class C4_SpringManagerAutoOnOff : MonoBehaviour
     }
     void Start()
     {
-        // Subscribes only if the graphics manager exists at Start, and never unsubscribes.
+        // Subscribes only if the graphics manager exists at Start, and unsubscribes on destroy.
         if (CSingleton<C4_CharGraphicsManager>.Instance)
             CSingleton<C4_CharGraphicsManager>.Instance.OnEnableSpringBoneChanges += SetCorrectValue;
+    }
+
+    void OnDestroy()
+    {
+        if (CSingleton<C4_CharGraphicsManager>.Instance)
+            CSingleton<C4_CharGraphicsManager>.Instance.OnEnableSpringBoneChanges -= SetCorrectValue;
     }
 
     void SetCorrectValue() => springManager.enabled = CSingleton<C4_CharGraphicsManager>.Instance.EnableSpringBones;
