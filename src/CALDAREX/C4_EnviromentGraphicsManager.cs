@@ -345,6 +345,8 @@ namespace CALDAREX{
 					}else{
 						ToggleGlobalKeyword("globalTintColorByTargetXZCircle2D_ON",false);
 					}
+				}else{
+					ToggleGlobalKeyword("globalTintColorByTargetXZCircle2D_ON",false);
 				}
 			}
 
