@@ -30,6 +30,7 @@ public class CBFI_HUD : MonoBehaviour
                 else
                 {
                     hud.gameObject.SetActive(true);
+                    ClickCollider.enabled = true;
                     // Health rings sit 0.07 inside the outer circle; a radius of 0.5 gives rings
                     // of radius 0.43.
                     hpbar.Init(value - 0.07f, 0.05f, 0.5f, new Color(0.2f, 1f, 0.2f, 0.7f));
