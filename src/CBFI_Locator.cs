@@ -28,7 +28,10 @@ public class CBFI_Locator : MonoBehaviour
     IEnumerator waitSetDisable()
     {
         yield return new WaitForSeconds(1);
-        gameObject.SetActive(false);
+        if (!_show)
+        {
+            gameObject.SetActive(false);
+        }
     }
 
     public void Show(bool show, EB_Team team)
@@ -36,8 +39,8 @@ public class CBFI_Locator : MonoBehaviour
         _show = show;
         if (show)
         {
-            // Stops any pending disable from an earlier hide so it cannot switch off a marker
-            // shown again.
+            // The pending disable of an earlier hide runs on CB_Coroutine, which this does not
+            // stop; it skips the disable once the marker is shown again.
             StopAllCoroutines();
             gameObject.SetActive(true);
             anim.Play("Start");
