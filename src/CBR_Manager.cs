@@ -89,16 +89,20 @@ public class CBR_Manager : CSingleton<CBR_Manager> {
         }
         // Only NORMAL, HARD and LUNATIC have ribbons; any other stage level leaves all of them
         // hidden.
-        var stage = CDatabase.Chapter.getChapterStageData(LevelData.m_id).m_stageLevelName;
-        if(stage == EStageLevelName.NORMAL)
+        var stageData = LevelData != null ? CDatabase.Chapter.getChapterStageData(LevelData.m_id) : null;
+        if (stageData != null)
         {
-            LevelRibbon[0].gameObject.SetActive(true);
-        }else if(stage == EStageLevelName.HARD)
-        {
-            LevelRibbon[1].gameObject.SetActive(true);
-        }else if(stage == EStageLevelName.LUNATIC)
-        {
-            LevelRibbon[2].gameObject.SetActive(true);
+            var stage = stageData.m_stageLevelName;
+            if(stage == EStageLevelName.NORMAL)
+            {
+                LevelRibbon[0].gameObject.SetActive(true);
+            }else if(stage == EStageLevelName.HARD)
+            {
+                LevelRibbon[1].gameObject.SetActive(true);
+            }else if(stage == EStageLevelName.LUNATIC)
+            {
+                LevelRibbon[2].gameObject.SetActive(true);
+            }
         }
 
         // Falls back from the victory scene to the level's scene, then to "Battle".
@@ -229,7 +233,7 @@ public class CBR_Manager : CSingleton<CBR_Manager> {
                             ) - CPlayerInfo.GetTotalExplFromLevel(
                                 ChapterData.m_teamLevel
                             )
-                        ) * float.Parse(ee[1]);
+                        ) * float.Parse(ee[1], System.Globalization.CultureInfo.InvariantCulture);
 
                         e2 = (int)e2Float;
                         break;
@@ -273,9 +277,12 @@ public class CBR_Manager : CSingleton<CBR_Manager> {
         yield return StartCoroutine(CGlobalManager.Instance.PlayerInfo.Inventroy.Save());
 
         StageName.text = LevelData.m_name;
-        // Reads ChapterData without a null check, unlike the blocks around it.
-        ChapterNumber.text = "Chapter "+ ChapterData.ChapterData.m_ChapterNumber;
-        ChapterName.text = ChapterData.ChapterData.m_ChapterName;
+        // Chapter texts are set only when ChapterData exists, like the blocks around it.
+        if (ChapterData != null)
+        {
+            ChapterNumber.text = "Chapter "+ ChapterData.ChapterData.m_ChapterNumber;
+            ChapterName.text = ChapterData.ChapterData.m_ChapterName;
+        }
         GameObject unitGO = null;
         GameObject victoryPoseGO = null;
         CB_Database_UnitData unitData = null;
@@ -435,15 +442,21 @@ public class CBR_Manager : CSingleton<CBR_Manager> {
             victoryPoseGO.transform.localRotation = poseparent.transform.localRotation;
         }
 
-        // _victoryPose is set only when UnitId is set; an empty UnitId fails here.
-        _victoryPose.SetCamera(CB_Camera.Instance.mainCamera);
+        // _victoryPose is set only when UnitId is set; with an empty UnitId the pose steps are skipped.
+        if (_victoryPose != null)
+        {
+            _victoryPose.SetCamera(CB_Camera.Instance.mainCamera);
+        }
 	
         yield return 0;
 
         yield return 0;
 
         CB_BGMControl.Instance.BGMAudioSource.Play();
-        yield return StartCoroutine(_victoryPose.Play());
+        if (_victoryPose != null)
+        {
+            yield return StartCoroutine(_victoryPose.Play());
+        }
 		
 		StartCoroutine(CGlobalManager.Instance.Loading.FadeOut());
 
