@@ -158,7 +158,7 @@ public class CBS_FieldMarker : MonoBehaviour
 	/// <summary>
 	/// Builds a square lattice of integer points centred on the origin and keeps those that pass
 	/// LocationAvaliable with zero radius. The half-width is a loose bound: the largest
-	/// x+y+width+height of any ground area, plus one. Example: a box at (3,2) of size (4,4) gives
+	/// |x|+|y|+width+height of any ground area, plus one. Example: a box at (3,2) of size (4,4) gives
 	/// 13, then 14, so x and y run from -14 to 13 (784 points).
 	/// </summary>
 	public void BakeSceneData()
@@ -168,9 +168,9 @@ public class CBS_FieldMarker : MonoBehaviour
 		{
 			if(fieldData.m_area_OBB[i].AreaUsage == CBS_FieldAreaData.EAreaUsage.FIELD)
 			{
-				if(xmax < fieldData.m_area_OBB[i].Position.x.unit + fieldData.m_area_OBB[i].Position.y.unit + fieldData.m_area_OBB[i].Size.x.unit + fieldData.m_area_OBB[i].Size.y.unit)
+				if(xmax < Mathf.Abs(fieldData.m_area_OBB[i].Position.x.unit) + Mathf.Abs(fieldData.m_area_OBB[i].Position.y.unit) + fieldData.m_area_OBB[i].Size.x.unit + fieldData.m_area_OBB[i].Size.y.unit)
 				{
-					xmax = (int)(fieldData.m_area_OBB[i].Position.x.unit + fieldData.m_area_OBB[i].Position.y.unit + fieldData.m_area_OBB[i].Size.x.unit + fieldData.m_area_OBB[i].Size.y.unit);
+					xmax = (int)(Mathf.Abs(fieldData.m_area_OBB[i].Position.x.unit) + Mathf.Abs(fieldData.m_area_OBB[i].Position.y.unit) + fieldData.m_area_OBB[i].Size.x.unit + fieldData.m_area_OBB[i].Size.y.unit);
 				}
 			}
 		}
