@@ -233,7 +233,7 @@ public class CBUI_Card : MonoBehaviour
                 // selection actually cleared, and holding is then dropped, ending this drag.
                 if (CBUI_ActionSelection.Instance.UIClearCard())
                 {
-                    ReSetUp();
+                    ReSetUp(unitObj, actionContainer);
                 }
                 CBUI_RubbishBin.Instance.SetUICard(this);
 
@@ -309,6 +309,11 @@ public class CBUI_Card : MonoBehaviour
         switch (state)
         {
             case EMode.OFF:
+                if (_mode == EMode.USING)
+                {
+                    animControll.Play(-1);
+                    StopAllCoroutines();
+                }
                 weaponView.gameObject.SetActive(true);
                 weaponView.SetActiveMode(false);
                 cardInfo.gameObject.SetActive(true);
