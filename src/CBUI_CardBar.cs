@@ -96,6 +96,7 @@ public class CBUI_CardBar : CSingleton<CBUI_CardBar>
             {
                 m_cards[i].ReSetUp(unitObj, null);
             }
+            m_cards[i].gameObject.SetActive(isremain);
 
             m_cards[i].SetCardRegion(CardRegion);
         }
@@ -103,7 +104,9 @@ public class CBUI_CardBar : CSingleton<CBUI_CardBar>
         for (int i = 0; i < incard.Count; i++)
         {
             CBUI_Card card = null;
-            if (incard[i] != null && m_cardsUI.ContainsKey(incard[i].m_id))
+            if (incard[i] != null && m_cardsUI.ContainsKey(incard[i].m_id)
+                && m_cardsUI[incard[i].m_id].actionContainer != null
+                && m_cardsUI[incard[i].m_id].actionContainer.m_id == incard[i].m_id)
             {
                 card = m_cardsUI[incard[i].m_id];
             }
@@ -126,6 +129,7 @@ public class CBUI_CardBar : CSingleton<CBUI_CardBar>
                 continue;
             }
 
+            card.gameObject.SetActive(true);
             card.ReSetUp(unitObj, incard[i]);
             if (incard[i] != null)
             {

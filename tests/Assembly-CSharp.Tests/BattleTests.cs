@@ -207,7 +207,7 @@ public partial class BattleTests
     }
 
     // F4: drawing by gauge up to the hand cap, a discard onto the bin replacing the card for the
-    // unit's DiscardSP, a card of another class refused.
+    // unit's DiscardSP, a card of another class refused, the cards kept shown as the hand shrinks.
     [Fact]
     public void CardsAreDrawnDiscardedAndCheckedForClass()
     {
@@ -234,6 +234,26 @@ public partial class BattleTests
         var shown = CBUI_CardBar.Instance.m_cards.Where(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK).ToArray();
         Assert.Equal(Player1.m_cardInHand.OrderBy(i => i), shown.Select(c => c.actionContainer.m_id).OrderBy(i => i));
         Assert.Equal(5, shown.Select(c => c.keybind).Distinct().Count());
+
+        // Cards played from the first four slots leave gaps that the next hands close up: the
+        // card kept in the fifth slot stays shown once the hand shrinks to four.
+        foreach (var turn in new[] { new[] { "_Unit_c0002", "_Card_bw001v1" }, new[] { "_Unit_c0001", "_Card_sw001v1" } })
+        {
+            TurnOf(turn[0]);
+            foreach (var c in CBUI_CardBar.Instance.m_cards.Take(4).Where(c => c.gameObject.activeSelf && c.m_Mode == CBUI_Card.EMode.ON && c.actionContainer.m_actionData.m_desc.m_id == turn[1]).ToArray())
+            {
+                Aim(Enemies()[0].m_position, 0);
+                Game.Key(c.keybind);
+                Aim(Enemies()[0].m_position, 10);
+                Game.Click();
+                Game.Frames(200);
+            }
+            Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
+        }
+        TurnOf("_Unit_c0002");
+        shown = CBUI_CardBar.Instance.m_cards.Where(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK).ToArray();
+        Assert.Equal(4, Player1.m_cardInHand.Count);
+        Assert.Equal(Player1.m_cardInHand.OrderBy(i => i), shown.Select(c => c.actionContainer.m_id).OrderBy(i => i));
         Assert.Empty(EngineHost.Exceptions);
     }
 
