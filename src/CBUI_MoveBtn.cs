@@ -72,6 +72,7 @@ public class CBUI_MoveBtn : CSingleton<CBUI_MoveBtn>
         {
             OnMouseDown();
             OnMouseExit();
+            OnMouseUp();
         }
     }
 
