@@ -107,12 +107,15 @@ public class CBUI_ViewControl : CSingleton<CBUI_ViewControl>
                     float a = Mathf.Atan2(Input.touches[0].position.y - Input.touches[1].position.y, Input.touches[0].position.x - Input.touches[1].position.x);
 
                     float ad = a - touchAngle;
-                    // Wraps the angle change once when it falls below -π, so crossing the atan2
-                    // seam does not spin the camera almost a full turn. Changes above π are not
-                    // wrapped.
+                    // Wraps the angle change once when it falls below -π or rises above π, so
+                    // crossing the atan2 seam does not spin the camera almost a full turn.
                     if (ad < -Mathf.PI)
                     {
                         ad += Mathf.PI * 2;
+                    }
+                    else if (ad > Mathf.PI)
+                    {
+                        ad -= Mathf.PI * 2;
                     }
                     CB_Camera.Instance.m_cameraRotOffset = rotOffset + ad;
                 }
