@@ -169,9 +169,10 @@ public abstract class CB_AA_General : CB_ActionAnimation, IB_AnimationSequenceDr
 			return m_afterTurnData.m_worldData.GetUnitObject(id);
 		});
 		ActionData actionData = LoadActionAnimationData(m_actionNode.actionContainer.m_actionData.m_param);
-		// Leaves the phase at "NONE" when no sequence is given, unlike the empty-list case below.
+		// Sets the phase to "END" when no sequence is given, like the empty-list case below.
 		if (actionData == null || actionData.Animation == null || actionData.Animation.Sequence == null)
 		{
+			m_timePhaseNow = "END";
 			yield break;
 		}
 		for (int i = 0; i < actionData.Animation.Sequence.Length; i++)
