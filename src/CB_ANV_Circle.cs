@@ -333,7 +333,7 @@ public class CB_ANV_Circle : CB_ANV_General
 				{
 					tempNode.m_posUnitStart = origin.ToGridVector();
 					tempNode.m_posUnitEnd = targetPoint.ToGridVector();
-					Vector3 tempAPos = targetPoint + Vector3.Normalize(targetPoint - origin) * (MaxDistance.unityUnit);
+					Vector3 tempAPos = targetPoint + Vector3.Normalize(targetPoint - origin) * (circleInfo.GetMaxActionDistance(unit.m_radius).unityUnit);
 					tempNode.m_actionPosition = tempAPos.ToGridVector();
 					tempNode.m_direction = (Vector3.Normalize(targetPoint - origin)).ToGridVector();
 				}
