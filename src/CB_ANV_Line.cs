@@ -52,8 +52,8 @@ public class CB_ANV_Line : CB_ANV_General
 		}
 
 		// The action line is shown only when the max action distance for a zero radius is
-		// negative.
-		this.m_actionLine.gameObject.SetActive(areaInfo.GetMaxActionDistance(CGridUnit.zero).unit < 0);
+		// zero or positive.
+		this.m_actionLine.gameObject.SetActive(areaInfo.GetMaxActionDistance(CGridUnit.zero).unit >= 0);
 		this.m_movementLine.gameObject.SetActive(areaInfo.movable);
 		this.m_innerCircle.gameObject.SetActive(areaInfo.movable);
 	}
