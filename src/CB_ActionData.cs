@@ -116,11 +116,11 @@ public class CB_ActionData : IExtensible, ICSONReadiable {
   public CB_ActionData_BakedData m_bakedData { get; set; }
 
   /// <summary>
-  /// The DefaultValue of 99 means protobuf omits a stored 99 when writing; plain construction still
-  /// leaves 0.
+  /// Protobuf always writes this field, so a stored 99 survives despite the DefaultValue of 99;
+  /// plain construction still leaves 0.
   /// </summary>
   [YamlMember(Alias = "SP")]
-  [ProtoMember(3, IsRequired = false, Name = "sp")]
+  [ProtoMember(3, IsRequired = true, Name = "sp")]
   [DefaultValue(99)]
   public int m_SP { get; set; }
 
