@@ -34,8 +34,7 @@ public abstract class CB_Action_General : CB_Action
     private CSON buffParam;
 
     /// <summary>
-    /// Damage entries collected per unit id. Nothing in this class clears the map, so entries pile
-    /// up across every call that saves damage on the same instance.
+    /// Damage entries collected per unit id. The map is cleared at the start of each Action run.
     /// </summary>
     private Dictionary<int, List<CB_DamageInfo>> unitDamageInfo = new Dictionary<int, List<CB_DamageInfo>>();
 
@@ -194,6 +193,7 @@ public abstract class CB_Action_General : CB_Action
     public override IEnumerator Action(CB_UnitObject self, CB_ActionNode actionNode)
     {
         this.QueueSet = false;
+        this.unitDamageInfo.Clear();
 
         CB_Coroutine_Utility.ActionNumber++;
 
@@ -279,9 +279,9 @@ public abstract class CB_Action_General : CB_Action
                     return false;
                 }
 
-                // The reach circles are centred on self.m_position, not on the move end.
-                CCollision2D_Circle c = new CCollision2D_Circle(self.m_position, maxDist);
-                CCollision2D_Circle c2 = new CCollision2D_Circle(self.m_position, minDist);
+                // The reach circles are centred on the move end.
+                CCollision2D_Circle c = new CCollision2D_Circle(actionNode.m_posUnitEnd, maxDist);
+                CCollision2D_Circle c2 = new CCollision2D_Circle(actionNode.m_posUnitEnd, minDist);
 
                 if (!c.Overlap(CGridVector.zero, CRotation.zero, targetUnit.m_position, targetUnit.m_radius))
                 {
