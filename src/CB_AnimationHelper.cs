@@ -666,8 +666,9 @@ public class CB_AnimationHelper : MonoBehaviour
         unitView.LookAt(locationTo);
         
         float Length = Vector3.Distance(TargetLocation, OriginLocation);
-        // Moves shorter than 0.01 end here without resetting UnitEnteredMovingState.
+        // Moves shorter than 0.01 end here and clear UnitEnteredMovingState.
         if (Length < 0.01f) {
+            UnitEnteredMovingState = false;
             yield break;
         }
         // A large distance keeps the Animator in its moving state until LateUpdate sets the real
