@@ -23,14 +23,13 @@ public class CB_AnimationHelper_StateEndHelper : StateMachineBehaviour {
 
 	override public void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) 
 	{
-		// Once call has gone negative, this behaviour never reports again.
-		if (call < 0)
+		// Once call has dropped to zero or below, this behaviour does not report until the next enter.
+		if (call <= 0)
 		{
 			return;
 		}
 		
-		// Time-based end check; it can fire on every update after the length elapses, each time
-		// lowering call.
+		// Time-based end check; it fires once after the length elapses, lowering call.
 		if (Time.time - timeStart >= length ) {
 			CB_AnimationHelper comp = animator.GetComponent<CB_AnimationHelper>();
 			if(comp != null){
@@ -44,7 +43,7 @@ public class CB_AnimationHelper_StateEndHelper : StateMachineBehaviour {
 
 	override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) 
 	{
-		if (call < 0)
+		if (call <= 0)
 		{
 			return;
 		}
