@@ -75,9 +75,9 @@ public class CB_AnimationSequence_CharIllusionShadowMeshAdditionalRender : MonoB
 					for (int j = 0; j < allmat.Length; j++)
                     {
 						var oriTexture = allmat[j].mainTexture;
-						// Every slot is assigned the same request material, so with
-						// reuseOriginalMaterialMainTex the last submesh's texture wins for all.
-						allmat[j] = targetReqeset.material;
+						// Every slot is assigned its own copy of the request material, so with
+						// reuseOriginalMaterialMainTex each submesh keeps its own texture.
+						allmat[j] = new Material(targetReqeset.material);
 						if (targetReqeset.reuseOriginalMaterialMainTex)
 						{
 							allmat[j].mainTexture = oriTexture;
