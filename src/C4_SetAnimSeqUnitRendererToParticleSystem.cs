@@ -18,9 +18,12 @@ public class C4_SetAnimSeqUnitRendererToParticleSystem : MonoBehaviour
 
     private void OnEnable()
     {
-        // The handler is added on every enable and never removed here, so each disable/enable
-        // cycle adds one more subscription and the handler then runs once per subscription.
         GetComponent<CB_AnimationSequenceReceiver>().OnAnimSeqReady += C4_SetAnimSeqUnitRendererToParticleSystem_OnAnimSeqReady;
+    }
+
+    private void OnDisable()
+    {
+        GetComponent<CB_AnimationSequenceReceiver>().OnAnimSeqReady -= C4_SetAnimSeqUnitRendererToParticleSystem_OnAnimSeqReady;
     }
 
     void C4_SetAnimSeqUnitRendererToParticleSystem_OnAnimSeqReady(CB_AnimationSequence sequence)

@@ -25,9 +25,11 @@ public class C4_SpawnEffectProjectile : MonoBehaviour {
             Reset();
         }
 
-        // Registers again on every enable, so enabling more than once adds Run to the list more
-        // than once.
         AA_General_SequenceScript.m_runEvent.Add(Run);
+    }
+
+    void OnDisable() {
+        AA_General_SequenceScript.m_runEvent.Remove(Run);
     }
 
     /// <summary>

@@ -27,6 +27,11 @@ public class CB_AnimationSequence_AnimationClip : MonoBehaviour
         m_seqence.m_runEvent.Add(Run);
     }
 
+    private void OnDisable()
+    {
+        m_seqence.m_runEvent.Remove(Run);
+    }
+
     IEnumerator Run(IB_AnimationSequenceDriver actionAniamtion)
     {
         if (m_actionIdle == false)

@@ -70,6 +70,13 @@ public class CB_AnimationSequence_CharBuffCommandBufferAdditionalRender : MonoBe
 		commandBufferMaterialClone = new Material(commandBufferMaterial);
 		commandBufferMaterialClone.hideFlags = HideFlags.HideAndDontSave;
 	}
+	private void OnDisable()
+	{
+		onAttachSeq.m_runEvent.Remove(goThoughFadeIn);
+		if (onDetachSeq) {
+			onDetachSeq.m_runEvent.Remove(goThoughFadeOut);
+		}
+	}
 	public void startCommandBufferAnimation(Renderer renderer)
     {
 		CB_Coroutine.StartNewCoroutine (startCommandBufferAnimation_Coro( renderer));

@@ -140,6 +140,7 @@ public class CB_AnimationSequence_CharIllusionShadowMeshAdditionalRender : MonoB
 	}
 	private void OnDisable()
 	{
+		seqEffect.m_runEvent.Remove(SeqEffect_OnRun);
 		if (alreadySpawnedIllusionGO != null)
 		{
 			foreach (var item in alreadySpawnedIllusionGO)

@@ -20,6 +20,11 @@ public class CB_AnimationSequence_Delete : MonoBehaviour
         m_seqence.m_runEvent.Add(Run);
     }
 
+    private void OnDisable()
+    {
+        m_seqence.m_runEvent.Remove(Run);
+    }
+
     /// <summary>
     /// Only waits delayTime seconds, then destroys the whole sequence object, cutting short any
     /// sibling step still running.

@@ -41,6 +41,11 @@ public class CB_AnimationSequence_Effect : MonoBehaviour
         }
     }
 
+    protected virtual void OnDisable()
+    {
+        m_seqence.m_runEvent.Remove(Run);
+    }
+
 
     IEnumerator Run(IB_AnimationSequenceDriver actionAniamtion)
     {

@@ -54,6 +54,16 @@ public class CB_AnimationSequence_Effect_DestroySelfOnBuffDetach : CB_AnimationS
         }
     }
 
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+
+        if (OnBuffDetachSeq)
+        {
+            OnBuffDetachSeq.m_runEvent.Remove(OnBuffDetachSeq_m_runEvent);
+        }
+    }
+
     /// <summary>
     /// Overridden to do nothing, so m_LifeTime is ignored.
     /// </summary>

@@ -19,9 +19,11 @@ public class CB_AnimationSequence_MaterialColorOverrider : MonoBehaviour
         {
             seqEffect = GetComponent<CB_AnimationSequence_Effect>();
         }
-        // Each enable adds a handler and nothing removes it, so after re-enabling, the overrides
-        // apply more than once per run.
         seqEffect.OnRun += SeqEffect_OnRun;
+	}
+
+	void OnDisable () {
+        seqEffect.OnRun -= SeqEffect_OnRun;
 	}
 
     private void SeqEffect_OnRun(CB_AnimationSequence sequence, GameObject spawnGO)

@@ -21,6 +21,11 @@ public class CB_AnimationSequence_Movement : MonoBehaviour
         m_seqence.m_runEvent.Add(Run);
     }
 
+    private void OnDisable()
+    {
+        m_seqence.m_runEvent.Remove(Run);
+    }
+
     /// <summary>
     /// A negative timer means no movement is active; Update only lerps while timer is above zero.
     /// </summary>

@@ -17,6 +17,11 @@ public class CB_AnimationSequence_SendSequenceToSpawnedGO : MonoBehaviour
         animSeqEffect.OnRun += AnimSeqEffect_OnRun;
 	}
 
+    void OnDisable ()
+    {
+        animSeqEffect.OnRun -= AnimSeqEffect_OnRun;
+    }
+
     private void AnimSeqEffect_OnRun(CB_AnimationSequence sequence, GameObject spawnGO)
     {
         // Only the root is checked; a receiver on a child is not found.

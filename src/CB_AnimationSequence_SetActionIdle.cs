@@ -20,6 +20,11 @@ public class CB_AnimationSequence_SetActionIdle : MonoBehaviour
         m_seqence.m_runEvent.Add(Run);
     }
 
+    private void OnDisable()
+    {
+        m_seqence.m_runEvent.Remove(Run);
+    }
+
     /// <summary>
     /// Sets the unit's action-idle flag after m_delayTime seconds, then destroys the sequence
     /// object.

@@ -20,6 +20,11 @@ public class CB_AnimationSequence_TimeSlow : MonoBehaviour
         m_seqence.m_runEvent.Add(Run);
     }
 
+    private void OnDisable()
+    {
+        m_seqence.m_runEvent.Remove(Run);
+    }
+
     IEnumerator Run(IB_AnimationSequenceDriver actionAniamtion)
     {
         // A slowTime of 5 gives timeScale 0.2 and animator speed 5, so the unit animates at normal

@@ -16,6 +16,11 @@ public class CB_AnimationSequence_UnitWalk : MonoBehaviour
         m_seqence.m_runEvent.Add(Run);
     }
 
+    private void OnDisable()
+    {
+        m_seqence.m_runEvent.Remove(Run);
+    }
+
     IEnumerator Run(IB_AnimationSequenceDriver actionAnimation)
     { // Camera Follow all the way move
         // The camera follows only non-Player1 units for the whole walk.
