@@ -51,7 +51,7 @@ public class CB_Buff_Channel : CB_Buff_General
 	
 	protected override IEnumerator OnSelfTurnStart()
 	{
-		base.OnSelfTurnStart();
+		yield return CB_Coroutine.StartNewCoroutine(base.OnSelfTurnStart());
 		// Detaches first so that the charge cannot fire again, even if the action below fails or
 		// never finishes.
 		Detach();
