@@ -36,8 +36,14 @@ public class CB_Buff_Channel : CB_Buff_General
 	}
 	
 	private CB_ActionNodeView anv;
+	private bool detached;
 	private IEnumerator Anim(CB_Action action)
 	{
+		// The buff may have been detached before this queued step runs.
+		if (detached)
+		{
+			yield break;
+		}
 		anv = action.CreateActionNodeView();
 
 		anv.SetView(this.UnitAfter, actionNode, false);
@@ -84,6 +90,7 @@ public class CB_Buff_Channel : CB_Buff_General
 	
 	protected override void OnDetach()
 	{
+		detached = true;
 		if(anv != null)
 		{
 			GameObject.Destroy(anv.gameObject);

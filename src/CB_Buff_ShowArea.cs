@@ -43,6 +43,11 @@ public class CB_Buff_ShowArea : CB_Buff_General
 	}
 	private IEnumerator Anim(CB_Action action)
 	{
+		// The buff may have been detached before this queued step runs.
+		if (actionNode == null)
+		{
+			yield break;
+		}
 		anv = action.CreateActionNodeView();
 		anv.SetView(UnitAfter, actionNode, false);
 		anv.SetLocationAvailable(true);
@@ -59,6 +64,7 @@ public class CB_Buff_ShowArea : CB_Buff_General
 			GameObject.Destroy(anv.gameObject);
 		}
 		anv = null;
+		actionNode = null;
 		base.OnDetach();
 	}
 	public override CIcon GetIcon()
