@@ -135,12 +135,12 @@ public class CB_Buff_Voice : CB_Buff
 		{
 			yield break;
 		}
-		// With more than one clip the last one played is never picked twice in a row.
+		// When another clip is available the last one played is never picked twice in a row.
 		do
 		{
 			targetClip = allClipOfTargetID[Random.Range(0, allClipOfTargetID.Count)].Audio;
 		}
-		while (allClipOfTargetID.Count > 1 && targetClip == _lastPlayAudioClip);
+		while (allClipOfTargetID.Count > 1 && targetClip == _lastPlayAudioClip && allClipOfTargetID.Exists(d => d.Audio != _lastPlayAudioClip));
 		if (targetClip == null)
 		{
 			Debug.LogWarning("try play CV of id [" + id + "], by " + unitView.name + "...failed, no clip found. did you assign id with none in soundboard?");
