@@ -199,6 +199,7 @@ public class CB_Database_UnitData : IExtensible
     /// </summary>
     public bool ContainClass(string[] className)
     {
+        if (m_class == null) { return false; }
         for (int i = 0; i < className.Length; i++)
         {
             for (int j = 0; j < m_class.Length; j++)
@@ -211,6 +212,7 @@ public class CB_Database_UnitData : IExtensible
 
     public bool ContainClass(string className)
     {
+        if (m_class == null) { return false; }
         for (int i = 0; i < m_class.Length; i++)
         {
             if (m_class[i] == className) { return true; }
