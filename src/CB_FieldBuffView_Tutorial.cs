@@ -97,7 +97,7 @@ public class CB_FieldBuffView_Tutorial : CB_FieldBuffView {
 		UnitQueueTutorial.transform.position = pos;
 
 		 bak = UnitQueueTutorial2.transform.position.z;
-		 pos = CSingleton<CBUI_CostMeter>.Instance.transform.position;
+		 pos = CSingleton<CBUI_UnitQueue>.Instance.transform.position;
 		pos.z = bak;
 		UnitQueueTutorial2.transform.position = pos;
 
