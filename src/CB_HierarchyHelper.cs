@@ -36,6 +36,7 @@ public class CB_HierarchyHelper : MonoBehaviour
         if (root == null)
         {
             this.root = transform.Find(rootPath);
+            cache.Clear();
         }
     }
 
@@ -44,6 +45,7 @@ public class CB_HierarchyHelper : MonoBehaviour
         if (root == null)
         {
             this.root = transform.Find(rootPath);
+            cache.Clear();
         }
     }
 
@@ -54,6 +56,7 @@ public class CB_HierarchyHelper : MonoBehaviour
         if (root == null)
         {
             this.root = transform.Find(rootPath);
+            cache.Clear();
         }
 
         if(root == null)
@@ -65,8 +68,8 @@ public class CB_HierarchyHelper : MonoBehaviour
             return this.transform;
         }
         Transform result;
-        // Found parts, including generated weapon anchors, are cached per Part. If the rig is
-        // rebuilt later, the cached transforms may be stale or destroyed.
+        // Found parts, including generated weapon anchors, are cached per Part. The cache is
+        // cleared whenever the root has to be found again.
         if(cache.TryGetValue(p,out result))
         {
             return result;
@@ -127,8 +130,8 @@ public class CB_HierarchyHelper : MonoBehaviour
                 result = obj.transform;
             }
         }
-        // A null result for a non-weapon part is cached too, so that part is never looked up
-        // again.
+        // A null result for a non-weapon part is cached too, so that part is not looked up
+        // again until the root is found again.
         cache.Add(p, result);
         return result;
     }
