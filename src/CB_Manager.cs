@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using CMath;
 
@@ -466,7 +467,7 @@ public class CB_Manager : CSingleton<CB_Manager>
         // Any class pile that has run dry is rebuilt from the units of that class, so that class
         // stays drawable. Only existing keys are refilled here, so a class whose units are all
         // removed keeps its empty list.
-        foreach (var kp in pStatus.m_cardInDeckByClass)
+        foreach (var kp in pStatus.m_cardInDeckByClass.ToList())
         {
             if (kp.Value.Count == 0)
             {
