@@ -10,10 +10,10 @@ public struct CB_UnitDelay : IEquatable<CB_UnitDelay>, IComparable<CB_UnitDelay>
     public void SetToDelayTail(int delay)
     {
         m_delay = delay;
-        // This normalizes the offset into 0..9999, which assumes offsets never go below -10000.
+        // This normalizes the offset into 0..9999, including offsets left negative by a head move.
         // Tail puts the offset in 10000..19999, sorting after the default offsets within the same
         // delay.
-        m_offset = (m_offset + TAIL) % TAIL;
+        m_offset = ((m_offset % TAIL) + TAIL) % TAIL;
         m_offset += TAIL;
     }
 
