@@ -228,6 +228,7 @@ public abstract class CB_UnitView : MonoBehaviour {
                 case EUnitColorMode.Selectable:
                     charTargetMulColor = Color.white;
                     darkenSpeed = 6;
+                    _inSelect = ESelectionMode.None;
                     Select(ESelectionMode.Selectable);
                     break;
                 case EUnitColorMode.InActive:
