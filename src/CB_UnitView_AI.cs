@@ -212,7 +212,7 @@ public class CB_UnitView_AI : CB_UnitView_AI_General
             // this unit or changed hit points.
             CB_UnitObject target = this.getTarget();
             bool acted = false;
-            if (attackCount <= 0)
+            if (target != null && attackCount <= 0)
             {
                 CB_ActionNode action = this.getAction(target, turnData);
                 if (action != null)
@@ -224,7 +224,7 @@ public class CB_UnitView_AI : CB_UnitView_AI_General
             }
             // Moving is considered only before any attack, so the unit never moves after attacking
             // within one turn.
-            if (!acted && attackCount <= 0 && moveCount <= 0)
+            if (!acted && target != null && attackCount <= 0 && moveCount <= 0)
             {
                 CB_UnitView_AI.ActionNodeReturn anr = new CB_UnitView_AI.ActionNodeReturn();
                 yield return base.StartCoroutine(this.TraceEnemy(target, anr));

@@ -379,6 +379,12 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
 
     private IEnumerator FSM_TraceTarget(CB_UnitObject target,Action<FSM_TraceTargetResult> callback)
     {
+        // With no target left there is no path to trace.
+        if (target == null)
+        {
+            callback(FSM_TraceTargetResult.PathNotFound);
+            yield break;
+        }
         // At most one trace move per turn; once a move is made this reports NoMoveCount.
         if(MoveCount>0)
         {
