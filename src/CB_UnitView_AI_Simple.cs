@@ -1077,6 +1077,9 @@ public class CB_UnitView_AI_Simple : CB_UnitView_AI_General
             }
         }
 
+        if (enemy == null && canself)
+            enemy = this.unitObject;
+
         return enemy;
     }
 
