@@ -31,9 +31,10 @@ public class CB_VictoryCameraShack : MonoBehaviour
 
         // A restart stops the running shake first and puts the camera back, so the next shake does
         // not capture a displaced position as its origin.
+        if (currentCoroutine != null)
+            StopCoroutine(currentCoroutine);
         if (shacking)
         {
-            StopCoroutine(currentCoroutine);
             cameraTransform.localPosition = originalLocalPos;
             shacking = false;
         }
@@ -44,7 +45,6 @@ public class CB_VictoryCameraShack : MonoBehaviour
 
     public IEnumerator particleSystemStartEventOverrideCoroutine()
 	{
-        shacking = true;
         yield return new WaitForSeconds(delay);
 
         float timePassed = 0;
@@ -52,6 +52,7 @@ public class CB_VictoryCameraShack : MonoBehaviour
         // Captured after the delay, so camera movement during the delay becomes the new rest
         // position.
         originalLocalPos = cameraTransform.localPosition;
+        shacking = true;
 
         while (timePassed < duration)
         {
@@ -63,8 +64,8 @@ public class CB_VictoryCameraShack : MonoBehaviour
 
             timePassed += Time.deltaTime;
 
-            // Assigning a Vector2 sets z to 0.
-            cameraTransform.localPosition = finalCameraXYDisplacement;
+            // Only x and y are displaced; z keeps its original value.
+            cameraTransform.localPosition = new Vector3(finalCameraXYDisplacement.x, finalCameraXYDisplacement.y, originalLocalPos.z);
 
             yield return null;
         }
