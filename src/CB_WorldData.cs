@@ -113,9 +113,9 @@ public class CB_WorldData_ViewOnly : CB_WorldData
         _param = trueWorld.m_param.Clone();
         // Throws if the source has no current unit, since Clone is called on null.
         _currentUnit = trueWorld.m_currentUnit.Clone();
-        // The queue id list is shared with the source, not copied, so edits to it reach both
-        // worlds.
-        _unitQueue = trueWorld.m_unitQueueId;
+        // The queue id list is copied from the source, so edits to it reach only this
+        // world.
+        _unitQueue = new List<int>(trueWorld.m_unitQueueId);
         _timetick = trueWorld.TimeTick;
         _units = new Dictionary<int, CB_UnitObject>();
         foreach (var unit in trueWorld.m_allUnits)
@@ -148,7 +148,7 @@ public class CB_WorldData_ViewOnly : CB_WorldData
     {
         _param = world.m_param.Clone();
         _currentUnit = world.m_currentUnit.Clone();
-        _unitQueue = world.m_unitQueueId;
+        _unitQueue = new List<int>(world.m_unitQueueId);
         _timetick = world.TimeTick;
         _units = new Dictionary<int, CB_UnitObject>();
         foreach (var unit in world._units)
