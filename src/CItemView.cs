@@ -33,8 +33,8 @@ public class CItemView : MonoBehaviour {
 	public void Set(string itemId)
 	{
 		CItemData data = CDatabase.getItemData (itemId);
-		// This checks the id rather than the looked-up data, so a null result still reaches Set.
-		if (itemId != null)
+		// This checks the looked-up data, so a null result does not reach Set.
+		if (data != null)
 			Set (data);
 	}
 
