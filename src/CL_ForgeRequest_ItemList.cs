@@ -81,6 +81,8 @@ public class CL_ForgeRequest_ItemList : CLobbyPageBase
         for (int i = 0; i < recipes.Count; i++)
         {
             var action = CDatabase.getActionData(recipes[i].m_product);
+            if (action == null)
+                continue;
             var bFilter = false;
             for (int j = 0; j < filterActives.Count; j++)
             {
