@@ -66,7 +66,7 @@ public class CL_TeamFormation_TeamItem : MonoBehaviour
 
             if ( anim )
             {
-                for ( int i = 0; i < Units.Count; i++ )
+                for ( int i = 0; i < Units.Count && ( _teaminfo == null || i < _teaminfo.Units.Count ); i++ )
                 {
                     Units[ i ].gameObject.SetActive( true );
 
@@ -79,7 +79,7 @@ public class CL_TeamFormation_TeamItem : MonoBehaviour
             }
             else
             {
-                for ( int i = 0; i < Units.Count; i++ )
+                for ( int i = 0; i < Units.Count && ( _teaminfo == null || i < _teaminfo.Units.Count ); i++ )
                 {
                     Units[ i ].gameObject.SetActive( true );
                 }
