@@ -317,6 +317,7 @@ public class CL_TeamFormation_UnitItem :MonoBehaviour
         }
         else
         {
+            _unitdata = null;
             lvText.gameObject.SetActive(false);
             lvText.m_text = "0";
             ActiveSkill.text = String.Empty;
