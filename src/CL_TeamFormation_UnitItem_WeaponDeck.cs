@@ -50,7 +50,7 @@ public class CL_TeamFormation_UnitItem_WeaponDeck : MonoBehaviour
         }
 
         // Items are cloned from weapons[0], so the serialized list must hold at least one template
-        // item. Extra items from a longer earlier deck are not hidden here.
+        // item. Extra items from a longer earlier deck are hidden below.
         while(weapons.Count < weaponActionIdList.Count)
         {
             var weaponitem = Instantiate(weapons[0].gameObject).GetComponent<CL_TeamFormation_UnitItem_WeaponItem>();
@@ -65,6 +65,7 @@ public class CL_TeamFormation_UnitItem_WeaponDeck : MonoBehaviour
         for(int i = 0; i < weaponActionIdList.Count; i++)
         {
             var actiondata = CDatabase.getActionData(weaponActionIdList[i]);
+            weapons[i].gameObject.SetActive(true);
             weapons[i].Set(i, this);
             weapons[i].SetWeapon(unit, actiondata);
             // Even indices go to the left column (x -65), odd to the right (x 65), 140 units per
@@ -77,6 +78,10 @@ public class CL_TeamFormation_UnitItem_WeaponDeck : MonoBehaviour
             {
                 weapons[i].transform.localPosition = new Vector3(65, (i / 2) * -140, 0);
             }
+        }
+        for(int i = weaponActionIdList.Count; i < weapons.Count; i++)
+        {
+            weapons[i].gameObject.SetActive(false);
         }
     }
 
