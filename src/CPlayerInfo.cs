@@ -45,10 +45,10 @@ public partial class CPlayerInfo : MonoBehaviour
             // Without a SetDirty call since the last Load or Save, nothing is written.
             if (!_dirty) yield break;
             if (Data == null) Data = CGlobalManager.Instance.SaveManager.GetLoadOperation<T>();
-            yield return PlayerInfo.StartCoroutine(Data.Save());
-            // The flag is cleared only after the save coroutine finishes. A SetDirty made while it
-            // runs is cleared too.
+            // The flag is cleared before the save coroutine starts. A SetDirty made while it
+            // runs is kept for the next Save.
             _dirty = false;
+            yield return PlayerInfo.StartCoroutine(Data.Save());
         }
         public void SetDirty() { _dirty = true; }
     }
@@ -254,14 +254,17 @@ public partial class CPlayerInfo : MonoBehaviour
             // Not finished yet: nothing changes. The request completes at TimeStart + TimeNeed.
             if (forgeRequest.TimeStart + forgeRequest.TimeNeed > DateTime.Now) return false;
 
+            bool found = false;
             for (int i = 0; i < Data.Data.Request.Count; i++)
             {
                 if (Data.Data.Request[i].ForgeRequestId == forgeRequest.ForgeRequestId)
                 {
                     Data.Data.Request.RemoveAt(i);
+                    found = true;
                     break;
                 }
             }
+            if (!found) return false;
             forgeRequest.Redeemed = true;
             // This must run before the request is added to History below, or the first-forge bonus
             // of 30 exp would never apply.
