@@ -153,6 +153,7 @@ public partial class CPlayerInfo : MonoBehaviour
                     if (!string.IsNullOrEmpty(Units[i].UnitInvId))
                     {
                         var invUnit = CGlobalManager.Instance.PlayerInfo.UnitInventory.GetUnitByInvId(Units[i].UnitInvId);
+                        if (invUnit == null) continue;
                         var td = new CB_TeamUnitData();
                         td.m_unitId = invUnit.UnitId;
                         td.m_level = invUnit.GetLevel();
