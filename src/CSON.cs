@@ -364,8 +364,8 @@ public class CSON : global::ProtoBuf.IExtensible
 		#endregion
 
 		/// <summary>
-		/// MemberwiseClone copies the fields shallowly. OBJECT and ARRAY children are then cloned
-		/// again so the copy does not share them with the original.
+		/// MemberwiseClone copies the fields shallowly. OBJECT, ARRAY and GRID_VECTOR children are
+		/// then cloned again so the copy does not share them with the original.
 		/// </summary>
 		public Element Clone()
 		{
@@ -377,6 +377,10 @@ public class CSON : global::ProtoBuf.IExtensible
 			else if(element.ElementType == EElementType.ARRAY)
 			{
 				element.Array = this.Array.Clone();
+			}
+			else if(element.ElementType == EElementType.GRID_VECTOR && this._Object != null)
+			{
+				element._Object = this._Object.Clone();
 			}
 			return element;
 		}
@@ -906,6 +910,8 @@ public class CSON : global::ProtoBuf.IExtensible
 			}
 			else if (field.FieldType == typeof(CSON))
 			{
+				if (fieldValue == null)
+					continue;
 				cson.SetObject(key, ((CSON)fieldValue).Clone());
 			}
 			else if (field.FieldType.BaseType == typeof(System.Enum))
@@ -1360,7 +1366,7 @@ public class CSON : global::ProtoBuf.IExtensible
 
 	#region ImportExport
 	/// <summary>
-	/// Reads only the children of the first node. A child with exactly one attribute is a typed
+	/// Reads only the children of the root element. A child with exactly one attribute is a typed
 	/// value whose attribute name picks the type: i, f, g, b, s or a. A child with nested nodes
 	/// becomes an object. Anything else is ignored.
 	/// </summary>
@@ -1371,12 +1377,12 @@ public class CSON : global::ProtoBuf.IExtensible
 		xml.XmlResolver = null;
 		xml.LoadXml (text);
 		CSON cson = new CSON ();
-		XmlNodeList list = xml.ChildNodes [0].ChildNodes;
+		XmlNodeList list = xml.DocumentElement.ChildNodes;
 		
 		for (int i = 0; i < list.Count; ++i)
 		{
 			XmlNode node = list [i];
-			if (node.Attributes.Count == 1)
+			if (node.Attributes != null && node.Attributes.Count == 1)
 			{
 				if (node.Attributes [0].Name == "i")
 				{
