@@ -83,7 +83,7 @@ public class CUI_MessageBox : CUI_OverlayItem
     IEnumerator WaitAnim()
     {
         yield return new WaitForSeconds(0.3f);
-        canPress = true;
+        canPress = !dismissed;
     }
 
 	bool dismissed = false;
@@ -93,6 +93,7 @@ public class CUI_MessageBox : CUI_OverlayItem
 		if (dismissed)
 			return;
 		dismissed = true;
+		canPress = false;
         // Leaves the overlay stack straight away so the boxes behind are repositioned while this
         // one animates out.
         UIOverlayManager.RemoveOverlayItem(this);

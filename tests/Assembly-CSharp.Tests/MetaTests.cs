@@ -318,7 +318,8 @@ public class MetaTests : IDisposable
     }
 
     // M12: boxes stack with the oldest deepest (z step 100) and close up when one leaves; each
-    // button gives its result to the callback; a new box within the 3 s keeps the overlay on.
+    // button gives its result to the callback, and a dismissed box takes no more presses; a new
+    // box within the 3 s keeps the overlay on.
     [Fact]
     public void MessageBoxStackAndResults()
     {
@@ -334,6 +335,7 @@ public class MetaTests : IDisposable
         Game.Click(Items + "A/Yes");
         Game.Click(Items + "A/No");
         Game.Click(Items + "B/Ok");
+        Assert.True(Game.Click(Items + "B/Ok"));
         Assert.Equal(new[] { "A YES", "A NO", "B OK" }, results);
         Assert.Equal(100f, a.transform.localPosition.z);
 
