@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Game
@@ -84,8 +85,8 @@ public static class Game
 
     // A click on the active object at path ("Root/Child/...", as Screen prints it; "%20" for a
     // space): the pointer over it, button 0 down and up over two frames (the engine sends the
-    // collider there its OnMouse* messages), and the UI Button or Toggle the tap reaches (Pressed).
-    // False when there is no such object.
+    // collider there its OnMouse* messages), and the UI Button or Toggle the tap reaches (Pressed):
+    // its pointer down and up, then its click. False when there is no such object.
     public static bool Click(string path)
     {
         GameObject go = Find(path);
@@ -97,11 +98,21 @@ public static class Game
 
     public static void Click(GameObject go)
     {
+        EngineHost.OnNextFrameInput(() =>
+        {
+            Selectable pressed = Pressed(go);
+            if (pressed != null)
+                foreach (var handler in pressed.GetComponents<IPointerDownHandler>())
+                    handler.OnPointerDown(new PointerEventData());
+        });
         Press(go);
         EngineHost.MouseButton(0, false);
         EngineHost.OnNextFrameInput(() =>
         {
             Selectable pressed = Pressed(go);
+            if (pressed != null)
+                foreach (var handler in pressed.GetComponents<IPointerUpHandler>())
+                    handler.OnPointerUp(new PointerEventData());
             var button = pressed as Button;
             var toggle = pressed as Toggle;
             if (button != null && button.isActiveAndEnabled && button.interactable)

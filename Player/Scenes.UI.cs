@@ -14,7 +14,7 @@ public static partial class Scenes
     }
 
     // A sound on each button under root, of the kind written for it: CUI_ButtonSound on a
-    // CUI_Button (down, click, up), CUI_UGUIButtonSound on a UI Button (its click).
+    // CUI_Button (down, click, up), CUI_UGUIButtonSound on a UI Button (down, click, up).
     static void ButtonSounds(GameObject root)
     {
         var button = root.GetComponent<CUI_Button>();

@@ -1,12 +1,13 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Plays sound effects for a Unity UI Button; an empty or null id skips that sound.
 /// </summary>
 [RequireComponent(typeof(Button))]
-public class CUI_UGUIButtonSound : MonoBehaviour {
+public class CUI_UGUIButtonSound : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
     public Button button;
 
 	public string ButtonDownSoundId = "ButtonDown";
@@ -31,8 +32,8 @@ public class CUI_UGUIButtonSound : MonoBehaviour {
 	
 	
 	/// <summary>
-	/// OnMouseDown and OnMouseUp fire only for colliders, not for pointer events on Unity UI
-	/// elements.
+	/// OnMouseDown and OnMouseUp fire only for colliders; on a Unity UI element the pointer
+	/// handlers below call them.
 	/// </summary>
 	void OnMouseDown()
 	{
@@ -40,6 +41,16 @@ public class CUI_UGUIButtonSound : MonoBehaviour {
 			CGlobalManager.Instance.AudioManager.PlaySFX(CGlobalManager.Instance.AudioManager.DefaultSound.GetRandomClipById(ButtonDownSoundId));
 	}
 
+
+	public void OnPointerDown(PointerEventData eventData)
+	{
+		OnMouseDown();
+	}
+
+	public void OnPointerUp(PointerEventData eventData)
+	{
+		OnMouseUp();
+	}
 
 	void OnMouseUp()
 	{
