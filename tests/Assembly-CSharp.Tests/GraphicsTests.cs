@@ -404,13 +404,13 @@ public class GraphicsTests
     [Fact]
     public void WandImpactTurnsThePostProcessOnForItsEffects()
     {
-        GraphicsTests2.AnimatedStageTurn("_Unit_c0004");
+        GraphicsComponentTests.AnimatedStageTurn("_Unit_c0004");
         Cam = CB_Camera.Instance.mainCamera;
         AddProbe(Cam);
         Game.Frames(1);
         Assert.Equal("FrameBufferWrapperRT", Probe.Target.name);
 
-        GraphicsTests2.PlayCard("_Card_wd001v1", GraphicsTests2.Enemies()[0]);
+        GraphicsComponentTests.PlayCard("_Card_wd001v1", GraphicsComponentTests.Enemies()[0]);
         for (int i = 0; i < 120 && !PostMaterial.Mat.IsKeywordEnabled("_RadialBlur2"); i++)
             Game.Frames(1);
         Game.Frames(1);
@@ -450,7 +450,7 @@ public class GraphicsTests
     public void TemporaryRenderTexturesAreReleasedEachFrame()
     {
         TestGame.Play("Battle_c00");
-        GraphicsTests2.Turn("_Unit_c0001");
+        GraphicsComponentTests.Turn("_Unit_c0001");
         Cam = CB_Camera.Instance.mainCamera;
         AddProbe(Cam);
         C4_PostProcessManager.Instance.ToggleWholePostProcess(false);

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // G11-G21: graphics components as scenes hold them, run through the engine's frames.
-public class GraphicsTests2
+public class GraphicsComponentTests
 {
     // Loads a scene made by build (Awake/OnEnable after it, as Unity wires serialized fields
     // first) and runs its first frame.
