@@ -65,8 +65,8 @@ public class C4SwordEffectAnimator : MonoBehaviour
         target.width = widthCurve.Evaluate(1f) * width;
         target.additionalGOFollowT01 = additionalGOFollowCurve.Evaluate(1f);
 
-        // The follower is hidden unconditionally, even though disableFollowGO_OnEnd exists.
-        target.additionalGOFollow.SetActive(false);
+        if (disableFollowGO_OnEnd)
+            target.additionalGOFollow.SetActive(false);
 
         OnFinish?.Invoke(this, EventArgs.Empty);
     }

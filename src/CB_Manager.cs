@@ -711,7 +711,7 @@ public class CB_Manager : CSingleton<CB_Manager>
     /// <summary>
     /// Adds cardGauge points. Each full 100 points draws one card. Example: gauge 80 + 50 = 130
     /// gives 1 card and leaves 30. The hand is capped at MAX_CARD - 4 + team diversity and raised
-    /// to at least MIN_CARD, so a call with cardGauge 0 still tops up only when a card is owed.
+    /// to at least MIN_CARD; a call with cardGauge 0 tops it up to MIN_CARD and refreshes the UI.
     /// </summary>
     public void FillGauge(EB_Team team, int cardGauge, bool showInUI)
     {
@@ -725,9 +725,8 @@ public class CB_Manager : CSingleton<CB_Manager>
         newCard = pStatus.m_cardGauge / 100;
         pStatus.m_cardGauge = pStatus.m_cardGauge % 100; // Preserve gauge overflow
 
-        // With no whole card earned, this returns before the MIN_CARD floor, so the floor only
-        // applies when at least one card is drawn.
-        if (newCard == 0)
+        // With no whole card earned from added points, this returns before the MIN_CARD floor.
+        if (newCard == 0 && cardGauge > 0)
         {
             return;
         }

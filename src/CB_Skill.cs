@@ -50,7 +50,10 @@ public class CB_Skill : ICSONReadiable
 
     public void ToCSON(CSON cson)
     {
-        // This only reassigns the local parameter, so the caller's CSON is left unchanged.
-        cson = Param.Clone();
+        // Param's entries go into the caller's CSON; the fields already written there keep their
+        // current values.
+        CSON fields = cson.Clone();
+        cson.RepaceElement(Param);
+        cson.RepaceElement(fields);
     }
 }

@@ -15,9 +15,9 @@ public class CB_UnitView_Manual : CB_UnitViewBasic
 		yield return CB_Coroutine.StartNewCoroutine (CSingleton<CB_Camera>.Instance.FocusCenterPointCoroutine (transform.position));
 		unitObject.unitView.hud.ShowLocator (true);
 		yield return new WaitForSeconds (0.2f);
-		// The gauge is filled before the card bar is rebuilt, so the hand shown reflects the
-		// updated gauge.
-		CSingleton<CB_Manager>.Instance.FillGauge (unitObject.m_team, CB_Setting.CARD_GAUGE_TURN_ENDED, true);
+		// The hand is compacted (no gauge added: that comes at turn end) before the card bar is
+		// rebuilt, so the hand shown has no gaps.
+		CSingleton<CB_Manager>.Instance.FillGauge (unitObject.m_team, 0, true);
 		CSingleton<CBUI_ActionSelection>.Instance.m_cardBar.SetCardUI (unitObject, CSingleton<CB_Manager> .Instance.GetCardsInHand (unitObject.m_team), true);
 	}
 
@@ -28,8 +28,7 @@ public class CB_UnitView_Manual : CB_UnitViewBasic
 
 	protected override IEnumerator OnUnitTurnEnd(CB_TurnData turnData)
 	{
-		// Turn start and turn end both call FillGauge with CARD_GAUGE_TURN_ENDED, then refresh the
-		// card bar from the current hand.
+		// The turn's gauge is added at its end, then the card bar is refreshed from the current hand.
 		CSingleton<CB_Manager>.Instance.FillGauge (unitObject.m_team, CB_Setting.CARD_GAUGE_TURN_ENDED, true);
 		CSingleton<CBUI_ActionSelection>.Instance.m_cardBar.SetCardUI (unitObject, CSingleton<CB_Manager>.Instance.GetCardsInHand (unitObject.m_team),true);
 		CSingleton<CBUI_Manager>.Instance.ShowBigThumb(false);

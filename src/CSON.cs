@@ -3,6 +3,7 @@ using System;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using YamlDotNet.RepresentationModel;
@@ -1395,9 +1396,7 @@ public class CSON : global::ProtoBuf.IExtensible
 				else if (node.Attributes [0].Name == "f")
 				{
 					float result;
-					// TryParse uses the current culture, so the decimal separator depends on the
-					// machine's settings.
-					if (float.TryParse (node.Attributes [0].Value, out result))
+					if (float.TryParse (node.Attributes [0].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
 					{
 						cson.SetFloat (node.Name, result);
 					}
@@ -1405,7 +1404,7 @@ public class CSON : global::ProtoBuf.IExtensible
 				else if (node.Attributes [0].Name == "g")
 				{
 					float result;
-					if (float.TryParse (node.Attributes [0].Value, out result))
+					if (float.TryParse (node.Attributes [0].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
 					{
 						cson.SetGridUnit (node.Name, new CGridUnit (result));
 					}
@@ -1535,7 +1534,7 @@ public class CSON : global::ProtoBuf.IExtensible
 					}
 					break;
 				case "!f":
-					if (float.TryParse(value, out f))
+					if (float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out f))
 						ele.Float = f;
 					else
 					{
@@ -1546,7 +1545,7 @@ public class CSON : global::ProtoBuf.IExtensible
 					ele.String = value;
 					break;
 				case "!g":
-					if (float.TryParse(value, out f))
+					if (float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out f))
 						ele.GridUnit = new CGridUnit(f);
 					else
 					{
@@ -1579,7 +1578,7 @@ public class CSON : global::ProtoBuf.IExtensible
 				bool b = false;
 				if (int.TryParse(value, out i))
 					ele.Int = i;
-				else if (float.TryParse(value, out f))
+				else if (float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out f))
 					ele.Float = f;
 				else if (bool.TryParse(value, out b))
 					ele.Boolean = b;

@@ -106,9 +106,10 @@ public partial class BattleTests
         Assert.Equal(2, Enemies().Length);
         Assert.All(Enemies(), e => Assert.True(Mathf.Abs(e.m_position.x.unit - 6) <= 3 && Mathf.Abs(e.m_position.y.unit) <= 4));
         Assert.Equal(2, Player1.m_teamDiversity);
-        // 300 gauge to start and 100 at the turn's start: 4 cards, 2 of the 6 left in the deck.
-        Assert.Equal(4, Player1.m_cardInHand.Count);
-        Assert.Equal(2, Player1.m_cardInDeck.Count);
+        // 300 gauge to start and none added at the turn's start: 3 cards, 3 of the 6 left in the
+        // deck.
+        Assert.Equal(3, Player1.m_cardInHand.Count);
+        Assert.Equal(3, Player1.m_cardInDeck.Count);
         Assert.Equal(12, Manager.m_currentTurnData.m_currentSP);
         Assert.Equal("Wave 1 / 2", CBUI_Menu.Instance.WaveNumber.text);
         Assert.Contains(unit.m_id + " _Unit_c0001/hpNum \"159\"", Game.Screen());
@@ -221,23 +222,26 @@ public partial class BattleTests
         int id = card.actionContainer.m_id;
         Game.Drag(card.gameObject, CBUI_RubbishBin.Instance.gameObject);
         Game.Frames(30);
-        // Two classes in the team: a discard costs 3; the hand keeps 4 cards, the card replaced.
+        // Two classes in the team: a discard costs 3; the hand keeps 3 cards, the card replaced.
         Assert.Equal(9, Manager.m_currentTurnData.m_currentSP);
-        Assert.Equal(4, Player1.m_cardInHand.Count);
+        Assert.Equal(3, Player1.m_cardInHand.Count);
         Assert.DoesNotContain(id, Player1.m_cardInHand);
         Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
 
-        // The turn's end and the next turn's start add 100 each: the hand reaches its cap of
+        // Each turn's end adds 100 (its start none): the hand reaches its cap of
         // 7 - 4 + 2 classes = 5, every card shown once.
         TurnOf("_Unit_c0002");
+        Assert.Equal(4, Player1.m_cardInHand.Count);
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
+        TurnOf("_Unit_c0001");
         Assert.Equal(5, Player1.m_cardInHand.Count);
         var shown = CBUI_CardBar.Instance.m_cards.Where(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK).ToArray();
         Assert.Equal(Player1.m_cardInHand.OrderBy(i => i), shown.Select(c => c.actionContainer.m_id).OrderBy(i => i));
         Assert.Equal(5, shown.Select(c => c.keybind).Distinct().Count());
 
         // Cards played from the first four slots leave gaps that the next hands close up: the
-        // card kept in the fifth slot stays shown once the hand shrinks to four.
-        foreach (var turn in new[] { new[] { "_Unit_c0002", "_Card_bw001v1" }, new[] { "_Unit_c0001", "_Card_sw001v1" } })
+        // card kept in the fifth slot stays shown once the hand shrinks to three.
+        foreach (var turn in new[] { new[] { "_Unit_c0001", "_Card_sw001v1" }, new[] { "_Unit_c0002", "_Card_bw001v1" } })
         {
             TurnOf(turn[0]);
             foreach (var c in CBUI_CardBar.Instance.m_cards.Take(4).Where(c => c.gameObject.activeSelf && c.m_Mode == CBUI_Card.EMode.ON && c.actionContainer.m_actionData.m_desc.m_id == turn[1]).ToArray())
@@ -250,9 +254,15 @@ public partial class BattleTests
             }
             Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
         }
-        TurnOf("_Unit_c0002");
+        TurnOf("_Unit_c0001");
         shown = CBUI_CardBar.Instance.m_cards.Where(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK).ToArray();
-        Assert.Equal(4, Player1.m_cardInHand.Count);
+        Assert.Equal(3, Player1.m_cardInHand.Count);
+        Assert.Equal(Player1.m_cardInHand.OrderBy(i => i), shown.Select(c => c.actionContainer.m_id).OrderBy(i => i));
+
+        // The bow unit's death takes its card out of the hand, and the bar drops it at once.
+        Manager.KillUnit(Player1.m_units[1]);
+        shown = CBUI_CardBar.Instance.m_cards.Where(c => c.gameObject.activeSelf && c.m_Mode != CBUI_Card.EMode.BLANK).ToArray();
+        Assert.Equal(2, Player1.m_cardInHand.Count);
         Assert.Equal(Player1.m_cardInHand.OrderBy(i => i), shown.Select(c => c.actionContainer.m_id).OrderBy(i => i));
         Assert.Empty(EngineHost.Exceptions);
     }

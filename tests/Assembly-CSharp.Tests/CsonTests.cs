@@ -77,6 +77,19 @@ public class CsonTests
         CSON array = cson.GetArray("A");
         Assert.Equal(new[] { 1, 2, 3 }, new[] { array[0].Int, array[1].Object.GetInt("K", 0), array[2].Array[0].Int });
         Assert.Null(CSON.LoadCSONByYaml(new YamlScalarNode("x")));
+
+        // The data reads the same on a machine whose decimal separator is a comma.
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            cson = Yaml("F: 3.5\nTF: !f 2.5\n");
+            Assert.Equal(new[] { 3.5f, 2.5f }, new[] { cson.GetFloat("F", 0), cson.GetFloat("TF", 0) });
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // GetObject/GetArray give a detached empty document for a missing or other-typed key (writes
@@ -127,7 +140,7 @@ public class CsonTests
 
     // FromCSON reads enums from their names (an unknown name, or a number, leaves the default),
     // booleans and grid units by their own types only, and calls a class's ICSONReadiable hook
-    // after its fields (a skill keeps its whole document).
+    // after its fields (a skill keeps its whole document, and ToCSON writes it back).
     [Fact]
     public void FromCsonEnumsAndHooks()
     {
@@ -143,5 +156,9 @@ public class CsonTests
         Assert.Equal("_Card_a", skill.Actionid);
         Assert.Equal(new[] { 3, 1 }, new[] { skill.FullCoolDown, skill.CoolDown });
         Assert.Equal("5~", skill.Param.GetString("Level", null));
+        skill.CoolDown = 2;
+        CSON saved = CSON.ToCSON<CB_Skill>(skill);
+        Assert.Equal("5~", saved.GetString("Level", null));
+        Assert.Equal(2, saved.GetInt("CurrentCoolDown", 0));
     }
 }

@@ -358,11 +358,15 @@ public class GraphicsComponentTests
     }
 
     // G16: the book's orb (its card's action animation) rises on a Bezier arc whose height grows
-    // with the distance, and takes every target of the circle.
+    // with the distance, and takes every target of the circle. The card is drawn by the book's
+    // second turn.
     [Fact]
     public void CurveShotRisesOnItsArc()
     {
-        CB_UnitObject caster = AnimatedStageTurn("_Unit_c0003");
+        AnimatedStageTurn("_Unit_c0004");
+        Assert.True(Game.Click(TestGame.BattleUI + "WaitBtn/Button"));
+        Turn("_Unit_c0003");
+        CB_UnitObject caster = CB_Manager.Instance.m_currentUnit;
         CB_UnitObject target = Enemies()[0];
         PlayCard("_Card_bk001v1", target);
         C4_CurveShootMovementProjectile arc = null;
@@ -457,6 +461,13 @@ public class GraphicsComponentTests
         Game.Frames(4);
         Assert.Null(GameObject.Find("_aa_simple(Clone)"));
         Assert.True(sword == null);
+
+        // With disableFollowGO_OnEnd off, the follower stays shown at the cycle's end.
+        sword = Slash();
+        sword.disableFollowGO_OnEnd = false;
+        Game.Frames(31);
+        Assert.Equal(1f, sword.target.endT);
+        Assert.True(sword.target.additionalGOFollow.activeSelf);
         Assert.Empty(EngineHost.Exceptions);
     }
 
